@@ -1,0 +1,10 @@
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+
+public enum AlignmentType
+{
+    left,
+    center,
+    right
+}

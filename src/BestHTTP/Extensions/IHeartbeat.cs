@@ -1,0 +1,7 @@
+namespace BestHTTP.Extensions
+{
+    public interface IHeartbeat
+    {
+        void OnHeartbeatUpdate(System.TimeSpan dif);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+
+internal interface IBoard
+{
+    void SetText(string str);
+    string GetText();
+}

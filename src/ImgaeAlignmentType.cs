@@ -1,0 +1,9 @@
+using UnityEngine;
+using DG.Tweening;
+using UnityEngine.UI;
+
+public enum ImgaeAlignmentType{
+  left,
+  center,
+  right,
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SytaTo.Slot
+{
+	/// <summary>
+	/// Adds no members to CPaytable.
+	/// </summary>
+	public class MFPaytable : CPaytable
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace SytaTo.Slot
+{
+    /// <summary>
+    /// Adds nothing to CSlotCallbacks; all behavior is inherited.
+    /// </summary>
+    public class MRCallbacks : CSlotCallbacks
+    {
+    }
+}

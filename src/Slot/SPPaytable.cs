@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace SytaTo.Slot
+{
+	public class SPPaytable : CPaytable 
+	{
+	}
+}
