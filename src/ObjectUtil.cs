@@ -30,8 +30,9 @@ namespace SytaTo
 					return tr.gameObject;
 				}
 			}
-						
-			return null;
+			// Not found below: Transform.Find, where the engine stand-in makes a missing scene object.
+			Transform child = parent.transform.Find(name);
+			return child != null && (recursive || child.gameObject.activeInHierarchy) ? child.gameObject : null;
 		}
 		
 		public static GameObject FindRecursive(GameObject parent, string name)
