@@ -1,0 +1,180 @@
+// The host's part (stands in for the Unity player): starts the engine stand-in on build scene 0, runs
+// frames at about 60 a second and plays the commands read from standard input, one a line:
+//   click PATH     a tap on the active object at PATH (names from a root, joined by '/')
+//   key NAME       a key (Escape, Space, ...) is down for one frame
+//   wait SECONDS   frames run for that long before the next command
+//   screen [PATH]  prints the active objects (under PATH) as a tree
+//   quit
+// At the end of its input it quits.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using StandIn;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Program
+    {
+        const double FrameSeconds = 1.0 / 60;
+
+        public static int Main(string[] args)
+        {
+            Console.OutputEncoding = new UTF8Encoding(false);
+            Scenes.Register();
+            Engine.LoadSceneNow(Engine.BuildScenes[0]);
+            var commands = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null) commands.Add(line);
+                commands.CompleteAdding();
+            }) { IsBackground = true };
+            reader.Start();
+
+            var clock = Stopwatch.StartNew();
+            double waitUntil = 0, nextFrame = 0;
+            while (!Engine.QuitRequested)
+            {
+                if (clock.Elapsed.TotalSeconds >= waitUntil)
+                {
+                    if (commands.TryTake(out var command))
+                    {
+                        waitUntil = clock.Elapsed.TotalSeconds + Run(command.Trim());
+                        continue;
+                    }
+                    if (commands.IsCompleted) break;
+                }
+                Engine.Frame();
+                nextFrame += FrameSeconds;
+                double ahead = nextFrame - clock.Elapsed.TotalSeconds;
+                if (ahead > 0) Thread.Sleep(TimeSpan.FromSeconds(ahead));
+                else nextFrame = clock.Elapsed.TotalSeconds;
+            }
+            Engine.Quit();
+            return 0;
+        }
+
+        /// <summary>Plays one command; returns the seconds to run frames before the next.</summary>
+        static double Run(string command)
+        {
+            if (command.Length == 0 || command.StartsWith("#")) return 0;
+            Console.WriteLine("> " + command);
+            int space = command.IndexOf(' ');
+            string verb = space < 0 ? command : command.Substring(0, space);
+            string arg = space < 0 ? "" : command.Substring(space + 1).Trim();
+            switch (verb)
+            {
+                case "click":
+                    var target = FindActive(arg);
+                    if (target == null) Console.WriteLine("[click] no active object at " + arg);
+                    else Click(target);
+                    return 0;
+                case "key":
+                    if (Enum.TryParse<KeyCode>(arg, true, out var key)) Input.Press(key);
+                    else Console.WriteLine("[key] unknown key " + arg);
+                    return 0;
+                case "wait":
+                    return double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s : 0;
+                case "screen":
+                    PrintScreen(arg);
+                    return 0;
+                case "quit":
+                    Engine.Quit();
+                    return 0;
+                default:
+                    Console.WriteLine("[?] commands: click PATH, key NAME, wait SECONDS, screen [PATH], quit");
+                    return 0;
+            }
+        }
+
+        static GameObject FindActive(string path)
+        {
+            var parts = path.Trim('/').Split('/');
+            foreach (var root in Engine.AllRoots())
+            {
+                var found = Walk(root, parts, 0);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        static GameObject Walk(GameObject go, string[] parts, int i)
+        {
+            if (!go || !go.activeInHierarchy || go.name != parts[i]) return null;
+            if (i == parts.Length - 1) return go;
+            foreach (Transform child in go.transform)
+            {
+                var found = Walk(child.gameObject, parts, i + 1);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
+        /// <summary>A tap, as the event system sends it: to the nearest object upwards that handles it.</summary>
+        static void Click(GameObject target)
+        {
+            var handler = target.transform;
+            while (handler != null && handler.GetComponents<IEventSystemHandler>().Length == 0) handler = handler.parent;
+            if (handler == null)
+            {
+                Console.WriteLine("[click] nothing handles a tap on " + target.name);
+                return;
+            }
+            var data = new PointerEventData(EventSystem.current);
+            var go = handler.gameObject;
+            foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+        }
+
+        static void PrintScreen(string path)
+        {
+            var sb = new StringBuilder();
+            if (path.Length == 0)
+            {
+                foreach (var root in Engine.AllRoots()) Print(root, 0, sb);
+            }
+            else
+            {
+                var go = FindActive(path);
+                if (go == null) sb.AppendLine("[screen] no active object at " + path);
+                else Print(go, 0, sb);
+            }
+            Console.Write(sb.ToString());
+            Console.Out.Flush();
+        }
+
+        static void Print(GameObject go, int depth, StringBuilder sb)
+        {
+            if (!go || !go.activeInHierarchy) return;
+            sb.Append(' ', depth * 2).Append(go.name);
+            foreach (var c in go.GetComponents<Component>())
+            {
+                switch (c)
+                {
+                    case Text t when t.enabled:
+                        sb.Append(" [Text \"").Append((t.text ?? "").Replace("\n", "\\n")).Append("\"]");
+                        break;
+                    case Image i when i.enabled:
+                        sb.Append(" [Image fill=").Append(i.fillAmount.ToString("0.##", CultureInfo.InvariantCulture)).Append(']');
+                        break;
+                    case Button b:
+                        sb.Append(b.interactable ? " [Button]" : " [Button disabled]");
+                        break;
+                    case Toggle tg:
+                        sb.Append(tg.isOn ? " [Toggle on]" : " [Toggle off]");
+                        break;
+                }
+            }
+            sb.AppendLine();
+            foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);
+        }
+    }
+}

@@ -1,0 +1,66 @@
+// The Player's scene table: what each scene of the build held, since the scene files are not here.
+// Only what the code cannot find or make itself: the roots that carry the scene's own components, and
+// the prefab fields of CSceneManager (blank placeholder prefabs, named as the code asks for them).
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using SytaTo;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
+        {
+            ["topframe"] = new[] { "CoinCanvas", "CommonSound", "PopUI", "PurchaseWait", "SpinnerWait", "SystemUI", "TopUI" },
+            ["commonpop"] = new[] { "About", "AndroidExit", "Bingo_Board", "Bingo_PopUp", "Bingo_Slot_Cut", "CollectGift",
+                "ConnectError", "ConnectFail", "ConnectLost", "ConnectProblem", "FacebookRewards", "Freegame", "Freegame_Lobby",
+                "InitialBet", "InviteGift", "MainTenance", "MobilePop", "Mystery20xMultiplier", "Mystery2xBooster",
+                "MysteryComplete", "MysterySlot", "NotEnoughCoins", "PopBG", "PushNotice", "RateUs", "RemoveSlot", "SignIn",
+                "SignOut", "StorageFull", "Support", "SupportSuccess", "UpdateCheck", "VIP", "VIPUP", "Vault", "WelcomeBack" },
+            ["shop"] = new[] { "1stPurchase", "BuyCoins", "BuyCoins_AOS", "MysteryDeal", "Purchase", "SpecialDeal", "WelcomeOffer" },
+            ["inbox"] = new[] { "Gifts", "MysteryGift", "RewardCoin" },
+            ["dailyspin"] = new[] { "DailySpin" },
+            ["dailystamp"] = new[] { "DailyStamp" },
+            ["newevent"] = new[] { "EventPop", "OpenToAll" },
+            ["saleevent"] = new[] { "SaleEvent" },
+            ["slotpop"] = new[] { "SlotPop" },
+            ["slotbottom"] = new[] { "BottomUI" },
+            ["sloteffect"] = new[] { "NewEffect" },
+        };
+
+        public static void Register()
+        {
+            Engine.BuildScenes.AddRange(new[] { "Login_Mobile", "Lobby" });
+            Engine.SceneBuilders["Login_Mobile"] = BuildLogin;
+            Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
+        }
+
+        static List<GameObject> List(string bundle) => Prefabs[bundle].Select(Engine.CreatePlaceholderAsset).ToList();
+
+        static void BuildLogin()
+        {
+            if (CSceneManager._instance == null)
+            {
+                var manager = Engine.CreatePlaceholder("SceneManager", null).AddComponent<CSceneManager>();
+                manager._loadingPrefab = Engine.CreatePlaceholderAsset("Loading");
+                manager._loadingSlotPrefab = Engine.CreatePlaceholderAsset("LoadingSlot");
+                manager._topframe = List("topframe");
+                manager._commonpop = List("commonpop");
+                manager._shop = List("shop");
+                manager._inbox = List("inbox");
+                manager._dailyspin = List("dailyspin");
+                manager._dailystamp = List("dailystamp");
+                manager._newevent = List("newevent");
+                manager._saleevent = List("saleevent");
+                manager._slotpop = List("slotpop");
+                manager._slotbottom = List("slotbottom");
+                manager._sloteffect = List("sloteffect");
+                manager._slotbillboard = new List<GameObject>();
+                manager._lobby = new List<GameObject>();
+            }
+            Engine.CreatePlaceholder("Login", null).AddComponent<CLoginScene>();
+        }
+    }
+}
