@@ -70,4 +70,30 @@ namespace SytaTo {
             return Output;
         }
     }
+
+    /// <summary>
+    /// AES256 with a string key, as CProtocol and HttpPool2 call it: Base64 text in and out.
+    /// The 256-bit key is SHA-256 of the key string's UTF-8 bytes (an empty string too); the
+    /// cipher is AES256's (CBC, PKCS7, zero IV). The server stand-in derives the key the same way.
+    /// </summary>
+    public class AES256Cipher
+    {
+        public string AES_encrypt(string text, string key)
+        {
+            return AES256.AES_encrypt(text, MakeKey(key));
+        }
+
+        public string AES_decrypt(string text, string key)
+        {
+            return AES256.AES_decrypt(text, MakeKey(key));
+        }
+
+        public static byte[] MakeKey(string key)
+        {
+            using (SHA256 sha = SHA256.Create())
+            {
+                return sha.ComputeHash(Encoding.UTF8.GetBytes(key ?? string.Empty));
+            }
+        }
+    }
 }

@@ -120,7 +120,7 @@ namespace SytaTo
             // slot.
             if (_item.HasNewVersion())
             {
-                Application.OpenURL(GameConstants.ANDROID_STORE_URL);
+                Application.OpenURL(Constants.MARKET_LINK);
             }
             else
             {

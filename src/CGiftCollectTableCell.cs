@@ -133,7 +133,7 @@ namespace SytaTo
 				_collectUI.btnCollect.onClick.RemoveAllListeners ();
 				_collectUI.btnCollect.gameObject.SetActive (false);
 
-				if (collectGift.kind == GiftKind.Heart) {
+				if (collectGift.kind == GiftType.heart) {
 					_collectUI.opentxt.SetActive (false);
 					_collectUI.cointxt.SetActive (false);
 					_collectUI.heart.SetActive (true);
@@ -168,7 +168,7 @@ namespace SytaTo
 		public void SetOpenedGift(long paycoin)
 		{
 			_collectUI.opentxt.SetActive(false);
-			if (_collectGift.kind != GiftKind.Heart) {
+			if (_collectGift.kind != GiftType.heart) {
 				_collectUI.cointxt.SetActive (true);
 			}
 			_collectUI.coin.text = string.Format ("{0:##,##0} Coins", paycoin);

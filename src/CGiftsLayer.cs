@@ -1055,7 +1055,7 @@ namespace SytaTo
 			List<string> fbGifts = new List<string> ();
 			for (int i = 0; i < GiftManager.Instance.FBGifts.Count; i++) {
 				SevenGift gift = GiftManager.Instance.FBGifts[i];
-				if (gift.state != GiftState.DISABLED && gift.kind != GiftKind.HEART) {
+				if (gift.state != GiftState.DISABLED && gift.kind != GiftType.heart) {
 					fbGifts.Add (gift.fromid);
 				}
 			}

@@ -1657,7 +1657,7 @@ namespace SytaTo
                     {
                         int slotCount = CGameManager.Instance.SlotList.Count;
 
-                        AppLogEvent.Instance.RemoveSlotEvent(slot.kind, 0, 0, 0, slotCount);
+                        AppLogEvent.Instance.RemoveSlotEvent(slot.kind, 0, 0, 0, slotCount, false);
                         CRemoveSlotLayer popup = CPopupManager.Instance.CreateRemoveSlotPopup(CTopScene.Instance.PopUI, false);
                         popup.Init(slot, RemoveSlotResult);
                         popup.Show(CTopScene.Instance.PopUI, true);
@@ -3151,7 +3151,7 @@ namespace SytaTo
 
         private void ShowMysteryPrizePopup()
         {
-            MysterySlotListInfo mysteryList = CGameManager.Instance.MysterySlotList;
+            LobbyMysteryMission mysteryList = CGameManager.Instance.MysterySlotList;
             var list = mysteryList.slots;
             for(int i = 0; i < list.Count; i++)
             {
@@ -3190,7 +3190,7 @@ namespace SytaTo
 
         private void RefreshLandingEventBanner()
         {
-            MysterySlotListInfo mysteryList = CGameManager.Instance.MysterySlotList;
+            LobbyMysteryMission mysteryList = CGameManager.Instance.MysterySlotList;
             var list = mysteryList.slots;
 
             int completeCount = 0;
@@ -4010,7 +4010,7 @@ namespace SytaTo
 
             CTopScene.Instance.ShowWaitSpinner(true);
 
-            SytaTo.Slot.CSlotProtocol slotProtocol = SytaTo.Slot.CSlotProtocol.SlotEnter(kind);
+            CProtocol slotProtocol = SytaTo.Slot.CSlotProtocol.SlotEnter(kind);
             slotProtocol.Call(okEnterCallback, errEnterCallBack, false);
         }
 

@@ -803,7 +803,7 @@ namespace SytaTo
         {
             if (_connWaitLayer.isActive())
             {
-                _connWaitLayer.Hide(_popUI);
+                _connWaitLayer.Hide();
             }
         }
         public void ShowResponseDelayPopup()

@@ -106,7 +106,7 @@ namespace SytaTo
                 }
                 // One request per remaining slot. `mystery` is declared inside the loop body, so
                 // each callback captures its own slot.
-                CMysterySlotMission mysterymission = CWebProtocol.MysterySlotMission(4098, mystery.slotid, 0, string.Empty, "INBOX");
+                CProtocol mysterymission = CWebProtocol.MysterySlotMission(4098, mystery.slotid, 0, string.Empty, "INBOX");
                 mysterymission.Call(delegate (LitJson.JsonData json)
                 {
                     CTopScene.Instance.ShowWaitSpinner(false);

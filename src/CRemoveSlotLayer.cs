@@ -34,10 +34,10 @@ namespace SytaTo
         private void OnButtonRemove(SlotData slot)
         {
 
-            // Success is reported only when Delete returns a meta in the IDLE state; a null meta
+            // Success is reported only when Delete returns a meta in the INIT state (Delete sets it); a null meta
             // or any other state reports false.
             AssetBundleMeta meta = AssetBundleManager.Delete(slot.assetBundle);
-            if (meta != null && meta.GetState() == AssetBundleMeta.State.IDLE)
+            if (meta != null && meta.GetState() == DownloadState.INIT)
             {
                 if (_callback != null)
                     _callback(true, slot);

@@ -287,7 +287,7 @@ namespace SytaTo
 		private static bool _buying = false;
 		private static string _productIdBuy = null;
 		private static string _payloadData = null;
-		public void BuyProductID(string productId, string requestId)
+		public void BuyProductID(string productId, string requestId = "")
 		{
 			// Only one purchase may be in flight. A second call while one is pending is logged and
 			// dropped, with no result sent to the callback. _buying is cleared only by

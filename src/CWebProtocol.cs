@@ -758,7 +758,7 @@ namespace SytaTo
         /// Picks the endpoint by proto. Only gift_sent, gift_recv, gift_claim and gift_heart map to
         /// a path. Any other value leaves the path empty.
         /// </summary>
-        public static CProtocol GiftBonus(string proto, List<string> users)
+        public static CProtocol GiftBonus(string proto, List<string> users = null)
         {
             var param = new Hashtable();
 

@@ -268,7 +268,7 @@ namespace SytaTo
 
 		private void OnButtonSendOk()
 		{
-			CTopScene.Instance.ShowWaitSpinner(value: true);
+			CTopScene.Instance.ShowWaitSpinner(true);
 			// The spinner stays up until one of the two callbacks hides it.
 			CWebProtocol.GiftBonus("gift_recv").Call(delegate(JsonData data)
 			{
@@ -281,7 +281,7 @@ namespace SytaTo
 
 		public void okWebPopupCallback(JsonData data)
 		{
-			CTopScene.Instance.ShowWaitSpinner(value: false);
+			CTopScene.Instance.ShowWaitSpinner(false);
 			CWebProtocolParser.ParseFacebookGiftRecv(data);
 			Hide();
 			// The claimed coins are parsed before the layer hides and the inbox opens.
@@ -290,7 +290,7 @@ namespace SytaTo
 
 		public void errWebPopupCallBack(string obj)
 		{
-			CTopScene.Instance.ShowWaitSpinner(value: false);
+			CTopScene.Instance.ShowWaitSpinner(false);
 			Hide();
 		}
 
@@ -581,7 +581,7 @@ namespace SytaTo
 				// _userCoin is the balance already returned by the server, so this sets the total
 				// rather than adding to it. _payCoin is cleared so a later collect skips this
 				// step.
-				CTopScene.Instance.SetCoinBalance(_userCoin, 0.0, 1f, is_force: true);
+				CTopScene.Instance.SetCoinBalance(_userCoin, 0.0, 1f, true);
 				_payCoin = 0L;
 			}
 			if (_lobbyScene != null)
@@ -599,7 +599,7 @@ namespace SytaTo
 		private void OnButtonCollectAndClose()
 		{
 			OnButtonCollect();
-			Hide(isShowBG: false);
+			Hide(false);
 			// The callback fires at most once because it is cleared after use.
 			if (_moreCollectCallback != null)
 			{
@@ -613,7 +613,7 @@ namespace SytaTo
 			_collectBtn.interactable = false;
 			if (_payCoin > 0)
 			{
-				CTopScene.Instance.SetCoinBalance(_userCoin, 0.0, 1f, is_force: true);
+				CTopScene.Instance.SetCoinBalance(_userCoin, 0.0, 1f, true);
 				_payCoin = 0L;
 			}
 			DOVirtual.DelayedCall(4f, delegate
@@ -647,7 +647,7 @@ namespace SytaTo
 			}
 			else
 			{
-				Hide(isShowBG: false);
+				Hide(false);
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace SytaTo
 
 			// Every event query string is appended to this base, so Init must run before any
 			// report. The Instance getter makes sure of that.
-			_baseUrl = string.Format(NANIGANS_API_MOBILE, NANIGANS_APP_ID, GameConstants.FACEBOOK_APP_ID);
+			_baseUrl = string.Format(NANIGANS_API_MOBILE, NANIGANS_APP_ID, Constants.FACEBOOK_APPID);
 		}
 
 

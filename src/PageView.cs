@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using DG.Tweening;
 
-public class ScrollSanpPageView : MonoBehaviour {
+public class PageView : MonoBehaviour, UnityEngine.EventSystems.IEndDragHandler {
 
 	public void SetUseNavigation(bool isUse)
 	{
@@ -31,6 +31,31 @@ public class ScrollSanpPageView : MonoBehaviour {
 	public void SetNaviCallback(PageFlagCallback arrow)
 	{
 		m_onNavigateArrow = arrow;
+	}
+
+	protected PageFlagCallback m_onDragEnd;
+	/// <summary>
+	/// Called with the current page when a drag of the view ends.
+	/// </summary>
+	public void SetDragCallback(PageFlagCallback drag)
+	{
+		m_onDragEnd = drag;
+	}
+
+	public void OnEndDrag(UnityEngine.EventSystems.PointerEventData eventData)
+	{
+		if(m_onDragEnd != null)
+			m_onDragEnd(m_currPageIndex);
+	}
+
+	/// <summary>
+	/// The distance between two pages, for views that set it before Init instead of measuring it
+	/// in Make.
+	/// </summary>
+	public float ScrollHorizonalOffset
+	{
+		get { return bttnDistance; }
+		set { bttnDistance = (int)value; }
 	}
 
 	public GameObject m_prefabMystery = null;
