@@ -33,7 +33,7 @@ namespace SytaTo
 			{
 				return true;
 			}
-			foreach (X509Extension extension in server.Extensions)
+			foreach (System.Security.Cryptography.X509Certificates.X509Extension extension in server.Extensions)
 			{
 				if (extension.Oid == null || extension.Oid.Value != "2.5.29.17")
 					continue;
