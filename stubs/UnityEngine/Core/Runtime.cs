@@ -250,3 +250,12 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
     public sealed class FormerlySerializedAsAttribute : Attribute { public FormerlySerializedAsAttribute(string oldName) { } }
 }
+
+namespace UnityEngine
+{
+    public static class GUIUtility
+    {
+        /// <summary>The system clipboard: kept in memory here.</summary>
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+}
