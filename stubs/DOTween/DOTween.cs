@@ -46,7 +46,7 @@ namespace DG.Tweening
             int count = 0;
             foreach (Tween t in tweens.ToArray())
             {
-                if (t.target != null && t.target.Equals(targetOrId) && t.IsActive())
+                if (t.target != null && ReferenceEquals(t.target, targetOrId) && t.IsActive())
                 {
                     t.Kill(complete);
                     count++;

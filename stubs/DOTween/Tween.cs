@@ -26,7 +26,7 @@ namespace DG.Tweening
         internal TweenCallback onStart, onUpdate, onComplete, onKill, onStepComplete;
 
         bool active = true;
-        bool complete;
+        bool isComplete;
         float delayElapsed;
         float elapsed;
         int completedLoops;
@@ -58,7 +58,7 @@ namespace DG.Tweening
 
         public void Complete()
         {
-            if (!active || complete || loops < 0)
+            if (!active || isComplete || loops < 0)
             {
                 return;
             }
@@ -73,12 +73,12 @@ namespace DG.Tweening
 
         public bool IsPlaying()
         {
-            return active && playing && !complete;
+            return active && playing && !isComplete;
         }
 
         public bool IsComplete()
         {
-            return active && complete;
+            return active && isComplete;
         }
 
         // Captures the start values when the tween starts (after its delay).
@@ -92,7 +92,7 @@ namespace DG.Tweening
         // Called once a frame, with the frame's time, for tweens that no Sequence holds.
         internal void Advance(float deltaTime)
         {
-            if (!active || !playing || complete)
+            if (!active || !playing || isComplete)
             {
                 return;
             }
@@ -135,7 +135,7 @@ namespace DG.Tweening
             float full = loops < 0 ? float.MaxValue : duration * loops;
             position = Math.Max(0f, Math.Min(position, full));
             bool atEnd = position >= full;
-            if (complete && atEnd)
+            if (isComplete && atEnd)
             {
                 return;
             }
@@ -170,14 +170,18 @@ namespace DG.Tweening
                 return;
             }
             Fire(onUpdate);
+            if (!active)
+            {
+                return;
+            }
 
             if (!atEnd)
             {
-                complete = false;
+                isComplete = false;
             }
-            else if (!complete && active)
+            else if (!isComplete)
             {
-                complete = true;
+                isComplete = true;
                 completedLoops = loops;
                 Fire(onStepComplete);
                 Fire(onComplete);
