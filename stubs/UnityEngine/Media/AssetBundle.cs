@@ -45,7 +45,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            return Placeholder(name, type);
+            return StandIn.Engine.LoadPlaceholderAsset(Path.GetFileNameWithoutExtension(name), type);
         }
 
         // The assets are not listed anywhere here, so a bundle reports none.
@@ -63,29 +63,6 @@ namespace UnityEngine
         {
             unloaded = true;
         }
-
-        // A blank asset of the asked type named after the asset (the name's last path part,
-        // without extension); GameObjects come from the engine's placeholder rule.
-        static Object Placeholder(string assetName, Type type)
-        {
-            string name = Path.GetFileNameWithoutExtension(assetName);
-            if (type == typeof(GameObject) || type == typeof(Object))
-            {
-                return StandIn.Engine.CreatePlaceholder(name, null);
-            }
-            if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
-            {
-                return null;
-            }
-            if (typeof(Component).IsAssignableFrom(type))
-            {
-                GameObject holder = StandIn.Engine.CreatePlaceholder(name, null);
-                return holder.GetComponent(type);
-            }
-            var asset = (Object)Activator.CreateInstance(type);
-            asset.name = name;
-            return asset;
-        }
     }
 
     public class AssetBundleCreateRequest : AsyncOperation
@@ -93,6 +70,7 @@ namespace UnityEngine
         internal AssetBundleCreateRequest(AssetBundle bundle)
         {
             assetBundle = bundle;
+            SetDone();
         }
 
         public AssetBundle assetBundle { get; private set; }

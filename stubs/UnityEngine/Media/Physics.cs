@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.Camera, Ray, RaycastHit, Physics, Collider2D, CircleCollider2D,
 // PhysicsMaterial2D and Collision2D. Nothing is simulated or drawn: a camera maps screen and world
 // points one to one, and a ray hits nothing, as there are no 3D colliders here.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public struct Ray
@@ -48,15 +46,7 @@ namespace UnityEngine
         {
             get
             {
-                var found = new List<Camera>();
-                foreach (Camera cam in Object.FindObjectsOfType<Camera>())
-                {
-                    if (cam != null && cam.isActiveAndEnabled)
-                    {
-                        found.Add(cam);
-                    }
-                }
-                return found.ToArray();
+                return Object.FindObjectsOfType<Camera>();
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SystemInfo and NetworkReachability. The device is described as an
+// Stand-in for UnityEngine.SystemInfo. The device is described as an
 // Android phone (Application.platform is Android here); memory and processor count are this
 // machine's. deviceUniqueIdentifier comes from the setting GAME_DEVICE_ID (environment) or, when
 // unset, from this machine's name, so it is the same on every run.
@@ -8,13 +8,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum NetworkReachability
-    {
-        NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
-        ReachableViaLocalAreaNetwork = 2
-    }
-
     public static class SystemInfo
     {
         public static string operatingSystem

@@ -227,6 +227,19 @@ namespace UnityEngine.Networking
         {
             webRequest = request;
         }
+
+        // Done once the request's outcome has been taken over.
+        public override bool isDone
+        {
+            get
+            {
+                if (webRequest.isDone)
+                {
+                    SetDone();
+                }
+                return base.isDone;
+            }
+        }
     }
 
     public class DownloadHandler : IDisposable
