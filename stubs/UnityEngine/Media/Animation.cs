@@ -13,7 +13,24 @@ namespace UnityEngine
         // SetTrigger.
         public static event Action<Animator, string> StatePlayed;
 
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        Dictionary<string, object> parameterValues;
+        // The animator whose table the values are (Instantiate copies fields as they are).
+        Animator parametersOwner;
+
+        Dictionary<string, object> parameters
+        {
+            get
+            {
+                if (!ReferenceEquals(parametersOwner, this))
+                {
+                    parameterValues = parameterValues == null
+                        ? new Dictionary<string, object>()
+                        : new Dictionary<string, object>(parameterValues);
+                    parametersOwner = this;
+                }
+                return parameterValues;
+            }
+        }
 
         public float speed { get; set; } = 1f;
 

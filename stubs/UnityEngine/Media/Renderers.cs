@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Renderer, SpriteRenderer, LineRenderer, Material, Shader and Font, and
 // UnityEngine.Rendering.ShadowCastingMode. They keep the state they are given and draw nothing.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -86,7 +87,9 @@ namespace UnityEngine
     public class Renderer : Component
     {
         Material[] shared = new Material[0];
-        bool instanced;
+        // The renderer whose own copies the materials are (Instantiate copies fields as they
+        // are, so a copy checks that they are its own before changing them).
+        Renderer materialsOwner;
 
         public bool enabled { get; set; } = true;
         public string sortingLayerName { get; set; } = "Default";
@@ -100,7 +103,7 @@ namespace UnityEngine
             set
             {
                 shared = value == null ? new Material[0] : new[] { value };
-                instanced = false;
+                materialsOwner = null;
             }
         }
 
@@ -110,7 +113,7 @@ namespace UnityEngine
             set
             {
                 shared = value == null ? new Material[0] : (Material[])value.Clone();
-                instanced = false;
+                materialsOwner = null;
             }
         }
 
@@ -138,25 +141,22 @@ namespace UnityEngine
 
         void MakeOwnMaterials()
         {
-            if (shared.Length == 0)
+            if (ReferenceEquals(materialsOwner, this) && shared.Length > 0)
             {
-                shared = new[] { new Material() };
-                instanced = true;
                 return;
             }
-            if (!instanced)
+            Material[] own = new Material[Math.Max(1, shared.Length)];
+            for (int i = 0; i < own.Length; i++)
             {
-                for (int i = 0; i < shared.Length; i++)
+                Material source = i < shared.Length ? shared[i] : null;
+                own[i] = new Material(source);
+                if (source != null)
                 {
-                    Material own = new Material(shared[i]);
-                    if (shared[i] != null)
-                    {
-                        own.name = shared[i].name + " (Instance)";
-                    }
-                    shared[i] = own;
+                    own[i].name = source.name + " (Instance)";
                 }
-                instanced = true;
             }
+            shared = own;
+            materialsOwner = this;
         }
     }
 
@@ -169,6 +169,8 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] positions = new Vector3[0];
+        // The line whose array the positions are (Instantiate copies fields as they are).
+        LineRenderer positionsOwner;
 
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
@@ -181,9 +183,10 @@ namespace UnityEngine
             get { return positions.Length; }
             set
             {
-                var resized = new Vector3[System.Math.Max(0, value)];
-                System.Array.Copy(positions, resized, System.Math.Min(positions.Length, resized.Length));
+                var resized = new Vector3[Math.Max(0, value)];
+                Array.Copy(positions, resized, Math.Min(positions.Length, resized.Length));
                 positions = resized;
+                positionsOwner = this;
             }
         }
 
@@ -196,6 +199,11 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position)
         {
+            if (!ReferenceEquals(positionsOwner, this))
+            {
+                positions = (Vector3[])positions.Clone();
+                positionsOwner = this;
+            }
             positions[index] = position;
         }
     }

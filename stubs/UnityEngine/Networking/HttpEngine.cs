@@ -17,6 +17,7 @@ namespace UnityEngine.Networking
         public long status;
         public byte[] body = new byte[0];
         public string error;
+        public string reason;
         public bool networkError;
     }
 
@@ -149,10 +150,11 @@ namespace UnityEngine.Networking
                     using (var response = await client.SendAsync(request, cts.Token))
                     {
                         result.status = (long)response.StatusCode;
+                        result.reason = response.ReasonPhrase;
                         result.body = await response.Content.ReadAsByteArrayAsync(cts.Token);
                         if (result.status >= 400)
                         {
-                            result.error = "HTTP/1.1 " + result.status + " " + response.ReasonPhrase;
+                            result.error = "HTTP/1.1 " + result.status + " " + result.reason;
                         }
                     }
                 }

@@ -99,7 +99,7 @@ namespace UnityEngine
                 }
                 if (outcome.status >= 400)
                 {
-                    return outcome.status + " " + ((HttpStatusCode)outcome.status);
+                    return outcome.status + " " + outcome.reason;
                 }
                 return null;
             }
