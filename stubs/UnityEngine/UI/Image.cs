@@ -104,9 +104,9 @@ namespace UnityEngine.UI
         }
 
         /// <summary>
-        /// Sizes the RectTransform to the shown sprite's pixel size (at Unity's default of 100
-        /// pixels per unit on both the sprite and the canvas), anchors collapsed as Unity does.
-        /// Without a sprite nothing changes.
+        /// Sizes the RectTransform to the shown sprite's size in canvas units (the sprite's
+        /// pixels at its pixels-per-unit against the canvas's default of 100), anchors collapsed
+        /// as Unity does. Without a sprite nothing changes.
         /// </summary>
         public override void SetNativeSize()
         {
@@ -116,9 +116,10 @@ namespace UnityEngine.UI
             {
                 return;
             }
+            float scale = shown.pixelsPerUnit > 0.0f ? 100.0f / shown.pixelsPerUnit : 1.0f;
             Rect r = shown.rect;
             rt.anchorMax = rt.anchorMin;
-            rt.sizeDelta = new Vector2(r.width, r.height);
+            rt.sizeDelta = new Vector2(r.width * scale, r.height * scale);
         }
     }
 }
