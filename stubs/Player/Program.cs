@@ -117,21 +117,26 @@ namespace Player
             return null;
         }
 
-        /// <summary>A tap, as the event system sends it: to the nearest object upwards that handles it.</summary>
+        /// <summary>A tap, as the event system sends it: each event to the nearest object upwards that handles it.</summary>
         static void Click(GameObject target)
         {
-            var handler = target.transform;
-            while (handler != null && handler.GetComponents<IEventSystemHandler>().Length == 0) handler = handler.parent;
-            if (handler == null)
-            {
-                Console.WriteLine("[click] nothing handles a tap on " + target.name);
-                return;
-            }
             var data = new PointerEventData(EventSystem.current);
-            var go = handler.gameObject;
-            foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
-            foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
-            foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
+            bool handled = Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
+            handled |= Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+            handled |= Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
+            if (!handled) Console.WriteLine("[click] nothing handles a tap on " + target.name);
+        }
+
+        static bool Send<T>(GameObject target, Action<T> send) where T : class
+        {
+            for (var t = target.transform; t != null; t = t.parent)
+            {
+                var handlers = t.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+                if (handlers.Count == 0) continue;
+                foreach (var h in handlers) send(h);
+                return true;
+            }
+            return false;
         }
 
         static void PrintScreen(string path)

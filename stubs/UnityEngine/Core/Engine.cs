@@ -232,11 +232,30 @@ namespace StandIn
                 foreach (var t in new[] { r.m_Type0, r.m_Type1 })
                     if (t != null && go.GetComponents(t).Length == 0 && !t.IsAbstract) AddComponent(go, t);
             var c = (Component)Activator.CreateInstance(type, true);
+            InitSerializedFields(c);
             c.go = go;
             go.components.Add(c);
             if (c is MonoBehaviour mb) behaviours.Add(mb);
             if (Live(go)) Activate(c);
             return c;
+        }
+
+        /// <summary>As Unity's serializer does, a serialized field of a serializable type is never null.</summary>
+        static void InitSerializedFields(object target)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || !f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.GetValue(target) != null) continue;
+                    var ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(string)) value = "";
+                    else if (ft.IsArray && ft.GetArrayRank() == 1) value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (typeof(UnityEngine.Object).IsAssignableFrom(ft) || ft.IsAbstract || ft.IsInterface || typeof(Delegate).IsAssignableFrom(ft)) continue;
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) || ft.IsSerializable && ft.IsClass && ft.Assembly != typeof(object).Assembly)
+                        value = ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : null;
+                    if (value != null) f.SetValue(target, value);
+                }
         }
 
         internal static Component AddForPlaceholder(GameObject go, Type type)
@@ -485,7 +504,9 @@ namespace StandIn
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
             if (source == null) return original.CloneShallow();
-            var clone = Clone(source);
+            var map = new Dictionary<object, object>();
+            var clone = Clone(source, map);
+            foreach (var copy in map.Values.OfType<Component>().Where(c => !(c is Transform)).ToList()) CopyFields(copy, map, 0);
             clone.name = source.name + "(Clone)";
             clone.asset = false;
             assets.Remove(clone);
@@ -508,10 +529,12 @@ namespace StandIn
             return clone.components[source.components.IndexOf((Component)original)];
         }
 
-        static GameObject Clone(GameObject source)
+        static GameObject Clone(GameObject source, Dictionary<object, object> map)
         {
             var t = (Transform)Activator.CreateInstance(source.transform.GetType(), true);
             var go = new GameObject(source.name, true, source.placeholder, t);
+            map[source] = go;
+            map[source.transform] = t;
             t.CopyLocal(source.transform);
             go.selfActive = source.selfActive;
             go.tag = source.tag;
@@ -522,17 +545,62 @@ namespace StandIn
                 var copy = (Component)c.CloneShallow();
                 copy.go = go;
                 copy.awoken = copy.started = copy.enableCalled = false;
+                map[c] = copy;
                 go.components.Add(copy);
                 if (copy is MonoBehaviour mb) behaviours.Add(mb);
             }
             foreach (var child in source.transform.children)
             {
-                var cc = Clone(child.gameObject);
+                var cc = Clone(child.gameObject, map);
                 assets.Remove(cc);
                 cc.transform.parentTr = go.transform;
                 go.transform.children.Add(cc.transform);
             }
             return go;
+        }
+
+        static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// What Unity's copy does beyond the shallow one: references into the copied hierarchy point at
+        /// the copies, lists and serializable objects are the copy's own, and events keep no runtime listeners.
+        /// </summary>
+        static void CopyFields(object target, Dictionary<object, object> map, int depth)
+        {
+            for (var t = target.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.FieldType.IsValueType) continue;
+                    var v = f.GetValue(target);
+                    if (v != null) f.SetValue(target, CopyValue(v, map, depth));
+                }
+        }
+
+        static object CopyValue(object v, Dictionary<object, object> map, int depth)
+        {
+            switch (v)
+            {
+                case UnityEngine.Object o:
+                    return map.TryGetValue(o, out var mapped) ? mapped : o;
+                case UnityEngine.Events.UnityEventBase e:
+                    return Activator.CreateInstance(e.GetType());
+                case Array a when depth < 3:
+                    var arr = (Array)a.Clone();
+                    for (int i = 0; i < arr.Length; i++) if (arr.GetValue(i) != null) arr.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
+                    return arr;
+                case IList list when depth < 3 && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>):
+                    var copy = (IList)Activator.CreateInstance(v.GetType());
+                    foreach (var item in list) copy.Add(item == null ? null : CopyValue(item, map, depth + 1));
+                    return copy;
+            }
+            var type = v.GetType();
+            if (depth < 3 && type.IsClass && type.IsSerializable && type.Assembly != typeof(object).Assembly && !(v is Delegate))
+            {
+                var copy = memberwiseClone.Invoke(v, null);
+                CopyFields(copy, map, depth + 1);
+                return copy;
+            }
+            return v;
         }
 
         // ---- the frame ----

@@ -145,8 +145,13 @@ namespace UnityEngine
                 if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             return placeholder ? Engine.AddForPlaceholder(this, type) : null;
         }
-        public Component GetComponent(string type) =>
-            components.FirstOrDefault(c => !c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type));
+        public Component GetComponent(string type)
+        {
+            var found = components.FirstOrDefault(c => !c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type));
+            if (found != null || !placeholder) return found;
+            var t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("UnityEngine." + type) ?? a.GetType(type)).FirstOrDefault(x => x != null);
+            return t != null ? Engine.AddForPlaceholder(this, t) : null;
+        }
         public bool TryGetComponent<T>(out T component) { component = (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed); return component != null; }
 
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();

@@ -164,6 +164,7 @@ namespace UnityEngine
         }
     }
 
+    [System.Serializable]
     public class AnimationCurve
     {
         Keyframe[] curveKeys;
