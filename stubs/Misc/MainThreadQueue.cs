@@ -53,7 +53,7 @@ namespace StandInServices
                 }
                 catch (Exception e)
                 {
-                    Console.Error.WriteLine("[stand-in] callback failed: " + e);
+                    UnityEngine.Debug.LogException(e);
                 }
             }
         }
