@@ -119,6 +119,15 @@ namespace Facebook.Unity
             _permissions.Clear();
         }
 
+        /// <summary>
+        /// A Graph call with a multipart form (a photo upload): answered as the same call
+        /// without it.
+        /// </summary>
+        public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, UnityEngine.WWWForm formData)
+        {
+            API(query, method, callback, (IDictionary<string, string>)null);
+        }
+
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             MainThreadQueue.Post(() =>
