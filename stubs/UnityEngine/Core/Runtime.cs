@@ -257,5 +257,20 @@ namespace UnityEngine
     {
         /// <summary>The system clipboard: kept in memory here.</summary>
         public static string systemCopyBuffer { get; set; } = "";
+        public static int keyboardControl { get; set; }
+        public static object GetStateObject(Type t, int controlID) => Activator.CreateInstance(t);
+    }
+
+    /// <summary>Immediate-mode GUI: nothing is drawn and no button is ever pressed here.</summary>
+    public static class GUI
+    {
+        public static bool Button(Rect position, string text) => false;
+    }
+
+    public class TextEditor
+    {
+        public string text { get; set; } = "";
+        public int cursorIndex { get; set; }
+        public void MoveTextEnd() { cursorIndex = text.Length; }
     }
 }

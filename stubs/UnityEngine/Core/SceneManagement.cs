@@ -20,6 +20,7 @@ namespace UnityEngine.SceneManagement
         public bool IsValid() => handle != 0 && isLoaded;
         public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() => Engine.Roots(handle).ToArray();
+        public void GetRootGameObjects(System.Collections.Generic.List<GameObject> roots) { roots.Clear(); roots.AddRange(Engine.Roots(handle)); }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public override bool Equals(object o) => o is Scene s && s.handle == handle;
