@@ -18,7 +18,7 @@ namespace Game.Tests
             Assert.Contains("BT_Facebook", before);
             Assert.Contains("http://127.0.0.1:9/initstub.php", run.Err);
             string after = run.Out.Substring(run.Out.IndexOf("> screen", run.Out.IndexOf("> click")));
-            Assert.Contains("ConnectProblem", after);
+            Assert.Contains("ConnectProblem(Clone)", after);
         }
     }
 }
