@@ -1,0 +1,1205 @@
+// Stands in for the game server's API: every request that src/ sends (src/CWebProtocol.cs,
+// src/CLoginManager.cs, src/CProtocolManager.cs), answered in the shape its reader expects
+// (src/CWebProtocolParser.cs, LoginAuth, ConfigData, the bonus, gift, inbox, store, mystery and
+// event data classes, the layers). State is the plain per-player state of Players.cs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public class ApiRequest
+    {
+        public string Path;
+        public string Proto;
+        public JsonObject Body;
+        public string SessId;
+        public Session Session;
+        public PlayerState Player;
+        public long Now;
+    }
+
+    public class Api
+    {
+        public const int AppId = 7;
+        public const int TimeBonusEvery = 900;
+        public const long TimeBonusBase = 2000;
+        public const int GiftLimit = 50;
+        public const int InviteLimit = 50;
+        public const long GiftCoin = 1000;
+        public const long InviteCoin = 2000;
+        public const long RateUsBonus = 5000;
+        public const long AppLinkBonus = 5000;
+
+        static readonly int[] FreeWheel = { 1000, 1500, 2000, 2500, 3000, 4000, 5000, 6000, 7500, 10000, 12500, 15000, 20000, 50000 };
+        static readonly int[] PurchaseWheel = { 10000, 15000, 20000, 25000, 30000, 40000, 50000, 60000, 75000, 100000, 125000, 150000, 200000, 500000 };
+        static readonly int[] StampDays = { 2000, 50000, 5000, 50000, 10000 };
+        static readonly int[] StampBoxes = { 500, 1000, 1500, 2000, 3000, 5000, 6000, 7000, 7500, 10000, 15000, 20000, 30000, 50000 };
+
+        readonly Settings _settings;
+        readonly MachineTable _machines;
+        readonly Random _random;
+        public readonly Players Players = new Players();
+
+        public Api(Settings settings, MachineTable machines, Random random)
+        {
+            _settings = settings;
+            _machines = machines;
+            _random = random;
+        }
+
+        // ------------------------------------------------------------------ helpers
+
+        static string Str(JsonObject o, string key)
+        {
+            JsonNode n = o != null ? o[key] : null;
+            if (n == null)
+            {
+                return string.Empty;
+            }
+            return n.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)n : n.ToJsonString();
+        }
+
+        static long Num(JsonObject o, string key)
+        {
+            JsonNode n = o != null ? o[key] : null;
+            if (n == null)
+            {
+                return 0;
+            }
+            long v;
+            if (n.GetValueKind() == System.Text.Json.JsonValueKind.Number)
+            {
+                return (long)n.GetValue<double>();
+            }
+            return long.TryParse(Str(o, key), out v) ? v : 0;
+        }
+
+        static List<string> StrList(JsonObject o, string key)
+        {
+            List<string> list = new List<string>();
+            JsonArray a = o != null ? o[key] as JsonArray : null;
+            if (a != null)
+            {
+                foreach (JsonNode n in a)
+                {
+                    if (n != null)
+                    {
+                        list.Add(n.GetValueKind() == System.Text.Json.JsonValueKind.String ? (string)n : n.ToJsonString());
+                    }
+                }
+            }
+            return list;
+        }
+
+        static long Day(long time)
+        {
+            return time / 86400;
+        }
+
+        JsonObject Envelope(ApiRequest req, string proto)
+        {
+            JsonObject o = new JsonObject();
+            o["is_valid"] = "ok";
+            o["proto"] = proto;
+            o["userid"] = req.Player != null ? req.Player.Id : Str(req.Body, "userid");
+            o["appid"] = AppId.ToString();
+            o["ts"] = req.Now;
+            return o;
+        }
+
+        public static JsonObject Fail(string proto, string state)
+        {
+            JsonObject o = new JsonObject();
+            o["is_valid"] = "fail";
+            o["proto"] = proto;
+            o["state"] = state;
+            return o;
+        }
+
+        JsonObject LevelInfo(PlayerState p)
+        {
+            JsonObject o = new JsonObject();
+            o["xp"] = p.Xp;
+            o["level"] = p.Level;
+            o["loginxp"] = 0;
+            // LoginAuth parses these two from strings.
+            o["next_xp"] = PlayerState.NeedXp(p.Level).ToString(CultureInfo.InvariantCulture);
+            o["next_reward"] = PlayerState.LevelReward(p.Level + 1).ToString(CultureInfo.InvariantCulture);
+            return o;
+        }
+
+        // ------------------------------------------------------------------ entry points
+
+        /// <summary>
+        /// /initstub.php: the configuration (ConfigData), under "grant", with the app and CDN
+        /// bases and the support URLs pointing at this server. The reply is encrypted with "".
+        /// </summary>
+        public JsonObject InitStub(long now)
+        {
+            string baseUrl = _settings.BaseUrl;
+            JsonObject voc = new JsonObject();
+            voc["submit"] = Uri.EscapeDataString(baseUrl + "/support/ttl_submit.php");
+            voc["check"] = Uri.EscapeDataString(baseUrl + "/support/ttl_check.php");
+            JsonObject grant = new JsonObject();
+            grant["appid"] = AppId;
+            grant["env"] = "standin";
+            grant["appbase"] = baseUrl;
+            grant["cdnbase"] = baseUrl;
+            grant["webgl"] = string.Empty;
+            grant["qa_matched"] = "N";
+            grant["voc"] = voc;
+            JsonObject o = new JsonObject();
+            o["is_valid"] = "ok";
+            o["proto"] = "initstub";
+            o["ts"] = now;
+            o["grant"] = grant;
+            return o;
+        }
+
+        /// <summary>
+        /// /login/login.php (LoginAuth): opens a session whose keys encrypt and sign the
+        /// player's later requests. The maintenance and update modes answer here.
+        /// </summary>
+        public JsonObject Login(ApiRequest req)
+        {
+            bool guest = Num(req.Body, "guest") == 1;
+            bool created;
+            PlayerState p = Players.FindOrCreate(Str(req.Body, "userid"), guest, req.SessId, req.Now, out created);
+            req.Player = p;
+            JsonObject o = Envelope(req, "login");
+
+            if (_settings.Mode == "maintenance")
+            {
+                o["state"] = "maintenance";
+                return o;
+            }
+
+            if (!guest)
+            {
+                string fname = Str(req.Body, "fname");
+                if (fname.Length > 0)
+                {
+                    p.FirstName = fname;
+                    p.LastName = Str(req.Body, "lname");
+                }
+            }
+
+            Session s = Players.OpenSession(req.SessId, p, _random);
+            req.Session = s;
+
+            // Welcome back: two days or more away pays 5,000 a day, up to a week. The balance
+            // sent already includes it (CWelcomeBackLayer).
+            long bonus = 0;
+            int days = 0;
+            int hours = 0;
+            if (p.LastLogin > 0 && req.Now - p.LastLogin >= 2 * 86400)
+            {
+                long away = req.Now - p.LastLogin;
+                days = (int)(away / 86400);
+                hours = (int)(away / 3600);
+                bonus = 5000L * Math.Min(days, 7);
+                p.Coin += bonus;
+            }
+
+            // An app link reward (reward_cat/reward_key) pays once per key.
+            long reward = ClaimAppLink(p, Str(req.Body, "reward_key"));
+
+            p.PrevLogin = p.LastLogin;
+            p.LastLogin = req.Now;
+
+            o["sesskey"] = s.SessKey;
+            o["datakey"] = s.DataKey;
+            o["level_info"] = LevelInfo(p);
+            o["coin"] = p.Coin;
+            o["welcomeback_bonus"] = bonus;
+            o["welcomeback_days"] = days;
+            o["welcomeback_hours"] = hours;
+            o["opentoall"] = "N";
+            o["state"] = "ok";
+            o["keepslots"] = 10;
+            o["last_login"] = p.PrevLogin;
+            o["nru"] = created ? 1 : 0;
+            o["reward_bonus"] = reward;
+            o["payment_start"] = 0;
+            o["sale_category"] = "1x";
+            o["vcache"] = 1;
+            if (_settings.Mode == "update")
+            {
+                // CLoginManager: updateforce "yes" for this device's store id (Android = 2).
+                o["appversion"] = "9.9.9";
+                o["updateforce"] = "yes";
+                o["updatestoreid"] = 2;
+            }
+            else
+            {
+                o["appversion"] = "1.3.4";
+                o["updateforce"] = "no";
+                o["updatestoreid"] = 2;
+            }
+            return o;
+        }
+
+        long ClaimAppLink(PlayerState p, string key)
+        {
+            if (string.IsNullOrEmpty(key) || p.Rewards.Contains(key))
+            {
+                return 0;
+            }
+            p.Rewards.Add(key);
+            p.Coin += AppLinkBonus;
+            return AppLinkBonus;
+        }
+
+        /// <summary>
+        /// Every request after the login: picked by its proto, or by its path when the proto is
+        /// unknown.
+        /// </summary>
+        public JsonObject Handle(ApiRequest req)
+        {
+            switch (req.Proto)
+            {
+                case "api": return RequestAll(req);
+                case "user_core": return UserCore(req, true);
+                case "list": return Envelope(req, "list");
+                case "update": return Update(req);
+                case "user_inbox": return UserInbox(req);
+                case "payment_payout": return StoreItems(req, true);
+                case "daily_bonus2": return DailySpin(req, Str(req.Body, "kind"), true);
+                case "daily_stamp": return DailyStamp(req, Str(req.Body, "kind"), true);
+                case "time_bonus": return TimeBonus(req, Str(req.Body, "kind"), true);
+                case "rate_us": return RateUs(req);
+                case "gift_sent": return GiftSent(req);
+                case "gift_recv": return GiftRecv(req, true);
+                case "gift_claim": return GiftClaim(req, false);
+                case "gift_heart": return GiftClaim(req, true);
+                case "invite_list": return InviteList(req, true);
+                case "invite_claim": return InviteClaim(req);
+                case "buddy_info": return BuddyInfo(req);
+                case "clicker": return Clicker(req);
+                case "ttl_request": return TtlRequest(req);
+                case "ttl_reply": return TtlReply(req, true);
+                case "reward": return Reward(req);
+                case "mystery": return Mystery(req);
+                case "bingo": return Bingo(req);
+                case "vault": return Vault(req);
+                case "luckyballbonus": return PausedEvent(req, "luckyballbonus");
+                case "vip_info": return VipInfo(req);
+                case "vip_grade": return VipInfo(req);
+                case "payment_check":
+                case "facebook_check": return PaymentCheck(req);
+                case "payment_wheel": return PaymentWheel(req);
+                case "gift_lucky": return PaymentGiftLucky(req);
+                case "user_merge": return Envelope(req, "user_merge");
+                case "giveup":
+                case "stub":
+                case "tracker":
+                case "footprint":
+                case "aibei_payorder":
+                    return Envelope(req, req.Proto);
+            }
+            if (req.Path.EndsWith("/vip_claim.php"))
+            {
+                return VipClaim(req);
+            }
+            return null;
+        }
+
+        // ------------------------------------------------------------------ /api.php
+
+        /// <summary>
+        /// The bulk request: one entry per command, each in its parser's shape
+        /// (CProtocolManager.okRequestAPICallback). user_inbox is an array here.
+        /// </summary>
+        JsonObject RequestAll(ApiRequest req)
+        {
+            JsonObject o = Envelope(req, "api");
+            JsonObject lastplayed = req.Body["lastplayed"] as JsonObject;
+            if (lastplayed != null)
+            {
+                req.Player.LastPlayed = (int)Num(lastplayed, "slotid");
+            }
+            foreach (string cmd in StrList(req.Body, "cmds"))
+            {
+                switch (cmd)
+                {
+                    case "user_core": o[cmd] = UserCore(req, false); break;
+                    case "lobby_stage": o[cmd] = LobbyStage(req); break;
+                    case "time_bonus": o[cmd] = TimeBonus(req, "query", false); break;
+                    case "daily_bonus2": o[cmd] = DailySpin(req, "query", false); break;
+                    case "daily_stamp": o[cmd] = DailyStamp(req, "query", false); break;
+                    case "spin_data": o[cmd] = new JsonObject(); break;
+                    case "user_inbox": o[cmd] = InboxArray(req.Player, req.Now); break;
+                    case "gift_recv": o[cmd] = GiftRecv(req, false); break;
+                    case "invite_list": o[cmd] = InviteList(req, false); break;
+                    case "payment_payout": o[cmd] = StoreItems(req, false); break;
+                    case "ttl_reply": o[cmd] = TtlReply(req, false); break;
+                    case "popups": o[cmd] = Popups(req); break;
+                    case "slot_runtime": o[cmd] = SlotRuntime(); break;
+                    case "slot_list": o[cmd] = new JsonObject(); break;
+                }
+            }
+            return o;
+        }
+
+        JsonObject Part(ApiRequest req, string proto, bool envelope)
+        {
+            if (envelope)
+            {
+                return Envelope(req, proto);
+            }
+            JsonObject o = new JsonObject();
+            o["proto"] = proto;
+            return o;
+        }
+
+        JsonObject UserCore(ApiRequest req, bool envelope)
+        {
+            PlayerState p = req.Player;
+            JsonObject o = Part(req, "user_core", envelope);
+            o["coin"] = p.Coin;
+            o["level_info"] = LevelInfo(p);
+            o["last_login"] = p.PrevLogin;
+            return o;
+        }
+
+        JsonObject Update(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            if (!p.Guest)
+            {
+                string fname = Str(req.Body, "fname");
+                if (fname.Length > 0)
+                {
+                    p.FirstName = fname;
+                    p.LastName = Str(req.Body, "lname");
+                }
+            }
+            JsonObject o = Envelope(req, "update");
+            o["state"] = "ok";
+            return o;
+        }
+
+        /// <summary>
+        /// The lobby layout (CWebProtocolParser.ParseLobbyStage): landing page events and the
+        /// featured and new machines, then pages of four machines; the machines the player's
+        /// level reaches are unlocked.
+        /// </summary>
+        JsonObject LobbyStage(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            string baseUrl = _settings.BaseUrl;
+            List<Machine> machines = _machines.Machines;
+
+            JsonArray events = new JsonArray();
+            events.Add(Event(1, baseUrl + "/images/banner/sale.png", "sale"));
+            events.Add(Event(2, baseUrl + "/images/banner/fanpage.png", "app_page"));
+
+            JsonObject landing = new JsonObject();
+            landing["events"] = events;
+            if (machines.Count > 0)
+            {
+                landing["featured"] = LandingSlot(machines[0], 0, 1);
+            }
+            if (machines.Count > 1)
+            {
+                landing["newslot"] = LandingSlot(machines[machines.Count > 4 ? 4 : 1], 0, 2);
+            }
+            landing["lastplayed"] = p.LastPlayed.ToString(CultureInfo.InvariantCulture);
+            JsonArray backgrounds = new JsonArray();
+            JsonObject bg = new JsonObject();
+            bg["bgid"] = 1;
+            bg["updated_at"] = "2018-01-01 00:00:00";
+            bg["src"] = baseUrl + "/images/canvas/lobby_bg.jpg";
+            backgrounds.Add(bg);
+            landing["backgrounds"] = backgrounds;
+
+            JsonArray stage = new JsonArray();
+            JsonArray page = null;
+            JsonObject unlocks = new JsonObject();
+            foreach (Machine m in machines)
+            {
+                if (page == null || page.Count == 4)
+                {
+                    page = new JsonArray();
+                    stage.Add(page);
+                }
+                JsonObject slot = new JsonObject();
+                slot["slotid"] = m.Kind;
+                slot["level_limited"] = m.Level;
+                slot["shape"] = "NORMAL";
+                page.Add(slot);
+                if (m.Level <= p.Level)
+                {
+                    unlocks[m.Kind.ToString(CultureInfo.InvariantCulture)] = "1";
+                }
+            }
+
+            JsonObject o = new JsonObject();
+            o["proto"] = "lobby_stage";
+            o["landing"] = landing;
+            o["pages"] = stage.Count.ToString(CultureInfo.InvariantCulture);
+            o["stage"] = stage;
+            o["unlocks"] = unlocks;
+            return o;
+        }
+
+        static JsonObject Event(int idx, string url, string action)
+        {
+            JsonObject e = new JsonObject();
+            e["idx"] = idx;
+            e["cdn_url"] = url;
+            e["action_redirect"] = action;
+            return e;
+        }
+
+        static JsonObject LandingSlot(Machine m, int page, int order)
+        {
+            JsonObject o = new JsonObject();
+            o["slotid"] = m.Kind;
+            o["level_limited"] = m.Level;
+            o["shape"] = "NORMAL";
+            o["page"] = page;
+            o["order"] = order;
+            o["badge"] = string.Empty;
+            return o;
+        }
+
+        JsonObject Popups(ApiRequest req)
+        {
+            JsonObject o = new JsonObject();
+            o["proto"] = "popups";
+            o["records"] = 0;
+            o["quartz"] = 0;
+            o["items"] = new JsonArray();
+            return o;
+        }
+
+        /// <summary>
+        /// LevelBetRange: the highest bet index each level may use (CGame.ButtonEnable).
+        /// </summary>
+        static JsonObject SlotRuntime()
+        {
+            JsonArray catalog = new JsonArray();
+            for (int level = 0; level <= 100; level++)
+            {
+                catalog.Add(Math.Min(2 + level / 4, 12));
+            }
+            JsonObject o = new JsonObject();
+            o["proto"] = "slot_runtime";
+            o["catalog"] = catalog;
+            return o;
+        }
+
+        // ------------------------------------------------------------------ bonuses
+
+        long TimeBonusPay(PlayerState p, int index)
+        {
+            long pay = TimeBonusBase + 100L * (p.Level - 1);
+            return index == 5 ? pay * 5 : pay;
+        }
+
+        /// <summary>
+        /// The timely bonus (TimeBonusData): ready every TimeBonusEvery seconds, the fifth in a
+        /// row paying five times.
+        /// </summary>
+        JsonObject TimeBonus(ApiRequest req, string kind, bool envelope)
+        {
+            PlayerState p = req.Player;
+            long remain = Math.Max(0, p.TimeBonusLast + TimeBonusEvery - req.Now);
+            long paycoin = 0;
+            string status = remain == 0 ? "ready" : "wait";
+            if (kind == "claim")
+            {
+                // A few seconds early is let through: the client counts down on its own clock.
+                if (remain > 5)
+                {
+                    return Fail("time_bonus", "wait");
+                }
+                paycoin = TimeBonusPay(p, p.TimeBonusIndex);
+                p.Coin += paycoin;
+                p.TimeBonusLast = req.Now;
+                p.TimeBonusIndex = p.TimeBonusIndex % 5 + 1;
+                remain = TimeBonusEvery;
+                status = "claimed";
+            }
+            JsonObject o = Part(req, "time_bonus", envelope);
+            o["kind"] = kind;
+            o["last"] = p.TimeBonusLast;
+            o["every"] = TimeBonusEvery;
+            o["elap"] = TimeBonusEvery - remain;
+            o["remain"] = remain;
+            o["indx"] = p.TimeBonusIndex;
+            o["paycoin"] = paycoin;
+            o["usercoin"] = p.Coin;
+            o["nextcoin"] = TimeBonusPay(p, p.TimeBonusIndex);
+            o["multiplier"] = 1;
+            o["multiplier_remain"] = 0;
+            o["status"] = status;
+            return o;
+        }
+
+        /// <summary>
+        /// The daily spin (DailySpinData): one free spin a day; the claim draws one of the
+        /// wheel's values.
+        /// </summary>
+        JsonObject DailySpin(ApiRequest req, string kind, bool envelope)
+        {
+            PlayerState p = req.Player;
+            long today = Day(req.Now);
+            bool ok = p.DailySpinDay != today;
+            int days = ok ? (p.DailySpinDay == today - 1 ? p.DailySpinDays % 5 + 1 : 1) : p.DailySpinDays;
+            int spin = 0;
+            long paycoin = 0;
+            if (kind == "claim")
+            {
+                if (!ok)
+                {
+                    return Fail("daily_bonus", "claimed");
+                }
+                spin = FreeWheel[_random.Next(FreeWheel.Length)];
+                paycoin = spin;
+                p.Coin += paycoin;
+                p.DailySpinDay = today;
+                p.DailySpinDays = days;
+                ok = false;
+            }
+            long nextDay = (today + 1) * 86400;
+            JsonObject o = Part(req, "daily_bonus", envelope);
+            o["now"] = req.Now;
+            o["enter_last"] = p.DailySpinDay >= 0 ? p.DailySpinDay * 86400 : 0;
+            o["enter_days"] = days;
+            o["enter_ok"] = ok ? 1 : 0;
+            o["enter_remain"] = ok ? 0 : nextDay - req.Now;
+            o["spin_mul"] = 1;
+            o["daily_bonus"] = 0;
+            o["spin_bonus"] = spin;
+            o["vip_grade"] = 0;
+            o["vip_ratio"] = 0;
+            o["vip_bonus"] = 0;
+            o["buddy"] = 0;
+            o["buddy_bonus"] = 0;
+            o["paycoin"] = paycoin;
+            o["usercoin"] = p.Coin;
+            o["dailyspin_wheel"] = new JsonArray(FreeWheel.Select(v => (JsonNode)v).ToArray());
+            o["strikerich_wheel"] = new JsonArray(PurchaseWheel.Select(v => (JsonNode)v).ToArray());
+            return o;
+        }
+
+        /// <summary>
+        /// The daily stamp (DailyStampData): five days in a row; days 2 and 4 open a gift box
+        /// whose pay is drawn from the boxes' table.
+        /// </summary>
+        JsonObject DailyStamp(ApiRequest req, string kind, bool envelope)
+        {
+            PlayerState p = req.Player;
+            long today = Day(req.Now);
+            bool ok = p.DailyStampDay != today;
+            int days = ok ? (p.DailyStampDay == today - 1 ? p.DailyStampDays % 5 + 1 : 1) : p.DailyStampDays;
+            long paycoin = 0;
+            if (kind == "claim")
+            {
+                if (!ok)
+                {
+                    return Fail("daily_stamp", "claimed");
+                }
+                paycoin = (days == 2 || days == 4) ? StampBoxes[_random.Next(StampBoxes.Length)] : StampDays[days - 1];
+                p.Coin += paycoin;
+                p.DailyStampDay = today;
+                p.DailyStampDays = days;
+                ok = false;
+            }
+            JsonObject o = Part(req, "daily_stamp", envelope);
+            o["dt"] = req.Now;
+            o["last"] = p.DailyStampDay >= 0 ? p.DailyStampDay * 86400 : 0;
+            o["days"] = days;
+            o["claim_ok"] = ok ? 1 : 0;
+            o["data"] = new JsonArray(StampDays.Select(v => (JsonNode)v).ToArray());
+            o["paycoin"] = paycoin;
+            o["usercoin"] = p.Coin;
+            return o;
+        }
+
+        JsonObject RateUs(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            string kind = Str(req.Body, "kind");
+            JsonObject o = Envelope(req, "rate_us");
+            o["kind"] = kind;
+            long bonus = 0;
+            if (kind == "claim" && !p.RateUsClaimed)
+            {
+                p.RateUsClaimed = true;
+                bonus = RateUsBonus;
+                p.Coin += bonus;
+                o["state"] = "claimed";
+            }
+            else
+            {
+                o["state"] = p.RateUsClaimed ? "claimed" : "ok";
+            }
+            o["bonus"] = kind == "claim" ? bonus : RateUsBonus;
+            o["coin"] = p.Coin;
+            return o;
+        }
+
+        JsonObject Reward(ApiRequest req)
+        {
+            JsonObject o = Envelope(req, "reward");
+            long bonus = ClaimAppLink(req.Player, Str(req.Body, "reward_key"));
+            o["state"] = bonus > 0 ? "ok" : "claimed";
+            o["reward_bonus"] = bonus;
+            o["usercoin"] = req.Player.Coin;
+            return o;
+        }
+
+        JsonObject Clicker(ApiRequest req)
+        {
+            JsonObject o = Envelope(req, "clicker");
+            req.Player.Clicks.Add(Str(req.Body, "reward_kind") + ":" + Str(req.Body, "reward_key"));
+            o["state"] = "ok";
+            return o;
+        }
+
+        // ------------------------------------------------------------------ inbox
+
+        JsonObject InboxItemJson(InboxItem item, long now)
+        {
+            JsonObject o = new JsonObject();
+            o["inboxid"] = item.Id;
+            o["pay"] = item.Pay;
+            o["due"] = DateTimeOffset.FromUnixTimeSeconds(item.Due).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            o["content"] = item.Content;
+            o["remain"] = Math.Max(0, item.Due - now);
+            o["cat"] = item.Cat;
+            o["sub"] = item.Sub;
+            JsonObject prm = new JsonObject();
+            prm["title"] = item.Content;
+            o["params"] = prm;
+            return o;
+        }
+
+        JsonArray InboxArray(PlayerState p, long now)
+        {
+            p.Inbox.RemoveAll(i => i.Due <= now);
+            JsonArray a = new JsonArray();
+            foreach (InboxItem item in p.Inbox)
+            {
+                a.Add(InboxItemJson(item, now));
+            }
+            return a;
+        }
+
+        /// <summary>
+        /// /user/user_inbox.php: "query" lists the items as the reply's object members
+        /// (ParseUserInbox reads every object member); "claim" pays one item.
+        /// </summary>
+        JsonObject UserInbox(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            string type = Str(req.Body, "type");
+            JsonObject o = Envelope(req, "user_inbox");
+            if (type == "claim")
+            {
+                long id = Num(req.Body, "inboxid");
+                InboxItem item = p.Inbox.Find(i => i.Id == id);
+                if (item == null)
+                {
+                    return Fail("user_inbox", "notfound");
+                }
+                p.Inbox.Remove(item);
+                p.Coin += item.Pay;
+                o["inboxid"] = item.Id;
+                o["paycoin"] = item.Pay;
+                o["usercoin"] = p.Coin;
+                return o;
+            }
+            foreach (JsonNode n in InboxArray(p, req.Now))
+            {
+                JsonObject item = n.DeepClone().AsObject();
+                o["inbox_" + (int)item["inboxid"]] = item;
+            }
+            return o;
+        }
+
+        // ------------------------------------------------------------------ gifts and invites
+
+        static JsonObject TimeMap(Dictionary<string, long> map)
+        {
+            JsonObject o = new JsonObject();
+            foreach (KeyValuePair<string, long> kv in map)
+            {
+                o[kv.Key] = kv.Value.ToString(CultureInfo.InvariantCulture);
+            }
+            return o;
+        }
+
+        /// <summary>
+        /// Gifts received from other players of this server (gift_recvs, gift_hearts) and the
+        /// times of the player's own sent gifts (gift_sents).
+        /// </summary>
+        JsonObject GiftRecv(ApiRequest req, bool envelope)
+        {
+            PlayerState p = req.Player;
+            JsonObject o = Part(req, "gift_recv", envelope);
+            o["gift_sents"] = TimeMap(p.GiftsSent);
+            o["gift_recvs"] = TimeMap(p.GiftsReceived);
+            o["gift_hearts"] = TimeMap(p.HeartsReceived);
+            return o;
+        }
+
+        /// <summary>
+        /// gift_sent: records the time per friend; a friend who plays on this server receives
+        /// the gift in its own gift_recvs.
+        /// </summary>
+        JsonObject GiftSent(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            JsonObject users = new JsonObject();
+            foreach (string id in StrList(req.Body, "users"))
+            {
+                p.GiftsSent[id] = req.Now;
+                users[id] = req.Now.ToString(CultureInfo.InvariantCulture);
+                PlayerState friend = Players.Get(id);
+                if (friend != null && friend != p)
+                {
+                    friend.GiftsReceived[p.Id] = req.Now;
+                }
+            }
+            p.Hearts++;
+            JsonObject o = Envelope(req, "gift_sent");
+            o["users"] = users;
+            o["hearts"] = p.Hearts;
+            return o;
+        }
+
+        /// <summary>
+        /// gift_claim / gift_heart: pays GiftCoin for each listed friend's received gift.
+        /// </summary>
+        JsonObject GiftClaim(ApiRequest req, bool heart)
+        {
+            PlayerState p = req.Player;
+            Dictionary<string, long> box = heart ? p.HeartsReceived : p.GiftsReceived;
+            JsonObject users = new JsonObject();
+            long pay = 0;
+            int num = 0;
+            foreach (string id in StrList(req.Body, "users"))
+            {
+                if (box.Remove(id))
+                {
+                    users[id] = GiftCoin;
+                    pay += GiftCoin;
+                    num++;
+                }
+            }
+            p.Coin += pay;
+            JsonObject o = Envelope(req, heart ? "gift_heart" : "gift_claim");
+            o["gift_num"] = num;
+            o["gift_recv"] = p.GiftsReceived.Count;
+            o["gift_limit"] = GiftLimit;
+            o["paycoin"] = pay;
+            o["usercoin"] = p.Coin;
+            o["users"] = users;
+            return o;
+        }
+
+        JsonObject InviteList(ApiRequest req, bool envelope)
+        {
+            JsonObject o = Part(req, "invite_list", envelope);
+            o["invite_sent"] = TimeMap(req.Player.InvitesSent);
+            return o;
+        }
+
+        /// <summary>
+        /// invite_claim: pays InviteCoin for each friend invited for the first time.
+        /// </summary>
+        JsonObject InviteClaim(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            JsonObject users = new JsonObject();
+            long pay = 0;
+            int num = 0;
+            foreach (string id in StrList(req.Body, "users"))
+            {
+                if (!p.InvitesSent.ContainsKey(id) && p.InvitesSent.Count < InviteLimit)
+                {
+                    p.InvitesSent[id] = req.Now;
+                    users[id] = InviteCoin;
+                    pay += InviteCoin;
+                    num++;
+                }
+            }
+            p.Coin += pay;
+            JsonObject o = Envelope(req, "invite_claim");
+            o["invite_num"] = num;
+            o["invite_sent"] = p.InvitesSent.Count;
+            o["invite_limit"] = InviteLimit;
+            o["paycoin"] = pay;
+            o["usercoin"] = p.Coin;
+            o["users"] = users;
+            return o;
+        }
+
+        /// <summary>
+        /// buddy_info: coins and level of the listed friends who play on this server.
+        /// </summary>
+        JsonObject BuddyInfo(ApiRequest req)
+        {
+            JsonObject info = new JsonObject();
+            foreach (string id in StrList(req.Body, "users"))
+            {
+                PlayerState friend = Players.Get(id);
+                if (friend != null)
+                {
+                    JsonObject f = new JsonObject();
+                    f["coin"] = friend.Coin;
+                    f["level"] = friend.Level;
+                    info[id] = f;
+                }
+            }
+            JsonObject o = Envelope(req, "buddy_info");
+            o["buddy_info"] = info;
+            return o;
+        }
+
+        // ------------------------------------------------------------------ support
+
+        JsonObject TtlRequest(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            Ticket t = new Ticket();
+            t.Id = p.Tickets.Count + 1;
+            t.Time = req.Now;
+            t.Date = Str(req.Body, "talkdate");
+            if (t.Date.Length == 0)
+            {
+                t.Date = Str(req.Body, "help_date");
+            }
+            t.Body = Str(req.Body, "talkbody");
+            if (t.Body.Length == 0)
+            {
+                t.Body = Str(req.Body, "help_text");
+            }
+            p.Tickets.Add(t);
+            JsonObject o = Envelope(req, "ttl_request");
+            o["talkid"] = t.Id;
+            return o;
+        }
+
+        /// <summary>
+        /// ttl_reply: nobody answers tickets here, so "reply" is left out (its presence alone
+        /// would light the help badge, ParseTTLReply).
+        /// </summary>
+        JsonObject TtlReply(ApiRequest req, bool envelope)
+        {
+            return Part(req, "ttl_reply", envelope);
+        }
+
+        // ------------------------------------------------------------------ store
+
+        static JsonObject Product(string id, double amount, long coin, string category, int vip)
+        {
+            JsonObject o = new JsonObject();
+            o["productid"] = id;
+            o["amount"] = amount;
+            o["vip"] = vip;
+            o["coin"] = coin;
+            o["category"] = category;
+            o["pay_late"] = 0;
+            JsonObject origin = new JsonObject();
+            origin["amount"] = amount;
+            origin["coin"] = coin;
+            o["origin"] = origin;
+            return o;
+        }
+
+        static readonly object[][] Regular =
+        {
+            new object[] { "1000200", 1.99, 20000L }, new object[] { "1000500", 4.99, 60000L },
+            new object[] { "1001000", 9.99, 130000L }, new object[] { "1002000", 19.99, 280000L },
+            new object[] { "1005000", 49.99, 750000L }, new object[] { "1008000", 79.99, 1250000L },
+            new object[] { "1010000", 99.99, 1650000L },
+        };
+
+        static readonly object[][] HighRoller =
+        {
+            new object[] { "2002000", 19.99, 300000L }, new object[] { "2005000", 49.99, 800000L },
+            new object[] { "2010000", 99.99, 1700000L }, new object[] { "2020000", 199.99, 3600000L },
+            new object[] { "2030000", 299.99, 5600000L }, new object[] { "2008000", 79.99, 1300000L },
+        };
+
+        static readonly object[][] Others =
+        {
+            new object[] { "9000200", 1.99, 50000L }, new object[] { "3000100", 0.99, 30000L },
+            new object[] { "3000200", 1.99, 60000L }, new object[] { "3001000", 9.99, 300000L },
+            new object[] { "3002000", 19.99, 600000L },
+            new object[] { "0000100", 0.99, 0L }, new object[] { "0000300", 2.99, 0L },
+            new object[] { "0000500", 4.99, 0L }, new object[] { "0001000", 9.99, 0L },
+            new object[] { "0000200", 1.99, 0L },
+            new object[] { "7000200", 1.99, 40000L }, new object[] { "7000500", 4.99, 100000L },
+            new object[] { "7001000", 9.99, 220000L }, new object[] { "7002000", 19.99, 460000L },
+            new object[] { "7004000", 39.99, 950000L }, new object[] { "7005000", 49.99, 1200000L },
+            new object[] { "7006000", 59.99, 1450000L },
+            new object[] { "8100100", 4.99, 50000L }, new object[] { "8100200", 9.99, 120000L },
+            new object[] { "8000500", 4.99, 0L }, new object[] { "8001000", 9.99, 0L },
+            new object[] { "8002000", 19.99, 0L }, new object[] { "8005000", 49.99, 0L },
+        };
+
+        public static object[] FindProduct(string id)
+        {
+            foreach (object[][] list in new[] { Regular, HighRoller, Others })
+            {
+                foreach (object[] row in list)
+                {
+                    if ((string)row[0] == id)
+                    {
+                        return row;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The store catalogue (ParseStoreItem): "payouts" and "highroller" are objects keyed by
+        /// product id; each tab needs at least five products of the "1x" category.
+        /// </summary>
+        JsonObject StoreItems(ApiRequest req, bool envelope)
+        {
+            JsonObject payouts = new JsonObject();
+            foreach (object[] row in Regular)
+            {
+                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1);
+            }
+            foreach (object[] row in Others)
+            {
+                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "etc", 1);
+            }
+            JsonObject high = new JsonObject();
+            foreach (object[] row in HighRoller)
+            {
+                high[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1);
+            }
+            JsonObject o = Part(req, "payment_payout", envelope);
+            o["payouts"] = payouts;
+            o["highroller"] = high;
+            o["level"] = req.Player.Level;
+            o["levelbonus"] = 0;
+            o["taborder"] = "rookie";
+            JsonObject starter = new JsonObject();
+            starter["enabled"] = 0;
+            o["starterpack"] = starter;
+            JsonObject welcome = new JsonObject();
+            welcome["enabled"] = 0;
+            welcome["remain"] = 0;
+            o["welcomeoffer"] = welcome;
+            return o;
+        }
+
+        /// <summary>
+        /// payment_check / facebook_check (CPayment): only reached when a test makes a purchase
+        /// succeed; the product's coins are paid.
+        /// </summary>
+        JsonObject PaymentCheck(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            string productid = Str(req.Body, "productid");
+            object[] row = FindProduct(productid);
+            JsonObject o = Envelope(req, req.Proto);
+            o["productid"] = productid;
+            o["coupon"] = Str(req.Body, "coupon");
+            o["test"] = 1;
+            o["payid"] = Crypto.RandomHex(_random, 8);
+            o["paytime"] = req.Now;
+            if (row == null)
+            {
+                o["retcode"] = "notfound";
+                o["paycoin"] = 0;
+                o["usercoin"] = p.Coin;
+                return o;
+            }
+            p.Coin += (long)row[2];
+            o["retcode"] = "completed";
+            o["paycoin"] = (long)row[2];
+            o["usercoin"] = p.Coin;
+            JsonObject starter = new JsonObject();
+            starter["enabled"] = 0;
+            o["starterpack"] = starter;
+            JsonObject welcome = new JsonObject();
+            welcome["enabled"] = 0;
+            o["welcomeoffer"] = welcome;
+            return o;
+        }
+
+        JsonObject PaymentWheel(ApiRequest req)
+        {
+            PlayerState p = req.Player;
+            int spin = PurchaseWheel[_random.Next(PurchaseWheel.Length)];
+            p.Coin += spin;
+            JsonObject o = Envelope(req, "payment_wheel");
+            o["payid"] = Str(req.Body, "payid");
+            o["spin_bonus"] = spin;
+            o["paycoin"] = spin;
+            o["usercoin"] = p.Coin;
+            return o;
+        }
+
+        JsonObject PaymentGiftLucky(ApiRequest req)
+        {
+            JsonObject o = Envelope(req, "gift_lucky");
+            o["payid"] = Str(req.Body, "payid");
+            o["paycoin"] = 0;
+            o["usercoin"] = req.Player.Coin;
+            return o;
+        }
+
+        JsonObject VipInfo(ApiRequest req)
+        {
+            JsonObject vip = new JsonObject();
+            vip["now"] = req.Now;
+            vip["userid"] = req.Player.Id;
+            vip["grade"] = 10;
+            vip["point"] = 0;
+            vip["bonus"] = 0;
+            vip["claim"] = "N";
+            JsonObject grades = new JsonObject();
+            for (int g = 10; g <= 110; g += 10)
+            {
+                JsonObject info = new JsonObject();
+                info["name"] = "VIP" + (g / 10);
+                info["grade"] = g;
+                info["point"] = (g - 10) * 100;
+                info["bonus"] = g * 1000;
+                info["c_plus_rate"] = g / 10;
+                info["time_bonus"] = g / 10;
+                info["gift_limit"] = GiftLimit;
+                info["daily_bonus"] = g * 100;
+                info["invite_limit"] = InviteLimit;
+                grades[g.ToString(CultureInfo.InvariantCulture)] = info;
+            }
+            JsonObject o = Envelope(req, req.Proto);
+            o["vip"] = vip;
+            o["grades"] = grades;
+            return o;
+        }
+
+        JsonObject VipClaim(ApiRequest req)
+        {
+            JsonObject o = Envelope(req, "vip_claim");
+            o["bonus"] = 0;
+            o["usercoin"] = req.Player.Coin;
+            return o;
+        }
+
+        // ------------------------------------------------------------------ events
+
+        static JsonObject EventConfig(long now, bool running)
+        {
+            JsonObject config = new JsonObject();
+            config["evtid"] = 1;
+            config["evtCode"] = "standin";
+            config["paused"] = running ? "N" : "Y";
+            JsonObject start = new JsonObject();
+            start["datetime"] = DateTimeOffset.FromUnixTimeSeconds(now - 86400).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            start["timestamp"] = now - 86400;
+            config["start"] = start;
+            JsonObject expire = new JsonObject();
+            expire["datetime"] = DateTimeOffset.FromUnixTimeSeconds(now + 86400).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            expire["timestamp"] = now + 86400;
+            config["expire"] = expire;
+            JsonObject limit = new JsonObject();
+            limit["min_level"] = 1;
+            limit["max_level"] = 999;
+            config["limit"] = limit;
+            return config;
+        }
+
+        /// <summary>
+        /// The mystery machines (LobbyMysteryMission): no policy here, so no machine is a
+        /// mystery one; the claim actions answer "ok" with nothing to give.
+        /// </summary>
+        JsonObject Mystery(ApiRequest req)
+        {
+            JsonObject user = new JsonObject();
+            user["available"] = new JsonArray();
+            user["completed"] = new JsonArray();
+            user["prizewait"] = new JsonArray();
+            user["prizelist"] = new JsonArray();
+            JsonObject body = new JsonObject();
+            body["policy"] = new JsonObject();
+            body["user"] = user;
+            // The invite mission (CGiftsLayer) reads the newly completed machines here.
+            body["completed"] = new JsonArray();
+            long j = Num(req.Body, "j");
+            JsonObject o = Envelope(req, "mystery");
+            o["code"] = "ok";
+            o["j"] = j;
+            // The reward claim (48) reads its prizes as an array directly under "body".
+            o["body"] = j == 48 ? (JsonNode)new JsonArray() : body;
+            return o;
+        }
+
+        /// <summary>
+        /// Bingo (BingoGameData): the event is paused here.
+        /// </summary>
+        JsonObject Bingo(ApiRequest req)
+        {
+            JsonObject progress = new JsonObject();
+            progress["configid"] = 1;
+            progress["playdt"] = string.Empty;
+            progress["stage"] = 0;
+            progress["stage_maxnum"] = 5;
+            progress["leftdraws"] = 0;
+            progress["progress"] = 0;
+            JsonObject prizes = new JsonObject();
+            for (int i = 1; i <= 5; i++)
+            {
+                prizes[i.ToString(CultureInfo.InvariantCulture)] = 10000 * i;
+            }
+            JsonObject body = new JsonObject();
+            body["config"] = EventConfig(req.Now, false);
+            body["progress"] = progress;
+            body["prizelist"] = prizes;
+            JsonObject o = Envelope(req, "bingo");
+            o["env"] = "standin";
+            o["code"] = "ok";
+            o["body"] = body;
+            return o;
+        }
+
+        /// <summary>
+        /// The vault (VaultData): prohibited here, so the top bar hides it.
+        /// </summary>
+        JsonObject Vault(ApiRequest req)
+        {
+            JsonObject sku = new JsonObject();
+            sku["sku"] = "8000500";
+            sku["price"] = 4.99;
+            JsonObject body = new JsonObject();
+            body["config"] = EventConfig(req.Now, false);
+            body["status"] = "PROHIBITED";
+            body["grade"] = "none";
+            body["vaultsize"] = 0;
+            body["fancysize"] = "0";
+            body["unlocksku"] = sku;
+            JsonObject o = Envelope(req, "vault");
+            o["env"] = "standin";
+            o["code"] = "ok";
+            o["body"] = body;
+            return o;
+        }
+
+        JsonObject PausedEvent(ApiRequest req, string proto)
+        {
+            JsonObject body = new JsonObject();
+            body["config"] = EventConfig(req.Now, false);
+            JsonObject o = Envelope(req, proto);
+            o["env"] = "standin";
+            o["code"] = "ok";
+            o["body"] = body;
+            return o;
+        }
+    }
+}
