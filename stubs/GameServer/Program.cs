@@ -4,7 +4,8 @@
 //   GAME_SERVER_ADDRESS  the address to listen on, port 80 (default 127.0.0.1)
 //   GAME_SERVER_SEED     an integer that makes the random answers repeatable
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
-//   GAME_SERVER_MACHINES the machine and pack table (default machines.json beside the program)
+//   GAME_SERVER_MACHINES the machine table (default machines.json beside the program, a copy of the
+//                        shared stubs/machines.json); the packs are in packs.json beside the program
 using System;
 using System.IO;
 using System.Net;
@@ -24,6 +25,7 @@ namespace GameServer
         public int? Seed;
         public string Mode = string.Empty;
         public string MachinesPath;
+        public string PacksPath;
 
         public string BaseUrl
         {
@@ -47,6 +49,7 @@ namespace GameServer
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
+            s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
             return s;
         }
     }
@@ -61,7 +64,7 @@ namespace GameServer
         public static void Main(string[] args)
         {
             _settings = Settings.FromEnvironment();
-            MachineTable table = MachineTable.Load(_settings.MachinesPath);
+            MachineTable table = MachineTable.Load(_settings.PacksPath, _settings.MachinesPath);
             Random random = _settings.Seed.HasValue ? new Random(_settings.Seed.Value) : new Random();
             _api = new Api(_settings, table, random);
             _cdn = new Cdn(table);
