@@ -292,7 +292,7 @@ namespace GameServer
                 case "facebook_check": return PaymentCheck(req);
                 case "payment_wheel": return PaymentWheel(req);
                 case "gift_lucky": return PaymentGiftLucky(req);
-                case "user_merge": return Envelope(req, "user_merge");
+                case "user_merge": return UserMerge(req);
                 case "giveup":
                 case "stub":
                 case "tracker":
@@ -362,6 +362,17 @@ namespace GameServer
             o["coin"] = p.Coin;
             o["level_info"] = LevelInfo(p);
             o["last_login"] = p.PrevLogin;
+            return o;
+        }
+
+        JsonObject UserMerge(ApiRequest req)
+        {
+            PlayerState guest = Players.Get(Str(req.Body, "userid")) ?? req.Player;
+            string fbid = Str(req.Body, "facebook_id");
+            PlayerState merged = Players.Merge(guest, fbid);
+            JsonObject o = Envelope(req, "user_merge");
+            o["state"] = merged == guest ? "merged" : "exists";
+            o["facebook_id"] = fbid;
             return o;
         }
 

@@ -207,6 +207,32 @@ namespace GameServer
             return s;
         }
 
+        /// <summary>
+        /// A guest signs in with Facebook: the guest's account becomes the Facebook account,
+        /// unless that one already exists (then the Facebook account is kept as it is).
+        /// </summary>
+        public PlayerState Merge(PlayerState guest, string facebookId)
+        {
+            PlayerState existing = Get(facebookId);
+            if (existing != null || guest == null || string.IsNullOrEmpty(facebookId))
+            {
+                return existing;
+            }
+            string oldId = guest.Id;
+            _players.Remove(oldId);
+            guest.Id = facebookId;
+            guest.Guest = false;
+            _players[facebookId] = guest;
+            foreach (Session s in _sessions.Values)
+            {
+                if (s.PlayerId == oldId)
+                {
+                    s.PlayerId = facebookId;
+                }
+            }
+            return guest;
+        }
+
         public IEnumerable<PlayerState> All()
         {
             return _players.Values;
