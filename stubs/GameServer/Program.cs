@@ -124,7 +124,10 @@ namespace GameServer
                 ctx.Response.ContentType = contentType;
                 ctx.Response.ContentLength = data.Length;
                 ctx.Response.Headers.Connection = "close";
-                await ctx.Response.Body.WriteAsync(data, 0, data.Length);
+                if (HttpMethods.IsGet(ctx.Request.Method))
+                {
+                    await ctx.Response.Body.WriteAsync(data, 0, data.Length);
+                }
                 return;
             }
             if (Cdn.IsImagePath(path))
@@ -132,7 +135,10 @@ namespace GameServer
                 Log(path + " GET image " + _cdn.Png.Length + " bytes");
                 ctx.Response.ContentType = "image/png";
                 ctx.Response.ContentLength = _cdn.Png.Length;
-                await ctx.Response.Body.WriteAsync(_cdn.Png, 0, _cdn.Png.Length);
+                if (HttpMethods.IsGet(ctx.Request.Method))
+                {
+                    await ctx.Response.Body.WriteAsync(_cdn.Png, 0, _cdn.Png.Length);
+                }
                 return;
             }
             Log(path + " GET not found");
