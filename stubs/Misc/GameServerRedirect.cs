@@ -1,6 +1,5 @@
-// Part of the stand-ins for the outside services: the GAME_SERVER_URL setting for the HTTP that
-// the BestHTTP stand-in sends. When the environment variable is set, every request goes to that
-// server with its original path and query, so the game's fixed hosts reach the stand-in server.
+// Part of the stand-ins for the outside services: the GAME_SERVER_URL setting for the HTTP and web
+// sockets that the BestHTTP stand-in opens, through the networking stand-in's own rule (HttpEngine.Resolve).
 using System;
 
 namespace StandInServices
@@ -9,24 +8,14 @@ namespace StandInServices
     {
         public static Uri Apply(Uri uri)
         {
-            string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-            if (string.IsNullOrEmpty(server) || uri == null || !uri.IsAbsoluteUri)
+            if (uri == null || !uri.IsAbsoluteUri)
             {
                 return uri;
             }
-            Uri target = new Uri(server);
-            UriBuilder builder = new UriBuilder(uri);
-            builder.Host = target.Host;
-            builder.Port = target.Port;
-            if (uri.Scheme == Uri.UriSchemeWs || uri.Scheme == Uri.UriSchemeWss)
-            {
-                builder.Scheme = target.Scheme == Uri.UriSchemeHttps ? Uri.UriSchemeWss : Uri.UriSchemeWs;
-            }
-            else
-            {
-                builder.Scheme = target.Scheme;
-            }
-            return builder.Uri;
+            bool socket = uri.Scheme == Uri.UriSchemeWs || uri.Scheme == Uri.UriSchemeWss;
+            string url = socket ? (uri.Scheme == Uri.UriSchemeWss ? "https" : "http") + uri.AbsoluteUri.Substring(uri.Scheme.Length) : uri.AbsoluteUri;
+            Uri target = new Uri(UnityEngine.Networking.HttpEngine.Resolve(url));
+            return socket ? new Uri((target.Scheme == Uri.UriSchemeHttps ? "wss" : "ws") + target.AbsoluteUri.Substring(target.Scheme.Length)) : target;
         }
     }
 }

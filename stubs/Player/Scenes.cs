@@ -35,6 +35,14 @@ namespace Player
             Engine.BuildScenes.AddRange(new[] { "Login_Mobile", "Lobby" });
             Engine.SceneBuilders["Login_Mobile"] = BuildLogin;
             Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
+            Engine.PlaceholderComponentAdded += FillPrefabArt;
+        }
+
+        /// <summary>The art that prefabs carried in their components: blank sprites, named after what they showed.</summary>
+        static void FillPrefabArt(Component c)
+        {
+            if (c is ImageFont font && font.list.Count == 0)
+                font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
         }
 
         static List<GameObject> List(string bundle) => Prefabs[bundle].Select(Engine.CreatePlaceholderAsset).ToList();

@@ -40,6 +40,8 @@ namespace StandIn
         /// <summary>Raised once a frame after LateUpdate (tweens advance there).</summary>
         public static event Action AfterLateUpdate;
         public static bool QuitRequested { get; private set; }
+        /// <summary>Raised when a placeholder is given a component it was asked for: the host may fill in what the prefab held.</summary>
+        public static event Action<Component> PlaceholderComponentAdded;
 
         // ---- logging ----
         internal static void Log(string prefix, object message)
@@ -261,7 +263,9 @@ namespace StandIn
         internal static Component AddForPlaceholder(GameObject go, Type type)
         {
             if (type.IsInterface || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
-            return AddComponent(go, type);
+            var c = AddComponent(go, type);
+            PlaceholderComponentAdded?.Invoke(c);
+            return c;
         }
 
         static void Activate(Component c)
