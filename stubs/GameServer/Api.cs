@@ -21,7 +21,7 @@ namespace GameServer
         public long Now;
     }
 
-    public class Api
+    public partial class Api
     {
         public const int AppId = 7;
         public const int TimeBonusEvery = 900;
@@ -259,6 +259,7 @@ namespace GameServer
         /// </summary>
         public JsonObject Handle(ApiRequest req)
         {
+            if (req.Path.StartsWith("/slot/") && HandleSlot(req) is JsonObject slot) return slot;
             switch (req.Proto)
             {
                 case "api": return RequestAll(req);

@@ -173,6 +173,9 @@ namespace Player
                     case Button b:
                         sb.Append(b.interactable ? " [Button]" : " [Button disabled]");
                         break;
+                    case SpriteRenderer sr when sr.enabled && sr.sprite != null:
+                        sb.Append(" [Sprite ").Append(sr.sprite.name).Append(']');
+                        break;
                     case Toggle tg:
                         sb.Append(tg.isOn ? " [Toggle on]" : " [Toggle off]");
                         break;

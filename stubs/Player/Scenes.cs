@@ -36,6 +36,7 @@ namespace Player
             Engine.SceneBuilders["Login_Mobile"] = BuildLogin;
             Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
             Engine.PlaceholderComponentAdded += FillPrefabArt;
+            Machines.Register();
         }
 
         /// <summary>The art that prefabs carried in their components: blank sprites, named after what they showed.</summary>

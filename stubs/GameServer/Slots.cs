@@ -1,0 +1,421 @@
+// Stands in for the game server's slot API (src/Slot/CSlotProtocol.cs): /slot/enter.php, bet.php,
+// spin.php, next.php, choice.php and giveup.php, answered from the machine's row of the machine
+// table (stubs/machines.json) in the shapes the client reads (PayLines, SpinData, PayData).
+// Spins are drawn at random (GAME_SERVER_SEED makes them repeatable): each reel stops at a random
+// place of its strip (or on random symbols when the row has no strips), and a payline pays when its
+// symbols match from the left (wilds stand in for the symbols they substitute), line bet times the
+// row's line_pays. The coins, the level and the xp are the player's state.
+// Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
+// reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
+// level), "freespin" (a free-spin round of 5), or "field=value" (that field of the reply; "coin=N"
+// also sets the player's coins).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+    public partial class Api
+    {
+        public class SlotPlay
+        {
+            public int Kind;
+            public long Bet;
+            public int Line;
+            public int FreeSpins;
+            public int FreeIndex;
+            public long FreeWin;
+        }
+
+        readonly Dictionary<string, SlotPlay> _plays = new Dictionary<string, SlotPlay>();
+        static readonly int[][] BetChans =
+        {
+            new[] { 1, 2, 3, 5, 10 },
+            new[] { 20, 25, 50, 75, 100 },
+            new[] { 150, 200, 250, 500, 1000 },
+        };
+        const int FreeSpinRound = 5;
+
+        static List<string> Forced()
+        {
+            string v = Environment.GetEnvironmentVariable("GAME_SERVER_FORCE") ?? string.Empty;
+            return v.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
+        }
+
+        /// <summary>The slot requests, by path; null for the others.</summary>
+        JsonObject HandleSlot(ApiRequest req)
+        {
+            if (!req.Path.StartsWith("/slot/") || req.Path.EndsWith("/list.php"))
+            {
+                return null;
+            }
+            Machine m = _machines.Find((int)Num(req.Body, "kind")) ?? _machines.Find((int)Num(req.Body, "slotid"));
+            SlotPlay play;
+            if (!_plays.TryGetValue(req.Player.Id, out play) || (m != null && play.Kind != m.Kind))
+            {
+                play = new SlotPlay { Kind = m != null ? m.Kind : 0 };
+                _plays[req.Player.Id] = play;
+            }
+            if (req.Path.EndsWith("/giveup.php"))
+            {
+                play.FreeSpins = 0;
+                play.FreeIndex = 0;
+                return Envelope(req, req.Proto);
+            }
+            if (m == null)
+            {
+                return Fail(req.Proto, "no_slot");
+            }
+            if (req.Path.EndsWith("/enter.php"))
+            {
+                return SlotEnter(req, m, play);
+            }
+            if (req.Path.EndsWith("/bet.php"))
+            {
+                play.Bet = Num(req.Body, "bet");
+                JsonObject o = Envelope(req, "bet");
+                o["kind"] = m.Kind;
+                o["chan"] = Num(req.Body, "chan");
+                o["bet"] = play.Bet.ToString(CultureInfo.InvariantCulture);
+                o["progs"] = Progs(m, play.Bet);
+                return o;
+            }
+            if (req.Path.EndsWith("/spin.php") || req.Path.EndsWith("/next.php") || req.Path.EndsWith("/choice.php"))
+            {
+                return SlotSpin(req, m, play);
+            }
+            return null;
+        }
+
+        JsonArray Progs(Machine m, long bet)
+        {
+            JsonArray a = new JsonArray();
+            for (int i = 0; i < 4; i++)
+            {
+                a.Add(Math.Max(1, bet) * Lines(m).Count * (10L << (2 * i)) + m.Kind);
+            }
+            return a;
+        }
+
+        static int Reels(Machine m)
+        {
+            return (int)m.Row["reels"];
+        }
+
+        static int Rows(Machine m)
+        {
+            return (int)m.Row["rows"];
+        }
+
+        static List<int[]> Lines(Machine m)
+        {
+            List<int[]> lines = new List<int[]>();
+            JsonArray cells = m.Row["payline_cells"] as JsonArray;
+            if (cells != null)
+            {
+                foreach (JsonNode l in cells)
+                {
+                    lines.Add(l.AsArray().Select(c => (int)c).ToArray());
+                }
+                return lines;
+            }
+            int reels = Reels(m);
+            foreach (JsonNode l in (m.Row["paylines"] as JsonArray) ?? new JsonArray())
+            {
+                int[] rows = l.AsArray().Select(r => (int)r).ToArray();
+                lines.Add(rows.Select((row, reel) => row * reels + reel).ToArray());
+            }
+            return lines;
+        }
+
+        static JsonArray Ints(IEnumerable<int> values)
+        {
+            JsonArray a = new JsonArray();
+            foreach (int v in values)
+            {
+                a.Add(v);
+            }
+            return a;
+        }
+
+        /// <summary>PayLines (payline, paylines, betchans, initbets) and the free game left unplayed.</summary>
+        JsonObject SlotEnter(ApiRequest req, Machine m, SlotPlay play)
+        {
+            req.Player.LastPlayed = m.Kind;
+            JsonObject o = Envelope(req, "enter");
+            List<int[]> lines = Lines(m);
+            o["kind"] = m.Kind;
+            o["payline"] = lines.Count;
+            JsonArray paylines = new JsonArray();
+            foreach (int[] l in lines)
+            {
+                paylines.Add(Ints(l));
+            }
+            o["paylines"] = paylines;
+            JsonArray chans = new JsonArray();
+            foreach (int[] c in BetChans)
+            {
+                chans.Add(Ints(c));
+            }
+            o["betchans"] = chans;
+            // Bet indexes (5 a row of betchans) that the lobby matches against the level bet range.
+            o["initbets"] = Ints(new[] { 2, 4, 6, 8, 10, 12 });
+            o["coin"] = req.Player.Coin;
+            o["freegame"] = play.FreeSpins > 0 ? 1 : 0;
+            if (play.FreeSpins > 0)
+            {
+                o["freespin"] = play.FreeSpins;
+                o["freeindx"] = play.FreeIndex;
+                o["bet"] = play.Bet.ToString(CultureInfo.InvariantCulture);
+                o["line"] = play.Line;
+                o["totwin"] = play.FreeWin.ToString(CultureInfo.InvariantCulture);
+            }
+            return o;
+        }
+
+        /// <summary>A spin (or a free spin): SpinData's fields.</summary>
+        JsonObject SlotSpin(ApiRequest req, Machine m, SlotPlay play)
+        {
+            PlayerState p = req.Player;
+            List<string> forced = Forced();
+            int reels = Reels(m), rows = Rows(m);
+            List<int[]> lines = Lines(m);
+            long bet = Num(req.Body, "bet");
+            int line = (int)Num(req.Body, "line");
+            if (line <= 0 || line > lines.Count)
+            {
+                line = lines.Count;
+            }
+            bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins;
+            if (free)
+            {
+                bet = play.Bet;
+                line = play.Line;
+            }
+            long total = bet * line;
+            if (!free && (bet <= 0 || p.Coin < total))
+            {
+                return Fail(req.Proto, "not_enough_coin");
+            }
+            if (!free)
+            {
+                p.Coin -= total;
+            }
+            play.Bet = bet;
+            play.Line = line;
+
+            int[] syms = null;
+            List<JsonObject> pays = null;
+            for (int tries = 0; tries < 200; tries++)
+            {
+                syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
+                bool wins = pays.Count > 0;
+                if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
+                {
+                    continue;
+                }
+                break;
+            }
+            long won = pays.Sum(x => (long)x["pay"]);
+            p.Coin += won;
+
+            JsonObject o = Envelope(req, req.Proto);
+            o["kind"] = m.Kind;
+            o["chan"] = Num(req.Body, "chan");
+            o["lob"] = Num(req.Body, "lob");
+            o["bet"] = bet.ToString(CultureInfo.InvariantCulture);
+            o["line"] = line;
+            o["symn"] = syms.Length;
+            o["syms"] = Ints(syms);
+            JsonArray payArray = new JsonArray();
+            foreach (JsonObject pay in pays)
+            {
+                payArray.Add(pay);
+            }
+            o["pays"] = payArray;
+            o["progs"] = Progs(m, bet);
+            o["extras"] = new JsonArray();
+            o["jackpot"] = 0;
+            o["respin"] = 0;
+            o["multiplier"] = 1;
+            o["earn"] = won.ToString(CultureInfo.InvariantCulture);
+
+            // Free spins: a forced round starts on a paid spin; each free spin counts one up.
+            if (free)
+            {
+                play.FreeIndex++;
+                play.FreeWin += won;
+            }
+            else if (forced.Contains("freespin"))
+            {
+                play.FreeSpins = FreeSpinRound;
+                play.FreeIndex = 0;
+                play.FreeWin = 0;
+            }
+            if (play.FreeSpins > 0)
+            {
+                o["freegame"] = 1;
+                o["freespin"] = play.FreeSpins;
+                o["freeindx"] = play.FreeIndex;
+                o["totwin"] = play.FreeWin.ToString(CultureInfo.InvariantCulture);
+                if (play.FreeIndex >= play.FreeSpins)
+                {
+                    play.FreeSpins = 0;
+                    play.FreeIndex = 0;
+                }
+            }
+            else
+            {
+                o["freegame"] = 0;
+                o["freespin"] = 0;
+                o["freeindx"] = 0;
+                o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
+            }
+
+            // Xp: the total bet; a forced level-up gives what the next level needs.
+            int before = p.Level;
+            p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
+            foreach (string f in forced.Where(f => f.Contains("=")))
+            {
+                string key = f.Substring(0, f.IndexOf('=')).Trim();
+                string value = f.Substring(f.IndexOf('=') + 1).Trim();
+                long n;
+                if (key == "coin" && long.TryParse(value, out n))
+                {
+                    p.Coin = n;
+                }
+                o[key] = long.TryParse(value, out n) ? (JsonNode)n : value;
+            }
+            JsonObject level = LevelInfo(p);
+            level["reward"] = p.Level > before ? PlayerState.LevelReward(p.Level) : 0;
+            o["level_info"] = level;
+            o["coin"] = p.Coin;
+            return o;
+        }
+
+        /// <summary>
+        /// Row-major symbols (syms[row*reels+reel]): each reel a run of its strip from a random stop,
+        /// or random symbols when the row has none; "bigwin" puts wilds on every cell.
+        /// </summary>
+        int[] Draw(Machine m, int reels, int rows, bool allWild)
+        {
+            int[] syms = new int[reels * rows];
+            JsonArray strips = m.Row["strips"] as JsonArray;
+            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank").Select(s => (int)s["code"]).ToList();
+            int wild = Symbols(m).Where(s => (string)s["role"] == "wild").Select(s => (int)s["code"]).FirstOrDefault();
+            for (int reel = 0; reel < reels; reel++)
+            {
+                JsonArray strip = strips != null && reel < strips.Count ? strips[reel].AsArray() : null;
+                int stop = strip != null ? _random.Next(strip.Count) : 0;
+                for (int row = 0; row < rows; row++)
+                {
+                    int v = strip != null ? (int)strip[(stop + row) % strip.Count] : codes[_random.Next(codes.Count)];
+                    syms[row * reels + reel] = allWild && wild != 0 ? wild : v;
+                }
+            }
+            return syms;
+        }
+
+        static IEnumerable<JsonNode> Symbols(Machine m)
+        {
+            return (m.Row["symbols"] as JsonArray) ?? new JsonArray();
+        }
+
+        /// <summary>
+        /// Line wins: from the left, the cells that match the line's first symbol that is not wild
+        /// (a wild stands in for the codes it substitutes; the row's match_any groups count as one
+        /// symbol); three or more pay line bet times line_pays[code][count-3].
+        /// </summary>
+        List<JsonObject> LinePays(Machine m, int[] syms, int reels, List<int[]> lines, long bet)
+        {
+            List<JsonObject> pays = new List<JsonObject>();
+            JsonObject linePays = m.Row["line_pays"] as JsonObject;
+            Dictionary<int, HashSet<int>> subs = new Dictionary<int, HashSet<int>>();
+            HashSet<int> payable = new HashSet<int>();
+            foreach (JsonNode s in Symbols(m))
+            {
+                string role = (string)s["role"];
+                int code = (int)s["code"];
+                if (role == "normal" || role == "wild")
+                {
+                    payable.Add(code);
+                }
+                if (s["substitutes"] is JsonArray sub)
+                {
+                    subs[code] = new HashSet<int>(sub.Select(x => (int)x));
+                }
+            }
+            List<HashSet<int>> groups = new List<HashSet<int>>();
+            foreach (JsonNode g in (m.Row["match_any"] as JsonArray) ?? new JsonArray())
+            {
+                groups.Add(new HashSet<int>(g.AsArray().Select(x => (int)x)));
+            }
+
+            for (int li = 0; li < lines.Count; li++)
+            {
+                int[] cells = lines[li];
+                int[] v = cells.Select(c => c < syms.Length ? syms[c] : -1).ToArray();
+                int target = v.FirstOrDefault(x => payable.Contains(x) && !subs.ContainsKey(x));
+                if (target == 0)
+                {
+                    target = v[0];
+                }
+                if (!payable.Contains(target))
+                {
+                    continue;
+                }
+                Func<int, bool> matches = x => x == target || subs.ContainsKey(x) && subs[x].Contains(target);
+                int count = 0;
+                while (count < v.Length && matches(v[count]))
+                {
+                    count++;
+                }
+                string key = target.ToString(CultureInfo.InvariantCulture);
+                if (count < Math.Min(3, v.Length))
+                {
+                    // A mix of one group's symbols (with wilds) is a match of its own.
+                    HashSet<int> group = groups.FirstOrDefault(g => v.All(x => g.Contains(x) || subs.ContainsKey(x) && subs[x].Overlaps(g)));
+                    if (group == null)
+                    {
+                        continue;
+                    }
+                    count = v.Length;
+                    key = "any";
+                }
+                long mul = Multiplier(linePays, key, count, target);
+                if (mul <= 0)
+                {
+                    continue;
+                }
+                int pos = 0;
+                for (int k = 0; k < count; k++)
+                {
+                    pos |= 1 << cells[k];
+                }
+                JsonObject pay = new JsonObject();
+                pay["line"] = li;
+                pay["pos"] = pos;
+                pay["pay"] = mul * bet;
+                pay["oripay"] = mul * bet;
+                pay["mul"] = 1;
+                pays.Add(pay);
+            }
+            return pays;
+        }
+
+        static long Multiplier(JsonObject linePays, string key, int count, int code)
+        {
+            JsonArray a = linePays != null ? linePays[key] as JsonArray : null;
+            if (a != null)
+            {
+                int i = Math.Min(count - 3, a.Count - 1);
+                return i >= 0 ? (long)a[i] : 0;
+            }
+            // A row without line_pays: 5, 10 or 20 times the line bet for 3, 4 or 5 symbols.
+            return linePays == null ? 5L << Math.Min(Math.Max(count - 3, 0), 2) : 0;
+        }
+    }
+}

@@ -1,0 +1,210 @@
+// The Player's scene table for the slot machines (stands in for the slot scenes, which are not here):
+// one scene per row of the machine table (machines.json, shared with the game server stand-in),
+// built in one way for every machine, as the scene held it:
+//   SceneSlotGame             the sounds (CSoundManager, found by name)
+//     Game                    the row's game class (CGame), with Slot wired
+//     Slot                    the row's slot and callbacks classes (CSlot): Reels, Symbols (code and a
+//                             blank prefab each), RowCount, and the four events wired to the CGame
+//                             methods that receive them
+//       Reel0..ReelN          one reel component per reel (CReel) with rows+1 symbol objects
+//       Line, <others>        the row's other classes (a CPayLines kind goes on "Line")
+//     PayTable                the row's paytable class with its pages and their image names
+//     Effect                  the row's effect class (CEffect)
+//   ReelCamera, POPCamera, EffectCamera, PaytableCamera   the cameras the code looks for by name
+// Scene fields that the row's own classes (and CEffect) declare and that the code reads without
+// finding them itself are filled with blank objects named after the field (a component field takes
+// the scene's component of that type when there is one).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using StandIn;
+using SytaTo;
+using SytaTo.Slot;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Machines
+    {
+        static readonly string[] Cameras = { "ReelCamera", "POPCamera", "EffectCamera", "PaytableCamera" };
+        const int PaytablePages = 3;
+
+        /// <summary>Adds every row's scene to the build settings and the scene table.</summary>
+        public static void Register()
+        {
+            string path = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
+            if (string.IsNullOrEmpty(path)) path = Path.Combine(AppContext.BaseDirectory, "machines.json");
+            if (!File.Exists(path))
+            {
+                Console.Error.WriteLine("[machines] no machine table at " + path + ": no slot scenes");
+                return;
+            }
+            foreach (JsonNode n in JsonNode.Parse(File.ReadAllText(path))["machines"].AsArray())
+            {
+                JsonObject row = n.AsObject();
+                string scene = (string)row["scene"];
+                if (scene == null || Engine.SceneBuilders.ContainsKey(scene)) continue;
+                Engine.BuildScenes.Add(scene);
+                Engine.SceneBuilders[scene] = () => Build(row);
+            }
+        }
+
+        static Type Class(string name)
+        {
+            return name == null ? null : typeof(CSlot).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
+        }
+
+        static void Build(JsonObject row)
+        {
+            JsonObject classes = row["classes"].AsObject();
+            Type slotType = Class((string)classes["slot"]), gameType = Class((string)classes["game"]);
+            if (slotType == null || gameType == null)
+            {
+                Debug.LogError("[machines] " + row["prefix"] + ": its classes are not in the build");
+                return;
+            }
+            int reels = (int)row["reels"], rows = (int)row["rows"];
+            var root = Engine.CreatePlaceholder("SceneSlotGame", null);
+            root.SetActive(false);
+            var owned = new List<Component>();
+
+            var slotGo = Engine.CreatePlaceholder("Slot", root.transform);
+            var slot = (CSlot)slotGo.AddComponent(slotType);
+            owned.Add(slot);
+            Add(owned, slotGo, (string)classes["callbacks"]);
+            slot.RowCount = rows;
+
+            // One blank prefab per symbol code, its sprite named after the symbol.
+            slot.Symbols = new List<Symbol>();
+            foreach (JsonNode s in row["symbols"].AsArray())
+            {
+                string id = ((string)s["id"] ?? "sym" + s["code"]).Split(' ')[0];
+                var prefab = Engine.CreatePlaceholderAsset(id);
+                prefab.AddComponent<SpriteRenderer>().sprite = (Sprite)Engine.LoadPlaceholderAsset(id, typeof(Sprite));
+                string role = (string)s["role"];
+                slot.Symbols.Add(new Symbol { prfab = prefab, code = (int)s["code"], isScatter = role == "scatter", isWild = role == "wild" });
+            }
+
+            // The reels, left to right, each with rows+1 symbol objects from the bottom up.
+            float pitch = (slot.SymbolSize + slot.MarginSize) / 100f;
+            JsonArray perIndex = classes["reel_per_index"] as JsonArray;
+            JsonNode perReel = row["symbol_objects_per_reel"];
+            slot.Reels = new List<CReel>();
+            for (int i = 0; i < reels; i++)
+            {
+                var reelGo = Engine.CreatePlaceholder("Reel" + i, slotGo.transform);
+                reelGo.transform.localPosition = new Vector3(i * pitch, 0, 0);
+                var reel = (CReel)reelGo.AddComponent(Class(perIndex != null ? (string)perIndex[i] : (string)classes["reel"]));
+                reel.ID = i;
+                int count = perReel != null ? (int)perReel : rows + 1;
+                reel.Symbols = new GameObject[count];
+                reel.SymbolPos = new Vector3[count];
+                for (int j = 0; j < count; j++)
+                {
+                    reel.SymbolPos[j] = new Vector3(0, j * pitch, 0);
+                    reel.Symbols[j] = Engine.CreatePlaceholder("Symbol" + j, reelGo.transform);
+                    reel.Symbols[j].AddComponent<SpriteRenderer>();
+                    reel.Symbols[j].transform.localPosition = reel.SymbolPos[j];
+                }
+                slot.Reels.Add(reel);
+                owned.Add(reel);
+            }
+
+            foreach (JsonNode other in (classes["others"] as JsonArray) ?? new JsonArray())
+            {
+                Type t = Class((string)other);
+                if (t == null) continue;
+                owned.Add(Engine.CreatePlaceholder(typeof(CPayLines).IsAssignableFrom(t) ? "Line" : t.Name, slotGo.transform).AddComponent(t));
+            }
+
+            var gameGo = Engine.CreatePlaceholder("Game", root.transform);
+            var game = (CGame)gameGo.AddComponent(gameType);
+            owned.Add(game);
+            game.Slot = slot;
+            slot.ReelStopCallback.AddListener(game.OnReelStop);
+            slot.SpinEndCallback.AddListener(game.OnSpinEnd);
+            slot.EffectShowCallback.AddListener(game.OnEffectShow);
+            slot.EffectEndCallback.AddListener(game.OnEffectEnd);
+
+            var paytable = (CPaytable)Add(owned, Engine.CreatePlaceholder("PayTable", root.transform), (string)classes["paytable"] ?? "CPaytable");
+            for (int p = 1; p <= PaytablePages; p++)
+            {
+                var page = Engine.CreatePlaceholder("Page" + p, paytable.transform);
+                page.AddComponent<Image>();
+                paytable.pages.Add(page);
+                paytable.images.Add(row["prefix"] + "_paytable_" + p);
+            }
+            Add(owned, Engine.CreatePlaceholder("Effect", root.transform), (string)classes["effect"] ?? "CEffect");
+            Add(owned, Engine.CreatePlaceholder("Freespin", root.transform), (string)classes["freespin"]);
+
+            foreach (string name in Cameras) Engine.CreatePlaceholder(name, null).AddComponent<Camera>();
+
+            string prefix = (string)row["prefix"];
+            JsonObject wiring = row["wiring"] as JsonObject;
+            foreach (Component c in owned.Where(c => c != null)) Fill(c, root, prefix, wiring, reels);
+            root.SetActive(true);
+        }
+
+        static Component Add(List<Component> owned, GameObject go, string className)
+        {
+            Type t = Class(className);
+            if (t == null) return null;
+            var c = go.AddComponent(t);
+            owned.Add(c);
+            return c;
+        }
+
+        /// <summary>
+        /// The fields the row's own classes and CEffect declare, left empty: a blank child named after
+        /// the field (GameObject, component) or the scene's component of that type; a GameObject array
+        /// gets the length its wiring note gives ("GameObject[3]", "4 GameObjects"), else one a reel.
+        /// </summary>
+        static void Fill(Component c, GameObject root, string prefix, JsonObject wiring, int reels)
+        {
+            for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                if (!t.Name.StartsWith(prefix) && t != typeof(CEffect)) continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    object value = f.GetValue(c);
+                    if (ft == typeof(GameObject) && (GameObject)value == null)
+                    {
+                        f.SetValue(c, Child(c, f.Name));
+                    }
+                    else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
+                    {
+                        Component found = root.GetComponentsInChildren(ft, true).FirstOrDefault();
+                        f.SetValue(c, found != null ? found : Child(c, f.Name).AddComponent(ft));
+                    }
+                    else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
+                    {
+                        string note = (string)wiring?[t.Name + "." + f.Name] ?? string.Empty;
+                        Match m = Regex.Match(note, @"GameObject\[(\d+)\]|^(\d+) GameObjects");
+                        int n = m.Success ? int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value) : reels;
+                        f.SetValue(c, Enumerable.Range(0, n).Select(i => Child(c, f.Name + i)).ToArray());
+                    }
+                }
+            }
+        }
+
+        static GameObject Child(Component c, string name)
+        {
+            Transform found = c.transform.Find(name);
+            return found != null ? found.gameObject : Engine.CreatePlaceholder(name, c.transform);
+        }
+
+        static bool IsSingleton(Type t)
+        {
+            for (; t != null; t = t.BaseType)
+                if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(SingletonMonoBehaviour<>)) return true;
+            return false;
+        }
+    }
+}
