@@ -53,6 +53,7 @@ namespace Player
                 Engine.BuildScenes.Add(scene);
                 Engine.SceneBuilders[scene] = () => Build(row);
             }
+            Engine.PlaceholderComponentAdded += FillPrefab;
         }
 
         static Type Class(string name)
@@ -147,7 +148,8 @@ namespace Player
 
             string prefix = (string)row["prefix"];
             JsonObject wiring = row["wiring"] as JsonObject;
-            foreach (Component c in owned.Where(c => c != null)) Fill(c, root, prefix, wiring, reels);
+            foreach (Component c in owned.Where(c => c != null))
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
             root.SetActive(true);
         }
 
@@ -161,15 +163,27 @@ namespace Player
         }
 
         /// <summary>
-        /// The fields the row's own classes and CEffect declare, left empty: a blank child named after
-        /// the field (GameObject, component) or the scene's component of that type; a GameObject array
-        /// gets the length its wiring note gives ("GameObject[3]", "4 GameObjects"), else one a reel.
+        /// The slot screen's prefabs (bottom bar, popups, effects) carried components whose fields
+        /// pointed at the prefab's own objects: filled the same way when the code asks a placeholder
+        /// for such a component.
         /// </summary>
-        static void Fill(Component c, GameObject root, string prefix, JsonObject wiring, int reels)
+        static void FillPrefab(Component c)
+        {
+            if (c.GetType().Namespace == typeof(CSlot).Namespace && !(c is CSlot) && !(c is CGame) && !(c is CReel))
+                Fill(c, null, t => t.Namespace == typeof(CSlot).Namespace, null, 1);
+        }
+
+        /// <summary>
+        /// The fields that the types <paramref name="declares"/> picks declare, left empty: a blank
+        /// child named after the field (GameObject, component) or the component of that type under
+        /// <paramref name="root"/> (the scene's, when given); a GameObject array gets the length its wiring note gives
+        /// ("GameObject[3]", "4 GameObjects"), else one a reel.
+        /// </summary>
+        static void Fill(Component c, GameObject root, Func<Type, bool> declares, JsonObject wiring, int reels)
         {
             for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {
-                if (!t.Name.StartsWith(prefix) && t != typeof(CEffect)) continue;
+                if (!declares(t)) continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
                     Type ft = f.FieldType;
@@ -180,8 +194,8 @@ namespace Player
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
                     {
-                        Component found = root.GetComponentsInChildren(ft, true).FirstOrDefault();
-                        f.SetValue(c, found != null ? found : Child(c, f.Name).AddComponent(ft));
+                        Component found = root != null ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
+                        f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
                     {
