@@ -8,8 +8,10 @@
 //                             methods that receive them
 //       Reel0..ReelN          one reel component per reel (CReel) with rows+1 symbol objects
 //       Line, <others>        the row's other classes (a CPayLines kind goes on "Line")
-//     PayTable                the row's paytable class with its pages and their image names
+//     PayTable                the row's paytable class with its pages, their image names and
+//                             its buttons (BT_Prev, BT_Next, BT_Close)
 //     Effect                  the row's effect class (CEffect)
+// The SlotPop prefab (slotpop) gets the SlotPopup component it carried.
 //   ReelCamera, POPCamera, EffectCamera, PaytableCamera   the cameras the code looks for by name
 // Scene fields that the row's own classes (and CEffect) declare and that the code reads without
 // finding them itself are filled with blank objects named after the field (a component field takes
@@ -34,6 +36,7 @@ namespace Player
     {
         static readonly string[] Cameras = { "ReelCamera", "POPCamera", "EffectCamera", "PaytableCamera" };
         const int PaytablePages = 3;
+        static bool slotPopReady;
 
         /// <summary>Adds every row's scene to the build settings and the scene table.</summary>
         public static void Register()
@@ -141,8 +144,20 @@ namespace Player
                 paytable.pages.Add(page);
                 paytable.images.Add(row["prefix"] + "_paytable_" + p);
             }
+            // The paytable's buttons, wired in the scene to the game's page calls.
+            Button(paytable.transform, "BT_Prev", game.OnButtonPayTablePrev);
+            Button(paytable.transform, "BT_Next", game.OnButtonPayTableNext);
+            Button(paytable.transform, "BT_Close", paytable.Hide);
             Add(owned, Engine.CreatePlaceholder("Effect", root.transform), (string)classes["effect"] ?? "CEffect");
             Add(owned, Engine.CreatePlaceholder("Freespin", root.transform), (string)classes["freespin"]);
+
+            // The slot popup prefab carried its component (SlotPopup.Show needs its instance).
+            GameObject slotPop = CSceneManager._instance?._slotpop?.FirstOrDefault(p => p != null && p.name == "SlotPop");
+            if (slotPop != null && !slotPopReady)
+            {
+                slotPop.AddComponent<SlotPopup>();
+                slotPopReady = true;
+            }
 
             foreach (string name in Cameras) Engine.CreatePlaceholder(name, null).AddComponent<Camera>();
 
@@ -151,6 +166,11 @@ namespace Player
             foreach (Component c in owned.Where(c => c != null))
                 Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
             root.SetActive(true);
+        }
+
+        static void Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
+        {
+            Engine.CreatePlaceholder(name, parent).AddComponent<Button>().onClick.AddListener(call);
         }
 
         static Component Add(List<Component> owned, GameObject go, string className)
@@ -175,8 +195,8 @@ namespace Player
 
         /// <summary>
         /// The fields that the types <paramref name="declares"/> picks declare, left empty: a blank
-        /// child named after the field (GameObject, component) or the component of that type under
-        /// <paramref name="root"/> (the scene's, when given); a GameObject array gets the length its wiring note gives
+        /// child named after the field (GameObject, component), or for the game's own component types
+        /// the one under <paramref name="root"/> (the scene's, when given); a GameObject array gets the length its wiring note gives
         /// ("GameObject[3]", "4 GameObjects"), else one a reel.
         /// </summary>
         static void Fill(Component c, GameObject root, Func<Type, bool> declares, JsonObject wiring, int reels)
@@ -194,7 +214,7 @@ namespace Player
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
                     {
-                        Component found = root != null ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
+                        Component found = root != null && ft.Assembly == typeof(CSlot).Assembly ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
