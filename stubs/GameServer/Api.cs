@@ -1128,18 +1128,29 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The mystery machines (LobbyMysteryMission): no policy here, so no machine is a
-        /// mystery one; the claim actions answer "ok" with nothing to give.
+        /// The mystery machines (LobbyMysteryMission): the last machine of the table is the mystery
+        /// one, opened by level (the client reads "policy" as an object that is never empty); the
+        /// claim actions answer "ok" with nothing to give.
         /// </summary>
         JsonObject Mystery(ApiRequest req)
         {
+            JsonObject policy = new JsonObject();
+            if (_machines.Machines.Count > 0)
+            {
+                Machine last = _machines.Machines[_machines.Machines.Count - 1];
+                JsonObject entry = new JsonObject();
+                entry["slotid"] = last.Kind;
+                entry["trigger_type"] = "level";
+                entry["trigger_value"] = last.Level;
+                policy["0"] = entry;
+            }
             JsonObject user = new JsonObject();
             user["available"] = new JsonArray();
             user["completed"] = new JsonArray();
             user["prizewait"] = new JsonArray();
             user["prizelist"] = new JsonArray();
             JsonObject body = new JsonObject();
-            body["policy"] = new JsonObject();
+            body["policy"] = policy;
             body["user"] = user;
             // The invite mission (CGiftsLayer) reads the newly completed machines here.
             body["completed"] = new JsonArray();

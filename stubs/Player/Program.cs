@@ -74,7 +74,11 @@ namespace Player
                 case "click":
                     var target = FindActive(arg);
                     if (target == null) Console.WriteLine("[click] no active object at " + arg);
-                    else Click(target);
+                    else
+                    {
+                        try { Click(target); }
+                        catch (Exception e) { Console.Error.WriteLine("Exception: " + e); }
+                    }
                     return 0;
                 case "key":
                     if (Enum.TryParse<KeyCode>(arg, true, out var key)) Input.Press(key);
@@ -176,10 +180,15 @@ namespace Player
                     case Toggle tg:
                         sb.Append(tg.isOn ? " [Toggle on]" : " [Toggle off]");
                         break;
+                    case ImageFont f:
+                        sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
+                        break;
                 }
             }
             sb.AppendLine();
-            foreach (Transform child in go.transform) Print(child.gameObject, depth + 1, sb);
+            var font = go.GetComponents<ImageFont>().FirstOrDefault();
+            foreach (Transform child in go.transform)
+                if (font == null || child.gameObject != font.container) Print(child.gameObject, depth + 1, sb);
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Linq;
 using StandIn;
 using SytaTo;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -18,7 +19,7 @@ namespace Player
                 "ConnectError", "ConnectFail", "ConnectLost", "ConnectProblem", "FacebookRewards", "Freegame", "Freegame_Lobby",
                 "InitialBet", "InviteGift", "MainTenance", "MobilePop", "Mystery20xMultiplier", "Mystery2xBooster",
                 "MysteryComplete", "MysterySlot", "NotEnoughCoins", "PopBG", "PushNotice", "RateUs", "RemoveSlot", "SignIn",
-                "SignOut", "StorageFull", "Support", "SupportSuccess", "UpdateCheck", "VIP", "VIPUP", "Vault", "WelcomeBack" },
+                "Setting", "SignOut", "StorageFull", "Support", "SupportSuccess", "UpdateCheck", "VIP", "VIPUP", "Vault", "WelcomeBack" },
             ["shop"] = new[] { "1stPurchase", "BuyCoins", "BuyCoins_AOS", "MysteryDeal", "Purchase", "SpecialDeal", "WelcomeOffer" },
             ["inbox"] = new[] { "Gifts", "MysteryGift", "RewardCoin" },
             ["dailyspin"] = new[] { "DailySpin" },
@@ -43,6 +44,22 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            if (c is PageView pages && pages.m_content == null)
+            {
+                pages.m_content = (RectTransform)pages.transform.Find("Content");
+                pages._center = (RectTransform)pages.transform.Find("Center");
+                pages._RectPanel = pages.GetComponent<ScrollRect>();
+                pages.m_prefab = Engine.CreatePlaceholderAsset("Page");
+                pages.m_prefabLanding = Engine.CreatePlaceholderAsset("Landing");
+                pages.m_prefabStageFirst = Engine.CreatePlaceholderAsset("StageFirst");
+                pages.m_prefabStage = Engine.CreatePlaceholderAsset("Stage");
+                pages.m_prefabMystery = Engine.CreatePlaceholderAsset("Mystery");
+            }
+            if (c is CSoundManager sound && sound.audioClip.Length == 0)
+            {
+                sound.audioClip = sound.AudioName.Select(n => (AudioClip)Engine.LoadPlaceholderAsset(n, typeof(AudioClip))).ToArray();
+                sound.IsBGM = sound.AudioName.Select(n => n.EndsWith("_BGM")).ToArray();
+            }
         }
 
         static List<GameObject> List(string bundle) => Prefabs[bundle].Select(Engine.CreatePlaceholderAsset).ToList();

@@ -19,9 +19,9 @@ namespace Game.Tests
         public string Url => "http://" + Address + ":80";
         public string Output { get { lock (output) return output.ToString(); } }
 
-        public GameServerRun(IDictionary<string, string> env = null)
+        public GameServerRun(IDictionary<string, string> env = null, string address = null)
         {
-            Address = "127.0.0." + Interlocked.Increment(ref nextAddress);
+            Address = address ?? "127.0.0." + Interlocked.Increment(ref nextAddress);
             var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GameServer.dll"))
             {
                 RedirectStandardOutput = true,

@@ -41,6 +41,60 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A Player that takes its commands one by one, for tests that act between them.</summary>
+        public sealed class Session : IDisposable
+        {
+            readonly Process process;
+            readonly System.Text.StringBuilder output = new System.Text.StringBuilder();
+            readonly System.Text.StringBuilder errors = new System.Text.StringBuilder();
+
+            public Session(IDictionary<string, string> env, string dataDir = null)
+            {
+                var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+                {
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true,
+                    RedirectStandardError = true,
+                    UseShellExecute = false,
+                };
+                info.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataDir ?? NewDataDir();
+                foreach (var kv in env) info.Environment[kv.Key] = kv.Value;
+                process = Process.Start(info);
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
+            }
+
+            public string Out { get { lock (output) return output.ToString(); } }
+            public string Err { get { lock (errors) return errors.ToString(); } }
+
+            /// <summary>Sends a command; returns what the Player printed for it, once it has run.</summary>
+            public string Send(string command, int timeoutSeconds = 120)
+            {
+                const string Mark = "# done";
+                int start = Out.Length;
+                process.StandardInput.WriteLine(command);
+                process.StandardInput.WriteLine("screen " + Mark);
+                process.StandardInput.Flush();
+                var until = DateTime.UtcNow.AddSeconds(timeoutSeconds);
+                while (DateTime.UtcNow < until)
+                {
+                    string text = Out.Substring(start);
+                    int end = text.IndexOf("> screen " + Mark);
+                    if (end >= 0) return text.Substring(0, end);
+                    System.Threading.Thread.Sleep(100);
+                }
+                throw new TimeoutException("the Player did not answer " + command + ":\n" + Out.Substring(start));
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited) process.Kill(true);
+                process.WaitForExit();
+            }
+        }
+
         public static string NewDataDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
