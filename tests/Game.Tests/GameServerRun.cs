@@ -11,7 +11,12 @@ namespace Game.Tests
     /// <summary>The game server stand-in in a process of its own, on port 80 of an address of its own.</summary>
     public sealed class GameServerRun : IDisposable
     {
-        static int nextAddress = 10;
+        static int nextAddress;
+        // Test runs side by side (several checkouts) take different 127.0.x networks.
+        static readonly int network = 20 + Environment.ProcessId % 200;
+
+        /// <summary>A loopback address no other server of this test run has.</summary>
+        public static string NewAddress() => "127.0." + network + "." + (10 + Interlocked.Increment(ref nextAddress));
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
 
@@ -21,7 +26,7 @@ namespace Game.Tests
 
         public GameServerRun(IDictionary<string, string> env = null, string address = null)
         {
-            Address = address ?? "127.0.0." + Interlocked.Increment(ref nextAddress);
+            Address = address ?? NewAddress();
             var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "GameServer.dll"))
             {
                 RedirectStandardOutput = true,

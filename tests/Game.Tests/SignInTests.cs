@@ -72,7 +72,7 @@ namespace Game.Tests
         [Fact]
         public void WithNoAnswerTheDelayAndProblemPopupsShowThenATapSignsInOnceTheServerIsBack()
         {
-            string address = "127.0.0.9";
+            string address = GameServerRun.NewAddress();
             using (var player = new PlayerRun.Session(new Dictionary<string, string> { ["GAME_SERVER_URL"] = "http://" + address + ":80" }))
             {
                 string start = player.Send("screen Canvas");
