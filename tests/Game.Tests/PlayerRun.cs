@@ -16,17 +16,7 @@ namespace Game.Tests
 
         public static Result Play(string script, IDictionary<string, string> env = null, string dataDir = null)
         {
-            var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
-            {
-                RedirectStandardInput = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-                UseShellExecute = false,
-            };
-            info.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataDir ?? NewDataDir();
-            if (env != null)
-                foreach (var kv in env) info.Environment[kv.Key] = kv.Value;
-            using (var p = Process.Start(info))
+            using (var p = Process.Start(StartInfo(env, dataDir)))
             {
                 var err = p.StandardError.ReadToEndAsync();
                 var output = p.StandardOutput.ReadToEndAsync();
@@ -50,16 +40,7 @@ namespace Game.Tests
 
             public Session(IDictionary<string, string> env, string dataDir = null)
             {
-                var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
-                {
-                    RedirectStandardInput = true,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true,
-                    UseShellExecute = false,
-                };
-                info.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataDir ?? NewDataDir();
-                foreach (var kv in env) info.Environment[kv.Key] = kv.Value;
-                process = Process.Start(info);
+                process = Process.Start(StartInfo(env, dataDir));
                 process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
                 process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
                 process.BeginOutputReadLine();
@@ -93,6 +74,21 @@ namespace Game.Tests
                 if (!process.HasExited) process.Kill(true);
                 process.WaitForExit();
             }
+        }
+
+        static ProcessStartInfo StartInfo(IDictionary<string, string> env, string dataDir)
+        {
+            var info = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            info.Environment["UNITY_PERSISTENT_DATA_PATH"] = dataDir ?? NewDataDir();
+            if (env != null)
+                foreach (var kv in env) info.Environment[kv.Key] = kv.Value;
+            return info;
         }
 
         public static string NewDataDir()
