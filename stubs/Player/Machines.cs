@@ -189,6 +189,13 @@ namespace Player
         /// </summary>
         static void FillPrefab(Component c)
         {
+            // The top frame's coin effect (CoinCanvas) carried its coin prefabs; the slot's level-up
+            // and win counts fly coins.
+            if (c is CoinEffect coins && coins._coinPrefab == null)
+            {
+                coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
+                coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
+            }
             if (c.GetType().Namespace == typeof(CSlot).Namespace && !(c is CSlot) && !(c is CGame) && !(c is CReel))
                 Fill(c, null, t => t.Namespace == typeof(CSlot).Namespace, null, 1);
         }

@@ -8,10 +8,10 @@ namespace Game.Tests
     /// <summary>The spin cycle every machine shares, played on TF (Triple Fortune Jewels, kind 21).</summary>
     public class SlotTests
     {
-        // Sign in as a guest, then tap TF's card in the lobby (the first tap downloads its bundle,
-        // the second enters): enter.php, the slot loading layer, the scene.
-        const string Card = "UI/LobbyUI/SlotStage/Page/Machine01";
-        const string EnterTF = "click Canvas/BT_Guest\nwait 12\nclick " + Card + "\nwait 3\nclick " + Card + "\nwait 6\n";
+        // Sign in as a guest, then tap TF's card in the lobby: enter.php, the bundle download, the
+        // slot loading layer, the scene.
+        const string Card = "LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT";
+        const string EnterTF = "click Canvas/BT_Guest\nwait 12\nclick " + Card + "\nwait 5\n";
 
         static PlayerRun.Result Play(string script, string force = null)
         {
@@ -56,16 +56,19 @@ namespace Game.Tests
         [Fact]
         public void BetUpMaxAndDownShowInTheBottomBar()
         {
-            var run = Play("screen UI/BottomUI/textTotalBet\nclick UI/BottomUI/btnBetPlus\nwait 0.5\nscreen UI/BottomUI/textTotalBet\n"
-                + "click UI/BottomUI/btnMaxBet\nwait 0.5\nscreen UI/BottomUI/btnBetPlus\nscreen UI/BottomUI/textTotalBet\n"
-                + "click UI/BottomUI/btnBetMinus\nwait 0.5\nscreen UI/BottomUI/textTotalBet\n");
+            // Level 1 enters on its highest bet: down, up, down twice, then max bet.
+            var run = Play("screen UI/BottomUI/textTotalBet\nclick UI/BottomUI/btnBetMinus\nwait 0.5\nscreen UI/BottomUI/textTotalBet\n"
+                + "click UI/BottomUI/btnBetPlus\nwait 0.5\nscreen UI/BottomUI/textTotalBet\n"
+                + "click UI/BottomUI/btnBetMinus\nwait 0.5\nclick UI/BottomUI/btnBetMinus\nwait 0.5\nscreen UI/BottomUI/textTotalBet\n"
+                + "click UI/BottomUI/btnMaxBet\nwait 0.5\nscreen UI/BottomUI/textTotalBet\nscreen UI/BottomUI/btnBetPlus\n");
             var bets = Regex.Matches(run.Out, @"textTotalBet \[Text ""([0-9,]+)""\]").Cast<Match>().Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToList();
-            Assert.Equal(4, bets.Count);
-            Assert.True(bets[1] > bets[0], run.Out);
-            Assert.True(bets[2] >= bets[1], run.Out);
-            Assert.True(bets[3] < bets[2], run.Out);
-            Assert.Contains("btnBetPlus [Button disabled]", run.Out);
-            Assert.True(Regex.Matches(run.Err, "/slot/bet.php bet kind 21").Count >= 4, run.Err);
+            Assert.Equal(5, bets.Count);
+            Assert.True(bets[1] < bets[0], run.Out);
+            Assert.Equal(bets[0], bets[2]);
+            Assert.True(bets[3] < bets[1], run.Out);
+            Assert.Equal(bets[0], bets[4]);
+            Assert.Contains("btnBetPlus [Button disabled]", After(run, "> screen UI/BottomUI/btnBetPlus"));
+            Assert.True(Regex.Matches(run.Err, "/slot/bet.php bet kind 21").Count >= 6, run.Err);
         }
 
         [Fact]
