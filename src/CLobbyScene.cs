@@ -427,7 +427,7 @@ namespace SytaTo
             
             var dailySpinData = CGameManager.Instance.DailySpinData;
             // Two daily-spin popups are queued on purpose. CloseInitPopup dequeues the next entry
-            // when a popup named "05" closes and enter_ok is still 1. A spin that was used
+            // when the daily-spin popup closes and enter_ok is still 1. A spin that was used
             // therefore skips its twin, while the second copy still shows if enter_ok changed.
             if (dailySpinData.enter_ok == 1)
             {
@@ -497,9 +497,8 @@ namespace SytaTo
             if (_initPopup != null && _initPopup.gameObject != null)
             {
                 Hashtable logHash = new Hashtable();
-                // "05" is taken to be the daily-spin popup. See the double enqueue in
-                // InitPopupList.
-                if (_initPopup.name == "05")
+                // The daily-spin popup. See the double enqueue in InitPopupList.
+                if (_initPopup.name == "DailySpin")
                 {
                     logHash.Add("name", "DailySpin");
 

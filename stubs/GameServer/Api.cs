@@ -666,11 +666,21 @@ namespace GameServer
             return o;
         }
 
+        /// <summary>
+        /// A share of a bonus (FiveClicker): the key goes into the feed link, and up to five
+        /// friends who open it get the app-link reward. The daily spin's share reads the reply
+        /// under its own proto (CDailySpinResultLayer.okWebFeedCallback).
+        /// </summary>
         JsonObject Clicker(ApiRequest req)
         {
-            JsonObject o = Envelope(req, "clicker");
-            req.Player.Clicks.Add(Str(req.Body, "reward_kind") + ":" + Str(req.Body, "reward_key"));
+            string kind = Str(req.Body, "reward_kind");
+            string key = Str(req.Body, "reward_key");
+            JsonObject o = Envelope(req, kind == "dailybonus" ? "daily_bonus" : "clicker");
+            req.Player.Clicks.Add(kind + ":" + key);
             o["state"] = "ok";
+            o["reward_key"] = key;
+            o["reward_pay"] = AppLinkBonus;
+            o["person"] = 5;
             return o;
         }
 

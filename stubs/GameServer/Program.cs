@@ -302,7 +302,7 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "productid", "users" })
+            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind" })
             {
                 if (body[key] != null)
                 {
