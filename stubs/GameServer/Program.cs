@@ -4,6 +4,8 @@
 //   GAME_SERVER_ADDRESS  the address to listen on, port 80 (default 127.0.0.1)
 //   GAME_SERVER_SEED     an integer that makes the random answers repeatable
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
+//   GAME_SERVER_CLOCK    a file holding seconds added to the server's clock, read on each request
+//                        (days pass for the daily bonuses and the welcome back without waiting)
 //   GAME_SERVER_MACHINES the machine table (default machines.json beside the program, a copy of the
 //                        shared stubs/machines.json); the packs are in packs.json beside the program
 using System;
@@ -25,6 +27,19 @@ namespace GameServer
         public int? Seed;
         public string Mode = string.Empty;
         public string MachinesPath;
+        public string ClockPath;
+
+        /// <summary>The server's clock: unix time, moved on by the seconds in the clock file.</summary>
+        public long Now()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long shift;
+            if (!string.IsNullOrEmpty(ClockPath) && File.Exists(ClockPath) && long.TryParse(File.ReadAllText(ClockPath).Trim(), out shift))
+            {
+                now += shift;
+            }
+            return now;
+        }
         public string PacksPath;
 
         public string BaseUrl
@@ -47,6 +62,7 @@ namespace GameServer
                 s.Seed = seed;
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
+            s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -250,7 +266,7 @@ namespace GameServer
                 req.Path = path;
                 req.Body = body;
                 req.Proto = body["proto"] != null ? body["proto"].ToString() : string.Empty;
-                req.Now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                req.Now = _settings.Now();
                 req.SessId = !string.IsNullOrEmpty(sessId) ? sessId : (body["sessid"] != null ? body["sessid"].ToString() : null);
                 replyKey = d.AesKey;
 
