@@ -30,10 +30,17 @@ namespace SytaTo
 		public static readonly int PLAYER_FREEGAME_FREESPIN           = 1;
 		public static readonly int PLAYER_FREEGAME_CHOICE             = 2;
 		public static readonly int PLAYER_FREEGAME_WHEEL              = 3;
+		public enum SYMBOL { NORMAL = 0x8000, JET = 512, BUTTERFLY = 4096 } // GD's blank and scatter, BP's scatter
+		public const int WIN_BIG = 4, ENDOF_FREE_GAME = 3, WIN_FREE_GAME = 8; // GD's effect slots (GD2: 4, EFFECT_MISS, EFFECT_START_FREESPIN)
 
 		public int			fivekind;
 		public int			kind;
 		public int[] 		freewheel = new int[0];
+		// BP's other effect slots (BPGame.OnEffectShow), beside GD's above
+		public const int BONUS_START = 1, WIN_JACKPOT = 5, BONUS_MORE_FREE_GAME = 6;
+		// BF's multiplier wilds (the codes from P_2WILD up to P_JACKPOT) and its jackpot scatter
+		public const int P_2WILD = 2048, P_3WILD = 4096, P_6WILD = 8192, P_10WILD = 16384, P_JACKPOT = 32768;
+		public enum BigWinType { None = 0, Big = 1, Super = 2, Epic = 3, Jackpot = 4 } // BigwinType's tiers as CEffect reads them
 		public int 			freekind;
 	    public ulong        freespinPay;
 		public ulong 		totalPay;

@@ -17,6 +17,8 @@ namespace SytaTo.Slot
     /// </summary>
     public class CEffect : MonoBehaviour
     {
+        // Effect slots and coin types DF passes (DFWHEEL is the slot DFSlot.CheckWin raises)
+        public enum EffectID { BIGWIN = 2, SLOTMACHINEWIN = 3, JACKPOT_WIN = 4, JACKPOT = 5, DFWHEEL = 7, JACKPOT_EVENT = 8 }
         public static CEffect instance;
         public GameObject Bigwin;
         public GameObject Megawin;

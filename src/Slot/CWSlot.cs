@@ -9,6 +9,9 @@ namespace SytaTo.Slot
 {
     public class CWSlot : CSlot
     {
+        // Effect slots: CWFreespin shows 7 (intro), 8 (more spins) and 3 (total win)
+        public enum E_EFFECT { ENDFREEGAME = 3, MEGAWIN = 5, BEGINFRESPIN = 7, RETNRIGGERING = 8 }
+        public enum REEL_ID { FIRST, SECOND, THIRD }
         /// <summary>
         /// Blank gap symbol; it sits between most symbols on every strip.
         /// </summary>
