@@ -47,7 +47,7 @@ namespace SytaTo.Slot
 
         public override void Spin() //Over Ride
         {
-			ChangeReel();
+			ChangeReel(true);
 			BreakY = 0.0f;
 			Speed = 0.0f;
 			// The first reel stops after no extra distance. Each later reel gets a random extra
