@@ -184,7 +184,7 @@ namespace SytaTo.Slot {
 							InResult = false;
 							FspinGap = 0;
 							OnEffectEnd();
-							EffectEndCallback();
+							EffectEndCallback.Invoke();
 						}
 					}
 
@@ -207,7 +207,7 @@ namespace SytaTo.Slot {
 							// raised for them; InEffectShow stays set until LineEffectEnd or
 							// ShowEachPayLine clears it.
 							if(EffectActive!=(int)EffectType.Line)
-								EffectShowCallback(EffectActive);
+								EffectShowCallback.Invoke(EffectActive);
 						}
 						else//스킵
 						{
@@ -243,7 +243,7 @@ namespace SytaTo.Slot {
 			else if(Reels[ActiveReel].Completed() == true)//나머지 하나씩
 			{
 				if( ReelStopCallback != null )
-					ReelStopCallback(ActiveReel);
+					ReelStopCallback.Invoke(ActiveReel);
 				
 				ActiveReel++;
 				if(ActiveReel >= Reels.Count)
@@ -256,7 +256,7 @@ namespace SytaTo.Slot {
 
 					if(SpinEndCallback != null)
 					{
-						SpinEndCallback();
+						SpinEndCallback.Invoke();
 					}
 
 				}
