@@ -1,4 +1,5 @@
 using UnityEngine;
+using SytaTo;
 using SytaTo.Slot;
 
 /// <summary>

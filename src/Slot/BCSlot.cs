@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using SytaTo.Scene;
 
 namespace SytaTo.Slot
 {
@@ -204,7 +203,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -219,7 +218,7 @@ namespace SytaTo.Slot
                     // Effect 0 (Line) is run by the line cycling above, not by the show callback;
                     // it is cleared through LineEffectEnd or ShowEachPayLine.
                     if (EffectActive != 0)
-                        EffectShowCallback(EffectActive);
+                        EffectShowCallback.Invoke(EffectActive);
                 }
                 else
                 { // 팝업뜰 환경이 아니면 해당 이펙트를 무시하고 넘어간다.
@@ -246,7 +245,7 @@ namespace SytaTo.Slot
             if (Reels[ActiveReel].Completed())
             {
                 if (ReelStopCallback != null)
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
 
                 ActiveReel++;
                 // CheckWin runs only after the last reel has stopped, so the effects never start
@@ -256,7 +255,7 @@ namespace SytaTo.Slot
                     InSpin = false;
                     CheckWin();
                     if (SpinEndCallback != null)
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                 }
                 else
                 {
