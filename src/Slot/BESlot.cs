@@ -202,7 +202,7 @@ namespace SytaTo.Slot
                 InWinCount = true;
                 InEffectShow = true;
 
-                EffectShowCallback(1);
+                EffectShowCallback.Invoke(1);
                 return;
             }
 
@@ -311,7 +311,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0f;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -332,7 +332,7 @@ namespace SytaTo.Slot
                             // Slot 0 is not given to EffectShowCallback, because the pay-line
                             // display for it is handled in the block above.
                             if (EffectActive != 0)
-                                EffectShowCallback(EffectActive);
+                                EffectShowCallback.Invoke(EffectActive);
 
                         }
                         else
@@ -364,7 +364,7 @@ namespace SytaTo.Slot
                 else if (Reels[ActiveReel].Completed())
                 {
                     if (ReelStopCallback != null)
-                        ReelStopCallback(ActiveReel);
+                        ReelStopCallback.Invoke(ActiveReel);
 
                     ActiveReel++;
 
@@ -377,7 +377,7 @@ namespace SytaTo.Slot
                         CheckWin();
 
                         if (SpinEndCallback != null)
-                            SpinEndCallback();
+                            SpinEndCallback.Invoke();
                     }
                     else
                     {
