@@ -76,7 +76,7 @@ namespace SytaTo.Slot
         {
             for (int i = 0; i < JackpotUI.Count; ++i)
             {
-                JackPotTextAnimation.Add(new BEImgNumber(BEImgNumber.IncType.VALUE, "#,###"));
+                JackPotTextAnimation.Add(new BEImgNumber(BEImgNumber.IncType.VALUE, "#,###", 0, 10000000000000, 0));
                 JackPotTextAnimation[i].AddUIText(JackpotUI[i]);
             }
 
@@ -196,7 +196,7 @@ namespace SytaTo.Slot
 							InResult = false;
 							FspinGap = 0f;
                             OnEffectEnd();
-							EffectEndCallback ();
+							EffectEndCallback.Invoke ();
 						}
                        
 					}
@@ -216,7 +216,7 @@ namespace SytaTo.Slot
                         // is fired for it.
                         if (EffectActive != (int)EffectType.Line)
                         {
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                         }
                     }
                     else
@@ -246,7 +246,7 @@ namespace SytaTo.Slot
             {
                 if (ReelStopCallback != null)
                 {
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 }
 
                 ActiveReel++;
@@ -256,7 +256,7 @@ namespace SytaTo.Slot
                     CheckWin();
 
                     if (SpinEndCallback != null)
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                 }
                 else
                 {
@@ -1077,7 +1077,7 @@ namespace SytaTo.Slot
             isWildSpin = false;
             InWildSpin = false;            
             if (SpinEndCallback != null)
-                SpinEndCallback();
+                SpinEndCallback.Invoke();
         }
 
         public void onWildSpin(int reel)
