@@ -222,7 +222,7 @@ namespace SytaTo.Slot
                             InResult    = false;
                             FspinGap    = 0.0f;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -245,7 +245,7 @@ namespace SytaTo.Slot
                         // the win cycling above.
                         if ((EffectType)EffectActive != EffectType.Line)
                         {
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                         }
                     }
                     else
@@ -273,7 +273,7 @@ namespace SytaTo.Slot
                 else if (Reels[ActiveReel].Completed())
                 {
                     if (ReelStopCallback != null)
-                        ReelStopCallback(ActiveReel);
+                        ReelStopCallback.Invoke(ActiveReel);
 
                     ActiveReel++;
                     // Reels stop strictly in order, and each one starts stopping only after the
@@ -294,7 +294,7 @@ namespace SytaTo.Slot
                             InSpin = false;
                             if (SpinEndCallback != null)
                             {
-                                SpinEndCallback();
+                                SpinEndCallback.Invoke();
                             }
                         }
 					}
@@ -507,7 +507,7 @@ namespace SytaTo.Slot
             AppLogEvent.Instance.SlotSpinEvent(
             CGameManager.Instance.GameKind,
             CGameManager.Instance.BetchansIndex,
-            (long)Bet + 1,
+            (int)Bet + 1,
             (long)RealBet,
             (int)Line,
             SingletonMonoBehaviour<CGame>.Instance.IsAutoSpin(),
@@ -1487,7 +1487,7 @@ namespace SytaTo.Slot
 
             if (SpinEndCallback != null)
             {
-                SpinEndCallback();
+                SpinEndCallback.Invoke();
             }
         }
 
@@ -1635,11 +1635,11 @@ namespace SytaTo.Slot
             ulong winPay = 0;
 
             // Free spin popups judge the running free spin total. Every other type judges GameWin.
-            if (Type == (int)SlotPopup.Type.NORMAL)
+            if (Type == (int)EffectType.BigWin)
             {
                 winPay = GameWin;
             }
-            else if (Type == (int)SlotPopup.Type.FREESPIN)
+            else if (Type == (int)EffectType.FreeSpinEnd)
             {
                 winPay = FreeSpinTotalWins;
             }
