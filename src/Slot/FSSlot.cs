@@ -173,7 +173,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }                        
                     }
                 }
@@ -191,7 +191,7 @@ namespace SytaTo.Slot
                         // callback, so only the other effects are passed out.
                         if (EffectActive != (int)EffectType.Line)
                         {
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                         }
                     }
                     else
@@ -220,7 +220,7 @@ namespace SytaTo.Slot
             else if (Reels[ActiveReel].Completed())
             {
                 if (ReelStopCallback != null) {
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 }
                 ActiveReel++;
                 if (ActiveReel >= Reels.Count)
@@ -231,7 +231,7 @@ namespace SytaTo.Slot
                     CheckWin();
                     if (SpinEndCallback != null)
                     {
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                     }
                 }
                 else
