@@ -230,7 +230,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0f;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -245,7 +245,7 @@ namespace SytaTo.Slot
 
                         //line은 control코드에서 진행함
                         if (EffectActive != (int)EffectType.Line)
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                     }
                     else
                     {
@@ -274,7 +274,7 @@ namespace SytaTo.Slot
                     if (Reels[ActiveReel].Completed())
                     {
                         if (ReelStopCallback != null && !isSpinEnd)
-                            ReelStopCallback(ActiveReel);
+                            ReelStopCallback.Invoke(ActiveReel);
 
                         ActiveReel++;
                         if (ActiveReel >= Reels.Count)
@@ -294,7 +294,7 @@ namespace SytaTo.Slot
                                     CheckWin();
                                     InSpin = false;
                                     if (SpinEndCallback != null)
-                                        SpinEndCallback();
+                                        SpinEndCallback.Invoke();
                                 }
                             }
                             else
@@ -310,7 +310,7 @@ namespace SytaTo.Slot
                                     showMulWild();
                                 }
                                 else if (SpinEndCallback != null)
-                                    SpinEndCallback();
+                                    SpinEndCallback.Invoke();
                             }
                         }
                         else
@@ -908,7 +908,7 @@ namespace SytaTo.Slot
                 InMulWild = false;
 
                 if (SpinEndCallback != null)
-                    SpinEndCallback();
+                    SpinEndCallback.Invoke();
             }
 
             public void reMoveMulWild()
