@@ -15,6 +15,7 @@ namespace SytaTo{
 	/// </summary>
 	public class CGameManager
 	{
+		public enum BigwinType { NORMAL = 0 } // SpinData.isBigwin above it is a big win (AS)
 		#region Singleton Method
 
 		private const string LOG_TAG = "GameManager";

@@ -162,7 +162,7 @@ namespace SytaTo.Slot
 							InResult = false;
 							FspinGap = 0;
 							OnEffectEnd ();
-							EffectEndCallback ();
+							EffectEndCallback.Invoke ();
 						}
 					}
 				} else {
@@ -177,7 +177,7 @@ namespace SytaTo.Slot
 							// The Line effect is driven by the Update cycle above, so the callback
 							// is not raised for it.
 							if (EffectActive != (int)EffectType.Line) {
-								EffectShowCallback (EffectActive);
+								EffectShowCallback.Invoke (EffectActive);
 							}
 						} else {
 								EffectCount [EffectActive] = 0;
@@ -201,7 +201,7 @@ namespace SytaTo.Slot
 				}
 			} else if (Reels [ActiveReel].Completed ()) {
 				if (ReelStopCallback != null) {
-					ReelStopCallback (ActiveReel);
+					ReelStopCallback.Invoke (ActiveReel);
 				}
 				ActiveReel++;
 				// After the last reel stops, the win is evaluated before SpinEndCallback, so
@@ -211,7 +211,7 @@ namespace SytaTo.Slot
 					CheckWin();
 					
 					if (SpinEndCallback != null) {
-						SpinEndCallback ();
+						SpinEndCallback.Invoke ();
 					}
 				} else {
 					Reels [ActiveReel].Stop ();
