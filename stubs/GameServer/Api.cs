@@ -199,7 +199,7 @@ namespace GameServer
             {
                 long away = req.Now - p.LastLogin;
                 days = (int)(away / 86400);
-                hours = (int)(away / 3600);
+                hours = (int)(away % 86400 / 3600);
                 bonus = 5000L * Math.Min(days, 7);
                 p.Coin += bonus;
             }
@@ -478,13 +478,43 @@ namespace GameServer
             return o;
         }
 
+        /// <summary>
+        /// The event popups the lobby shows after its bonuses (WebPopData): one for each target
+        /// the GAME_SERVER_POPUPS setting names (NEWSLOT, SALE, OPENTOALL, ...), on every OS and
+        /// version, each shown at every start until its "not today" check is ticked.
+        /// </summary>
         JsonObject Popups(ApiRequest req)
         {
+            JsonArray items = new JsonArray();
+            foreach (string target in _settings.Popups)
+            {
+                JsonObject scheme = new JsonObject();
+                scheme["version"] = string.Empty;
+                scheme["code"] = string.Empty;
+                JsonObject drive = new JsonObject();
+                drive["target"] = target;
+                drive["scheme"] = scheme;
+                // The client checks the window against its own clock.
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                JsonObject validated = new JsonObject();
+                validated["begin"] = now - 86400;
+                validated["end"] = now + 30 * 86400;
+                JsonObject item = new JsonObject();
+                item["idx"] = items.Count + 1;
+                item["order_idx"] = items.Count + 1;
+                item["os"] = 0;
+                item["region"] = string.Empty;
+                item["resurl"] = _settings.BaseUrl + "/images/popup/" + target.ToLowerInvariant() + ".png";
+                item["views"] = "EVERYTIME";
+                item["drive"] = drive;
+                item["validated"] = validated;
+                items.Add(item);
+            }
             JsonObject o = new JsonObject();
             o["proto"] = "popups";
-            o["records"] = 0;
+            o["records"] = items.Count;
             o["quartz"] = 0;
-            o["items"] = new JsonArray();
+            o["items"] = items;
             return o;
         }
 

@@ -6,6 +6,8 @@
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
 //   GAME_SERVER_CLOCK    a file holding seconds added to the server's clock, read on each request
 //                        (days pass for the daily bonuses and the welcome back without waiting)
+//   GAME_SERVER_POPUPS   the event popups the lobby shows at its start, targets separated by commas
+//                        (NEWSLOT, SALE, OPENTOALL; default none)
 //   GAME_SERVER_MACHINES the machine table (default machines.json beside the program, a copy of the
 //                        shared stubs/machines.json); the packs are in packs.json beside the program
 using System;
@@ -28,6 +30,7 @@ namespace GameServer
         public string Mode = string.Empty;
         public string MachinesPath;
         public string ClockPath;
+        public string[] Popups = new string[0];
 
         /// <summary>The server's clock: unix time, moved on by the seconds in the clock file.</summary>
         public long Now()
@@ -63,6 +66,7 @@ namespace GameServer
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
             s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
+            s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -281,6 +285,9 @@ namespace GameServer
                     reply = _api.Login(req);
                     line = path + " login user " + (req.Player != null ? req.Player.Id : "?") + " guest " + body["guest"]
                         + (reply["state"] != null ? " state " + reply["state"] : string.Empty)
+                        + ((long?)reply["reward_bonus"] > 0 ? " reward_bonus " + reply["reward_bonus"] : string.Empty)
+                        + ((long?)reply["welcomeback_bonus"] > 0 ? " welcomeback_bonus " + reply["welcomeback_bonus"] : string.Empty)
+                        + (req.Player != null && reply["coin"] != null ? " coin " + req.Player.Coin : string.Empty)
                         + (_settings.Mode.Length > 0 ? " mode " + _settings.Mode : string.Empty);
                 }
                 else

@@ -29,6 +29,9 @@ namespace Player
             Console.OutputEncoding = new UTF8Encoding(false);
             Scenes.Register();
             Engine.LoadSceneNow(Engine.BuildScenes[0]);
+            // GAME_LAUNCH_LINK: the link the app was opened with, handed to the game as Android does.
+            string link = Environment.GetEnvironmentVariable("GAME_LAUNCH_LINK");
+            if (!string.IsNullOrEmpty(link)) SytaTo.UnityDeeplinks.Instance.onAndroidDeeplinkLaunch(link);
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>
             {
