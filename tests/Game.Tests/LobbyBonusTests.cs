@@ -28,6 +28,35 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StartUpPopupsShowOneAfterTheOtherAsEachCloses()
+        {
+            string clock = Path.GetTempFileName();
+            File.WriteAllText(clock, "0");
+            var env = new Dictionary<string, string> { ["GAME_SERVER_CLOCK"] = clock, ["GAME_SERVER_POPUPS"] = "NEWSLOT,SALE" };
+            using (var server = new GameServerRun(env))
+            {
+                string data = PlayerRun.NewDataDir();
+                server.Play("click Canvas/BT_Guest\nwait 10\n", data);
+                File.WriteAllText(clock, (3 * 86400).ToString());
+                const string Pop = "PopUI(Clone)";
+                var run = server.Play("wait 10\nscreen " + Pop + "\nclick " + Pop + "/FBReward/BT_Collect\nwait 1\n"
+                    + "screen " + Pop + "\nclick " + Pop + "/WelcomeBack/BT_Collect\nwait 1\n"
+                    + "screen " + Pop + "\nclick " + Stamp + "/Days/Day01/Today\nwait 1\nclick " + Stamp + "/CollectBT\nwait 1\n"
+                    + "screen " + Pop + "\nclick " + Spin + "/Free/BT_Close\nwait 1\n"
+                    + "screen " + Pop + "\nclick " + Pop + "/NEWSLOT/BT_Close\nwait 1\n"
+                    + "screen " + Pop + "\nscreen UI/TopUI(Clone)/Balance\n",
+                    data, new Dictionary<string, string> { ["GAME_LAUNCH_LINK"] = "sytatoslots://open?reward_cat=clicker&reward_key=k1" });
+                var shown = Regex.Matches(run.Out, "> screen PopUI\\(Clone\\)\nPopUI\\(Clone\\)\n  (\\S+)\n");
+                Assert.Equal(new[] { "FBReward", "WelcomeBack", "DailyStamp", "DailySpin", "NEWSLOT", "SALE" },
+                    System.Linq.Enumerable.Select(shown, m => m.Groups[1].Value));
+                Assert.Contains("Coin [Text \"5,000\"]", run.Out);
+                Assert.Contains("Num [ImageFont \"15,000\"]\n        Mark\n    DaysValue [Text \"3 days 0 hours\"]", run.Out);
+                Assert.Contains("login user 9000000000000000001 guest 1 state ok reward_bonus 5000 welcomeback_bonus 15000 coin 70000", server.Output);
+                Assert.Contains("Balance [Button]\n  Value [Text \"72,000\"]", run.Out);
+            }
+        }
+
+        [Fact]
         public void DailySpinFreeWheelPaysTheServersDrawTheShareReachesClickerAndStrikeItRichEndsUnpaid()
         {
             using (var server = new GameServerRun())
