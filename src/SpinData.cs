@@ -30,6 +30,8 @@ namespace SytaTo
 		public static readonly int PLAYER_FREEGAME_FREESPIN           = 1;
 		public static readonly int PLAYER_FREEGAME_CHOICE             = 2;
 		public static readonly int PLAYER_FREEGAME_WHEEL              = 3;
+		public enum SYMBOL { NORMAL = 0x8000, JET = 512, BUTTERFLY = 4096 } // GD's blank and scatter, BP's scatter
+		public const int WIN_BIG = 4, ENDOF_FREE_GAME = 3, WIN_FREE_GAME = 8; // GD's effect slots (GD2: 4, EFFECT_MISS, EFFECT_START_FREESPIN)
 
 		public int			fivekind;
 		public int			kind;

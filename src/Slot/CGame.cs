@@ -9,6 +9,7 @@ namespace SytaTo.Slot {
 
 	public class CGame : SingletonMonoBehaviour<CGame>
 	{
+		public const int EFFECT_START_FREESPIN = 8, EFFECT_MISS = 3; // GD2's free-spin start and end effect slots
 		[HideInInspector]
 		public int isInit = 1;
 		public bool _isAllIn = false;
