@@ -839,7 +839,7 @@ namespace SytaTo.Slot
 
                             OnEffectEnd();
 
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -862,7 +862,7 @@ namespace SytaTo.Slot
                             // driven by ShowEachPayLine and LineEffectEnd.
                             if (EffectActive != 0)
                             {
-                                EffectShowCallback(EffectActive);
+                                EffectShowCallback.Invoke(EffectActive);
                             }
                         }
                         else
@@ -898,7 +898,7 @@ namespace SytaTo.Slot
             if (Reels[ActiveReel].Completed())
             {
                 if (ReelStopCallback != null)
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 ActiveReel++;
                 if (ActiveReel >= Reels.Count)
                 {
@@ -906,7 +906,7 @@ namespace SytaTo.Slot
                     CheckWin();
 
                     if (SpinEndCallback != null)
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                 }
                 else
                 {
