@@ -31,7 +31,12 @@ namespace SytaTo
 		public static readonly int PLAYER_FREEGAME_CHOICE             = 2;
 		public static readonly int PLAYER_FREEGAME_WHEEL              = 3;
 		public enum SYMBOL { NORMAL = 0x8000, JET = 512, BUTTERFLY = 4096 } // GD's blank and scatter, BP's scatter
-		public const int WIN_BIG = 4, ENDOF_FREE_GAME = 3, WIN_FREE_GAME = 8; // GD's effect slots (GD2: 4, EFFECT_MISS, EFFECT_START_FREESPIN)
+
+		// BF's multiplier wilds (the codes from P_2WILD up to P_JACKPOT) and its jackpot scatter
+		public const int P_2WILD = 2048, P_3WILD = 4096, P_6WILD = 8192, P_10WILD = 16384, P_JACKPOT = 32768;
+		// Effect slots (EffectCount indexes) of BP and GD; BigwinType's tiers as CEffect reads them
+		public const int BONUS_START = 1, BONUS_MORE_FREE_GAME = 3, ENDOF_FREE_GAME = 4, WIN_BIG = 5, WIN_JACKPOT = 7, WIN_FREE_GAME = 8;
+		public enum BigWinType { None = 0, Big = 1, Super = 2, Epic = 3, Jackpot = 4 }
 
 		public int			fivekind;
 		public int			kind;
