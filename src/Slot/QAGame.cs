@@ -27,11 +27,11 @@ namespace SytaTo.Slot
             }
             else if (value == 5)
             {
-                SlotPopup.Show(SlotPopup.Type.MainRandomWild);
+                SlotPopup.Show(5); // MainRandomWild
             }
             else if (value == 6)
             {
-                SlotPopup.Show(SlotPopup.Type.PickBonus);
+                SlotPopup.Show(6); // PickBonus
             }
             else if (value == 1)
             {

@@ -11,6 +11,8 @@ namespace SytaTo.Slot
     /// </summary>
     public class QASlot : CSlot
     {
+        // Effect slots, as QAGame.OnEffectShow routes them: 1 ShowWild, 3 total win, 7 choice, 8 more free spins
+        enum EFFECT_TYPE { WIN = 0, EXTRA = 1, FREESPIN_END = 3, FROZEN = 7, REINIT_FREE_SPIN = 8 }
         /// <summary>
         /// Number of free spins passed to QAFreespin.Show when a pending choice is resumed.
         /// </summary>
@@ -378,7 +380,7 @@ namespace SytaTo.Slot
             if (!InSpin && !InEffectShow && InResult && EffectCount[(int)EFFECT_TYPE.EXTRA] == 1)
             {
                 InEffectShow = true;
-                EffectShowCallback((int)EFFECT_TYPE.EXTRA);
+                EffectShowCallback.Invoke((int)EFFECT_TYPE.EXTRA);
                 return;
             }
 
@@ -456,7 +458,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0f;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
 
                     }
@@ -471,7 +473,7 @@ namespace SytaTo.Slot
                     // WIN is not passed to the show callback because the win cycling above already
                     // shows it.
                     if (EffectActive != (int)EFFECT_TYPE.WIN)
-                        EffectShowCallback((int)EffectActive);
+                        EffectShowCallback.Invoke((int)EffectActive);
                 }
                 else
                 {
@@ -496,7 +498,7 @@ namespace SytaTo.Slot
             }
             else if (Reels[ActiveReel].PreCompleted())
             {
-                if (ReelStopCallback != null) ReelStopCallback(ActiveReel);
+                if (ReelStopCallback != null) ReelStopCallback.Invoke(ActiveReel);
 
                 ActiveReel++;
 
@@ -505,7 +507,7 @@ namespace SytaTo.Slot
                     InSpin = false;
 
                     CheckWin();
-                    if (SpinEndCallback != null) SpinEndCallback();
+                    if (SpinEndCallback != null) SpinEndCallback.Invoke();
                 }
                 else
                 {
