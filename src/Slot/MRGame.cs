@@ -241,9 +241,9 @@ namespace SytaTo.Slot
                 this.TopUI.SetCoinBalance((double)this.Slot.Balance, 0.0, time, false, "Default");
                 if (sd != null && sd.jackpot == 1)
                 {
-                    if ((this.Slot as ASSlot).JackpotUI.Count > 0)
+                    if ((this.Slot as MRSlot).JackpotUI.Count > 0)
                     {
-                        (this.Slot as ASSlot).jackpotAni.SetActive(true);
+                        (this.Slot as MRSlot).jackpotAni.SetActive(true);
                     }
                     this.onStartEffect(1);
                     CEffect.ShowCoin(sd.isBigwin, time, 5);

@@ -19,6 +19,8 @@ namespace SytaTo.Slot
 
 		public GameObject		FreeAccount;
 		public ImageFont		FreeAcountText;
+		public List<ImageFont>	JackpotUI = new List<ImageFont>(); // none in MR's scene: MRGame read these through a cast to ASSlot (null here)
+		public GameObject		jackpotAni;
 
 		public int				mulAniIndex;
 		public int				mulAniCount;
@@ -293,7 +295,7 @@ namespace SytaTo.Slot
 			if (!InSpin && !InEffectShow && InResult && EffectCount[1] == 1)
 			{
 				InEffectShow = true;
-				EffectShowCallback(1);
+				EffectShowCallback.Invoke(1);
 				return;
 			}
 			else if (InEffectShow && EffectCount[1] == 1)
@@ -371,7 +373,7 @@ namespace SytaTo.Slot
 							FspinGap = 0;
 
 							OnEffectEnd();
-							EffectEndCallback();
+							EffectEndCallback.Invoke();
 						}
 					}
 				}
@@ -389,7 +391,7 @@ namespace SytaTo.Slot
 						// the show callback.
 						if (EffectActive != 0)
 						{
-							EffectShowCallback(EffectActive);
+							EffectShowCallback.Invoke(EffectActive);
 						}
 					}
 					else
@@ -420,7 +422,7 @@ namespace SytaTo.Slot
 					{
 						if (ReelStopCallback != null)
 						{
-							ReelStopCallback(ActiveReel);
+							ReelStopCallback.Invoke(ActiveReel);
 						}
 
 						ActiveReel++;
@@ -434,7 +436,7 @@ namespace SytaTo.Slot
 
 							if (SpinEndCallback != null)
 							{
-								SpinEndCallback();
+								SpinEndCallback.Invoke();
 							}
 						}
 						else
