@@ -332,6 +332,7 @@ namespace SytaTo.Slot
             CEffect.instance._skip();
         }
 
+        public enum WinType { NONE = 0, BIG = 1, SGREAT = 2, HUGE = 3 } // the tiers _Show reads from BigwinType (LF)
         public static void Show(int type)
         {
             CEffect.instance._Show(type);

@@ -260,16 +260,16 @@ namespace SytaTo.Slot
 
 		void okWebFeedCallback (JsonData data)
 		{
-			string proto = data.GetString ("proto");
-			string isvalid = data.GetString ("is_valid");
+			string proto = JsonWrapper.GetString(data, "proto");
+			string isvalid = JsonWrapper.GetString(data, "is_valid");
 			// The share goes ahead when either the proto is daily_bonus or is_valid is ok; it
 			// returns only when both checks fail.
 			if (proto != "daily_bonus" && isvalid != "ok") {
 				return;
 			}
-			string reward_key = data.GetString ("reward_key");
-			long reward_pay = data.GetLong ("reward_pay");
-			int fbPay = data.GetInt ("person");
+			string reward_key = JsonWrapper.GetString(data, "reward_key");
+			long reward_pay = JsonWrapper.GetLong(data, "reward_pay");
+			int fbPay = JsonWrapper.GetInt(data, "person");
 
 			int type = CSlot.Instance.BigwinType(Type);
 			ulong pay = 0;

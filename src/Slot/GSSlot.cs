@@ -300,7 +300,7 @@ namespace SytaTo.Slot
                             FspinGap = 0.0f;
                             OnEffectEnd();
                             (CGame.Instance as GSGame).spinDelay = null;
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -323,7 +323,7 @@ namespace SytaTo.Slot
                             // EffectActive.
                             if (EffectActive != (int) EffectType.Line)
                             {
-                                EffectShowCallback(EffectActive);
+                                EffectShowCallback.Invoke(EffectActive);
                             }
                         }
                         else
@@ -354,7 +354,7 @@ namespace SytaTo.Slot
                     {
                         if (ReelStopCallback != null)
                         {
-                            ReelStopCallback(ActiveReel);
+                            ReelStopCallback.Invoke(ActiveReel);
                         }
 
                         ActiveReel++;
@@ -366,7 +366,7 @@ namespace SytaTo.Slot
                             CheckWin();
                             if (SpinEndCallback != null)
                             {
-                                SpinEndCallback();
+                                SpinEndCallback.Invoke();
                             }
                         }
                         else
@@ -1200,7 +1200,7 @@ namespace SytaTo.Slot
         {
             for (int reel = 0; reel < Reels.Count; reel++)
             {
-                Reels[reel].ChangeReel();
+                Reels[reel].ChangeReel(true);
             }
         }
 

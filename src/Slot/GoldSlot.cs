@@ -193,7 +193,7 @@ FreeReel.Add(new int[] {
                             FspinGap = 0;
 
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -212,7 +212,7 @@ FreeReel.Add(new int[] {
                         // callback.
                         if (EffectActive != (int)EffectType.Line)
                         {
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                         }
                     }
                     else
@@ -245,7 +245,7 @@ FreeReel.Add(new int[] {
             {
                 if (ReelStopCallback != null)
                 {
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 }
 
                 // Each reel is told to stop only after the previous one completes, so reels always
@@ -257,7 +257,7 @@ FreeReel.Add(new int[] {
                     CheckWin();
                     if (SpinEndCallback != null)
                     {
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                     }
                 }
                 else
@@ -465,7 +465,7 @@ public override void ApplyResult(JsonData data)
 
     spinEndTime = Time.realtimeSinceStartup - spinStratTime;
 
-    AppLogEvent.Instance.SlotSpinEvent(CGameManager.Instance.GameKind, CGameManager.Instance.BetchansIndex, Bet + 1, RealBet, Line,
+    AppLogEvent.Instance.SlotSpinEvent(CGameManager.Instance.GameKind, CGameManager.Instance.BetchansIndex, Bet + 1, (long)RealBet, Line,
             SingletonMonoBehaviour<CGame>.Instance.IsAutoSpin(), newSd.totalPay, spinEndTime,
             newSd.freegame, newSd.freespin, newSd.freeindx);
 

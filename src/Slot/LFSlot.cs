@@ -188,7 +188,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0.0f;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -209,7 +209,7 @@ namespace SytaTo.Slot
                             //BG, Particle Start 가 0보다 크면 콜백 실행
                             if (EffectActive != 0)
                             {
-                                EffectShowCallback(EffectActive);
+                                EffectShowCallback.Invoke(EffectActive);
                             }
                         }
                         else
@@ -243,7 +243,7 @@ namespace SytaTo.Slot
             {
                 if (ReelStopCallback != null)
                 {
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 }
 
                 ActiveReel++;
@@ -275,7 +275,7 @@ namespace SytaTo.Slot
                         InSpin = false;
                         if (SpinEndCallback != null)
                         {
-                            SpinEndCallback();
+                            SpinEndCallback.Invoke();
                         }
                     }
                 }
@@ -1443,7 +1443,7 @@ namespace SytaTo.Slot
 
             if (SpinEndCallback != null)
             {
-                SpinEndCallback();
+                SpinEndCallback.Invoke();
             }
 
             SingletonMonoBehaviour<CBottomUI>.Instance.SkipBtnHide();

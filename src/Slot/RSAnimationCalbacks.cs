@@ -10,7 +10,7 @@ namespace SytaTo.Slot {
         /// the type-8 free-spin popup.
         /// </summary>
         public void onEndStartFreeSpinEffect() { 
-			((CGame.Instance as RSGames).freeStart.SetActive(false));
+			(CGame.Instance as RSGames).freeStart.SetActive(false);
 
 			RSFreespin.Show(8);
 		}

@@ -5,11 +5,11 @@ using LitJson;
 
 using SytaTo.Protocol;
 using DG.Tweening;
-using AssetDataInfo = SytaTo.DownloadManager.AssetDataInfo;
 
 namespace SytaTo.Slot {
     public class RSSlot : CSlot
     {
+        enum BWType { NormalWin = 0, BigWin = 1, MegaWin = 2, SuperWin = 3 } // the tiers CEffect shows (10x, 30x, 50x TotalBet)
         #region 전역변수 산언
 
         public ulong jackpotPay = 0;
@@ -175,7 +175,7 @@ namespace SytaTo.Slot {
                             InResult = false;
                             FspinGap = 0;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 } else {
@@ -185,7 +185,7 @@ namespace SytaTo.Slot {
                     } else if (EffectShowCallback != null) {
                         InEffectShow = true;
                         if (EffectActive != (int)EffectType.Line) {
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                         }
                     } else {
                         EffectCount[EffectActive] = 0;
@@ -233,14 +233,14 @@ namespace SytaTo.Slot {
                         InSpin = false;
                         CheckWin();
                         if (SpinEndCallback != null) {
-                            SpinEndCallback();
+                            SpinEndCallback.Invoke();
                         }
                         return;
                     }
                 } else {
                     if (Reels[ActiveReel].Completed()) {
                         if (ReelStopCallback != null) {
-                            ReelStopCallback(ActiveReel);
+                            ReelStopCallback.Invoke(ActiveReel);
                         }
 
                         ActiveReel++;
@@ -253,7 +253,7 @@ namespace SytaTo.Slot {
                                 InSpin = false;
                                 CheckWin();
                                 if (SpinEndCallback != null) {
-                                    SpinEndCallback();
+                                    SpinEndCallback.Invoke();
                                 }
                             } else {
                                 InFreeWildSpin = true;
