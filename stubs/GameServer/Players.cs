@@ -182,6 +182,9 @@ namespace GameServer
             p.Id = id;
             p.Guest = guest;
             p.Coin = StartCoin;
+            // GAME_SERVER_LEVEL: the level a new player starts at (tests of machines that open later).
+            int level;
+            p.Level = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_LEVEL"), out level) ? level : 1;
             p.Created = now;
             p.Inbox.Add(new InboxItem
             {

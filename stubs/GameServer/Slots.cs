@@ -7,8 +7,8 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5), or "field=value" (that field of the reply; "coin=N"
-// also sets the player's coins).
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
+// field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -220,6 +220,17 @@ namespace GameServer
                 break;
             }
             long won = pays.Sum(x => (long)x["pay"]);
+            // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
+            // tiles (2 doubles the others), then the win; it replaces the offer before it.
+            JsonArray tiles = m.Row["offer_tiles"] as JsonArray, offer = new JsonArray();
+            if (free && tiles != null)
+            {
+                long[] picks = Enumerable.Range(0, 3).Select(i => (long)tiles[_random.Next(tiles.Count)]).ToArray();
+                long win = total * picks.Where(t => t != 2).Sum() << picks.Count(t => t == 2);
+                pays.Clear();
+                won = win - play.FreeWin;
+                offer = new JsonArray(picks.Concat(new[] { win }).Select(t => (JsonNode)t).ToArray());
+            }
             p.Coin += won;
 
             JsonObject o = Envelope(req, req.Proto);
@@ -237,7 +248,7 @@ namespace GameServer
             }
             o["pays"] = payArray;
             o["progs"] = Progs(m, bet);
-            o["extras"] = new JsonArray();
+            o["extras"] = offer;
             o["jackpot"] = 0;
             o["respin"] = 0;
             o["multiplier"] = 1;
@@ -251,7 +262,7 @@ namespace GameServer
             }
             else if (forced.Contains("freespin"))
             {
-                play.FreeSpins = FreeSpinRound;
+                play.FreeSpins = m.Row["free_spins"] != null ? (int)m.Row["free_spins"] : FreeSpinRound;
                 play.FreeIndex = 0;
                 play.FreeWin = 0;
             }
@@ -287,7 +298,7 @@ namespace GameServer
                 {
                     p.Coin = n;
                 }
-                o[key] = long.TryParse(value, out n) ? (JsonNode)n : value;
+                o[key] = long.TryParse(value, out n) ? (JsonNode)n : value.StartsWith("[") ? JsonNode.Parse(value.Replace(' ', ',')) : value;
             }
             JsonObject level = LevelInfo(p);
             level["reward"] = p.Level > before ? PlayerState.LevelReward(p.Level) : 0;
