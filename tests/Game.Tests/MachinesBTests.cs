@@ -74,5 +74,21 @@ namespace Game.Tests
             Assert.Equal(long.Parse(spin.Groups[1].Value) + win, ServerCoin(run, 4));
             AssertBalanceFromServer(run, 4);
         }
+
+        [Fact]
+        public void GBBombsItsExtraReelIntoEightFreeSpins()
+        {
+            const string free = "SceneSlotGame/Freespin";
+            var run = Play("Stage(Clone)", "gb", "click UI/BottomUI/btnSpin\nwait 9\nscreen " + Balance + "\nscreen " + free + "\nclick " + free
+                + "/intro/BT_Spin\nwait 8\nscreen " + free + "\nwait 4\nscreen UI/BottomUI/InfoText\n", "freespin");
+            Assert.Contains("BT_Spin [Button]", After(run, "> screen " + free + "\n"));
+            string award = run.Out.Substring(run.Out.LastIndexOf("> screen " + free));
+            Assert.Contains("spinStart", award);
+            Assert.Contains("Free8", award);
+            Assert.Contains("InfoText [ImageFont \"1/8\"]", After(run, "> screen UI/BottomUI/InfoText"));
+            var spin = Regex.Match(run.Err, @"spin.php spin kind 5 user \d+ coin (\d+)");
+            Assert.Equal(long.Parse(spin.Groups[1].Value), Number(After(run, "> screen " + Balance + "\n"), "Value"));
+            Assert.Contains("/slot/next.php next kind 5", run.Err);
+        }
     }
 }
