@@ -29,6 +29,9 @@ namespace Player
             Console.OutputEncoding = new UTF8Encoding(false);
             Scenes.Register();
             Engine.LoadSceneNow(Engine.BuildScenes[0]);
+            // GAME_LAUNCH_LINK: the link the app was opened with, handed to the game as Android does.
+            string link = Environment.GetEnvironmentVariable("GAME_LAUNCH_LINK");
+            if (!string.IsNullOrEmpty(link)) SytaTo.UnityDeeplinks.Instance.onAndroidDeeplinkLaunch(link);
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>
             {
@@ -186,12 +189,16 @@ namespace Player
                     case ImageFont f:
                         sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
                         break;
+                    case ImageFontNonPool f:
+                        sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
+                        break;
                 }
             }
             sb.AppendLine();
-            var font = go.GetComponents<ImageFont>().FirstOrDefault();
+            var container = go.GetComponents<ImageFont>().Select(f => f.container)
+                .Concat(go.GetComponents<ImageFontNonPool>().Select(f => f.container)).FirstOrDefault();
             foreach (Transform child in go.transform)
-                if (font == null || child.gameObject != font.container) Print(child.gameObject, depth + 1, sb);
+                if (container == null || child.gameObject != container) Print(child.gameObject, depth + 1, sb);
         }
     }
 }
