@@ -32,6 +32,8 @@ namespace GameServer
         public const long InviteCoin = 2000;
         public const long RateUsBonus = 5000;
         public const long AppLinkBonus = 5000;
+        public const long VaultStart = 100000;
+        public const long VaultMax = 5000000;
 
         static readonly int[] FreeWheel = { 1000, 1500, 2000, 2500, 3000, 4000, 5000, 6000, 7500, 10000, 12500, 15000, 20000, 50000 };
         static readonly int[] PurchaseWheel = { 10000, 15000, 20000, 25000, 30000, 40000, 50000, 60000, 75000, 100000, 125000, 150000, 200000, 500000 };
@@ -388,6 +390,10 @@ namespace GameServer
                     p.LastName = Str(req.Body, "lname");
                 }
             }
+            if (req.Body["push_onoff"] != null)
+            {
+                p.PushOn = Num(req.Body, "push_onoff") == 1;
+            }
             JsonObject o = Envelope(req, "update");
             o["state"] = "ok";
             return o;
@@ -407,6 +413,7 @@ namespace GameServer
             JsonArray events = new JsonArray();
             events.Add(Event(1, baseUrl + "/images/banner/sale.png", "sale"));
             events.Add(Event(2, baseUrl + "/images/banner/fanpage.png", "app_page"));
+            events.Add(Event(3, baseUrl + "/images/banner/vip.png", "vip"));
 
             JsonObject landing = new JsonObject();
             landing["events"] = events;
@@ -910,19 +917,34 @@ namespace GameServer
 
         // ------------------------------------------------------------------ store
 
-        static JsonObject Product(string id, double amount, long coin, string category, int vip)
+        /// <summary>
+        /// The level bonus of the store (percent more coins): 10 at level 1, one more a level.
+        /// </summary>
+        static int LevelBonus(PlayerState p)
+        {
+            return 9 + Math.Min(p.Level, 91);
+        }
+
+        static JsonObject Product(string id, double amount, long coin, string category, int vip, int bonus)
         {
             JsonObject o = new JsonObject();
+            long more = coin * bonus / 100;
             o["productid"] = id;
             o["amount"] = amount;
             o["vip"] = vip;
-            o["coin"] = coin;
+            o["coin"] = coin + more;
             o["category"] = category;
             o["pay_late"] = 0;
             JsonObject origin = new JsonObject();
             origin["amount"] = amount;
             origin["coin"] = coin;
             o["origin"] = origin;
+            JsonObject calc = new JsonObject();
+            calc["origin"] = coin;
+            calc["more"] = more;
+            calc["morepct"] = bonus;
+            calc["level"] = 0;
+            o["calc"] = calc;
             return o;
         }
 
@@ -934,11 +956,15 @@ namespace GameServer
             new object[] { "1010000", 99.99, 1650000L },
         };
 
+        // The high-roller tab (CStoreManager registers with the store only its products over 100
+        // and finds the others among the payouts): the regular products from 19.99 up, and two
+        // of its own, which the payouts list too (the client keeps 199.99 and 299.99 out of the
+        // rookie tab).
         static readonly object[][] HighRoller =
         {
-            new object[] { "2002000", 19.99, 300000L }, new object[] { "2005000", 49.99, 800000L },
-            new object[] { "2010000", 99.99, 1700000L }, new object[] { "2020000", 199.99, 3600000L },
-            new object[] { "2030000", 299.99, 5600000L }, new object[] { "2008000", 79.99, 1300000L },
+            new object[] { "1002000", 19.99, 280000L }, new object[] { "1005000", 49.99, 750000L },
+            new object[] { "1010000", 99.99, 1650000L }, new object[] { "2020000", 199.99, 3600000L },
+            new object[] { "2030000", 299.99, 5600000L }, new object[] { "1008000", 79.99, 1250000L },
         };
 
         static readonly object[][] Others =
@@ -979,39 +1005,50 @@ namespace GameServer
         /// </summary>
         JsonObject StoreItems(ApiRequest req, bool envelope)
         {
+            PlayerState p = req.Player;
+            int bonus = LevelBonus(p);
             JsonObject payouts = new JsonObject();
             foreach (object[] row in Regular)
             {
-                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1);
+                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1, bonus);
             }
             foreach (object[] row in Others)
             {
-                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "etc", 1);
+                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "etc", 1, 0);
             }
             JsonObject high = new JsonObject();
             foreach (object[] row in HighRoller)
             {
-                high[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1);
+                high[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1, bonus);
+                if (payouts[(string)row[0]] == null)
+                {
+                    payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1, bonus);
+                }
             }
             JsonObject o = Part(req, "payment_payout", envelope);
             o["payouts"] = payouts;
             o["highroller"] = high;
             o["level"] = req.Player.Level;
-            o["levelbonus"] = 0;
+            o["levelbonus"] = bonus;
             o["taborder"] = "rookie";
+            // No purchase is paid here (PaymentCheck), so the first-purchase pack stays offered;
+            // the welcome offer runs in the first hour (a setting) of a new account.
             JsonObject starter = new JsonObject();
-            starter["enabled"] = 0;
+            starter["enabled"] = 1;
             o["starterpack"] = starter;
+            long welcomeLeft = p.Created + _settings.WelcomeOfferSeconds - req.Now;
             JsonObject welcome = new JsonObject();
-            welcome["enabled"] = 0;
-            welcome["remain"] = 0;
+            welcome["enabled"] = welcomeLeft > 0 ? 1 : 0;
+            welcome["remain"] = Math.Max(welcomeLeft, 0);
             o["welcomeoffer"] = welcome;
             return o;
         }
 
         /// <summary>
-        /// payment_check / facebook_check (CPayment): only reached when a test makes a purchase
-        /// succeed; the product's coins are paid.
+        /// payment_check / facebook_check (CPayment): a store's receipt is paid only when the
+        /// store's signature of it verifies. There is no store key here (the billing stand-in
+        /// signs nothing), so no receipt is paid, whether it comes from a purchase or from the
+        /// client's restore database (CPaymentRestore).
         /// </summary>
         JsonObject PaymentCheck(ApiRequest req)
         {
@@ -1031,16 +1068,9 @@ namespace GameServer
                 o["usercoin"] = p.Coin;
                 return o;
             }
-            p.Coin += (long)row[2];
-            o["retcode"] = "completed";
-            o["paycoin"] = (long)row[2];
+            o["retcode"] = "unverified";
+            o["paycoin"] = 0;
             o["usercoin"] = p.Coin;
-            JsonObject starter = new JsonObject();
-            starter["enabled"] = 0;
-            o["starterpack"] = starter;
-            JsonObject welcome = new JsonObject();
-            welcome["enabled"] = 0;
-            o["welcomeoffer"] = welcome;
             return o;
         }
 
@@ -1192,25 +1222,42 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The vault (VaultData): prohibited here, so the top bar hides it.
+        /// The vault (VaultData, CVaultLayer, the top bar): the player's vault holds its coins,
+        /// "PROGRESSING" while it fills and "LOCKED" (full) at VaultMax; the unlock product opens
+        /// it for its price.
         /// </summary>
         JsonObject Vault(ApiRequest req)
         {
+            PlayerState p = req.Player;
             JsonObject sku = new JsonObject();
             sku["sku"] = "8000500";
             sku["price"] = 4.99;
             JsonObject body = new JsonObject();
-            body["config"] = EventConfig(req.Now, false);
-            body["status"] = "PROHIBITED";
-            body["grade"] = "none";
-            body["vaultsize"] = 0;
-            body["fancysize"] = "0";
+            body["config"] = EventConfig(req.Now, true);
+            body["status"] = p.Vault >= VaultMax ? "LOCKED" : "PROGRESSING";
+            body["grade"] = p.Vault >= 1000000 ? "gold" : "silver";
+            body["vaultsize"] = p.Vault;
+            body["fancysize"] = FancySize(p.Vault);
             body["unlocksku"] = sku;
             JsonObject o = Envelope(req, "vault");
             o["env"] = "standin";
             o["code"] = "ok";
             o["body"] = body;
             return o;
+        }
+
+        /// <summary>A short form of a coin amount: 950, 100K, 2.5M.</summary>
+        static string FancySize(long coins)
+        {
+            if (coins >= 1000000)
+            {
+                return (coins / 1000000.0).ToString("0.#", CultureInfo.InvariantCulture) + "M";
+            }
+            if (coins >= 1000)
+            {
+                return (coins / 1000.0).ToString("0.#", CultureInfo.InvariantCulture) + "K";
+            }
+            return coins.ToString(CultureInfo.InvariantCulture);
         }
 
         JsonObject PausedEvent(ApiRequest req, string proto)

@@ -58,6 +58,11 @@ namespace GameServer
         public Dictionary<string, long> InvitesSent = new Dictionary<string, long>();
         public long Hearts;
 
+        // The vault's coins (CVaultLayer): it opens with a starting amount.
+        public long Vault = Api.VaultStart;
+        // The push setting the client sends with each user update.
+        public bool PushOn = true;
+
         public bool RateUsClaimed;
         public List<Ticket> Tickets = new List<Ticket>();
         public HashSet<string> Rewards = new HashSet<string>();

@@ -25,6 +25,8 @@ namespace GameServer
         public int? Seed;
         public string Mode = string.Empty;
         public string MachinesPath;
+        // How long a new account is offered the welcome offer (GAME_SERVER_WELCOME_OFFER, seconds).
+        public long WelcomeOfferSeconds = 3600;
         public string PacksPath;
 
         public string BaseUrl
@@ -47,6 +49,11 @@ namespace GameServer
                 s.Seed = seed;
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
+            long welcome;
+            if (long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_WELCOME_OFFER"), out welcome))
+            {
+                s.WelcomeOfferSeconds = welcome;
+            }
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -302,7 +309,7 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "productid", "users" })
+            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "push_onoff" })
             {
                 if (body[key] != null)
                 {

@@ -45,12 +45,18 @@ namespace Player
             if (c is ImageFont font && font.list.Count == 0)
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
+            {
+                // The store's price and percent fonts carried the '.' and '%' glyphs too.
+                plainFont.GLYPHS = plainFont.GLYPHS.Union(new[] { ".", "%" }).ToArray();
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is CoinEffect coins && coins._coinPrefab == null)
             {
                 coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
                 coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
             }
+            if (c is Toggle tab && (tab.name == "RookieTab" || tab.name == "HighRollerTab") && tab.group == null)
+                tab.group = tab.transform.parent.GetComponent<ToggleGroup>(); // the store's two tabs: one on at a time
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
