@@ -109,12 +109,16 @@ namespace Player
             return null;
         }
 
+        /// <summary>A name in a path may end in #N: the N-th active child of that name (pages of one prefab share a name).</summary>
         static GameObject Walk(GameObject go, string[] parts, int i)
         {
-            if (!go || !go.activeInHierarchy || go.name != parts[i]) return null;
+            if (!go || !go.activeInHierarchy || go.name != parts[i].Split('#')[0]) return null;
             if (i == parts.Length - 1) return go;
+            var next = parts[i + 1].Split('#');
+            int nth = next.Length > 1 ? int.Parse(next[1]) : 0, seen = 0;
             foreach (Transform child in go.transform)
             {
+                if (nth > 0 && (!child.gameObject.activeInHierarchy || child.name != next[0] || ++seen != nth)) continue;
                 var found = Walk(child.gameObject, parts, i + 1);
                 if (found != null) return found;
             }

@@ -43,10 +43,13 @@ namespace Player
         static void FillPrefabArt(Component c)
         {
             if (c is ImageFont font && font.list.Count == 0)
+            {
+                // The price fonts (vault, store) carried the '.' and '%' glyphs too.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
             {
-                // The store's price and percent fonts carried the '.' and '%' glyphs too.
                 plainFont.GLYPHS = plainFont.GLYPHS.Union(new[] { ".", "%" }).ToArray();
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             }
