@@ -553,8 +553,9 @@ namespace GameServer
             o["paycoin"] = paycoin;
             o["usercoin"] = p.Coin;
             o["nextcoin"] = TimeBonusPay(p, p.TimeBonusIndex);
-            o["multiplier"] = 1;
-            o["multiplier_remain"] = 0;
+            // The collect multiplier (the top bar): the player's, until the day ends (UTC).
+            o["multiplier"] = p.Multiplier;
+            o["multiplier_remain"] = 86400 - req.Now % 86400;
             o["status"] = status;
             return o;
         }

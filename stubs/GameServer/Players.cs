@@ -60,6 +60,8 @@ namespace GameServer
 
         // The vault's coins (CVaultLayer): it opens with a starting amount.
         public long Vault = Api.VaultStart;
+        // The collect multiplier of the top bar (1 to 20; the time bonus sends it).
+        public double Multiplier = 1;
         // The push setting the client sends with each user update.
         public bool PushOn = true;
 

@@ -323,6 +323,10 @@ namespace GameServer
                 {
                     d += " -> " + reply["is_valid"] + " " + reply["state"];
                 }
+                if (reply["retcode"] != null)
+                {
+                    d += " retcode " + reply["retcode"];
+                }
                 if (reply["paycoin"] != null)
                 {
                     d += " paycoin " + reply["paycoin"];

@@ -44,8 +44,8 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
             {
-                // The price fonts (vault, store) carried the '.' and '%' glyphs too.
-                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%" }).ToArray();
+                // The price and timer fonts (vault, store, deal) carried the '.', '%' and ':' glyphs too.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%", ":" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
