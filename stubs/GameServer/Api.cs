@@ -1032,17 +1032,25 @@ namespace GameServer
             o["level"] = req.Player.Level;
             o["levelbonus"] = bonus;
             o["taborder"] = "rookie";
-            // No purchase is paid here (PaymentCheck), so the first-purchase pack stays offered;
-            // the welcome offer runs in the first hour (a setting) of a new account.
+            Offers(req, o);
+            return o;
+        }
+
+        /// <summary>
+        /// The offers the buy button shows (the store list and the payment check carry them): no
+        /// purchase is paid here (PaymentCheck), so the first-purchase pack stays offered; the
+        /// welcome offer runs in the first hour (a setting) of a new account.
+        /// </summary>
+        void Offers(ApiRequest req, JsonObject o)
+        {
             JsonObject starter = new JsonObject();
             starter["enabled"] = 1;
             o["starterpack"] = starter;
-            long welcomeLeft = p.Created + _settings.WelcomeOfferSeconds - req.Now;
+            long welcomeLeft = req.Player.Created + _settings.WelcomeOfferSeconds - req.Now;
             JsonObject welcome = new JsonObject();
             welcome["enabled"] = welcomeLeft > 0 ? 1 : 0;
             welcome["remain"] = Math.Max(welcomeLeft, 0);
             o["welcomeoffer"] = welcome;
-            return o;
         }
 
         /// <summary>
@@ -1062,6 +1070,7 @@ namespace GameServer
             o["test"] = 1;
             o["payid"] = Crypto.RandomHex(_random, 8);
             o["paytime"] = req.Now;
+            Offers(req, o);
             if (row == null)
             {
                 o["retcode"] = "notfound";
