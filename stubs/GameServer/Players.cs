@@ -58,6 +58,13 @@ namespace GameServer
         public Dictionary<string, long> InvitesSent = new Dictionary<string, long>();
         public long Hearts;
 
+        // The vault's coins (CVaultLayer): it opens with a starting amount.
+        public long Vault = Api.VaultStart;
+        // The collect multiplier of the top bar (1 to 20; the time bonus sends it).
+        public double Multiplier = 1;
+        // The push setting the client sends with each user update.
+        public bool PushOn = true;
+
         public bool RateUsClaimed;
         public List<Ticket> Tickets = new List<Ticket>();
         public HashSet<string> Rewards = new HashSet<string>();

@@ -45,17 +45,23 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
             {
-                // The bottom bar's free-spin count ("3/10") had the slash among its glyphs.
-                if (font.name == "InfoText") font.GLYPHS = font.GLYPHS.Concat(new[] { "/" }).ToArray();
+                // The price, timer and free-spin count fonts (vault, store, deal, the bottom bar's "3/10")
+                // carried the '.', '%', ':' and '/' glyphs too.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%", ":", "/" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
+            {
+                plainFont.GLYPHS = plainFont.GLYPHS.Union(new[] { ".", "%" }).ToArray();
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is CoinEffect coins && coins._coinPrefab == null)
             {
                 coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
                 coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
             }
+            if (c is Toggle tab && (tab.name == "RookieTab" || tab.name == "HighRollerTab") && tab.group == null)
+                tab.group = tab.transform.parent.GetComponent<ToggleGroup>(); // the store's two tabs: one on at a time
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
