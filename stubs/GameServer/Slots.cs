@@ -27,6 +27,9 @@ namespace GameServer
             public int FreeSpins;
             public int FreeIndex;
             public long FreeWin;
+            public int ChoiceSpins;
+            public int FreeKind;
+            public long[] ChoiceRange;
         }
 
         readonly Dictionary<string, SlotPlay> _plays = new Dictionary<string, SlotPlay>();
@@ -188,7 +191,19 @@ namespace GameServer
             {
                 line = lines.Count;
             }
-            bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins;
+            // The pick of a choice round (the row's choice_range, MR): 1 plays the round, 2 a third
+            // of it, 3 pays a bonus (earn) between the range's ends instead.
+            bool bonus = false;
+            if (req.Path.EndsWith("/choice.php") && play.ChoiceSpins > 0)
+            {
+                play.FreeKind = (int)Num(req.Body, "choice");
+                bonus = play.FreeKind == 3;
+                play.FreeSpins = bonus ? 0 : play.FreeKind == 2 ? (play.ChoiceSpins + 2) / 3 : play.ChoiceSpins;
+                play.FreeIndex = 0;
+                play.FreeWin = 0;
+                play.ChoiceSpins = 0;
+            }
+            bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins || bonus;
             if (free)
             {
                 bet = play.Bet;
@@ -213,16 +228,30 @@ namespace GameServer
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
                 bool wins = pays.Count > 0;
-                if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
+                if (!bonus && (forced.Contains("win") && !wins || forced.Contains("lose") && wins))
                 {
                     continue;
                 }
                 break;
             }
+            // A jackpot pay (line -2) of the forced bucks, the progressive of that index.
+            string bucks = forced.FirstOrDefault(f => f.StartsWith("bucks="));
+            if (bucks != null && !bonus)
+            {
+                int b = int.Parse(bucks.Substring(6), CultureInfo.InvariantCulture);
+                long prog = (long)Progs(m, bet)[b % 4];
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = prog, ["oripay"] = prog, ["mul"] = 1, ["bucks"] = b, ["prog"] = prog });
+            }
+            if (bonus)
+            {
+                pays.Clear();
+                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = 0, ["pay"] = play.ChoiceRange[0] + (long)(_random.NextDouble() * (play.ChoiceRange[1] - play.ChoiceRange[0])), ["mul"] = 1 });
+            }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
             // tiles (2 doubles the others), then the win; it replaces the offer before it.
-            JsonArray tiles = m.Row["offer_tiles"] as JsonArray, offer = new JsonArray();
+            // Rows whose code reads a fixed number of extras (LF's five reels) get zeros.
+            JsonArray tiles = m.Row["offer_tiles"] as JsonArray, offer = Ints(new int[m.Row["extras_count"] != null ? (int)m.Row["extras_count"] : 0]);
             if (free && tiles != null)
             {
                 long[] picks = Enumerable.Range(0, 3).Select(i => (long)tiles[_random.Next(tiles.Count)]).ToArray();
@@ -266,9 +295,23 @@ namespace GameServer
                 play.FreeIndex = 0;
                 play.FreeWin = 0;
             }
-            if (play.FreeSpins > 0)
+            JsonArray range = m.Row["choice_range"] as JsonArray;
+            if (range != null && !free && play.FreeSpins > 0)
+            {
+                // A choice round: the picker first (freegame 2), its bonus range in extras.
+                play.ChoiceSpins = play.FreeSpins;
+                play.FreeSpins = 0;
+                play.ChoiceRange = new[] { total * (long)range[0], total * (long)range[1] };
+                o["freegame"] = 2;
+                o["freespin"] = play.ChoiceSpins;
+                o["freeindx"] = 0;
+                o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
+                o["extras"] = new JsonArray(play.ChoiceRange[0], play.ChoiceRange[1]);
+            }
+            else if (play.FreeSpins > 0)
             {
                 o["freegame"] = 1;
+                o["freekind"] = play.FreeKind;
                 o["freespin"] = play.FreeSpins;
                 o["freeindx"] = play.FreeIndex;
                 o["totwin"] = play.FreeWin.ToString(CultureInfo.InvariantCulture);
@@ -289,7 +332,7 @@ namespace GameServer
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
-            foreach (string f in forced.Where(f => f.Contains("=")))
+            foreach (string f in forced.Where(f => f.Contains("=") && !f.StartsWith("bucks=")))
             {
                 string key = f.Substring(0, f.IndexOf('=')).Trim();
                 string value = f.Substring(f.IndexOf('=') + 1).Trim();
