@@ -8,7 +8,8 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
-// field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
+// field of the reply, "[1 0 2]" an array, "\"5000\"" a string; "coin=N" also sets the player's coins),
+// "bucks=N" (a jackpot pay, line -2, of that bucks and the progressive of index N % 4).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -341,7 +342,7 @@ namespace GameServer
                 {
                     p.Coin = n;
                 }
-                o[key] = long.TryParse(value, out n) ? (JsonNode)n : value.StartsWith("[") ? JsonNode.Parse(value.Replace(' ', ',')) : value;
+                o[key] = long.TryParse(value, out n) ? (JsonNode)n : value.StartsWith("[") ? JsonNode.Parse(value.Replace(' ', ',')) : value.Trim('"');
             }
             JsonObject level = LevelInfo(p);
             level["reward"] = p.Level > before ? PlayerState.LevelReward(p.Level) : 0;

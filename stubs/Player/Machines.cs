@@ -37,6 +37,9 @@ namespace Player
         static readonly string[] Cameras = { "ReelCamera", "POPCamera", "EffectCamera", "PaytableCamera" };
         const int PaytablePages = 3;
         static bool slotPopReady;
+        // The clips' animation events by animator state or trigger name (the scene's row).
+        static readonly Dictionary<string, Action> stateEvents = new Dictionary<string, Action>();
+        const float ClipLength = 1f;
 
         /// <summary>Adds every row's scene to the build settings and the scene table.</summary>
         public static void Register()
@@ -57,6 +60,11 @@ namespace Player
                 Engine.SceneBuilders[scene] = () => Build(row);
             }
             Engine.PlaceholderComponentAdded += FillPrefab;
+            Animator.StatePlayed += (animator, state) =>
+            {
+                Action fire;
+                if (stateEvents.TryGetValue(state, out fire)) fire();
+            };
         }
 
         static Type Class(string name)
@@ -167,7 +175,47 @@ namespace Player
             var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonArray>().SelectMany(a => a).Select(x => (string)x));
             foreach (Component c in owned.Where(c => c != null))
                 Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name), wiring, reels);
+            AnimationEvents(root, row["animation_events"] as JsonObject);
             root.SetActive(true);
+        }
+
+        /// <summary>
+        /// The animation events the scene's clips raised (the row's animation_events): a key with a
+        /// '/' is an object under the scene whose clip plays when it becomes active, any other key an
+        /// animator state or trigger; the value "Class.method" is called on the scene's component of
+        /// that class a clip's length later.
+        /// </summary>
+        static void AnimationEvents(GameObject root, JsonObject events)
+        {
+            stateEvents.Clear();
+            foreach (var e in events ?? new JsonObject())
+            {
+                string[] call = ((string)e.Value).Split('.');
+                var receiver = (MonoBehaviour)root.GetComponentsInChildren(Class(call[0]), true).FirstOrDefault();
+                if (receiver == null) continue;
+                Action fire = () => { if (receiver != null) receiver.Invoke(call[1], ClipLength); };
+                if (!e.Key.Contains('/'))
+                {
+                    stateEvents[e.Key] = fire;
+                    continue;
+                }
+                Transform t = root.transform;
+                foreach (string name in e.Key.Split('/'))
+                    t = t.Find(name) ?? Engine.CreatePlaceholder(name, t).transform;
+                t.gameObject.SetActive(false);
+                t.gameObject.AddComponent<ClipEvent>().Fire = fire;
+            }
+        }
+
+        /// <summary>A clip that plays when its object becomes active.</summary>
+        class ClipEvent : MonoBehaviour
+        {
+            public Action Fire;
+
+            void OnEnable()
+            {
+                if (Fire != null) Fire();
+            }
         }
 
         static void Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
