@@ -176,6 +176,14 @@ namespace Player
             foreach (Component c in owned.Where(c => c != null))
                 Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name), wiring, reels);
             AnimationEvents(root, row["animation_events"] as JsonObject);
+            // The prefabs' buttons wired to the row's methods (the row's buttons: path, Class.method).
+            foreach (var b in (row["buttons"] as JsonObject) ?? new JsonObject())
+            {
+                string[] call = ((string)b.Value).Split('.');
+                Component receiver = root.GetComponentsInChildren(Class(call[0]), true).FirstOrDefault();
+                MethodInfo method = receiver?.GetType().GetMethod(call[1], Type.EmptyTypes);
+                if (method != null) At(root, b.Key).AddComponent<Button>().onClick.AddListener(() => method.Invoke(receiver, null));
+            }
             root.SetActive(true);
         }
 
@@ -199,12 +207,19 @@ namespace Player
                     stateEvents[e.Key] = fire;
                     continue;
                 }
-                Transform t = root.transform;
-                foreach (string name in e.Key.Split('/'))
-                    t = t.Find(name) ?? Engine.CreatePlaceholder(name, t).transform;
-                t.gameObject.SetActive(false);
-                t.gameObject.AddComponent<ClipEvent>().Fire = fire;
+                GameObject go = At(root, e.Key);
+                go.SetActive(false);
+                go.AddComponent<ClipEvent>().Fire = fire;
             }
+        }
+
+        /// <summary>The object at a path under the scene's root, made blank where missing.</summary>
+        static GameObject At(GameObject root, string path)
+        {
+            Transform t = root.transform;
+            foreach (string name in path.Split('/'))
+                t = t.Find(name) ?? Engine.CreatePlaceholder(name, t).transform;
+            return t.gameObject;
         }
 
         /// <summary>A clip that plays when its object becomes active.</summary>
@@ -273,6 +288,14 @@ namespace Player
                     {
                         Component found = root != null && ft.Assembly == typeof(CSlot).Assembly ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
+                    }
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && typeof(Component).IsAssignableFrom(ft.GetGenericArguments()[0]) && value is System.Collections.IList list && list.Count == 0)
+                    {
+                        // A list of components whose wiring note gives its length ("ImageFont[4]").
+                        Type item = ft.GetGenericArguments()[0];
+                        Match m = Regex.Match((string)wiring?[t.Name + "." + f.Name] ?? string.Empty, item.Name + @"\[(\d+)\]");
+                        for (int i = 0; m.Success && i < int.Parse(m.Groups[1].Value); i++)
+                            list.Add(Child(c, f.Name + i).GetComponent(item));
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
                     {
