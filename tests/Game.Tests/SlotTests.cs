@@ -133,11 +133,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NotEnoughCoinsOpensTheShop()
+        public void NotEnoughCoinsOpensTheDeal()
         {
             var run = Play("click UI/BottomUI/btnSpin\nwait 4.5\nclick UI/BottomUI/btnSpin\nwait 1\nscreen PopUI(Clone)\n", "coin=5");
             Assert.Equal(1, Regex.Matches(run.Err, "/slot/spin.php spin kind 21").Count);
-            Assert.Contains("StoreShop", After(run, "> screen PopUI(Clone)"));
+            // A new account has the welcome offer running, so the game opens the deal (CGame's NoGold case).
+            Assert.Contains("WelcomeOffer", After(run, "> screen PopUI(Clone)"));
         }
 
         [Fact]
