@@ -183,12 +183,16 @@ namespace Player
                     case ImageFont f:
                         sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
                         break;
+                    case ImageFontNonPool f:
+                        sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
+                        break;
                 }
             }
             sb.AppendLine();
-            var font = go.GetComponents<ImageFont>().FirstOrDefault();
+            var container = go.GetComponents<ImageFont>().Select(f => f.container)
+                .Concat(go.GetComponents<ImageFontNonPool>().Select(f => f.container)).FirstOrDefault();
             foreach (Transform child in go.transform)
-                if (font == null || child.gameObject != font.container) Print(child.gameObject, depth + 1, sb);
+                if (container == null || child.gameObject != container) Print(child.gameObject, depth + 1, sb);
         }
     }
 }

@@ -44,6 +44,13 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
+                plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            if (c is CoinEffect coins && coins._coinPrefab == null)
+            {
+                coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
+                coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
+            }
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
