@@ -88,6 +88,7 @@ namespace Facebook.Unity
                     if (_account == null || _account.Id != account.Id)
                     {
                         _permissions.Clear();
+                        _permissions.AddRange(account.Granted);
                     }
                     _account = account;
                     foreach (string permission in asked)

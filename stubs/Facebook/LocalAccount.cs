@@ -34,6 +34,27 @@ namespace Facebook.Unity
             get { return Text(_profile, "id"); }
         }
 
+        /// <summary>
+        /// The permissions this user granted the app in an earlier session (the file's "granted"
+        /// list), which Facebook keeps from one login to the next.
+        /// </summary>
+        public IEnumerable<string> Granted
+        {
+            get
+            {
+                List<object> list = _profile.ContainsKey("granted") ? _profile["granted"] as List<object> : null;
+                List<string> granted = new List<string>();
+                if (list != null)
+                {
+                    foreach (object o in list)
+                    {
+                        granted.Add(Convert.ToString(o));
+                    }
+                }
+                return granted;
+            }
+        }
+
         public static string FilePath
         {
             get
