@@ -21,7 +21,7 @@ namespace Player
                 "MysteryComplete", "MysterySlot", "NotEnoughCoins", "PopBG", "PushNotice", "RateUs", "RemoveSlot", "SignIn",
                 "Setting", "SignOut", "StorageFull", "Support", "SupportSuccess", "UpdateCheck", "VIP", "VIPUP", "Vault", "WelcomeBack" },
             ["shop"] = new[] { "1stPurchase", "BuyCoins", "BuyCoins_AOS", "MysteryDeal", "Purchase", "SpecialDeal", "WelcomeOffer" },
-            ["inbox"] = new[] { "Gifts", "MysteryGift", "RewardCoin" },
+            ["inbox"] = new[] { "GiftHeart", "Gifts", "MysteryGift", "RewardCoin" },
             ["dailyspin"] = new[] { "DailySpin" },
             ["dailystamp"] = new[] { "DailyStamp" },
             ["newevent"] = new[] { "EventPop", "OpenToAll" },
@@ -67,6 +67,26 @@ namespace Player
                 sound.audioClip = sound.AudioName.Select(n => (AudioClip)Engine.LoadPlaceholderAsset(n, typeof(AudioClip))).ToArray();
                 sound.IsBGM = sound.AudioName.Select(n => n.EndsWith("_BGM")).ToArray();
             }
+            if (c is CGiftsLayer gifts && gifts._prefabSendGift01 == null)
+            {
+                // The friends' rows hold a left and a right friend, found from the cell's root.
+                gifts._prefabSendGift01 = PrefabWith("SendGift01", "BG", "Left", "Right");
+                gifts._prefabSevenGift01 = Engine.CreatePlaceholderAsset("SevenGift01");
+                gifts._prefabCollectGift01 = Engine.CreatePlaceholderAsset("CollectGift01");
+                gifts._prefabInviteGift01 = PrefabWith("InviteGift01", "BG", "Left", "Right");
+                // The four tabs are one toggle group: one tab on at a time.
+                var tabs = gifts.transform.Find("Tab/Toggle");
+                var group = tabs.gameObject.AddComponent<ToggleGroup>();
+                foreach (var tab in new[] { "InBoxTab", "SendTab", "CollectTab", "InviteTab" })
+                    tabs.Find(tab).GetComponent<Toggle>().group = group;
+            }
+        }
+
+        static GameObject PrefabWith(string name, params string[] children)
+        {
+            var prefab = Engine.CreatePlaceholderAsset(name);
+            foreach (var child in children) prefab.transform.Find(child);
+            return prefab;
         }
 
         static List<GameObject> List(string bundle) => Prefabs[bundle].Select(Engine.CreatePlaceholderAsset).ToList();
