@@ -29,6 +29,7 @@ namespace GameServer
         public const int GiftLimit = 50;
         public const int InviteLimit = 50;
         public const long GiftCoin = 1000;
+        public const long HeartCoin = 5000;
         public const long InviteCoin = 2000;
         public const long RateUsBonus = 5000;
         public const long AppLinkBonus = 5000;
@@ -762,8 +763,9 @@ namespace GameServer
         }
 
         /// <summary>
-        /// gift_sent: records the time per friend; a friend who plays on this server receives
-        /// the gift in its own gift_recvs.
+        /// gift_sent: records the time per friend; the friend receives the gift in its own
+        /// gift_recvs (kept for a friend who has not played here yet). A gift sent back to a
+        /// friend whose gift this player collected arrives as a heart gift (gift_hearts).
         /// </summary>
         JsonObject GiftSent(ApiRequest req)
         {
@@ -773,10 +775,17 @@ namespace GameServer
             {
                 p.GiftsSent[id] = req.Now;
                 users[id] = req.Now.ToString(CultureInfo.InvariantCulture);
-                PlayerState friend = Players.Get(id);
+                PlayerState friend = Players.Receiver(id);
                 if (friend != null && friend != p)
                 {
-                    friend.GiftsReceived[p.Id] = req.Now;
+                    if (p.GiftsCollected.Remove(id))
+                    {
+                        friend.HeartsReceived[p.Id] = req.Now;
+                    }
+                    else
+                    {
+                        friend.GiftsReceived[p.Id] = req.Now;
+                    }
                 }
             }
             p.Hearts++;
@@ -787,7 +796,8 @@ namespace GameServer
         }
 
         /// <summary>
-        /// gift_claim / gift_heart: pays GiftCoin for each listed friend's received gift.
+        /// gift_claim / gift_heart: pays GiftCoin for each listed friend's received gift, or
+        /// HeartCoin for each heart gift.
         /// </summary>
         JsonObject GiftClaim(ApiRequest req, bool heart)
         {
@@ -800,9 +810,14 @@ namespace GameServer
             {
                 if (box.Remove(id))
                 {
-                    users[id] = GiftCoin;
-                    pay += GiftCoin;
+                    long coin = heart ? HeartCoin : GiftCoin;
+                    users[id] = coin;
+                    pay += coin;
                     num++;
+                    if (!heart)
+                    {
+                        p.GiftsCollected[id] = req.Now;
+                    }
                 }
             }
             p.Coin += pay;

@@ -56,6 +56,8 @@ namespace GameServer
         public Dictionary<string, long> GiftsReceived = new Dictionary<string, long>();
         public Dictionary<string, long> HeartsReceived = new Dictionary<string, long>();
         public Dictionary<string, long> InvitesSent = new Dictionary<string, long>();
+        // Friends whose gift this player collected: a gift sent back to them is a heart gift.
+        public Dictionary<string, long> GiftsCollected = new Dictionary<string, long>();
         public long Hearts;
 
         public bool RateUsClaimed;
@@ -110,6 +112,9 @@ namespace GameServer
         // prefs then finds its guest account again.
         readonly Dictionary<string, string> _guestBySessId = new Dictionary<string, string>();
         long _nextGuest = 9000000000000000001;
+        // Gifts sent to Facebook friends who have not played here yet, by the friend's id; the
+        // friend's account takes them when it is made.
+        readonly Dictionary<string, PlayerState> _waiting = new Dictionary<string, PlayerState>();
 
         public PlayerState Get(string id)
         {
@@ -119,6 +124,41 @@ namespace GameServer
                 return p;
             }
             return null;
+        }
+
+        /// <summary>
+        /// The account of a Facebook id, or the gifts waiting for one that has not played yet.
+        /// </summary>
+        public PlayerState Receiver(string id)
+        {
+            PlayerState p = Get(id);
+            if (p == null && !string.IsNullOrEmpty(id))
+            {
+                if (!_waiting.TryGetValue(id, out p))
+                {
+                    p = new PlayerState();
+                    p.Id = id;
+                    _waiting[id] = p;
+                }
+            }
+            return p;
+        }
+
+        void TakeWaiting(PlayerState p)
+        {
+            PlayerState w;
+            if (_waiting.TryGetValue(p.Id, out w))
+            {
+                _waiting.Remove(p.Id);
+                foreach (KeyValuePair<string, long> kv in w.GiftsReceived)
+                {
+                    p.GiftsReceived[kv.Key] = kv.Value;
+                }
+                foreach (KeyValuePair<string, long> kv in w.HeartsReceived)
+                {
+                    p.HeartsReceived[kv.Key] = kv.Value;
+                }
+            }
         }
 
         public Session GetSession(string sessId)
@@ -193,6 +233,7 @@ namespace GameServer
                 Due = now + 7 * 86400
             });
             _players[id] = p;
+            TakeWaiting(p);
             return p;
         }
 
@@ -223,6 +264,7 @@ namespace GameServer
             guest.Id = facebookId;
             guest.Guest = false;
             _players[facebookId] = guest;
+            TakeWaiting(guest);
             foreach (Session s in _sessions.Values)
             {
                 if (s.PlayerId == oldId)
