@@ -846,9 +846,9 @@ namespace SytaTo
 
 		public void SendGiftBack(string userId)
 		{
-			List<string> sendGifts = new List<string> ();
-			sendGifts.Add (userId);
-			FacebookManager.Instance.SendGift (sendGifts, OnFBSendGiftCallback);
+			_sendList = new List<string> ();
+			_sendList.Add (userId);
+			FacebookManager.Instance.SendGift (_sendList, OnFBSendGiftCallback);
 		}
 
 		public void ClearSendGiftList()
