@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The lobby's own jobs, part 1 (jobs 5-8): rate us, gifts, inbox, mystery slots.</summary>
+    static class Lobby
+    {
+        public const string Alex = "100000000000001";
+        public const string Blair = "100000000000002";
+        public const string Casey = "100000000000003";
+
+        /// <summary>Signs in with Facebook and takes the day's first popups away (stamp collected, wheel closed).</summary>
+        public const string FacebookStart =
+            "click Canvas/BT_Facebook\nwait 10\n" +
+            "click PopUI(Clone)/DailyStamp/Days/Day01/Today\nwait 2\nclick PopUI(Clone)/DailyStamp/CollectBT\nwait 3\n" +
+            CloseWheel;
+
+        public const string CloseWheel = "click PopUI(Clone)/DailySpin/Free/BT_Close\nwait 1\nclick PopUI(Clone)/DailySpin/Free/BT_Close\nwait 1\n";
+
+        /// <summary>A Facebook account file for the stand-in: the user, the friends, the friends permission granted before.</summary>
+        public static Dictionary<string, string> Account(string id, string first, string last, params string[] friends)
+        {
+            var list = new List<string>();
+            foreach (var f in friends) list.Add("{ \"id\": \"" + f + "\", \"name\": \"Friend " + f + "\" }");
+            string file = Path.Combine(PlayerRun.NewDataDir(), "account.json");
+            File.WriteAllText(file, "{ \"id\": \"" + id + "\", \"first_name\": \"" + first + "\", \"last_name\": \"" + last +
+                "\", \"name\": \"" + first + " " + last + "\", \"granted\": [\"public_profile\", \"email\", \"user_friends\"], \"friends\": [" +
+                string.Join(", ", list) + "] }");
+            return new Dictionary<string, string> { ["FB_ACCOUNT_FILE"] = file };
+        }
+    }
+
+    public class GiftTests
+    {
+        [Fact]
+        public async Task GiftsGoToFriendsWhoCollectOneOrAllAndASentBackGiftIsAHeartWithAMysteryPickWhosePurchaseEndsUnpaid()
+        {
+            using (var server = new GameServerRun())
+            {
+                var alex = Lobby.Account(Lobby.Alex, "Alex", "Player", Lobby.Blair, Lobby.Casey);
+                string alexData = PlayerRun.NewDataDir();
+                const string Send = "PopUI(Clone)/Gifts/Tab/SendBox";
+                var sent = server.Play(Lobby.FacebookStart + "click UI/LobbyUI/Gift/Friends\nwait 2\nclick PopUI(Clone)/Gifts/Tab/Toggle/SendTab\nwait 1\n" +
+                    "screen " + Send + "\nclick " + Send + "/SendBtn\nwait 2\nscreen " + Send + "\n", alexData, alex);
+                string[] lists = sent.Out.Split("> click " + Send + "/SendBtn");
+                Assert.Contains("Name [Text \"Friend " + Lobby.Blair + "\"]", lists[0]);
+                Assert.DoesNotContain("Friend " + Lobby.Blair, lists[1]);
+                Assert.Contains("gift_sent users [\"" + Lobby.Blair + "\",\"" + Lobby.Casey + "\"] user " + Lobby.Alex, server.Output);
+
+                // Blair collects Alex's gift from its row (and sends one back); Casey collects all.
+                const string Collect = "PopUI(Clone)/Gifts/Tab/CollectBox";
+                var blair = Task.Run(() => server.Play(Lobby.FacebookStart + "click UI/LobbyUI/Gift/Friends\nwait 2\n" +
+                    "click " + Collect + "/collectTableCell1/collectCell/CollectBtn\nwait 1\nscreen " + Collect + "\nwait 3\nscreen UI/TopUI(Clone)/Balance\n",
+                    null, Lobby.Account(Lobby.Blair, "Blair", "Stone", Lobby.Alex)));
+                var casey = Task.Run(() => server.Play(Lobby.FacebookStart + "click UI/LobbyUI/Gift/Friends\nwait 2\n" +
+                    "click " + Collect + "/CollectBtn\nwait 2\nscreen PopUI(Clone)/CollectGift\nclick PopUI(Clone)/CollectGift/BT_Collect\nwait 2\nscreen UI/TopUI(Clone)/Balance\n",
+                    null, Lobby.Account(Lobby.Casey, "Casey", "Reed", Lobby.Alex)));
+                Assert.Contains("Value [Text \"1,000 Coins\"]", (await blair).Out);
+                Assert.Contains("Value [Text \"53,000\"]", (await blair).Out);
+                Assert.Contains("GiftValue [Text \"1\"]\n  Num [ImageFont \"1,000\"]", (await casey).Out);
+                Assert.Contains("Value [Text \"53,000\"]", (await casey).Out);
+                Assert.Contains("gift_claim users [\"" + Lobby.Alex + "\"] user " + Lobby.Blair + " paycoin 1000 coin 53000", server.Output);
+                Assert.Contains("gift_sent users [\"" + Lobby.Alex + "\"] user " + Lobby.Blair, server.Output);
+
+                // Blair's gift back is a heart for Alex: its mystery pick pays, the paid pick's purchase ends unpaid.
+                const string Mystery = "PopUI(Clone)/MysteryGift";
+                var heart = server.Play("wait 10\n" + Lobby.CloseWheel + "click UI/LobbyUI/Gift/Friends\nwait 2\n" +
+                    "click " + Collect + "/collectTableCell1/collectCell/CollectHeart\nwait 2\n" +
+                    "click " + Mystery + "/Normal/Pick_Me_On/Pick_Me_Center\nwait 1\nscreen " + Mystery + "/Normal/Image_Font_All\n" +
+                    "click " + Mystery + "/Normal/Collect\nwait 5\nclick " + Mystery + "/Get/Collect\nwait 2\nscreen " + Mystery + "\nscreen UI/TopUI(Clone)/Balance\n", alexData, alex);
+                Assert.Contains("gift_heart users [\"" + Lobby.Blair + "\"] user " + Lobby.Alex + " paycoin 5000 coin 57000", server.Output);
+                Assert.Contains("Image_Font_Center [ImageFont \"5,000\"]", heart.Out);
+                Assert.Contains("OnPurchaseFailed", heart.Err);
+                Assert.Contains("Get\n    Pick_Me_On", heart.Out);
+                Assert.Contains("Value [Text \"57,000\"]", heart.Out);
+                Assert.DoesNotContain("gift_lucky", server.Output);
+            }
+        }
+    }
+}
