@@ -80,4 +80,29 @@ namespace Game.Tests
             }
         }
     }
+
+    public class InboxTests
+    {
+        [Fact]
+        public void TheInboxListsTheServersItemsAndClaimingOnePaysItAndTakesItAway()
+        {
+            using (var server = new GameServerRun())
+            {
+                const string Inbox = "PopUI(Clone)/Gifts/Tab/InboxBox";
+                var run = server.Play("click Canvas/BT_Guest\nwait 10\n" +
+                    "click PopUI(Clone)/DailyStamp/Days/Day01/Today\nwait 2\nclick PopUI(Clone)/DailyStamp/CollectBT\nwait 3\n" + Lobby.CloseWheel +
+                    "screen UI/LobbyUI/Gift\nclick UI/LobbyUI/Gift/Inbox\nwait 2\nscreen " + Inbox + "\n" +
+                    "click " + Inbox + "/inboxTableCell1/inboxCell/Coins/CollectBtn\nwait 3\nscreen " + Inbox + "\nscreen UI/TopUI(Clone)/Balance\nscreen UI/LobbyUI/Gift\n");
+                string[] parts = run.Out.Split("CollectBtn\n> wait 3");
+                Assert.Contains("InboxNew\n    Num [Text \"1\"]", parts[0]);
+                Assert.Contains("Name [Text \"Welcome to the casino! Here are some coins to start with.\"]", parts[0]);
+                Assert.Contains("Value [Text \"10,000 <color=#AFAFAFFF><size=25>  / 6 days left </size></color>\"]", parts[0]);
+                Assert.Contains("user_inbox type query user 9000000000000000001", server.Output);
+                Assert.Contains("user_inbox type claim user 9000000000000000001 paycoin 10000 coin 62000", server.Output);
+                Assert.DoesNotContain("Welcome to the casino!", parts[1]);
+                Assert.Contains("Value [Text \"62,000\"]", parts[1]);
+                Assert.DoesNotContain("InboxNew", parts[1]);
+            }
+        }
+    }
 }
