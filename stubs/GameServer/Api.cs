@@ -441,7 +441,7 @@ namespace GameServer
                 JsonObject slot = new JsonObject();
                 slot["slotid"] = m.Kind;
                 slot["level_limited"] = m.Level;
-                slot["shape"] = "NORMAL";
+                slot["shape"] = MysteryMachines().Contains(m) ? "MYSTERY" : "NORMAL";
                 page.Add(slot);
                 if (m.Level <= p.Level)
                 {
@@ -728,7 +728,13 @@ namespace GameServer
             o["cat"] = item.Cat;
             o["sub"] = item.Sub;
             JsonObject prm = new JsonObject();
-            prm["title"] = item.Content;
+            prm["title"] = item.Title ?? item.Content;
+            if (item.SlotId > 0)
+            {
+                prm["completed_slotid"] = item.SlotId;
+                prm["productid"] = item.ProductId;
+                prm["remain"] = Math.Max(0, item.Due - now);
+            }
             o["params"] = prm;
             return o;
         }
@@ -1041,7 +1047,8 @@ namespace GameServer
             }
             foreach (object[] row in Others)
             {
-                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "etc", 1);
+                string id = (string)row[0];
+                payouts[id] = Product(id, (double)row[1], (long)row[2], id.StartsWith("7000", StringComparison.Ordinal) ? "mystery_deal" : "etc", 1);
             }
             JsonObject high = new JsonObject();
             foreach (object[] row in HighRoller)
@@ -1183,38 +1190,214 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The mystery machines (LobbyMysteryMission): the last machine of the table is the mystery
-        /// one, opened by level (the client reads "policy" as an object that is never empty); the
-        /// claim actions answer "ok" with nothing to give.
+        /// The mystery machines (LobbyMysteryMission): the last machine of the table, opened at its
+        /// level, and the last machine of the first page, open from level 1. Once open (the
+        /// player's level reaches it) a machine's missions count what the player has done here;
+        /// when all are done its prize waits (j 48 claims it: a deal, a 2x level booster and a
+        /// 20x multiplier), and each prize is used at once or kept in the inbox (j 4099).
         /// </summary>
+        List<Machine> MysteryMachines()
+        {
+            List<Machine> list = new List<Machine>();
+            List<Machine> all = _machines.Machines;
+            if (all.Count > 3)
+            {
+                list.Add(all[3]);
+            }
+            if (all.Count > 0)
+            {
+                list.Add(all[all.Count - 1]);
+            }
+            return list;
+        }
+
+        static int MysteryTrigger(Machine m, int index)
+        {
+            return index == 0 ? 1 : m.Level;
+        }
+
+        static JsonObject Mission(string title, long progress, long goal)
+        {
+            JsonObject o = new JsonObject();
+            o["title"] = title;
+            o["goal"] = goal;
+            o["progress"] = Math.Min(progress, goal);
+            return o;
+        }
+
+        static JsonArray Missions(PlayerState p)
+        {
+            JsonArray a = new JsonArray();
+            a.Add(Mission("Collect the daily stamp", p.DailyStampDay >= 0 ? 1 : 0, 1));
+            a.Add(Mission("Collect the timely bonus", p.TimeBonusLast > 0 ? 1 : 0, 1));
+            return a;
+        }
+
+        static bool MissionsDone(PlayerState p)
+        {
+            foreach (JsonNode n in Missions(p))
+            {
+                if ((long)n["progress"] < (long)n["goal"])
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        static readonly string[][] MysteryRewards =
+        {
+            new[] { "DEAL_2X_4.99", "7000500" },
+            new[] { "LEVEL_BOOST_2X_24_HOUR", "" },
+            new[] { "MULTIPLIER_20X_24_HOUR", "" },
+        };
+
+        static JsonObject PrizeJson(MysteryPrize prize, long now)
+        {
+            JsonObject o = new JsonObject();
+            o["slotid"] = prize.SlotId;
+            o["type"] = prize.Type;
+            o["remain"] = Math.Max(0, prize.Due - now);
+            o["productid"] = prize.ProductId;
+            o["reward_key"] = prize.Type;
+            o["issue_target"] = string.Empty;
+            return o;
+        }
+
         JsonObject Mystery(ApiRequest req)
         {
-            JsonObject policy = new JsonObject();
-            if (_machines.Machines.Count > 0)
+            PlayerState p = req.Player;
+            long j = Num(req.Body, "j");
+            int slotid = (int)Num(req.Body, "slotid");
+            JsonObject o = Envelope(req, "mystery");
+            o["code"] = "ok";
+            o["j"] = j;
+
+            if (j == 4098)
             {
-                Machine last = _machines.Machines[_machines.Machines.Count - 1];
+                o["body"] = Missions(p);
+                return o;
+            }
+
+            JsonObject policy = new JsonObject();
+            JsonArray available = new JsonArray();
+            JsonArray completed = new JsonArray();
+            JsonArray prizewait = new JsonArray();
+            List<Machine> mystery = MysteryMachines();
+            for (int i = 0; i < mystery.Count; i++)
+            {
+                Machine m = mystery[i];
+                int trigger = MysteryTrigger(m, i);
                 JsonObject entry = new JsonObject();
-                entry["slotid"] = last.Kind;
+                entry["slotid"] = m.Kind;
                 entry["trigger_type"] = "level";
-                entry["trigger_value"] = last.Level;
-                policy["0"] = entry;
+                entry["trigger_value"] = trigger;
+                policy[i.ToString(CultureInfo.InvariantCulture)] = entry;
+                if (p.MysteryOpened.Contains(m.Kind))
+                {
+                    completed.Add(m.Kind);
+                }
+                else if (p.Level >= trigger && MissionsDone(p))
+                {
+                    if (j == 48 && slotid == m.Kind)
+                    {
+                        p.MysteryOpened.Add(m.Kind);
+                        foreach (string[] reward in MysteryRewards)
+                        {
+                            p.MysteryPrizes.Add(new MysteryPrize { SlotId = m.Kind, Type = reward[0], ProductId = reward[1], Due = req.Now + 3 * 86400 });
+                        }
+                        completed.Add(m.Kind);
+                    }
+                    else
+                    {
+                        completed.Add(m.Kind);
+                        prizewait.Add(m.Kind);
+                    }
+                }
+                else if (p.Level >= trigger)
+                {
+                    available.Add(m.Kind);
+                }
+            }
+
+            if (j == 4099)
+            {
+                return MysteryReward(req, o, slotid);
+            }
+
+            JsonArray prizes = new JsonArray();
+            foreach (MysteryPrize prize in p.MysteryPrizes)
+            {
+                prizes.Add(PrizeJson(prize, req.Now));
+            }
+            if (j == 48)
+            {
+                // The reward claim reads its prizes as an array directly under "body".
+                o["body"] = prizes;
+                return o;
             }
             JsonObject user = new JsonObject();
-            user["available"] = new JsonArray();
-            user["completed"] = new JsonArray();
-            user["prizewait"] = new JsonArray();
-            user["prizelist"] = new JsonArray();
+            user["available"] = available;
+            user["completed"] = completed;
+            user["prizewait"] = prizewait;
+            user["prizelist"] = prizes;
             JsonObject body = new JsonObject();
             body["policy"] = policy;
             body["user"] = user;
             // The invite mission (CGiftsLayer) reads the newly completed machines here.
             body["completed"] = new JsonArray();
-            long j = Num(req.Body, "j");
-            JsonObject o = Envelope(req, "mystery");
-            o["code"] = "ok";
-            o["j"] = j;
-            // The reward claim (48) reads its prizes as an array directly under "body".
-            o["body"] = j == 48 ? (JsonNode)new JsonArray() : body;
+            o["body"] = body;
+            return o;
+        }
+
+        /// <summary>
+        /// j 4099: a prize used at once ("INSTANT": the booster's or multiplier's time left as
+        /// "ttl") or kept in the inbox ("INBOX"), where it waits until it is used from there.
+        /// </summary>
+        JsonObject MysteryReward(ApiRequest req, JsonObject o, int slotid)
+        {
+            PlayerState p = req.Player;
+            string type = Str(req.Body, "rewardkey");
+            string target = Str(req.Body, "target");
+            JsonObject body = new JsonObject();
+            o["body"] = body;
+            MysteryPrize prize = p.MysteryPrizes.Find(x => x.SlotId == slotid && x.Type == type);
+            InboxItem kept = p.Inbox.Find(x => x.Cat == "mystery" && x.SlotId == slotid && x.Sub == type);
+            if (prize == null && kept == null)
+            {
+                o["code"] = "notfound";
+                return o;
+            }
+            long due = prize != null ? prize.Due : kept.Due;
+            p.MysteryPrizes.Remove(prize);
+            p.Inbox.Remove(kept);
+            if (target == "INBOX")
+            {
+                bool deal = type.StartsWith("DEAL", StringComparison.Ordinal);
+                p.Inbox.Add(new InboxItem
+                {
+                    Id = p.NextInboxId++,
+                    Cat = "mystery",
+                    Sub = type,
+                    SlotId = slotid,
+                    ProductId = prize != null ? prize.ProductId : kept.ProductId,
+                    Title = deal ? "SUPER SPECIAL DEAL$4.99" : type.StartsWith("LEVEL", StringComparison.Ordinal) ? "2X LEVEL BOOSTER" : "20X MULTIPLIER",
+                    Content = deal ? "Coins at twice the value" : "For 24 hours",
+                    Due = due
+                });
+            }
+            else if (type.StartsWith("LEVEL", StringComparison.Ordinal))
+            {
+                p.XpBoostUntil = req.Now + 86400;
+                body["ttl"] = 86400;
+            }
+            else if (type.StartsWith("MULTIPLIER", StringComparison.Ordinal))
+            {
+                p.MultiplierUntil = req.Now + 86400;
+                body["ttl"] = 86400;
+            }
+            body["type"] = type;
+            body["target"] = target;
             return o;
         }
 

@@ -13,6 +13,18 @@ namespace GameServer
         public string Sub;
         public string Content;
         public long Due;
+        // A mystery prize kept in the inbox: its machine, deal product and title.
+        public int SlotId;
+        public string ProductId = string.Empty;
+        public string Title;
+    }
+
+    public class MysteryPrize
+    {
+        public int SlotId;
+        public string Type;
+        public string ProductId = string.Empty;
+        public long Due;
     }
 
     public class Ticket
@@ -59,6 +71,13 @@ namespace GameServer
         // Friends whose gift this player collected: a gift sent back to them is a heart gift.
         public Dictionary<string, long> GiftsCollected = new Dictionary<string, long>();
         public long Hearts;
+
+        // Mystery machines whose prize was claimed (opened), the prizes not yet used or sent to
+        // the inbox, and the ends of the boosts used.
+        public HashSet<int> MysteryOpened = new HashSet<int>();
+        public List<MysteryPrize> MysteryPrizes = new List<MysteryPrize>();
+        public long XpBoostUntil;
+        public long MultiplierUntil;
 
         public bool RateUsClaimed;
         public List<Ticket> Tickets = new List<Ticket>();
