@@ -1257,7 +1257,10 @@ namespace GameServer
             JsonObject o = new JsonObject();
             o["slotid"] = prize.SlotId;
             o["type"] = prize.Type;
-            o["remain"] = Math.Max(0, prize.Due - now);
+            // A booster or multiplier with time left is running (LobbyMysteryMission turns it on);
+            // a deal's time is the time left to buy it.
+            bool deal = prize.ProductId.Length > 0;
+            o["remain"] = deal || prize.Used ? Math.Max(0, prize.Due - now) : 0;
             o["productid"] = prize.ProductId;
             o["reward_key"] = prize.Type;
             o["issue_target"] = string.Empty;
@@ -1361,7 +1364,7 @@ namespace GameServer
             string target = Str(req.Body, "target");
             JsonObject body = new JsonObject();
             o["body"] = body;
-            MysteryPrize prize = p.MysteryPrizes.Find(x => x.SlotId == slotid && x.Type == type);
+            MysteryPrize prize = p.MysteryPrizes.Find(x => x.SlotId == slotid && x.Type == type && !x.Used);
             InboxItem kept = p.Inbox.Find(x => x.Cat == "mystery" && x.SlotId == slotid && x.Sub == type);
             if (prize == null && kept == null)
             {
@@ -1371,6 +1374,10 @@ namespace GameServer
             long due = prize != null ? prize.Due : kept.Due;
             p.MysteryPrizes.Remove(prize);
             p.Inbox.Remove(kept);
+            if (target != "INBOX" && !type.StartsWith("DEAL", StringComparison.Ordinal))
+            {
+                p.MysteryPrizes.Add(new MysteryPrize { SlotId = slotid, Type = type, Due = req.Now + 86400, Used = true });
+            }
             if (target == "INBOX")
             {
                 bool deal = type.StartsWith("DEAL", StringComparison.Ordinal);

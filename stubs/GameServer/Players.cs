@@ -25,6 +25,8 @@ namespace GameServer
         public string Type;
         public string ProductId = string.Empty;
         public long Due;
+        // A booster or multiplier used at once: it runs until Due.
+        public bool Used;
     }
 
     public class Ticket

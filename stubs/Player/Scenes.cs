@@ -37,13 +37,26 @@ namespace Player
             Engine.SceneBuilders["Login_Mobile"] = BuildLogin;
             Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
             Engine.PlaceholderComponentAdded += FillPrefabArt;
+            Animator.StatePlayed += RaiseAnimationEvents;
+        }
+
+        /// <summary>The animation events that the missing clips raised at their end.</summary>
+        static void RaiseAnimationEvents(Animator animator, string state)
+        {
+            // The mystery card's opening (SlotOpen 2) ends in CLobbyEffectCallback.MysterySlotOpen.
+            if (state == "SlotOpen" && animator.GetInteger("SlotOpen") == 2)
+                animator.gameObject.SendMessage("MysterySlotOpen");
         }
 
         /// <summary>The art that prefabs carried in their components: blank sprites, named after what they showed.</summary>
         static void FillPrefabArt(Component c)
         {
             if (c is ImageFont font && font.list.Count == 0)
+            {
+                // The price and time fonts (a deal's prices, the boosters' time left) carried a point and a colon.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", ":" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             if (c is CoinEffect coins && coins._coinPrefab == null)

@@ -9,8 +9,9 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        // Raised with the animator and the state name on Play, and with the trigger name on
-        // SetTrigger.
+        // Raised with the animator and the state name on Play, with the trigger name on
+        // SetTrigger, and with the parameter name on SetInteger (the states some animators go to
+        // by an integer).
         public static event Action<Animator, string> StatePlayed;
 
         Dictionary<string, object> parameterValues;
@@ -83,6 +84,7 @@ namespace UnityEngine
         public void SetInteger(string name, int value)
         {
             parameters[name] = value;
+            Raise(name);
         }
 
         public void SetFloat(string name, float value)
