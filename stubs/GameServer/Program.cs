@@ -325,7 +325,7 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind" })
+            foreach (string key in new[] { "kind", "type", "j", "slotid", "rewardkey", "target", "productid", "users", "reward_kind" })
             {
                 if (body[key] != null)
                 {

@@ -105,4 +105,43 @@ namespace Game.Tests
             }
         }
     }
+
+    public class MysteryTests
+    {
+        [Fact]
+        public void MysteryCardsShowTheirLockAndMissionsAndAFinishedCardOpensToPrizesUsedAtOnceOrKeptInTheInbox()
+        {
+            using (var server = new GameServerRun())
+            {
+                string data = PlayerRun.NewDataDir();
+                const string Card = "LobbyMain/Stage/Content/StageFirst(Clone)/mf";
+                var missions = server.Play("click Canvas/BT_Guest\nwait 10\nscreen LobbyMain/Stage/Content/Stage(Clone)/za/Status\n" +
+                    "click " + Card + "/MysteryBT\nwait 2\nscreen " + Card + "/Status\nclick " + Card + "/Status/MissionLeft/CloseBT\n" +
+                    "click PopUI(Clone)/DailyStamp/Days/Day01/Today\nwait 2\nclick PopUI(Clone)/DailyStamp/CollectBT\nwait 3\n" + Lobby.CloseWheel +
+                    "click UI/LobbyUI/TimeBonus/CollectBtn\nwait 2\nclick " + Card + "/MysteryBT\nwait 2\nscreen " + Card + "/Status\n", data);
+                Assert.Contains("MysteryLock [Button]\n    Level [ImageFont \"87\"]", missions.Out);
+                string[] panels = missions.Out.Split("> screen " + Card + "/Status");
+                Assert.Contains("Text [Text \"Collect the daily stamp\"]\n        Value [Text \"0/1\"]", panels[1]);
+                Assert.Contains("Text [Text \"Collect the timely bonus\"]\n        Value [Text \"1/1\"]", panels[2]);
+                Assert.Contains("Value [Text \"1/1\"]\n        Bar [Image fill=1]\n        BarComplete\n        Check", panels[2]);
+                Assert.Contains("mystery j 4098 slotid 4 user 9000000000000000001", server.Output);
+
+                // The next start: the finished card opens to its three prizes.
+                var prizes = server.Play("wait 10\n" + Lobby.CloseWheel + "click " + Card + "/MysteryBT\nwait 3\nscreen PopUI(Clone)/MysteryDeal\n" +
+                    "click PopUI(Clone)/MysteryDeal/BT_Inbox\nwait 2\nscreen PopUI(Clone)/MysteryLevelBooster\nclick PopUI(Clone)/MysteryLevelBooster/BT_OK\nwait 2\n" +
+                    "screen PopUI(Clone)/MysteryMultiplier\nclick PopUI(Clone)/MysteryMultiplier/BT_Inbox\nwait 2\n" +
+                    "screen " + Card + "\nclick UI/LobbyUI/Gift/Inbox\nwait 2\nscreen PopUI(Clone)/Gifts/Tab/InboxBox\n", data);
+                Assert.Contains("mystery j 48 slotid 4 user 9000000000000000001", server.Output);
+                Assert.Contains("NowValue [ImageFont \"4.99\"]", prizes.Out);
+                Assert.Contains("MysteryLevelBooster\n  PopBG(Clone)\n  BT_OK [Button]", prizes.Out);
+                Assert.Contains("MysteryMultiplier\n  PopBG(Clone)\n  BT_OK [Button]", prizes.Out);
+                Assert.Contains("mystery j 4099 slotid 4 rewardkey DEAL_2X_4.99 target INBOX", server.Output);
+                Assert.Contains("mystery j 4099 slotid 4 rewardkey LEVEL_BOOST_2X_24_HOUR target INSTANT", server.Output);
+                Assert.Contains("mystery j 4099 slotid 4 rewardkey MULTIPLIER_20X_24_HOUR target INBOX", server.Output);
+                Assert.Contains("MachineBT [Image fill=1] [Button]", prizes.Out);
+                Assert.Contains("SUPER SPECIAL DEAL", prizes.Out);
+                Assert.Contains("20X MULTIPLIER", prizes.Out);
+            }
+        }
+    }
 }
