@@ -80,6 +80,12 @@ namespace GameServer
         public List<MysteryPrize> MysteryPrizes = new List<MysteryPrize>();
         public long XpBoostUntil;
         public long MultiplierUntil;
+        // The vault's coins (CVaultLayer): it opens with a starting amount.
+        public long Vault = Api.VaultStart;
+        // The collect multiplier of the top bar (1 to 20; the time bonus sends it).
+        public double Multiplier = 1;
+        // The push setting the client sends with each user update.
+        public bool PushOn = true;
 
         public bool RateUsClaimed;
         public List<Ticket> Tickets = new List<Ticket>();
@@ -243,6 +249,9 @@ namespace GameServer
             p.Id = id;
             p.Guest = guest;
             p.Coin = StartCoin;
+            // GAME_SERVER_LEVEL: the level a new player starts at (tests of machines that open later).
+            int level;
+            p.Level = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_LEVEL"), out level) ? level : 1;
             p.Created = now;
             p.Inbox.Add(new InboxItem
             {

@@ -38,6 +38,7 @@ namespace Player
             Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
             Engine.PlaceholderComponentAdded += FillPrefabArt;
             Animator.StatePlayed += RaiseAnimationEvents;
+            Machines.Register();
         }
 
         /// <summary>The animation events that the missing clips raised at their end.</summary>
@@ -53,17 +54,23 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
             {
-                // The price and time fonts (a deal's prices, the boosters' time left) carried a point and a colon.
-                font.GLYPHS = font.GLYPHS.Union(new[] { ".", ":" }).ToArray();
+                // The price, timer and free-spin count fonts (vault, store, deal, the bottom bar's "3/10")
+                // carried the '.', '%', ':' and '/' glyphs too.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%", ":", "/" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
+            {
+                plainFont.GLYPHS = plainFont.GLYPHS.Union(new[] { ".", "%" }).ToArray();
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is CoinEffect coins && coins._coinPrefab == null)
             {
                 coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
                 coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
             }
+            if (c is Toggle tab && (tab.name == "RookieTab" || tab.name == "HighRollerTab") && tab.group == null)
+                tab.group = tab.transform.parent.GetComponent<ToggleGroup>(); // the store's two tabs: one on at a time
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
@@ -90,8 +97,8 @@ namespace Player
                 // The four tabs are one toggle group: one tab on at a time.
                 var tabs = gifts.transform.Find("Tab/Toggle");
                 var group = tabs.gameObject.AddComponent<ToggleGroup>();
-                foreach (var tab in new[] { "InBoxTab", "SendTab", "CollectTab", "InviteTab" })
-                    tabs.Find(tab).GetComponent<Toggle>().group = group;
+                foreach (var name in new[] { "InBoxTab", "SendTab", "CollectTab", "InviteTab" })
+                    tabs.Find(name).GetComponent<Toggle>().group = group;
             }
         }
 
