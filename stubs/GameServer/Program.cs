@@ -332,11 +332,22 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "slotid", "rewardkey", "target", "productid", "users", "reward_kind", "push_onoff" })
+            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind", "push_onoff" })
             {
                 if (body[key] != null)
                 {
                     d += " " + key + " " + body[key].ToJsonString().Trim('"');
+                }
+                // A mystery request's machine, reward and target.
+                if (key == "j" && req.Proto == "mystery")
+                {
+                    foreach (string k in new[] { "slotid", "rewardkey", "target" })
+                    {
+                        if (body[k] != null)
+                        {
+                            d += " " + k + " " + body[k].ToJsonString().Trim('"');
+                        }
+                    }
                 }
             }
             d += " user " + req.Player.Id;
