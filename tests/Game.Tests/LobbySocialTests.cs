@@ -144,4 +144,25 @@ namespace Game.Tests
             }
         }
     }
+
+    public class RateUsTests
+    {
+        [Fact]
+        public void BackInTheLobbyAtLevelSixRateUsAsksAndItsYesClaimsTheBonus()
+        {
+            // Five level-ups on TF, then back to the lobby: the stored level is 6, so the lobby asks.
+            string spin = "click UI/BottomUI/btnSpin\nwait 5\n";
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = "levelup" }))
+            {
+                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT\nwait 5\n" +
+                    spin + spin + spin + spin + spin + "click UI/TopUI(Clone)/Btn_Lobby\nwait 6\nscreen PopUI(Clone)/RateUs\n" +
+                    "click PopUI(Clone)/RateUs/01/BT_Yes\nwait 1\nclick PopUI(Clone)/RateUs/02/BT_OK\nwait 3\nscreen PopUI(Clone)\n");
+                Assert.Contains("RateUs\n  PopBG(Clone)\n  BT_Close [Button]\n  01\n    BT_Yes [Button]\n    BT_No [Button]", run.Out);
+                Assert.Contains("rate_us kind check", server.Output);
+                Assert.Contains("[OpenURL] https://play.google.com/store/apps/details?id=com.example.slots", run.Out);
+                Assert.Matches(@"rate_us kind claim .*coin \d+", server.Output);
+                Assert.DoesNotContain("RateUs", run.Out.Substring(run.Out.LastIndexOf("> screen PopUI(Clone)")));
+            }
+        }
+    }
 }
