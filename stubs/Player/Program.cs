@@ -45,14 +45,12 @@ namespace Player
             double waitUntil = 0, nextFrame = 0;
             while (!Engine.QuitRequested)
             {
-                if (clock.Elapsed.TotalSeconds >= waitUntil)
+                // At most one command a frame, after the first frame has run (Start comes before any tap).
+                if (Time.frameCount > 0 && clock.Elapsed.TotalSeconds >= waitUntil)
                 {
                     if (commands.TryTake(out var command))
-                    {
                         waitUntil = clock.Elapsed.TotalSeconds + Run(command.Trim());
-                        continue;
-                    }
-                    if (commands.IsCompleted) break;
+                    else if (commands.IsCompleted) break;
                 }
                 Engine.Frame();
                 nextFrame += FrameSeconds;
