@@ -41,7 +41,7 @@ namespace Game.Tests
 
         static long Number(string screen, string name)
         {
-            var m = Regex.Match(screen, name + @" \[Text ""\$? ?([0-9,]+)""\]");
+            var m = Regex.Match(screen, name + @" \[(?:Text|ImageFont) ""\$? ?([0-9,]+)""\]");
             Assert.True(m.Success, name + " not on the screen:\n" + screen);
             return long.Parse(m.Groups[1].Value.Replace(",", ""));
         }
@@ -89,6 +89,193 @@ namespace Game.Tests
             var spin = Regex.Match(run.Err, @"spin.php spin kind 5 user \d+ coin (\d+)");
             Assert.Equal(long.Parse(spin.Groups[1].Value), Number(After(run, "> screen " + Balance + "\n"), "Value"));
             Assert.Contains("/slot/next.php next kind 5", run.Err);
+        }
+    
+
+        /// <summary>
+        /// Signs in at a level where every card is open and taps the machine's card (on a Stage
+        /// page), then plays through <paramref name="play"/> one command at a time.
+        /// </summary>
+        static void Session(string bundle, string force, System.Action<PlayerRun.Session, GameServerRun> play)
+        {
+            var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force };
+            using (var server = new GameServerRun(env))
+            using (var player = new PlayerRun.Session(new Dictionary<string, string> { ["GAME_SERVER_URL"] = server.Url }))
+            {
+                player.Send("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/Stage(Clone)/" + bundle + "/MachineBT\nwait 8");
+                play(player, server);
+            }
+        }
+
+        /// <summary>The screen at <paramref name="path"/> once it shows <paramref name="text"/> (checked each second).</summary>
+        static string Until(PlayerRun.Session player, string path, string text, int seconds)
+        {
+            string screen = string.Empty;
+            for (int i = 0; i < seconds; i++)
+            {
+                screen = player.Send("wait 1\nscreen " + path);
+                if (screen.Contains(text)) return screen;
+            }
+            Assert.Fail(text + " not shown at " + path + " within " + seconds + " s:\n" + screen + "\n" + player.Err);
+            return screen;
+        }
+
+        static long ServerCoin(GameServerRun server, int kind)
+        {
+            var coins = Regex.Matches(server.Output, @"/slot/\w+\.php \w+ kind " + kind + @" user \d+ coin (\d+)").Cast<Match>().ToList();
+            Assert.True(coins.Count > 0, server.Output);
+            return long.Parse(coins.Last().Groups[1].Value);
+        }
+
+        /// <summary>The balance counts up to the coins of the server's last slot reply.</summary>
+        static void AssertBalanceFromServer(PlayerRun.Session player, GameServerRun server, int kind)
+        {
+            Until(player, Balance, "Value [Text \"" + ServerCoin(server, kind).ToString("#,##0") + "\"]", 30);
+        }
+
+        /// <summary>A forced free round played out: the count on the bottom bar, one 'next' a spin.</summary>
+        static void AssertFreeRound(PlayerRun.Session player, GameServerRun server, int kind, int spins)
+        {
+            Until(player, "UI/BottomUI/InfoText", "InfoText [ImageFont \"" + spins + "/" + spins + "\"]", 60);
+            Until(player, "UI/BottomUI/btnSpin", "btnSpin [Button]", 20);
+            Assert.Equal(spins, Regex.Matches(server.Output, @"/slot/next.php next kind " + kind + " ").Count);
+            AssertBalanceFromServer(player, server, kind);
+        }
+
+        [Fact]
+        public void GDPlaysItsFreeGameAndShowsItsWin()
+        {
+            Session("gd", "freespin,win", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                Until(player, "SceneSlotGame/Freespin", "intro", 12);
+                Assert.True(Number(Until(player, "SceneSlotGame/Freespin", "totalwin", 60), "SpinValue") > 0);
+                AssertFreeRound(player, server, 7, 5);
+            });
+        }
+
+        [Fact]
+        public void GD2PlaysItsFreeGame()
+        {
+            Session("gd2", "freespin,win", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                Until(player, "SceneSlotGame/Freespin", "intro", 12);
+                Assert.True(Number(Until(player, "SceneSlotGame/Freespin", "totalwin", 60), "SpinValue") > 0);
+                AssertFreeRound(player, server, 28, 5);
+            });
+        }
+
+        [Fact]
+        public void GSPlaysItsFreeGameInTheImperialGardenPopup()
+        {
+            Session("gs", "freespin,win", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                Assert.True(Number(Until(player, "SceneSlotGame/Slot/IGFreespin", "Num", 12), "Num") > 0);
+                AssertFreeRound(player, server, 29, 5);
+            });
+        }
+
+        [Fact]
+        public void GoldCountsItsJackpotOfBucksFive()
+        {
+            Session("gold", "bucks=5", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                // The full layout (its background) opens 2 s after the coin effect.
+                string popup = Until(player, "SceneSlotGame/Freespin", "jackpotBg", 15);
+                Assert.Contains("jackpotCnt0", popup);
+                Assert.True(!popup.Contains("jackpotCnt1"), popup);
+                Assert.True(Number(popup, "FreeSpinCnt") > 0, popup);
+                // The jackpot pay: the progressive of index 1 at 9 lines of 50 (450 * 40 + 30).
+                Assert.Equal(50000 - 450 + 18030, ServerCoin(server, 30));
+                AssertBalanceFromServer(player, server, 30);
+            });
+        }
+
+        [Fact]
+        public void IGFillsItsFortuneBoxAndPicksItsMegaJackpot()
+        {
+            const string free = "SceneSlotGame/Freespin";
+            Session("ig", "gauge=\"5000\",bucks=1,syms=[1 1 2048 8 16 1 1 4 8 16 1 1 4 8 16]", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                Until(player, free, "pickSym", 20);
+                Assert.Contains("jackpotBoxStep2", player.Send("screen SceneSlotGame/Slot"));
+                for (int i = 0; i < 12 && !player.Send("screen " + free).Contains("MegaBg"); i++)
+                    player.Send("click " + free + "/pickSym\nwait 1");
+                string jackpot = Until(player, free, "MegaBg", 5);
+                Assert.Equal(3, Regex.Matches(jackpot, "MegaOpen").Count);
+                // The Mega jackpot: the progressive of index 1 at 25 lines of 20 (500 * 40 + 10).
+                Assert.Contains("Num [ImageFont \"20,010\"]", jackpot);
+                Assert.True(ServerCoin(server, 10) >= 50000 - 500 + 20010, server.Output);
+                player.Send("click " + free + "/jackpot/OKBT");
+                AssertBalanceFromServer(player, server, 10);
+            });
+        }
+
+        [Fact]
+        public void LFExpandsItsWildsOnTheWinningReels()
+        {
+            Session("lf", "win,extras=[1 1 1 1 1]", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                string slot = Until(player, "SceneSlotGame/Slot", "WildWin0", 12);
+                Assert.Contains("WinBox", slot);
+                Assert.True(Number(player.Send("screen UI/BottomUI/textTotalWin"), "textTotalWin") > 0);
+                AssertBalanceFromServer(player, server, 31);
+            });
+        }
+
+        [Fact]
+        public void MRPaysTheBonusOfItsThirdChoice()
+        {
+            const string free = "SceneSlotGame/Freespin";
+            Session("mr", "freespin", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                string choice = Until(player, free, "BT02 [Button]", 12);
+                Assert.Contains("GameValue [ImageFont \"20\"]", choice);
+                Assert.Contains("GameValue [ImageFont \"7\"]", choice);
+                long min = Number(choice, "MinValue"), max = Number(choice, "MaxValue");
+                player.Send("click " + free + "/intro/BT01");
+                long bonus = Number(Until(player, free, "ScoreNum", 10), "ScoreNum");
+                Assert.InRange(bonus, min, max);
+                var spin = Regex.Match(server.Output, @"spin.php spin kind 12 user \d+ coin (\d+)");
+                Assert.Contains("/slot/choice.php choice kind 12", server.Output);
+                Assert.Equal(long.Parse(spin.Groups[1].Value) + bonus, ServerCoin(server, 12));
+                AssertBalanceFromServer(player, server, 12);
+            });
+        }
+
+        [Fact]
+        public void QAStacksItsWildsFromExtras()
+        {
+            Session("qa", "win,extras=[0 2048 8192 0 0]", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                string stacks = Until(player, "SceneSlotGame/Slot/StackWild", "StackWild2X", 12);
+                Assert.Matches(@"Reel01\n\s+StackWild\n", stacks);
+                Assert.Matches(@"Reel02\n\s+StackWild2X\n", stacks);
+                Assert.Single(Regex.Matches(stacks, @"\n\s+StackWild\n"));
+                Assert.Single(Regex.Matches(stacks, @"\n\s+StackWild2X\n"));
+                AssertBalanceFromServer(player, server, 14);
+            });
+        }
+
+        [Fact]
+        public void RSPlaysItsFreeGameOfSevenOnItsAnimationEvents()
+        {
+            const string free = "SceneSlotGame/Freespin";
+            Session("rs", "freespin,win", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                Until(player, free, "FreeCnt0", 12);
+                Until(player, "UI/BottomUI/InfoText", "\"1/7\"", 12);
+                AssertFreeRound(player, server, 32, 7);
+                Assert.True(Number(player.Send("screen " + free), "CreditValue") > 0);
+            });
         }
     }
 }
