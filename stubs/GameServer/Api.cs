@@ -1231,23 +1231,22 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The mystery machines (LobbyMysteryMission): the last machine of the table, opened at its
-        /// level, and the last machine of the first page, open from level 1. Once open (the
-        /// player's level reaches it) a machine's missions count what the player has done here;
-        /// when all are done its prize waits (j 48 claims it: a deal, a 2x level booster and a
-        /// 20x multiplier), and each prize is used at once or kept in the inbox (j 4099).
+        /// The mystery machines (LobbyMysteryMission): those the settings name (GAME_SERVER_MYSTERY), the
+        /// first open from level 1, the others at their level (the client reads "policy" as an object that
+        /// is never empty). Once open (the player's level reaches it) a machine's missions count what the
+        /// player has done here; when all are done its prize waits (j 48 claims it: a deal, a 2x level
+        /// booster and a 20x multiplier), and each prize is used at once or kept in the inbox (j 4099).
         /// </summary>
         List<Machine> MysteryMachines()
         {
             List<Machine> list = new List<Machine>();
-            List<Machine> all = _machines.Machines;
-            if (all.Count > 3)
+            foreach (string bundle in _settings.Mystery)
             {
-                list.Add(all[3]);
-            }
-            if (all.Count > 0)
-            {
-                list.Add(all[all.Count - 1]);
+                Machine m = _machines.Machines.Find(x => x.Bundle == bundle);
+                if (m != null)
+                {
+                    list.Add(m);
+                }
             }
             return list;
         }

@@ -33,6 +33,8 @@ namespace GameServer
         public long WelcomeOfferSeconds = 3600;
         public string ClockPath;
         public string[] Popups = new string[0];
+        // The mystery machines by bundle name (GAME_SERVER_MYSTERY, default "mf,za"); the first opens at level 1.
+        public string[] Mystery = { "mf", "za" };
 
         /// <summary>The server's clock: unix time, moved on by the seconds in the clock file.</summary>
         public long Now()
@@ -73,6 +75,11 @@ namespace GameServer
                 s.WelcomeOfferSeconds = welcome;
             }
             s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
+            string mystery = Environment.GetEnvironmentVariable("GAME_SERVER_MYSTERY");
+            if (!string.IsNullOrEmpty(mystery))
+            {
+                s.Mystery = mystery.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            }
             s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");

@@ -20,7 +20,7 @@ namespace Game.Tests
         /// </summary>
         static PlayerRun.Result Play(string stage, string bundle, string script, string force)
         {
-            var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force };
+            var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_MYSTERY"] = "za" };
             using (var server = new GameServerRun(env))
             {
                 var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/" + stage + "/" + bundle
