@@ -7,7 +7,7 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins, on the row's free_trigger), or "field=value" (that
 // field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -208,9 +208,15 @@ namespace GameServer
 
             int[] syms = null;
             List<JsonObject> pays = null;
+            // A granted free round lands the row's free_trigger (cell: code) and pays it as a scatter (line -1).
+            JsonObject trigger = !free && forced.Contains("freespin") ? m.Row["free_trigger"] as JsonObject : null;
             for (int tries = 0; tries < 200; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
+                {
+                    syms[int.Parse(t.Key)] = (int)t.Value;
+                }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
                 bool wins = pays.Count > 0;
                 if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
@@ -218,6 +224,11 @@ namespace GameServer
                     continue;
                 }
                 break;
+            }
+            if (trigger != null)
+            {
+                int pos = trigger.Select(t => 1 << int.Parse(t.Key)).Sum();
+                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = total, ["oripay"] = total, ["mul"] = 1 });
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three

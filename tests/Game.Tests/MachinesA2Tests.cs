@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The machines of issue 7, second part (CW, DF, DR, FP, FS, FW): each entered from its lobby
+    /// card, spun with its feature forced by the server, its own result on the screen and the
+    /// balance the server keeps.
+    /// </summary>
+    public class MachinesA2Tests
+    {
+        const string Balance = "UI/TopUI(Clone)/Balance";
+        const string Spin = "click UI/BottomUI/btnSpin\n";
+
+        /// <summary>
+        /// Signs in as a guest at a level where every card is open, taps the machine's card (its
+        /// bundle's name under the lobby stage), then plays <paramref name="script"/>.
+        /// </summary>
+        static PlayerRun.Result Play(string stage, string bundle, string script, string force)
+        {
+            var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force };
+            using (var server = new GameServerRun(env))
+            {
+                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/" + stage + "/" + bundle
+                    + "/MachineBT\nwait 8\n" + script);
+                run.Err += "\n[server]\n" + server.Output;
+                return run;
+            }
+        }
+
+        /// <summary>What the screen after the command at <paramref name="marker"/> printed.</summary>
+        static string After(PlayerRun.Result run, string marker)
+        {
+            int i = run.Out.IndexOf(marker);
+            Assert.True(i >= 0, marker + " not played:\n" + run.Out + run.Err);
+            int next = run.Out.IndexOf("\n> ", i + marker.Length);
+            return next < 0 ? run.Out.Substring(i) : run.Out.Substring(i, next - i);
+        }
+
+        static long Number(string screen, string name, string kind = "Text")
+        {
+            var m = Regex.Match(screen, name + @" \[" + kind + @" ""\$? ?([0-9,]+)""\]");
+            Assert.True(m.Success, name + " not on the screen:\n" + screen);
+            return long.Parse(m.Groups[1].Value.Replace(",", ""));
+        }
+
+        /// <summary>The coins the server gave the player in its slot replies, in order.</summary>
+        static List<long> ServerCoins(PlayerRun.Result run, int kind, string proto = @"\w+")
+        {
+            var coins = Regex.Matches(run.Err, @"/slot/\w+\.php " + proto + " kind " + kind + @" user \d+ coin (\d+)").Cast<Match>()
+                .Select(m => long.Parse(m.Groups[1].Value)).ToList();
+            Assert.True(coins.Count > 0, run.Err);
+            return coins;
+        }
+
+        static void AssertBalanceFromServer(PlayerRun.Result run, int kind)
+        {
+            Assert.Equal(ServerCoins(run, kind).Last(), Number(After(run, "> screen " + Balance + "\n"), "Value"));
+        }
+
+        [Fact]
+        public void CWLandsItsScattersIntoFreeSpinsAndShowsTheRoundsTotal()
+        {
+            const string free = "SceneSlotGame/Freespin";
+            var run = Play("StageFirst(Clone)", "cw", Spin + "wait 4\nscreen SceneSlotGame/Slot/Reel1\nscreen UI/BottomUI/textTotalWin\nwait 1.5\nscreen "
+                + free + "\nwait 12.5\nscreen " + free + "\nscreen UI/BottomUI/InfoText\nwait 6\nscreen " + Balance + "\n", "freespin");
+            // The scatter chain on the middle row, paid as a scatter (the total bet).
+            Assert.Contains("sym514(Clone)\n    Scatter", After(run, "> screen SceneSlotGame/Slot/Reel1"));
+            long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
+            Assert.True(win > 0, run.Out);
+            Assert.Contains("intro", After(run, "> screen " + free + "\n"));
+            string total = run.Out.Substring(run.Out.LastIndexOf("> screen " + free));
+            Assert.True(Number(total, "SpinValue", "ImageFont") >= win, total);
+            Assert.Contains("InfoText [ImageFont \"5/5\"]", After(run, "> screen UI/BottomUI/InfoText"));
+            Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 3").Count);
+            AssertBalanceFromServer(run, 3);
+        }
+    }
+}
