@@ -7,7 +7,8 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins, on the row's free_trigger), or "field=value" (that
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins, on the row's free_trigger), "wheel" (a wheel round
+// of the row's wheel multipliers), or "field=value" (that
 // field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -209,7 +210,9 @@ namespace GameServer
             int[] syms = null;
             List<JsonObject> pays = null;
             // A granted free round lands the row's free_trigger (cell: code) and pays it as a scatter (line -1).
-            JsonObject trigger = !free && forced.Contains("freespin") ? m.Row["free_trigger"] as JsonObject : null;
+            JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel")) ? m.Row["free_trigger"] as JsonObject : null;
+            // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
+            JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
             for (int tries = 0; tries < 200; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
@@ -225,10 +228,11 @@ namespace GameServer
                 }
                 break;
             }
-            if (trigger != null)
+            if (trigger != null || wheel != null)
             {
-                int pos = trigger.Select(t => 1 << int.Parse(t.Key)).Sum();
-                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = total, ["oripay"] = total, ["mul"] = 1 });
+                int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
+                long pay = wheel != null ? bet * (long)wheel[_random.Next(wheel.Count)] : total;
+                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
@@ -297,6 +301,10 @@ namespace GameServer
                 o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
             }
 
+            if (wheel != null)
+            {
+                o["freegame"] = 3;
+            }
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);

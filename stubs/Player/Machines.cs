@@ -163,8 +163,10 @@ namespace Player
 
             string prefix = (string)row["prefix"];
             JsonObject wiring = row["wiring"] as JsonObject;
+            // The row's classes of another family (GS's IGFreespin) are filled as its own.
+            var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonArray>().SelectMany(a => a).Select(x => (string)x));
             foreach (Component c in owned.Where(c => c != null))
-                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name), wiring, reels);
             root.SetActive(true);
         }
 
@@ -219,9 +221,14 @@ namespace Player
                     {
                         f.SetValue(c, Child(c, f.Name));
                     }
+                    else if (ft == typeof(AnimationCurve) && value == null)
+                    {
+                        // A curve the scene serialized (DF's wheel turn): linear from 0 to 1.
+                        f.SetValue(c, new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+                    }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
                     {
-                        Component found = root != null && ft.Assembly == typeof(CSlot).Assembly ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
+                        Component found = root != null && ft.Namespace == typeof(CSlot).Namespace ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)

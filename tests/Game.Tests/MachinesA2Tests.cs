@@ -78,5 +78,23 @@ namespace Game.Tests
             Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 3").Count);
             AssertBalanceFromServer(run, 3);
         }
+
+        [Fact]
+        public void DFSpinsItsBonusWheelOntoTheServersWin()
+        {
+            const string wheel = "SceneSlotGame/Slot/BonusWheel";
+            var run = Play("StageFirst(Clone)", "df", Spin + "wait 4\nscreen SceneSlotGame/Slot/Reel2\nscreen UI/BottomUI/textTotalBet\nwait 4\nscreen " + wheel
+                + "\nclick " + wheel + "/startBG/BT\nwait 7\nscreen " + wheel + "\nwait 22\nscreen " + Balance + "\n", "wheel");
+            Assert.Contains("sym128(Clone)\n    Win", After(run, "> screen SceneSlotGame/Slot/Reel2"));
+            Assert.Contains("startBG\n    BT [Button]", After(run, "> screen " + wheel + "\n"));
+            // The wheel lands on the server's line -1 pay: its multiplier of the line bet.
+            string result = run.Out.Substring(run.Out.LastIndexOf("> screen " + wheel));
+            long win = Number(result, "ScoreNum", "ImageFont"), mul = Number(result, "TotalBet", "ImageFont");
+            long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
+            Assert.Equal(win, mul * bet / 9);
+            List<long> coins = ServerCoins(run, 1);
+            Assert.Equal(coins.First() - bet + win, coins.Last());
+            AssertBalanceFromServer(run, 1);
+        }
     }
 }
