@@ -8,7 +8,8 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins, on the row's free_trigger), "wheel" (a wheel round
-// of the row's wheel multipliers), or "field=value" (that
+// of the row's wheel multipliers), "choice" (a pick of a free round: freegame 2, then choice.php
+// starts the row's choices[pick] free spins), or "field=value" (that
 // field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -189,6 +190,15 @@ namespace GameServer
             {
                 line = lines.Count;
             }
+            // choice.php: the pick (the row's choices: the spins of each pick) starts the free round.
+            JsonObject choices = m.Row["choices"] as JsonObject;
+            long pick = Num(req.Body, "choice");
+            if (req.Path.EndsWith("/choice.php") && choices != null && choices[pick.ToString(CultureInfo.InvariantCulture)] != null)
+            {
+                play.FreeSpins = (int)choices[pick.ToString(CultureInfo.InvariantCulture)];
+                play.FreeIndex = 0;
+                play.FreeWin = 0;
+            }
             bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins;
             if (free)
             {
@@ -210,7 +220,8 @@ namespace GameServer
             int[] syms = null;
             List<JsonObject> pays = null;
             // A granted free round lands the row's free_trigger (cell: code) and pays it as a scatter (line -1).
-            JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel")) ? m.Row["free_trigger"] as JsonObject : null;
+            bool choice = !free && forced.Contains("choice") && choices != null;
+            JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
             // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
             JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
             for (int tries = 0; tries < 200; tries++)
@@ -304,6 +315,16 @@ namespace GameServer
             if (wheel != null)
             {
                 o["freegame"] = 3;
+            }
+            // "choice": the pick of a free round (freegame 2), freespin the scatters landed.
+            if (choice)
+            {
+                o["freegame"] = 2;
+                o["freespin"] = Math.Max(3, trigger != null ? trigger.Count : 0);
+            }
+            if (req.Path.EndsWith("/choice.php"))
+            {
+                o["freekind"] = pick;
             }
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
