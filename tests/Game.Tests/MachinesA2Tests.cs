@@ -96,5 +96,22 @@ namespace Game.Tests
             Assert.Equal(coins.First() - bet + win, coins.Last());
             AssertBalanceFromServer(run, 1);
         }
+
+        [Fact]
+        public void DRPicksItsFreeGameAndPlaysThePickedSpins()
+        {
+            const string pick = "SceneSlotGame/Freespin/intro";
+            var run = Play("Stage(Clone)", "dr", Spin + "wait 8\nscreen " + pick + "\nclick " + pick + "/Wild\nwait 3\nscreen UI/BottomUI/InfoText\nscreen "
+                + "SceneSlotGame/Slot/freeSpinTitle\nwait 22\nscreen " + Balance + "\n", "choice");
+            // Three scatters offer four packages; the wild one is six spins.
+            string offer = After(run, "> screen " + pick);
+            Assert.Contains("Wild [Button]\n      Font [ImageFont \"6\"]", offer);
+            Assert.Contains("High1 [Button]\n      Font [ImageFont \"15\"]", offer);
+            Assert.Contains("/slot/choice.php choice kind 25", run.Err);
+            Assert.Contains("InfoText [ImageFont \"1/6\"]", After(run, "> screen UI/BottomUI/InfoText"));
+            Assert.Contains("Cnt [ImageFont \"5\"]", After(run, "> screen SceneSlotGame/Slot/freeSpinTitle"));
+            Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 25").Count);
+            AssertBalanceFromServer(run, 25);
+        }
     }
 }
