@@ -7,9 +7,7 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins, on the row's free_trigger), "wheel" (a wheel round
-// of the row's wheel multipliers), "choice" (a pick of a free round: freegame 2, then choice.php
-// starts the row's choices[pick] free spins), or "field=value" (that
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
 // field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -177,7 +175,12 @@ namespace GameServer
             return o;
         }
 
-        /// <summary>A spin (or a free spin): SpinData's fields.</summary>
+        /// <summary>
+        /// A spin (or a free spin): SpinData's fields. Forced features for the rows that name them:
+        /// a granted free round (and the two below) lands the row's free_trigger, paid as a scatter;
+        /// "wheel" a wheel round (freegame 3) of the row's wheel multipliers; "choice" a pick of a
+        /// free round (freegame 2), choice.php then starts the row's choices[pick] free spins.
+        /// </summary>
         JsonObject SlotSpin(ApiRequest req, Machine m, SlotPlay play)
         {
             PlayerState p = req.Player;
@@ -232,18 +235,18 @@ namespace GameServer
                     syms[int.Parse(t.Key)] = (int)t.Value;
                 }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
+                if (trigger != null || wheel != null)
+                {
+                    int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
+                    long pay = wheel != null ? bet * (long)wheel[_random.Next(wheel.Count)] : total;
+                    pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
+                }
                 bool wins = pays.Count > 0;
                 if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
                 {
                     continue;
                 }
                 break;
-            }
-            if (trigger != null || wheel != null)
-            {
-                int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
-                long pay = wheel != null ? bet * (long)wheel[_random.Next(wheel.Count)] : total;
-                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
