@@ -105,8 +105,8 @@ namespace Game.Tests
                 + "SceneSlotGame/Slot/freeSpinTitle\nwait 22\nscreen " + Balance + "\n", "choice");
             // Three scatters offer four packages; the wild one is six spins.
             string offer = After(run, "> screen " + pick);
-            Assert.Contains("Wild [Button]\n      Font [ImageFont \"6\"]", offer);
-            Assert.Contains("High1 [Button]\n      Font [ImageFont \"15\"]", offer);
+            Assert.Contains("Wild [Button]\n    Font [ImageFont \"6\"]", offer);
+            Assert.Contains("High1 [Button]\n    Font [ImageFont \"15\"]", offer);
             Assert.Contains("/slot/choice.php choice kind 25", run.Err);
             Assert.Contains("InfoText [ImageFont \"1/6\"]", After(run, "> screen UI/BottomUI/InfoText"));
             Assert.Contains("Cnt [ImageFont \"5\"]", After(run, "> screen SceneSlotGame/Slot/freeSpinTitle"));
