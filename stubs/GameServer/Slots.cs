@@ -367,7 +367,7 @@ namespace GameServer
         {
             int[] syms = new int[reels * rows];
             JsonArray strips = m.Row["strips"] as JsonArray;
-            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank").Select(s => (int)s["code"]).ToList();
+            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank" && (string)s["role"] != "prefab").Select(s => (int)s["code"]).ToList();
             int wild = Symbols(m).Where(s => (string)s["role"] == "wild").Select(s => (int)s["code"]).FirstOrDefault();
             for (int reel = 0; reel < reels; reel++)
             {
