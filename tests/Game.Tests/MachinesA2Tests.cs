@@ -113,5 +113,23 @@ namespace Game.Tests
             Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 25").Count);
             AssertBalanceFromServer(run, 25);
         }
+
+        [Fact]
+        public void FPOpensTheJackpotViewOfItsBucks()
+        {
+            const string free = "SceneSlotGame/Freespin";
+            var run = Play("Stage(Clone)", "fp", Spin + "wait 5\nscreen SceneSlotGame/Game\nscreen UI/BottomUI/textTotalBet\nwait 12\nscreen " + free
+                + "\nscreen " + Balance + "\n", "bonus=5");
+            // Bucks 5: the first jackpot view and the second jackpot animation; the view counts up to the line -2 pay.
+            Assert.Contains("jackpotAni1", After(run, "> screen SceneSlotGame/Game"));
+            string view = After(run, "> screen " + free);
+            Assert.Contains("jackpotView0", view);
+            Assert.Contains("OKBT", view);
+            long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
+            Assert.Equal(5 * bet, Number(view, "JackpotText", "ImageFont"));
+            List<long> coins = ServerCoins(run, 13);
+            Assert.True(coins.Last() >= coins.First() - bet + 5 * bet, run.Err);
+            AssertBalanceFromServer(run, 13);
+        }
     }
 }
