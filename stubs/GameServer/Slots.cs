@@ -180,7 +180,8 @@ namespace GameServer
         /// A spin (or a free spin): SpinData's fields. Forced features for the rows that name them:
         /// a granted free round (and the two below) lands the row's free_trigger, paid as a scatter;
         /// "wheel" a wheel round (freegame 3) of the row's wheel multipliers; "choice" a pick of a
-        /// free round (freegame 2), choice.php then starts the row's choices[pick] free spins.
+        /// free round (freegame 2), choice.php then starts the row's choices[pick] free spins;
+        /// "linemul=N" multiplies each line pay by N (mul N, ori the pay before it).
         /// </summary>
         JsonObject SlotSpin(ApiRequest req, Machine m, SlotPlay play)
         {
@@ -241,6 +242,12 @@ namespace GameServer
                     int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
                     long pay = wheel != null ? bet * (long)wheel[_random.Next(wheel.Count)] : total;
                     pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
+                }
+                // "linemul=N": each line pay N times its ori (FS's multiplier lines).
+                foreach (JsonObject lp in pays.Where(x => (int)x["line"] >= 0 && forced.Any(f => f.StartsWith("linemul="))))
+                {
+                    lp["mul"] = int.Parse(forced.First(f => f.StartsWith("linemul=")).Substring(8));
+                    lp["pay"] = (long)lp["ori"] * (int)lp["mul"];
                 }
                 bool wins = pays.Count > 0;
                 if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
@@ -463,6 +470,7 @@ namespace GameServer
                 pay["pos"] = pos;
                 pay["pay"] = mul * bet;
                 pay["oripay"] = mul * bet;
+                pay["ori"] = mul * bet;
                 pay["mul"] = 1;
                 pays.Add(pay);
             }
