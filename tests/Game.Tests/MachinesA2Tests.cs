@@ -131,5 +131,17 @@ namespace Game.Tests
             Assert.True(coins.Last() >= coins.First() - bet + 5 * bet, run.Err);
             AssertBalanceFromServer(run, 13);
         }
+
+        [Fact]
+        public void FWShowsTheServersJackpotsAndPaysItsWin()
+        {
+            var run = Play("Stage(Clone)", "fw", Spin + "wait 6\nscreen SceneSlotGame/Slot\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "win");
+            // The jackpot labels show the server's progs from the end (the last one first).
+            string slot = After(run, "> screen SceneSlotGame/Slot");
+            Assert.Matches(@"JackpotUI0 \[Text ""[0-9,]+""\]", slot);
+            Assert.Contains("Win", slot);
+            Assert.True(Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin") > 0, run.Out);
+            AssertBalanceFromServer(run, 27);
+        }
     }
 }
