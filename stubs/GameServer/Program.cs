@@ -338,6 +338,17 @@ namespace GameServer
                 {
                     d += " " + key + " " + body[key].ToJsonString().Trim('"');
                 }
+                // A mystery request's machine, reward and target.
+                if (key == "j" && req.Proto == "mystery")
+                {
+                    foreach (string k in new[] { "slotid", "rewardkey", "target" })
+                    {
+                        if (body[k] != null)
+                        {
+                            d += " " + k + " " + body[k].ToJsonString().Trim('"');
+                        }
+                    }
+                }
             }
             d += " user " + req.Player.Id;
             if (reply != null)
