@@ -163,10 +163,10 @@ namespace Player
 
             string prefix = (string)row["prefix"];
             JsonObject wiring = row["wiring"] as JsonObject;
-            // The row's classes of another family (GS's IGFreespin) are filled as its own.
+            // The row's classes of another family (GS's IGFreespin) are filled as its own (not the core's CPayLines, which makes its own line renderers).
             var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonArray>().SelectMany(a => a).Select(x => (string)x));
             foreach (Component c in owned.Where(c => c != null))
-                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name), wiring, reels);
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name) && t != typeof(CPayLines), wiring, reels);
             root.SetActive(true);
         }
 
