@@ -244,7 +244,7 @@ namespace SytaTo.Slot
             if (!InSpin && !InEffectShow && InResult && EffectCount[1] == 1)
             {
                 InEffectShow = true;
-                EffectShowCallback(1);
+                EffectShowCallback.Invoke(1);
                 return;
             }
 
@@ -336,7 +336,7 @@ namespace SytaTo.Slot
                                 FspinGap = 0;
 
                                 OnEffectEnd();
-                                EffectEndCallback();
+                                EffectEndCallback.Invoke();
                             }
 
                         }
@@ -352,7 +352,7 @@ namespace SytaTo.Slot
                         InEffectShow = true;
                         if (EffectActive != 0)
                         {
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                         }
                     }
                     else
@@ -392,7 +392,7 @@ namespace SytaTo.Slot
 
                 if (ReelStopCallback != null)
                 {
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 }
 
                 ActiveReel++;
@@ -403,7 +403,7 @@ namespace SytaTo.Slot
                     InSpin = false;
                     CheckWin();
                     if (SpinEndCallback != null)
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                 }
             }
         }
