@@ -329,7 +329,7 @@ namespace SytaTo.Slot
 							InResult = false;
 							FspinGap = 0f;
 							OnEffectEnd();
-							EffectEndCallback();
+							EffectEndCallback.Invoke();
 						}
 					}
 				} else if (EffectCount [EffectActive] == 0) {
@@ -339,7 +339,7 @@ namespace SytaTo.Slot
 					// Slot 0 is the win-line display itself, so no show callback is raised for it.
 					if(EffectActive!=0)
 					{
-						EffectShowCallback (EffectActive);
+						EffectShowCallback.Invoke (EffectActive);
 					}
 				} else {
 					EffectCount [EffectActive] = 0;
@@ -362,14 +362,14 @@ namespace SytaTo.Slot
 			} else {
 				if (Reels [ActiveReel].Completed ()) {
 					if (ReelStopCallback != null)
-						ReelStopCallback (ActiveReel);
+						ReelStopCallback.Invoke (ActiveReel);
 					
 					ActiveReel++;
 					if (ActiveReel >= Reels.Count) {
 						InSpin = false;
 						CheckWin ();
 						if (SpinEndCallback != null)
-							SpinEndCallback ();
+							SpinEndCallback.Invoke ();
 					} else {
 						Reels [ActiveReel].Stop ();
 					}
