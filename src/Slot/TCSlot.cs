@@ -160,7 +160,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -178,7 +178,7 @@ namespace SytaTo.Slot
                         // Index 0 (Line) sets InEffectShow without a callback. It is released by
                         // LineEffectEnd, ShowEachPayLine or SkipResult setting EffectActive to 1.
                         if (EffectActive != 0)
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
                     }
                     else
                     {
@@ -207,7 +207,7 @@ namespace SytaTo.Slot
             else if (Reels[ActiveReel].Completed())
             {
                 if (ReelStopCallback != null)
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
 
                 // Reels stop one at a time: the next reel is only told to stop once the previous
                 // one reports Completed.
@@ -220,7 +220,7 @@ namespace SytaTo.Slot
                     CheckWin();
 
                     if (SpinEndCallback != null)
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                 }
                 else
                 {
