@@ -64,6 +64,14 @@ namespace SytaTo.Slot
         [HideInInspector]
         public const float SpinGapSleepTime = 0.0f;
 
+        // Big-win tiers as BigwinType returns them (1 big, 2 super, 3 mega, 4 jackpot); TR and WJ name them.
+        public enum BigWinType { None = 0, Nice = 1, BigWin = 1, Super = 2, SuperBigWin = 2, Mega = 3, Jackpot = 4 }
+        public enum EnumEventType { None = 0, BigWinpop = 1, Megawin = 2, Bigwin = 3, Jackpot = 4 }
+        // WJ's jackpot kinds as extras[0] carries them (WJFreespin.endPick: 0 grand, 1 mega, 2 major, 3 minor).
+        public enum MiniGameFeature { Grand = 0, Mega = 1, Super = 2, Minor = 3 }
+        // LOGO is past the last effect slot (0..8): no effect runs after it.
+        public enum EffectPosFromType { LOGO = 9 }
+
         public int ActiveReel = -1;
 
         /// <summary> 초당 700 픽셀 가속하여 멈춤 </summary>

@@ -201,7 +201,7 @@ namespace SytaTo.Slot
                             InResult = false;
                             FspinGap = 0.0f;
                             OnEffectEnd();
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -219,7 +219,7 @@ namespace SytaTo.Slot
                         // ShowEachPayLine or ShowAllMulPayLine, which advance EffectActive.
                         if (EffectActive != (int) TRSlot.EffectType.Line)
 
-                            EffectShowCallback(EffectActive);
+                            EffectShowCallback.Invoke(EffectActive);
 
                     }
                     else
@@ -255,7 +255,7 @@ namespace SytaTo.Slot
             {
                 if (ReelStopCallback != null)
                 {
-                    ReelStopCallback(ActiveReel);
+                    ReelStopCallback.Invoke(ActiveReel);
                 }
 
                 ActiveReel++;
@@ -269,7 +269,7 @@ namespace SytaTo.Slot
 
                     if (SpinEndCallback != null)
                     {
-                        SpinEndCallback();
+                        SpinEndCallback.Invoke();
                     }
                 }
                 else
