@@ -208,7 +208,7 @@ namespace SytaTo.Slot
 							InResult = false;
 							FspinGap = 0f;
 							OnEffectEnd();
-							EffectEndCallback();
+							EffectEndCallback.Invoke();
 						}
 					}
 				}
@@ -230,7 +230,7 @@ namespace SytaTo.Slot
 							// not passed to the show callback.
 							if(EffectActive != 0)
 							{
-								EffectShowCallback(EffectActive);
+								EffectShowCallback.Invoke(EffectActive);
 							}
 						}
 						else
@@ -266,7 +266,7 @@ namespace SytaTo.Slot
 				{
 					if(null != ReelStopCallback)
 					{
-						ReelStopCallback(ActiveReel);
+						ReelStopCallback.Invoke(ActiveReel);
 					}
 
 					ActiveReel++;
@@ -280,7 +280,7 @@ namespace SytaTo.Slot
 						CheckWin();
 						if(null != SpinEndCallback)
 						{
-							SpinEndCallback();
+							SpinEndCallback.Invoke();
 						}
 					}
 					else
