@@ -247,7 +247,7 @@ namespace SytaTo.Slot
 							FspinGap = 0;
 							OnEffectEnd();
 
-							EffectEndCallback();
+							EffectEndCallback.Invoke();
 						}
 					}
 
@@ -268,7 +268,7 @@ namespace SytaTo.Slot
 						// LineEffectEnd or ShowEachPayLine move it forward.
 						if (EffectActive != (int)EffectType.Line)
 						{
-							EffectShowCallback(EffectActive);
+							EffectShowCallback.Invoke(EffectActive);
 						}
 					}
 					else
@@ -303,7 +303,7 @@ namespace SytaTo.Slot
 			{
 				if (ReelStopCallback != null)
 				{
-					ReelStopCallback(ActiveReel);
+					ReelStopCallback.Invoke(ActiveReel);
 				}
 
 				ActiveReel++;
@@ -314,7 +314,7 @@ namespace SytaTo.Slot
 
 					if (SpinEndCallback != null)
 					{
-						SpinEndCallback();
+						SpinEndCallback.Invoke();
 					}
 				}
 				else
