@@ -220,7 +220,7 @@ namespace SytaTo.Slot
 
                             OnEffectEnd();
 
-                            EffectEndCallback();
+                            EffectEndCallback.Invoke();
                         }
                     }
                 }
@@ -240,7 +240,7 @@ namespace SytaTo.Slot
                             // Index 0 is the line effect. It is driven by the win display above,
                             // so it is never sent to the callback.
                             if (EffectActive != 0)
-                                EffectShowCallback(EffectActive);
+                                EffectShowCallback.Invoke(EffectActive);
                         }
                         else
                         {
@@ -282,7 +282,7 @@ namespace SytaTo.Slot
                 {
                     if (ReelStopCallback != null)
                     {
-                        ReelStopCallback(ActiveReel);
+                        ReelStopCallback.Invoke(ActiveReel);
                     }
 
                     ActiveReel += 1;
@@ -295,7 +295,7 @@ namespace SytaTo.Slot
 
                         if (SpinEndCallback != null)
                         {
-                            SpinEndCallback();
+                            SpinEndCallback.Invoke();
                         }
                     }
                     else
