@@ -7,7 +7,7 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5), or "field=value" (that field of the reply; "coin=N"
+// level), "freespin" (a free-spin round of 5), "choice" (the round opens with the free-game pick), or "field=value" (that field of the reply; "coin=N"
 // also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -249,7 +249,7 @@ namespace GameServer
                 play.FreeIndex++;
                 play.FreeWin += won;
             }
-            else if (forced.Contains("freespin"))
+            else if (forced.Contains("freespin") || forced.Contains("choice"))
             {
                 play.FreeSpins = FreeSpinRound;
                 play.FreeIndex = 0;
@@ -273,6 +273,12 @@ namespace GameServer
                 o["freespin"] = 0;
                 o["freeindx"] = 0;
                 o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
+            }
+
+            // "choice": the round opens with the free-game pick (freegame 2); choice.php plays its first spin.
+            if (!free && forced.Contains("choice"))
+            {
+                o["freegame"] = 2;
             }
 
             // Xp: the total bet; a forced level-up gives what the next level needs.

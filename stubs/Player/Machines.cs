@@ -165,6 +165,19 @@ namespace Player
             JsonObject wiring = row["wiring"] as JsonObject;
             foreach (Component c in owned.Where(c => c != null))
                 Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
+            // Buttons the scene wired to a method with a number ("buttons": path under the class's
+            // object -> "Class.Method(n)"), as a pick panel's buttons.
+            foreach (var b in (row["buttons"] as JsonObject) ?? new JsonObject())
+            {
+                Match bm = Regex.Match((string)b.Value, @"^(\w+)\.(\w+)\((-?\d+)\)$");
+                Component target = owned.FirstOrDefault(c => c != null && c.GetType().Name == bm.Groups[1].Value);
+                if (!bm.Success || target == null) continue;
+                MethodInfo call = target.GetType().GetMethod(bm.Groups[2].Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                object[] args = { int.Parse(bm.Groups[3].Value) };
+                Component at = target;
+                foreach (string part in b.Key.Split('/')) at = Child(at, part).transform;
+                at.gameObject.AddComponent<Button>().onClick.AddListener(() => call.Invoke(target, args));
+            }
             root.SetActive(true);
         }
 

@@ -44,7 +44,11 @@ namespace Player
         static void FillPrefabArt(Component c)
         {
             if (c is ImageFont font && font.list.Count == 0)
+            {
+                // The bottom bar's free-spin count ("3/10") had the slash among its glyphs.
+                if (font.name == "InfoText") font.GLYPHS = font.GLYPHS.Concat(new[] { "/" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
