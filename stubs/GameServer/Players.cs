@@ -182,6 +182,12 @@ namespace GameServer
             p.Id = id;
             p.Guest = guest;
             p.Coin = StartCoin;
+            // GAME_SERVER_LEVEL: a new player's level (to open the later machines' cards in a run or test).
+            int level;
+            if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_LEVEL"), out level) && level > 1)
+            {
+                p.Level = level;
+            }
             p.Created = now;
             p.Inbox.Add(new InboxItem
             {

@@ -7,8 +7,9 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5), "choice" (the round opens with the free-game pick), or "field=value" (that field of the reply; "coin=N"
-// also sets the player's coins).
+// level), "freespin" (a free-spin round of 5), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2
+// with bucks 5), or "field=value" (that field of the reply, "[1 2 3]" an array; "coin=N" also sets
+// the player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -219,6 +220,20 @@ namespace GameServer
                 }
                 break;
             }
+            // "pay-2:5": a special pay on line -2 (or -1, ...) with bucks 5, as the features read it (jackpots, wheels).
+            foreach (string f in forced.Where(f => f.StartsWith("pay-")))
+            {
+                string[] parts = f.Substring(3).Split(':');
+                JsonObject special = new JsonObject();
+                special["line"] = int.Parse(parts[0], CultureInfo.InvariantCulture);
+                special["pos"] = 0;
+                special["pay"] = 20 * bet * line;
+                special["oripay"] = 20 * bet * line;
+                special["mul"] = 1;
+                special["bucks"] = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
+                special["prog"] = 40 * bet * line;
+                pays.Add(special);
+            }
             long won = pays.Sum(x => (long)x["pay"]);
             p.Coin += won;
 
@@ -293,7 +308,9 @@ namespace GameServer
                 {
                     p.Coin = n;
                 }
-                o[key] = long.TryParse(value, out n) ? (JsonNode)n : value;
+                // "extras=[2048 0 -1]": an array of numbers.
+                o[key] = value.StartsWith("[") ? Ints(value.Trim('[', ']').Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse))
+                    : long.TryParse(value, out n) ? (JsonNode)n : value;
             }
             JsonObject level = LevelInfo(p);
             level["reward"] = p.Level > before ? PlayerState.LevelReward(p.Level) : 0;

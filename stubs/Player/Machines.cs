@@ -165,20 +165,36 @@ namespace Player
             JsonObject wiring = row["wiring"] as JsonObject;
             foreach (Component c in owned.Where(c => c != null))
                 Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
-            // Buttons the scene wired to a method with a number ("buttons": path under the class's
-            // object -> "Class.Method(n)"), as a pick panel's buttons.
+            // Buttons the scene wired to a method ("buttons": path under the class's object ->
+            // "Class.Method(n)" or "Class.Method()"), as a pick panel's buttons.
             foreach (var b in (row["buttons"] as JsonObject) ?? new JsonObject())
             {
-                Match bm = Regex.Match((string)b.Value, @"^(\w+)\.(\w+)\((-?\d+)\)$");
-                Component target = owned.FirstOrDefault(c => c != null && c.GetType().Name == bm.Groups[1].Value);
-                if (!bm.Success || target == null) continue;
-                MethodInfo call = target.GetType().GetMethod(bm.Groups[2].Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                object[] args = { int.Parse(bm.Groups[3].Value) };
-                Component at = target;
+                Action call = Call(owned, (string)b.Value);
+                if (call == null) continue;
+                Component at = owned.First(c => c != null && c.GetType().Name == ((string)b.Value).Split('.')[0]);
                 foreach (string part in b.Key.Split('/')) at = Child(at, part).transform;
-                at.gameObject.AddComponent<Button>().onClick.AddListener(() => call.Invoke(target, args));
+                at.gameObject.AddComponent<Button>().onClick.AddListener(() => call());
+            }
+            // Animation events that end the clip an effect slot starts ("effect_events": slot ->
+            // "Class.Method()"), raised a second after the slot is shown.
+            foreach (var e in (row["effect_events"] as JsonObject) ?? new JsonObject())
+            {
+                Action call = Call(owned, (string)e.Value);
+                int effect = int.Parse(e.Key);
+                if (call != null) slot.EffectShowCallback.AddListener(v => { if (v == effect) DG.Tweening.DOVirtual.DelayedCall(1f, () => call()); });
             }
             root.SetActive(true);
+        }
+
+        /// <summary>"Class.Method(n)" or "Class.Method()" on the scene's component of that class.</summary>
+        static Action Call(List<Component> owned, string text)
+        {
+            Match m = Regex.Match(text, @"^(\w+)\.(\w+)\((-?\d*)\)$");
+            Component target = owned.FirstOrDefault(c => c != null && c.GetType().Name == m.Groups[1].Value);
+            MethodInfo method = target?.GetType().GetMethod(m.Groups[2].Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (!m.Success || method == null) return null;
+            object[] args = m.Groups[3].Value.Length > 0 ? new object[] { int.Parse(m.Groups[3].Value) } : new object[0];
+            return () => method.Invoke(target, args);
         }
 
         static void Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
