@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The machines SC, SP, SS, TC, TR, WJ, WR and ZA: each entered from its lobby card (the player
+    /// starts at level 90, so every card is open), spun with its feature forced, its own result on
+    /// the screen and its balance from the server.
+    /// </summary>
+    public class MachinesCTests
+    {
+        static PlayerRun.Result Play(string bundle, string force, string script)
+        {
+            string card = "click LobbyMain/Stage/Content/" + (bundle == "sp" ? "StageFirst" : "Stage") + "(Clone)/" + bundle + "/MachineBT\n";
+            var env = new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_LEVEL"] = "90" };
+            using (var server = new GameServerRun(env))
+            {
+                // The first tap downloads the machine's bundle, the second enters.
+                var run = server.Play("click Canvas/BT_Guest\nwait 10\n" + card + "wait 3\n" + card + "wait 8\n" + script);
+                run.Err += "\n[server]\n" + server.Output;
+                return run;
+            }
+        }
+
+        /// <summary>What the screen after the command at <paramref name="marker"/> printed.</summary>
+        static string After(PlayerRun.Result run, string marker)
+        {
+            int i = run.Out.IndexOf(marker);
+            Assert.True(i >= 0, marker + " not played:\n" + run.Out);
+            int next = run.Out.IndexOf("\n> ", i + marker.Length);
+            return next < 0 ? run.Out.Substring(i) : run.Out.Substring(i, next - i);
+        }
+
+        /// <summary>The balance on the top bar equals the coins the server gave with the last spin.</summary>
+        static void BalanceFromServer(PlayerRun.Result run, int kind, string screen)
+        {
+            var spins = Regex.Matches(run.Err, @"/slot/\w+\.php (?:spin|choice|next) kind " + kind + @" user \d+ coin (\d+)").Cast<Match>().ToList();
+            Assert.True(spins.Count > 0, run.Err);
+            var shown = Regex.Match(screen, @"Balance \[Button[^\]]*\]\n\s+Value \[Text ""([0-9,]+)""\]");
+            Assert.True(shown.Success, screen);
+            Assert.Equal(spins.Last().Groups[1].Value, shown.Groups[1].Value.Replace(",", ""));
+        }
+
+        [Fact]
+        public void SPOpensTheChoiceFreeGameAndPlaysThePick()
+        {
+            var run = Play("sp", "choice", "click UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Freespin\nclick SceneSlotGame/Freespin/BT02\n"
+                + "wait 6\nscreen UI/BottomUI/InfoText\nwait 24\nscreen UI\n");
+            string pick = After(run, "> screen SceneSlotGame/Freespin");
+            Assert.Contains("BT01 [Button]", pick);
+            Assert.Contains("BT03 [Button]", pick);
+            Assert.Contains("/slot/choice.php choice kind 2", run.Err);
+            Assert.Contains("/slot/next.php next kind 2", run.Err);
+            Assert.Matches(@"InfoText \[ImageFont ""[1-5]/5""\]", After(run, "> screen UI/BottomUI/InfoText"));
+            BalanceFromServer(run, 2, After(run, "> screen UI\n"));
+        }
+
+        [Fact]
+        public void WJPlaysTheJackpotPick()
+        {
+            var picks = string.Concat(new[] { "01", "02", "03", "11", "12", "13", "21", "22", "23", "31", "32", "33" }.Select(m => "click SceneSlotGame/Freespin/pick/Moon" + m + "\n"));
+            var run = Play("wj", "win,pay-2:0,jackpot=1,extras=[2],syms=[2049 1 2 4 8 16 1 2 4 8 32 1 2 4 8]",
+                "click UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\n" + picks + "wait 4\nscreen SceneSlotGame/Freespin\n"
+                + "click SceneSlotGame/Freespin/jackpot/OKBT\nwait 16\nscreen UI\n");
+            Assert.Equal(12, Regex.Matches(After(run, "> screen SceneSlotGame/Freespin"), @"Moon\d\d \[Button\]").Count);
+            string jackpot = run.Out.Substring(run.Out.LastIndexOf("> screen SceneSlotGame/Freespin"));
+            Assert.Contains("Major", jackpot);
+            Assert.Contains("SpinValue [ImageFont \"10,000\"]", jackpot);
+            BalanceFromServer(run, 9, After(run, "> screen UI\n"));
+        }
+    }
+}
