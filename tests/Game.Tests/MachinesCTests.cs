@@ -71,5 +71,16 @@ namespace Game.Tests
             Assert.Contains("SpinValue [ImageFont \"10,000\"]", jackpot);
             BalanceFromServer(run, 9, After(run, "> screen UI\n"));
         }
+
+        [Fact]
+        public void SSPlaysItsFreeSpins()
+        {
+            var run = Play("ss", "freespin,win", "click UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\nwait 20\nscreen UI\n");
+            Assert.Contains("intro", After(run, "> screen SceneSlotGame/Freespin"));
+            Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 11").Count);
+            string screen = After(run, "> screen UI\n");
+            Assert.Contains("InfoText [ImageFont \"5/5\"]", screen);
+            BalanceFromServer(run, 11, screen);
+        }
     }
 }
