@@ -82,5 +82,14 @@ namespace Game.Tests
             Assert.Contains("InfoText [ImageFont \"5/5\"]", screen);
             BalanceFromServer(run, 11, screen);
         }
+
+        [Fact]
+        public void SCExpandsTheWildOverItsReel()
+        {
+            var run = Play("sc", "win,extras=[0 0 2048 0 0],syms=[1 1 2 4 8 1 2 4096 2 4 1 4 8 16 32]",
+                "click UI/BottomUI/btnSpin\nwait 4\nscreen SceneSlotGame/Slot/Reel2\nwait 5\nscreen UI\n");
+            Assert.Equal(3, Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel2"), @"expanding-wild\(Clone\)").Count);
+            BalanceFromServer(run, 33, After(run, "> screen UI\n"));
+        }
     }
 }
