@@ -91,5 +91,16 @@ namespace Game.Tests
             Assert.Equal(3, Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel2"), @"expanding-wild\(Clone\)").Count);
             BalanceFromServer(run, 33, After(run, "> screen UI\n"));
         }
+
+        [Fact]
+        public void TCSpinsItsBonusWheel()
+        {
+            var run = Play("tc", "pay-1:0,extras=[3 -1 -1]",
+                "click UI/BottomUI/btnSpin\nwait 5\nscreen SceneSlotGame/Freespin\nwait 8\nscreen SceneSlotGame/Slot/TCWheel\nwait 16\nscreen UI\n");
+            Assert.Contains("intro", After(run, "> screen SceneSlotGame/Freespin"));
+            // extras[0] = 3 stops the left wheel on its fourth value, 75.
+            Assert.Contains("LeftCountText [ImageFont \"75\"]", After(run, "> screen SceneSlotGame/Slot/TCWheel"));
+            BalanceFromServer(run, 34, After(run, "> screen UI\n"));
+        }
     }
 }
