@@ -8,7 +8,7 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2
-// with bucks 5), or "field=value" (that field of the reply, "[1 2 3]" an array; "coin=N" also sets
+// with bucks 5), "mul:3" (line pays multiplied by 3), or "field=value" (that field of the reply, "[1 2 3]" an array; "coin=N" also sets
 // the player's coins).
 using System;
 using System.Collections.Generic;
@@ -220,6 +220,16 @@ namespace GameServer
                 }
                 break;
             }
+            // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
+            foreach (string f in forced.Where(f => f.StartsWith("mul:")))
+            {
+                int times = int.Parse(f.Substring(4), CultureInfo.InvariantCulture);
+                foreach (JsonObject pay in pays)
+                {
+                    pay["mul"] = times;
+                    pay["pay"] = (long)pay["ori"] * times;
+                }
+            }
             // "pay-2:5": a special pay on line -2 (or -1, ...) with bucks 5, as the features read it (jackpots, wheels).
             foreach (string f in forced.Where(f => f.StartsWith("pay-")))
             {
@@ -229,7 +239,8 @@ namespace GameServer
                 special["pos"] = 0;
                 special["pay"] = 20 * bet * line;
                 special["oripay"] = 20 * bet * line;
-                special["mul"] = 1;
+                special["ori"] = 20 * bet * line;
+                special["mul"] = 0;
                 special["bucks"] = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
                 special["prog"] = 40 * bet * line;
                 pays.Add(special);
@@ -423,7 +434,9 @@ namespace GameServer
                 pay["pos"] = pos;
                 pay["pay"] = mul * bet;
                 pay["oripay"] = mul * bet;
-                pay["mul"] = 1;
+                // mul > 0 marks a multiplied pay (TR, FS, BF, BE): pay is ori times mul.
+                pay["ori"] = mul * bet;
+                pay["mul"] = 0;
                 pays.Add(pay);
             }
             return pays;

@@ -102,5 +102,25 @@ namespace Game.Tests
             Assert.Contains("LeftCountText [ImageFont \"75\"]", After(run, "> screen SceneSlotGame/Slot/TCWheel"));
             BalanceFromServer(run, 34, After(run, "> screen UI\n"));
         }
+
+        static long Number(string screen, string name)
+        {
+            var m = Regex.Match(screen, name + @" \[Text ""([0-9,]+)""\]");
+            Assert.True(m.Success, name + " not on the screen:\n" + screen);
+            return long.Parse(m.Groups[1].Value.Replace(",", ""));
+        }
+
+        [Fact]
+        public void TRShowsAMultipliedWin()
+        {
+            var run = Play("tr", "win,mul:3", "screen UI/TopUI(Clone)/Balance\nclick UI/BottomUI/btnSpin\nwait 4\nscreen SceneSlotGame/Slot\nwait 6\nscreen UI\n");
+            long before = Number(After(run, "> screen UI/TopUI(Clone)/Balance"), "Value");
+            Assert.Contains("Boom", After(run, "> screen SceneSlotGame/Slot"));
+            string screen = After(run, "> screen UI\n");
+            long win = Number(screen, "textTotalWin"), bet = Number(screen, "textTotalBet");
+            Assert.True(win > 0 && win % 3 == 0, screen);
+            Assert.Equal(before - bet + win, Number(screen, @"Balance \[Button\]\n\s+Value"));
+            BalanceFromServer(run, 35, screen);
+        }
     }
 }
