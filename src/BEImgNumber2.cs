@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// BEImgNumber whose receiver may also be set without a parameter (the free-game popups' counters).
+/// The BEImgNumber twin that the slot popups use (ALLS, FP, GS, Gold, TC): the same roll on an
+/// ImageFont, with SetReceiver taking the message parameter or not.
 /// </summary>
 public class BEImgNumber2 : BEImgNumber
 {
@@ -9,6 +10,7 @@ public class BEImgNumber2 : BEImgNumber
         : base(type, _strFormat, min, max, current)
     {
     }
+
     public void SetReceiver(GameObject target, string functionName)
     {
         SetReceiver(target, functionName, null);

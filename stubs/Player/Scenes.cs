@@ -49,6 +49,13 @@ namespace Player
                 if (font.name == "InfoText") font.GLYPHS = font.GLYPHS.Concat(new[] { "/" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             }
+            if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
+                plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            if (c is CoinEffect coins && coins._coinPrefab == null)
+            {
+                coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
+                coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
+            }
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
