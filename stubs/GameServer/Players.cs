@@ -182,12 +182,9 @@ namespace GameServer
             p.Id = id;
             p.Guest = guest;
             p.Coin = StartCoin;
-            // GAME_SERVER_LEVEL: a new player's level (to open the later machines' cards in a run or test).
+            // GAME_SERVER_LEVEL: the level a new player starts at (tests of machines that open later).
             int level;
-            if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_LEVEL"), out level) && level > 1)
-            {
-                p.Level = level;
-            }
+            p.Level = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_LEVEL"), out level) ? level : 1;
             p.Created = now;
             p.Inbox.Add(new InboxItem
             {
