@@ -9,7 +9,7 @@
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "choice" (the round opens
 // with the free-game pick), "pay-2:5" (a pay on line -2 with bucks 5), "mul:3" (line pays multiplied
-// by 3), or "field=value" (that field of the reply, "[1 0 2]" an array; "coin=N" also sets the
+// by 3), "respin" (a paid spin answers respin 1, the next 'next' respins free), or "field=value" (that field of the reply, "[1 0 2]" an array; "coin=N" also sets the
 // player's coins).
 using System;
 using System.Collections.Generic;
@@ -29,6 +29,7 @@ namespace GameServer
             public int FreeSpins;
             public int FreeIndex;
             public long FreeWin;
+            public bool Respin;
         }
 
         readonly Dictionary<string, SlotPlay> _plays = new Dictionary<string, SlotPlay>();
@@ -197,11 +198,14 @@ namespace GameServer
                 line = play.Line;
             }
             long total = bet * line;
-            if (!free && (bet <= 0 || p.Coin < total))
+            // The 'next' after a respin reply is the respin: the bet is not charged again.
+            bool respin = play.Respin && req.Path.EndsWith("/next.php");
+            play.Respin = false;
+            if (!free && !respin && (bet <= 0 || p.Coin < total))
             {
                 return Fail(req.Proto, "not_enough_coin");
             }
-            if (!free)
+            if (!free && !respin)
             {
                 p.Coin -= total;
             }
@@ -278,6 +282,12 @@ namespace GameServer
             o["extras"] = offer;
             o["jackpot"] = 0;
             o["respin"] = 0;
+            // "respin": a paid spin answers respin 1, and the next 'next' is the respin (WR).
+            if (!free && !respin && forced.Contains("respin"))
+            {
+                o["respin"] = 1;
+                play.Respin = true;
+            }
             o["multiplier"] = 1;
             o["earn"] = won.ToString(CultureInfo.InvariantCulture);
 

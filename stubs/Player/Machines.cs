@@ -163,8 +163,10 @@ namespace Player
 
             string prefix = (string)row["prefix"];
             JsonObject wiring = row["wiring"] as JsonObject;
+            // "fill": another family's classes the machine uses as its own (WR's IGFreespin).
+            var borrowed = ((row["fill"] as JsonArray) ?? new JsonArray()).Select(n => (string)n).ToList();
             foreach (Component c in owned.Where(c => c != null))
-                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || borrowed.Contains(t.Name), wiring, reels);
             // Buttons the scene wired to a method ("buttons": path under the class's object ->
             // "Class.Method(n)" or "Class.Method()"), as a pick panel's buttons.
             foreach (var b in (row["buttons"] as JsonObject) ?? new JsonObject())

@@ -122,5 +122,18 @@ namespace Game.Tests
             Assert.Equal(before - bet + win, Number(screen, @"Balance \[Button\]\n\s+Value"));
             BalanceFromServer(run, 35, screen);
         }
+
+        [Fact]
+        public void WRRespinsWithoutANewBet()
+        {
+            var run = Play("wr", "respin", "click UI/BottomUI/btnSpin\nwait 2\nscreen SceneSlotGame/Slot\nwait 10\nscreen UI\n");
+            Assert.Contains("respinPopup", After(run, "> screen SceneSlotGame/Slot"));
+            var spin = Regex.Match(run.Err, @"/slot/spin.php spin kind 36 user \d+ coin (\d+)");
+            var next = Regex.Match(run.Err, @"/slot/next.php next kind 36 user \d+ coin (\d+)");
+            Assert.True(spin.Success && next.Success, run.Err);
+            // The respin is not charged: the coins only grow by its win.
+            Assert.True(long.Parse(next.Groups[1].Value) >= long.Parse(spin.Groups[1].Value), run.Err);
+            BalanceFromServer(run, 36, After(run, "> screen UI\n"));
+        }
     }
 }
