@@ -135,5 +135,20 @@ namespace Game.Tests
             Assert.True(long.Parse(next.Groups[1].Value) >= long.Parse(spin.Groups[1].Value), run.Err);
             BalanceFromServer(run, 36, After(run, "> screen UI\n"));
         }
+
+        [Fact]
+        public void ZAPlaysItsFreeSpinPickBonus()
+        {
+            // Cells 2, 7 and 12 sticky; the pick pairs after extras[15]: spin-count level 2, multiplier level 1, line bet level 1.
+            var run = Play("za", "freespin,extras=[0 0 1 0 0 0 0 1 0 0 0 0 1 0 0 61440 2 61441 1 5 1]",
+                "click UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Slot/PickLayer\nwait 10\nscreen SceneSlotGame/Slot/mulValue\nwait 25\nscreen UI\n");
+            string pick = After(run, "> screen SceneSlotGame/Slot/PickLayer");
+            Assert.Contains("spinSymbolsArray1(Clone)", pick);
+            Assert.Contains("mulSymbolsArray0(Clone)", pick);
+            // The multiplier pick of level 1 adds its 1 to the free spins' multiplier.
+            Assert.Contains("mulValue [Text \"2\"]", After(run, "> screen SceneSlotGame/Slot/mulValue"));
+            Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 37").Count);
+            BalanceFromServer(run, 37, After(run, "> screen UI\n"));
+        }
     }
 }
