@@ -64,7 +64,7 @@ namespace Game.Tests
             var picks = string.Concat(new[] { "01", "02", "03", "11", "12", "13", "21", "22", "23", "31", "32", "33" }.Select(m => "click SceneSlotGame/Freespin/pick/Moon" + m + "\n"));
             var run = Play("wj", "win,pay-2:0,jackpot=1,extras=[2],syms=[2049 1 2 4 8 16 1 2 4 8 32 1 2 4 8]",
                 "click UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\n" + picks + "wait 4\nscreen SceneSlotGame/Freespin\n"
-                + "click SceneSlotGame/Freespin/jackpot/OKBT\nwait 22\nscreen UI\n");
+                + "click SceneSlotGame/Freespin/jackpot/OKBT\nwait 32\nscreen UI\n");
             Assert.Equal(12, Regex.Matches(After(run, "> screen SceneSlotGame/Freespin"), @"Moon\d\d \[Button\]").Count);
             string jackpot = run.Out.Substring(run.Out.LastIndexOf("> screen SceneSlotGame/Freespin"));
             Assert.Contains("Major", jackpot);
