@@ -29,6 +29,8 @@ namespace GameServer
         public int? Seed;
         public string Mode = string.Empty;
         public string MachinesPath;
+        // How long a new account is offered the welcome offer (GAME_SERVER_WELCOME_OFFER, seconds).
+        public long WelcomeOfferSeconds = 3600;
         public string ClockPath;
         public string[] Popups = new string[0];
 
@@ -65,6 +67,11 @@ namespace GameServer
                 s.Seed = seed;
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
+            long welcome;
+            if (long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_WELCOME_OFFER"), out welcome))
+            {
+                s.WelcomeOfferSeconds = welcome;
+            }
             s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
             s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
@@ -325,11 +332,22 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind" })
+            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind", "push_onoff" })
             {
                 if (body[key] != null)
                 {
                     d += " " + key + " " + body[key].ToJsonString().Trim('"');
+                }
+                // A mystery request's machine, reward and target.
+                if (key == "j" && req.Proto == "mystery")
+                {
+                    foreach (string k in new[] { "slotid", "rewardkey", "target" })
+                    {
+                        if (body[k] != null)
+                        {
+                            d += " " + k + " " + body[k].ToJsonString().Trim('"');
+                        }
+                    }
                 }
             }
             d += " user " + req.Player.Id;
@@ -338,6 +356,10 @@ namespace GameServer
                 if (reply["is_valid"] != null && (string)reply["is_valid"] != "ok")
                 {
                     d += " -> " + reply["is_valid"] + " " + reply["state"];
+                }
+                if (reply["retcode"] != null)
+                {
+                    d += " retcode " + reply["retcode"];
                 }
                 if (reply["paycoin"] != null)
                 {
