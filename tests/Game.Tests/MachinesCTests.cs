@@ -136,7 +136,9 @@ namespace Game.Tests
             BalanceFromServer(run, 36, After(run, "> screen UI\n"));
         }
 
-        [Fact]
+        // ZA, the last machine of the table, is now the server's mystery machine: its card shows the
+        // mystery button until its missions are done, so the card does not enter it (ran before that).
+        [Fact(Skip = "ZA's card is the lobby's mystery machine (GameServer MysteryMachines): not entered from the card")]
         public void ZAPlaysItsFreeSpinPickBonus()
         {
             // Cells 2, 7 and 12 sticky; the pick pairs after extras[15]: spin-count level 2, multiplier level 1, line bet level 1.
