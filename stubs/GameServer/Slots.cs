@@ -8,8 +8,10 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
-// with bucks N), or "field=value" (that
-// field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
+// with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
+// bucks 5), "mul:3" (line pays multiplied by 3), "respin" (a paid spin answers respin 1, the next 'next'
+// respins free), or "field=value" (that field of the reply, "[1 0 2]" an array; "coin=N" also sets the
+// player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,6 +30,7 @@ namespace GameServer
             public int FreeSpins;
             public int FreeIndex;
             public long FreeWin;
+            public bool Respin;
         }
 
         readonly Dictionary<string, SlotPlay> _plays = new Dictionary<string, SlotPlay>();
@@ -211,11 +214,14 @@ namespace GameServer
                 line = play.Line;
             }
             long total = bet * line;
-            if (!free && (bet <= 0 || p.Coin < total))
+            // The 'next' after a respin reply is the respin: the bet is not charged again.
+            bool respin = play.Respin && req.Path.EndsWith("/next.php");
+            play.Respin = false;
+            if (!free && !respin && (bet <= 0 || p.Coin < total))
             {
                 return Fail(req.Proto, "not_enough_coin");
             }
-            if (!free)
+            if (!free && !respin)
             {
                 p.Coin -= total;
             }
@@ -264,6 +270,31 @@ namespace GameServer
                 long b = long.Parse(bonus.Substring(6)), pay = total * b;
                 pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1, ["bucks"] = b, ["prog"] = pay });
             }
+            // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
+            foreach (string f in forced.Where(f => f.StartsWith("mul:")))
+            {
+                int times = int.Parse(f.Substring(4), CultureInfo.InvariantCulture);
+                foreach (JsonObject pay in pays)
+                {
+                    pay["mul"] = times;
+                    pay["pay"] = (long)pay["ori"] * times;
+                }
+            }
+            // "pay-2:5": a special pay on line -2 (or -1, ...) with bucks 5, as the features read it (jackpots, wheels).
+            foreach (string f in forced.Where(f => f.StartsWith("pay-")))
+            {
+                string[] parts = f.Substring(3).Split(':');
+                JsonObject special = new JsonObject();
+                special["line"] = int.Parse(parts[0], CultureInfo.InvariantCulture);
+                special["pos"] = 0;
+                special["pay"] = 20 * bet * line;
+                special["oripay"] = 20 * bet * line;
+                special["ori"] = 20 * bet * line;
+                special["mul"] = 0;
+                special["bucks"] = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
+                special["prog"] = 40 * bet * line;
+                pays.Add(special);
+            }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
             // tiles (2 doubles the others), then the win; it replaces the offer before it.
@@ -296,6 +327,12 @@ namespace GameServer
             o["extras"] = offer;
             o["jackpot"] = 0;
             o["respin"] = 0;
+            // "respin": a paid spin answers respin 1, and the next 'next' is the respin (WR).
+            if (!free && !respin && forced.Contains("respin"))
+            {
+                o["respin"] = 1;
+                play.Respin = true;
+            }
             o["multiplier"] = 1;
             o["earn"] = won.ToString(CultureInfo.InvariantCulture);
 
@@ -305,7 +342,7 @@ namespace GameServer
                 play.FreeIndex++;
                 play.FreeWin += won;
             }
-            else if (forced.Contains("freespin"))
+            else if (forced.Contains("freespin") || forced.Contains("choice"))
             {
                 play.FreeSpins = m.Row["free_spins"] != null ? (int)m.Row["free_spins"] : FreeSpinRound;
                 play.FreeIndex = 0;
@@ -470,8 +507,9 @@ namespace GameServer
                 pay["pos"] = pos;
                 pay["pay"] = mul * bet;
                 pay["oripay"] = mul * bet;
+                // mul > 0 marks a multiplied pay (TR, FS, BF, BE): pay is ori times mul.
                 pay["ori"] = mul * bet;
-                pay["mul"] = 1;
+                pay["mul"] = 0;
                 pays.Add(pay);
             }
             return pays;

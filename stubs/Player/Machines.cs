@@ -165,9 +165,40 @@ namespace Player
             JsonObject wiring = row["wiring"] as JsonObject;
             // The row's classes of another family (GS's IGFreespin) are filled as its own (not the core's CPayLines, which makes its own line renderers).
             var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonArray>().SelectMany(a => a).Select(x => (string)x));
+            // "fill": more of another family's classes the machine uses as its own (WR's IGFreespin).
+            var borrowed = ((row["fill"] as JsonArray) ?? new JsonArray()).Select(n => (string)n).ToList();
             foreach (Component c in owned.Where(c => c != null))
-                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name) && t != typeof(CPayLines), wiring, reels);
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || (named.Contains(t.Name) || borrowed.Contains(t.Name)) && t != typeof(CPayLines), wiring, reels);
+            // Buttons the scene wired to a method ("buttons": path under the class's object ->
+            // "Class.Method(n)" or "Class.Method()"), as a pick panel's buttons.
+            foreach (var b in (row["buttons"] as JsonObject) ?? new JsonObject())
+            {
+                Action call = Call(owned, (string)b.Value);
+                if (call == null) continue;
+                Component at = owned.First(c => c != null && c.GetType().Name == ((string)b.Value).Split('.')[0]);
+                foreach (string part in b.Key.Split('/')) at = Child(at, part).transform;
+                at.gameObject.AddComponent<Button>().onClick.AddListener(() => call());
+            }
+            // Animation events that end the clip an effect slot starts ("effect_events": slot ->
+            // "Class.Method()"), raised a second after the slot is shown.
+            foreach (var e in (row["effect_events"] as JsonObject) ?? new JsonObject())
+            {
+                Action call = Call(owned, (string)e.Value);
+                int effect = int.Parse(e.Key);
+                if (call != null) slot.EffectShowCallback.AddListener(v => { if (v == effect) DG.Tweening.DOVirtual.DelayedCall(1f, () => call()); });
+            }
             root.SetActive(true);
+        }
+
+        /// <summary>"Class.Method(n)" or "Class.Method()" on the scene's component of that class.</summary>
+        static Action Call(List<Component> owned, string text)
+        {
+            Match m = Regex.Match(text, @"^(\w+)\.(\w+)\((-?\d*)\)$");
+            Component target = owned.FirstOrDefault(c => c != null && c.GetType().Name == m.Groups[1].Value);
+            MethodInfo method = target?.GetType().GetMethod(m.Groups[2].Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (!m.Success || method == null) return null;
+            object[] args = m.Groups[3].Value.Length > 0 ? new object[] { int.Parse(m.Groups[3].Value) } : new object[0];
+            return () => method.Invoke(target, args);
         }
 
         static void Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
