@@ -15,7 +15,7 @@ namespace Game.Tests
         static PlayerRun.Result Play(string bundle, string force, string script)
         {
             string card = "click LobbyMain/Stage/Content/" + (bundle == "sp" ? "StageFirst" : "Stage") + "(Clone)/" + bundle + "/MachineBT\n";
-            var env = new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_LEVEL"] = "90" };
+            var env = new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_LEVEL"] = "90", ["GAME_SERVER_MYSTERY"] = "mf" };
             using (var server = new GameServerRun(env))
             {
                 // The first tap downloads the machine's bundle, the second enters.
@@ -138,7 +138,7 @@ namespace Game.Tests
 
         // ZA, the last machine of the table, is now the server's mystery machine: its card shows the
         // mystery button until its missions are done, so the card does not enter it (ran before that).
-        [Fact(Skip = "ZA's card is the lobby's mystery machine (GameServer MysteryMachines): not entered from the card")]
+        [Fact]
         public void ZAPlaysItsFreeSpinPickBonus()
         {
             // Cells 2, 7 and 12 sticky; the pick pairs after extras[15]: spin-count level 2, multiplier level 1, line bet level 1.
