@@ -7,9 +7,11 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
-// field of the reply, "[1 0 2]" an array, "\"5000\"" a string; "coin=N" also sets the player's coins),
-// "bucks=N" (a jackpot pay, line -2, of that bucks and the progressive of index N % 4).
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
+// with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
+// bucks 5), "mul:3" (line pays multiplied by 3), "respin" (a paid spin answers respin 1, the next 'next'
+// respins free), or "field=value" (that field of the reply, "[1 0 2]" an array, "\"5000\"" a string;
+// "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,8 +30,7 @@ namespace GameServer
             public int FreeSpins;
             public int FreeIndex;
             public long FreeWin;
-            public int ChoiceSpins;
-            public int FreeKind;
+            public bool Respin;
             public long[] ChoiceRange;
         }
 
@@ -179,7 +180,13 @@ namespace GameServer
             return o;
         }
 
-        /// <summary>A spin (or a free spin): SpinData's fields.</summary>
+        /// <summary>
+        /// A spin (or a free spin): SpinData's fields. Forced features for the rows that name them:
+        /// a granted free round (and the two below) lands the row's free_trigger, paid as a scatter;
+        /// "wheel" a wheel round (freegame 3) of the row's wheel multipliers; "choice" a pick of a
+        /// free round (freegame 2), choice.php then starts the row's choices[pick] free spins;
+        /// "linemul=N" multiplies each line pay by N (mul N, ori the pay before it).
+        /// </summary>
         JsonObject SlotSpin(ApiRequest req, Machine m, SlotPlay play)
         {
             PlayerState p = req.Player;
@@ -192,17 +199,21 @@ namespace GameServer
             {
                 line = lines.Count;
             }
-            // The pick of a choice round (the row's choice_range, MR): 1 plays the round, 2 a third
-            // of it, 3 pays a bonus (earn) between the range's ends instead.
-            bool bonus = false;
-            if (req.Path.EndsWith("/choice.php") && play.ChoiceSpins > 0)
+            // choice.php: the pick (the row's choices: the spins of each pick) starts the free round.
+            JsonObject choices = m.Row["choices"] as JsonObject;
+            long pick = Num(req.Body, "choice");
+            if (req.Path.EndsWith("/choice.php") && choices != null && choices[pick.ToString(CultureInfo.InvariantCulture)] != null)
             {
-                play.FreeKind = (int)Num(req.Body, "choice");
-                bonus = play.FreeKind == 3;
-                play.FreeSpins = bonus ? 0 : play.FreeKind == 2 ? (play.ChoiceSpins + 2) / 3 : play.ChoiceSpins;
+                play.FreeSpins = (int)choices[pick.ToString(CultureInfo.InvariantCulture)];
                 play.FreeIndex = 0;
                 play.FreeWin = 0;
-                play.ChoiceSpins = 0;
+            }
+            // The third pick of a choice round with a bonus range (the row's choice_range, MR) pays a
+            // bonus between the range's ends (earn) instead of spins.
+            bool bonus = req.Path.EndsWith("/choice.php") && pick == 3 && play.ChoiceRange != null;
+            if (bonus)
+            {
+                play.FreeSpins = 0;
             }
             bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins || bonus;
             if (free)
@@ -211,11 +222,14 @@ namespace GameServer
                 line = play.Line;
             }
             long total = bet * line;
-            if (!free && (bet <= 0 || p.Coin < total))
+            // The 'next' after a respin reply is the respin: the bet is not charged again.
+            bool respin = play.Respin && req.Path.EndsWith("/next.php");
+            play.Respin = false;
+            if (!free && !respin && (bet <= 0 || p.Coin < total))
             {
                 return Fail(req.Proto, "not_enough_coin");
             }
-            if (!free)
+            if (!free && !respin)
             {
                 p.Coin -= total;
             }
@@ -224,29 +238,77 @@ namespace GameServer
 
             int[] syms = null;
             List<JsonObject> pays = null;
+            // A granted free round lands the row's free_trigger (cell: code) and pays it as a scatter (line -1).
+            bool choice = !free && forced.Contains("choice") && choices != null;
+            JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
+            // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
+            JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
             for (int tries = 0; tries < 200; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
+                {
+                    syms[int.Parse(t.Key)] = (int)t.Value;
+                }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
+                if (trigger != null || wheel != null)
+                {
+                    int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
+                    long pay = wheel != null ? bet * (long)wheel[_random.Next(wheel.Count)] : total;
+                    pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
+                }
+                // "linemul=N": each line pay N times its ori (FS's multiplier lines).
+                foreach (JsonObject lp in pays.Where(x => (int)x["line"] >= 0 && forced.Any(f => f.StartsWith("linemul="))))
+                {
+                    lp["mul"] = int.Parse(forced.First(f => f.StartsWith("linemul=")).Substring(8));
+                    lp["pay"] = (long)lp["ori"] * (int)lp["mul"];
+                }
                 bool wins = pays.Count > 0;
-                if (!bonus && (forced.Contains("win") && !wins || forced.Contains("lose") && wins))
+                if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
                 {
                     continue;
                 }
                 break;
             }
-            // A jackpot pay (line -2) of the forced bucks, the progressive of that index.
-            string bucks = forced.FirstOrDefault(f => f.StartsWith("bucks="));
-            if (bucks != null && !bonus)
+            // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
+            // N times the total bet, its prog the same.
+            string bonus = forced.FirstOrDefault(f => f.StartsWith("bonus="));
+            if (bonus != null)
             {
-                int b = int.Parse(bucks.Substring(6), CultureInfo.InvariantCulture);
-                long prog = (long)Progs(m, bet)[b % 4];
-                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = prog, ["oripay"] = prog, ["mul"] = 1, ["bucks"] = b, ["prog"] = prog });
+                long b = long.Parse(bonus.Substring(6)), pay = total * b;
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1, ["bucks"] = b, ["prog"] = pay });
+            }
+            // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
+            foreach (string f in forced.Where(f => f.StartsWith("mul:")))
+            {
+                int times = int.Parse(f.Substring(4), CultureInfo.InvariantCulture);
+                foreach (JsonObject pay in pays)
+                {
+                    pay["mul"] = times;
+                    pay["pay"] = (long)pay["ori"] * times;
+                }
+            }
+            // "pay-2:5": a special pay on line -2 (or -1, ...) with bucks 5, as the features read it (jackpots, wheels).
+            foreach (string f in forced.Where(f => f.StartsWith("pay-")))
+            {
+                string[] parts = f.Substring(3).Split(':');
+                JsonObject special = new JsonObject();
+                special["line"] = int.Parse(parts[0], CultureInfo.InvariantCulture);
+                special["pos"] = 0;
+                special["pay"] = 20 * bet * line;
+                special["oripay"] = 20 * bet * line;
+                special["ori"] = 20 * bet * line;
+                special["mul"] = 0;
+                special["bucks"] = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
+                special["prog"] = 40 * bet * line;
+                pays.Add(special);
             }
             if (bonus)
             {
+                long pay = play.ChoiceRange[0] + (long)(_random.NextDouble() * (play.ChoiceRange[1] - play.ChoiceRange[0]));
                 pays.Clear();
-                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = 0, ["pay"] = play.ChoiceRange[0] + (long)(_random.NextDouble() * (play.ChoiceRange[1] - play.ChoiceRange[0])), ["mul"] = 1 });
+                pays.Add(new JsonObject { ["line"] = -1, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
+                play.ChoiceRange = null;
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
@@ -281,6 +343,12 @@ namespace GameServer
             o["extras"] = offer;
             o["jackpot"] = 0;
             o["respin"] = 0;
+            // "respin": a paid spin answers respin 1, and the next 'next' is the respin (WR).
+            if (!free && !respin && forced.Contains("respin"))
+            {
+                o["respin"] = 1;
+                play.Respin = true;
+            }
             o["multiplier"] = 1;
             o["earn"] = won.ToString(CultureInfo.InvariantCulture);
 
@@ -290,29 +358,15 @@ namespace GameServer
                 play.FreeIndex++;
                 play.FreeWin += won;
             }
-            else if (forced.Contains("freespin"))
+            else if (forced.Contains("freespin") || forced.Contains("choice"))
             {
                 play.FreeSpins = m.Row["free_spins"] != null ? (int)m.Row["free_spins"] : FreeSpinRound;
                 play.FreeIndex = 0;
                 play.FreeWin = 0;
             }
-            JsonArray range = m.Row["choice_range"] as JsonArray;
-            if (range != null && !free && play.FreeSpins > 0)
-            {
-                // A choice round: the picker first (freegame 2), its bonus range in extras.
-                play.ChoiceSpins = play.FreeSpins;
-                play.FreeSpins = 0;
-                play.ChoiceRange = new[] { total * (long)range[0], total * (long)range[1] };
-                o["freegame"] = 2;
-                o["freespin"] = play.ChoiceSpins;
-                o["freeindx"] = 0;
-                o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
-                o["extras"] = new JsonArray(play.ChoiceRange[0], play.ChoiceRange[1]);
-            }
-            else if (play.FreeSpins > 0)
+            if (play.FreeSpins > 0)
             {
                 o["freegame"] = 1;
-                o["freekind"] = play.FreeKind;
                 o["freespin"] = play.FreeSpins;
                 o["freeindx"] = play.FreeIndex;
                 o["totwin"] = play.FreeWin.ToString(CultureInfo.InvariantCulture);
@@ -330,10 +384,32 @@ namespace GameServer
                 o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
             }
 
+            if (wheel != null)
+            {
+                o["freegame"] = 3;
+            }
+            // "choice": the pick of a free round (freegame 2), freespin the scatters landed.
+            if (choice)
+            {
+                o["freegame"] = 2;
+                o["freespin"] = Math.Max(3, trigger != null ? trigger.Count : 0);
+                // A pick with a bonus range (MR): the round's spins, the range in extras.
+                JsonArray range = m.Row["choice_range"] as JsonArray;
+                if (range != null)
+                {
+                    o["freespin"] = play.FreeSpins;
+                    play.ChoiceRange = new[] { total * (long)range[0], total * (long)range[1] };
+                    o["extras"] = new JsonArray(play.ChoiceRange[0], play.ChoiceRange[1]);
+                }
+            }
+            if (req.Path.EndsWith("/choice.php"))
+            {
+                o["freekind"] = pick;
+            }
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
-            foreach (string f in forced.Where(f => f.Contains("=") && !f.StartsWith("bucks=")))
+            foreach (string f in forced.Where(f => f.Contains("=")))
             {
                 string key = f.Substring(0, f.IndexOf('=')).Trim();
                 string value = f.Substring(f.IndexOf('=') + 1).Trim();
@@ -359,7 +435,7 @@ namespace GameServer
         {
             int[] syms = new int[reels * rows];
             JsonArray strips = m.Row["strips"] as JsonArray;
-            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank").Select(s => (int)s["code"]).ToList();
+            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank" && (string)s["role"] != "prefab").Select(s => (int)s["code"]).ToList();
             int wild = Symbols(m).Where(s => (string)s["role"] == "wild").Select(s => (int)s["code"]).FirstOrDefault();
             for (int reel = 0; reel < reels; reel++)
             {
@@ -455,7 +531,9 @@ namespace GameServer
                 pay["pos"] = pos;
                 pay["pay"] = mul * bet;
                 pay["oripay"] = mul * bet;
-                pay["mul"] = 1;
+                // mul > 0 marks a multiplied pay (TR, FS, BF, BE): pay is ori times mul.
+                pay["ori"] = mul * bet;
+                pay["mul"] = 0;
                 pays.Add(pay);
             }
             return pays;

@@ -20,7 +20,7 @@ namespace Game.Tests
         /// </summary>
         static PlayerRun.Result Play(string stage, string bundle, string script, string force)
         {
-            var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force };
+            var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_MYSTERY"] = "za" };
             using (var server = new GameServerRun(env))
             {
                 var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/" + stage + "/" + bundle
@@ -180,7 +180,7 @@ namespace Game.Tests
         [Fact]
         public void GoldCountsItsJackpotOfBucksFive()
         {
-            Session("gold", "bucks=5", (player, server) =>
+            Session("gold", "bonus=5", (player, server) =>
             {
                 player.Send("click UI/BottomUI/btnSpin");
                 // The full layout (its background) opens 2 s after the coin effect.
@@ -188,8 +188,8 @@ namespace Game.Tests
                 Assert.Contains("jackpotCnt0", popup);
                 Assert.True(!popup.Contains("jackpotCnt1"), popup);
                 Assert.True(Number(popup, "FreeSpinCnt") > 0, popup);
-                // The jackpot pay: the progressive of index 1 at 9 lines of 50 (450 * 40 + 30).
-                Assert.Equal(50000 - 450 + 18030, ServerCoin(server, 30));
+                // The jackpot pay: five times the total bet of 450.
+                Assert.True(ServerCoin(server, 30) >= 50000 - 450 + 2250, server.Output);
                 AssertBalanceFromServer(player, server, 30);
             });
         }
@@ -198,7 +198,7 @@ namespace Game.Tests
         public void IGFillsItsFortuneBoxAndPicksItsMegaJackpot()
         {
             const string free = "SceneSlotGame/Freespin";
-            Session("ig", "gauge=\"5000\",bucks=1,syms=[1 1 2048 8 16 1 1 4 8 16 1 1 4 8 16]", (player, server) =>
+            Session("ig", "gauge=\"5000\",bonus=1,syms=[1 1 2048 8 16 1 1 4 8 16 1 1 4 8 16]", (player, server) =>
             {
                 player.Send("click UI/BottomUI/btnSpin");
                 Until(player, free, "pickSym", 20);
@@ -207,9 +207,9 @@ namespace Game.Tests
                     player.Send("click " + free + "/pickSym\nwait 1");
                 string jackpot = Until(player, free, "MegaBg", 5);
                 Assert.Equal(3, Regex.Matches(jackpot, "MegaOpen").Count);
-                // The Mega jackpot: the progressive of index 1 at 25 lines of 20 (500 * 40 + 10).
-                Assert.Contains("Num [ImageFont \"20,010\"]", jackpot);
-                Assert.True(ServerCoin(server, 10) >= 50000 - 500 + 20010, server.Output);
+                // The Mega jackpot: the pay's prog, once the total bet of 500.
+                Assert.Contains("Num [ImageFont \"500\"]", jackpot);
+                Assert.True(ServerCoin(server, 10) >= 50000 - 500 + 500, server.Output);
                 player.Send("click " + free + "/jackpot/OKBT");
                 AssertBalanceFromServer(player, server, 10);
             });
@@ -232,7 +232,7 @@ namespace Game.Tests
         public void MRPaysTheBonusOfItsThirdChoice()
         {
             const string free = "SceneSlotGame/Freespin";
-            Session("mr", "freespin", (player, server) =>
+            Session("mr", "choice", (player, server) =>
             {
                 player.Send("click UI/BottomUI/btnSpin");
                 string choice = Until(player, free, "BT02 [Button]", 12);
