@@ -210,12 +210,12 @@ namespace GameServer
             }
             // The third pick of a choice round with a bonus range (the row's choice_range, MR) pays a
             // bonus between the range's ends (earn) instead of spins.
-            bool bonus = req.Path.EndsWith("/choice.php") && pick == 3 && play.ChoiceRange != null;
-            if (bonus)
+            bool pickBonus = req.Path.EndsWith("/choice.php") && pick == 3 && play.ChoiceRange != null;
+            if (pickBonus)
             {
                 play.FreeSpins = 0;
             }
-            bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins || bonus;
+            bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins || pickBonus;
             if (free)
             {
                 bet = play.Bet;
@@ -303,7 +303,7 @@ namespace GameServer
                 special["prog"] = 40 * bet * line;
                 pays.Add(special);
             }
-            if (bonus)
+            if (pickBonus)
             {
                 long pay = play.ChoiceRange[0] + (long)(_random.NextDouble() * (play.ChoiceRange[1] - play.ChoiceRange[0]));
                 pays.Clear();
