@@ -187,7 +187,7 @@ namespace Game.Tests
                 string popup = Until(player, "SceneSlotGame/Freespin", "jackpotBg", 15);
                 Assert.Contains("jackpotCnt0", popup);
                 Assert.True(!popup.Contains("jackpotCnt1"), popup);
-                Assert.True(Number(popup, "FreeSpinCnt") > 0, popup);
+                Assert.True(Number(popup, "CountText") > 0, popup);
                 // The jackpot pay: five times the total bet of 450.
                 Assert.True(ServerCoin(server, 30) >= 50000 - 450 + 2250, server.Output);
                 AssertBalanceFromServer(player, server, 30);
