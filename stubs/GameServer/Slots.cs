@@ -7,7 +7,8 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
+// with bucks N), or "field=value" (that
 // field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -218,6 +219,14 @@ namespace GameServer
                     continue;
                 }
                 break;
+            }
+            // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
+            // N times the total bet, its prog the same.
+            string bonus = forced.FirstOrDefault(f => f.StartsWith("bonus="));
+            if (bonus != null)
+            {
+                long b = long.Parse(bonus.Substring(6)), pay = total * b;
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1, ["bucks"] = b, ["prog"] = pay });
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three

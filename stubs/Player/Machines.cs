@@ -203,8 +203,8 @@ namespace Player
         /// <summary>
         /// The fields that the types <paramref name="declares"/> picks declare, left empty: a blank
         /// child named after the field (GameObject, component), or for the game's own component types
-        /// the one under <paramref name="root"/> (the scene's, when given); a GameObject array gets the length its wiring note gives
-        /// ("GameObject[3]", "4 GameObjects"), else one a reel.
+        /// the one under <paramref name="root"/> (the scene's, when given); a GameObject array or an empty list of scene objects gets
+        /// the length its wiring note gives ("GameObject[3]", "4 GameObjects"), else one a reel.
         /// </summary>
         static void Fill(Component c, GameObject root, Func<Type, bool> declares, JsonObject wiring, int reels)
         {
@@ -226,13 +226,29 @@ namespace Player
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
                     {
-                        string note = (string)wiring?[t.Name + "." + f.Name] ?? string.Empty;
-                        Match m = Regex.Match(note, @"GameObject\[(\d+)\]|^(\d+) GameObjects");
-                        int n = m.Success ? int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value) : reels;
-                        f.SetValue(c, Enumerable.Range(0, n).Select(i => Child(c, f.Name + i)).ToArray());
+                        f.SetValue(c, Enumerable.Range(0, Count(wiring, t, f, reels)).Select(i => Child(c, f.Name + i)).ToArray());
+                    }
+                    else if (value is IList list && list.Count == 0 && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
+                        && (ft.GetGenericArguments()[0] == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft.GetGenericArguments()[0])))
+                    {
+                        // A list of scene objects (jackpot labels and banners): as many as the wiring note says.
+                        Type et = ft.GetGenericArguments()[0];
+                        for (int i = Count(wiring, t, f, reels); i > 0; i--)
+                        {
+                            GameObject go = Child(c, f.Name + (list.Count));
+                            list.Add(et == typeof(GameObject) ? (object)go : go.GetComponent(et));
+                        }
                     }
                 }
             }
+        }
+
+        /// <summary>The length a wiring note gives a field ("GameObject[3]", "4 GameObjects", "4 Text labels"), else one a reel.</summary>
+        static int Count(JsonObject wiring, Type t, FieldInfo f, int reels)
+        {
+            string note = (string)wiring?[t.Name + "." + f.Name] ?? string.Empty;
+            Match m = Regex.Match(note, @"GameObject\[(\d+)\]|^(\d+) ");
+            return m.Success ? int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value) : reels;
         }
 
         static GameObject Child(Component c, string name)
