@@ -209,7 +209,7 @@ namespace GameServer
 
             int[] syms = null;
             List<JsonObject> pays = null;
-            for (int tries = 0; tries < 200; tries++)
+            for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);

@@ -13,7 +13,7 @@
 //     Effect                  the row's effect class (CEffect)
 // The SlotPop prefab (slotpop) gets the SlotPopup component it carried.
 //   ReelCamera, POPCamera, EffectCamera, PaytableCamera   the cameras the code looks for by name
-// Scene fields that the row's own classes (and CEffect) declare and that the code reads without
+// Scene fields that the row's own classes (and CEffect, and the classes the row names) declare and that the code reads without
 // finding them itself are filled with blank objects named after the field (a component field takes
 // the scene's component of that type when there is one).
 using System;
@@ -163,8 +163,11 @@ namespace Player
 
             string prefix = (string)row["prefix"];
             JsonObject wiring = row["wiring"] as JsonObject;
+            // The row's own classes, and the other families' classes it names (AS's IGFreespin).
+            var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonValue>().Select(v => (string)v)
+                .Concat(((classes["others"] as JsonArray) ?? new JsonArray()).Select(v => (string)v)));
             foreach (Component c in owned.Where(c => c != null))
-                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect), wiring, reels);
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name) && !typeof(CPayLines).IsAssignableFrom(t), wiring, reels);
             root.SetActive(true);
         }
 

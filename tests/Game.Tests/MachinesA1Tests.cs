@@ -82,5 +82,41 @@ namespace Game.Tests
             Assert.Contains("no active object", run.Out.Split("> screen " + pop + "\n")[3]);
             AssertBalanceFromServer(run, 22);
         }
+
+        [Fact]
+        public void ASPlaysAFreeRoundThroughIGFreespin()
+        {
+            // A forced round of 5: IGFreespin (the IG family's popup) opens, the round goes on with
+            // 'next' and counts in the bottom bar; the balance is the server's at its end.
+            const string pop = "SceneSlotGame/Slot/IGFreespin";
+            var run = Play("as", Spin + "wait 5\nscreen " + pop + "\nwait 6\nscreen UI/BottomUI/InfoText\nwait 16\nscreen UI/BottomUI\nscreen "
+                + Balance + "\n", "win,freespin");
+            Assert.Contains("totalwin", After(run, "> screen " + pop));
+            Assert.Matches(@"InfoText \[ImageFont ""[1-4]/5""\]", After(run, "> screen UI/BottomUI/InfoText"));
+            Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 20").Count);
+            string bottom = After(run, "> screen UI/BottomUI\n");
+            Assert.Contains("InfoText [ImageFont \"5/5\"]", bottom);
+            Assert.Contains("btnSpin [Button]", bottom);
+            // The win shown is the paid spin's and the round's: what the server added over the bet.
+            List<long> coins = ServerCoins(run, 20);
+            Assert.Equal(coins.Last() - coins[0] + Number(bottom, "textTotalBet"), Number(bottom, "textTotalWin"));
+            AssertBalanceFromServer(run, 20);
+        }
+
+        [Fact]
+        public void BBStopsItsExtraReelAndLightsTheTopForAWin()
+        {
+            // A win on the middle row: the 4th reel (BBExtraReel) stops on its own symbols (256-8192
+            // and blanks), and as it settles BBGame lights the top animation for the win.
+            var run = Play("bb", Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel3\nscreen SceneSlotGame/Game\nscreen " + Balance + "\n", "win");
+            var syms = Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel3"), @"\[Sprite (\w+)\]").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(5, syms.Count);
+            Assert.All(syms, s => Assert.Matches("^(sym(256|512|1024|2048|4096|8192)|BB_BLANK)$", s));
+            Assert.Contains(syms, s => s != "BB_BLANK");
+            Assert.Contains("topAni", After(run, "> screen SceneSlotGame/Game"));
+            List<long> coins = ServerCoins(run, 23);
+            Assert.True(coins.Last() > coins[0], run.Err);
+            AssertBalanceFromServer(run, 23);
+        }
     }
 }
