@@ -231,14 +231,25 @@ namespace Player
                     {
                         f.SetValue(c, Enumerable.Range(0, Count(wiring, t, f, reels)).Select(i => Child(c, f.Name + i)).ToArray());
                     }
-                    else if (value is IList list && list.Count == 0 && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
-                        && (ft.GetGenericArguments()[0] == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft.GetGenericArguments()[0])))
+                    else if (ft == typeof(Sprite[]) && (value == null || ((Sprite[])value).Length == 0))
                     {
-                        // A list of scene objects (jackpot labels and banners): as many as the wiring note says.
+                        // The art a scene field listed (BC's coin values): blank sprites named after the field.
+                        f.SetValue(c, Enumerable.Range(0, Count(wiring, t, f, reels)).Select(i => (Sprite)Engine.LoadPlaceholderAsset(f.Name + i, typeof(Sprite))).ToArray());
+                    }
+                    else if (value is IList list && list.Count == 0 && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
+                        && (ft.GetGenericArguments()[0] == typeof(GameObject) || ft.GetGenericArguments()[0] == typeof(Sprite)
+                            || typeof(Component).IsAssignableFrom(ft.GetGenericArguments()[0])))
+                    {
+                        // A list of scene objects (jackpot labels and banners) or sprites: as many as the wiring note says.
                         Type et = ft.GetGenericArguments()[0];
                         for (int i = Count(wiring, t, f, reels); i > 0; i--)
                         {
-                            GameObject go = Child(c, f.Name + (list.Count));
+                            if (et == typeof(Sprite))
+                            {
+                                list.Add(Engine.LoadPlaceholderAsset(f.Name + list.Count, et));
+                                continue;
+                            }
+                            GameObject go = Child(c, f.Name + list.Count);
                             list.Add(et == typeof(GameObject) ? (object)go : go.GetComponent(et));
                         }
                     }

@@ -118,5 +118,23 @@ namespace Game.Tests
             Assert.True(coins.Last() > coins[0], run.Err);
             AssertBalanceFromServer(run, 23);
         }
+
+        [Fact]
+        public void BCCountsItsCoinBonusThenPaysIt()
+        {
+            // Coins of 50 and 100 in extras (cells 6 and 8) with a line -2 pay: the coin bonus panel,
+            // each coin shown on its cell and counted in the banner, then the pay added to the win.
+            var run = Play("bc", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 5\nscreen SceneSlotGame/Freespin\nwait 13\nscreen SceneSlotGame/Game/bonusBanner\n"
+                + "screen SceneSlotGame/Slot/Reel1\nscreen SceneSlotGame/Slot/Reel3\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n",
+                "win,bonus=6,extras=[0 0 0 0 0 0 50 0 100 0 0 0 0 0 0]");
+            Assert.Contains("bonus", After(run, "> screen SceneSlotGame/Freespin"));
+            Assert.Equal(150, Number(After(run, "> screen SceneSlotGame/Game/bonusBanner"), "BonusCountValue"));
+            Assert.Contains("NumX [Sprite CoinImge2]", After(run, "> screen SceneSlotGame/Slot/Reel1"));
+            Assert.Contains("NumX [Sprite CoinImge3]", After(run, "> screen SceneSlotGame/Slot/Reel3"));
+            List<long> coins = ServerCoins(run, 6);
+            long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
+            Assert.Equal(coins.Last() - coins[0] + bet, Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin"));
+            AssertBalanceFromServer(run, 6);
+        }
     }
 }
