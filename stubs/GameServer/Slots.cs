@@ -212,6 +212,12 @@ namespace GameServer
             for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                // "syms=[...]": the symbols themselves, so that the pays and extras follow them.
+                string given = forced.FirstOrDefault(f => f.StartsWith("syms="));
+                if (given != null)
+                {
+                    syms = JsonNode.Parse(given.Substring(5).Replace(' ', ',')).AsArray().Select(v => (int)v).ToArray();
+                }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
                 bool wins = pays.Count > 0;
                 if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
@@ -258,6 +264,13 @@ namespace GameServer
             o["pays"] = payArray;
             o["progs"] = Progs(m, bet);
             o["extras"] = offer;
+            // A row's coin_extras (BE): each coin symbol's value in extras, cell for cell as syms,
+            // the line bet times one of the row's multipliers.
+            if (m.Row["coin_extras"] is JsonArray muls)
+            {
+                int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
+                o["extras"] = Ints(syms.Select(v => v == coin ? (int)(bet * (long)muls[_random.Next(muls.Count)]) : 0));
+            }
             o["jackpot"] = 0;
             o["respin"] = 0;
             o["multiplier"] = 1;
