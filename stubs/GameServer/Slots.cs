@@ -8,7 +8,7 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
-// with bucks N), or "field=value" (that
+// with bucks N), "mul=N" (line pays multiplied N times), or "field=value" (that
 // field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -228,11 +228,19 @@ namespace GameServer
             }
             // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
             // N times the total bet, its prog the same.
+            // "mul=N": each line pay multiplied N times (BF's multiplier wilds), ori the pay before.
+            string mul = forced.FirstOrDefault(f => f.StartsWith("mul="));
+            foreach (JsonObject pay in mul != null ? pays : new List<JsonObject>())
+            {
+                pay["ori"] = (long)pay["pay"];
+                pay["mul"] = long.Parse(mul.Substring(4));
+                pay["pay"] = (long)pay["pay"] * (long)pay["mul"];
+            }
             string bonus = forced.FirstOrDefault(f => f.StartsWith("bonus="));
             if (bonus != null)
             {
                 long b = long.Parse(bonus.Substring(6)), pay = total * b;
-                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1, ["bucks"] = b, ["prog"] = pay });
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
@@ -311,7 +319,7 @@ namespace GameServer
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
-            foreach (string f in forced.Where(f => f.Contains("=")))
+            foreach (string f in forced.Where(f => f.Contains("=") && !f.StartsWith("bonus=") && !f.StartsWith("mul=")))
             {
                 string key = f.Substring(0, f.IndexOf('=')).Trim();
                 string value = f.Substring(f.IndexOf('=') + 1).Trim();
@@ -433,7 +441,7 @@ namespace GameServer
                 pay["pos"] = pos;
                 pay["pay"] = mul * bet;
                 pay["oripay"] = mul * bet;
-                pay["mul"] = 1;
+                pay["mul"] = 0;
                 pays.Add(pay);
             }
             return pays;

@@ -227,14 +227,17 @@ namespace Player
                         Component found = root != null && ft.Assembly == typeof(CSlot).Assembly ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
-                    else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
+                    else if (ft == typeof(GameObject[]) && ((GameObject[])value).All(x => x == null))
                     {
-                        f.SetValue(c, Enumerable.Range(0, Count(wiring, t, f, reels)).Select(i => Child(c, f.Name + i)).ToArray());
+                        // Empty, or sized by the code and left unset (BF's new GameObject[4]).
+                        int n = ((GameObject[])value).Length > 0 ? ((GameObject[])value).Length : Count(wiring, t, f, reels);
+                        f.SetValue(c, Enumerable.Range(0, n).Select(i => Child(c, f.Name + i)).ToArray());
                     }
-                    else if (ft == typeof(Sprite[]) && (value == null || ((Sprite[])value).Length == 0))
+                    else if (ft == typeof(Sprite[]) && (value == null || ((Sprite[])value).All(x => x == null)))
                     {
                         // The art a scene field listed (BC's coin values): blank sprites named after the field.
-                        f.SetValue(c, Enumerable.Range(0, Count(wiring, t, f, reels)).Select(i => (Sprite)Engine.LoadPlaceholderAsset(f.Name + i, typeof(Sprite))).ToArray());
+                        int n = value != null && ((Sprite[])value).Length > 0 ? ((Sprite[])value).Length : Count(wiring, t, f, reels);
+                        f.SetValue(c, Enumerable.Range(0, n).Select(i => (Sprite)Engine.LoadPlaceholderAsset(f.Name + i, typeof(Sprite))).ToArray());
                     }
                     else if (value is IList list && list.Count == 0 && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
                         && (ft.GetGenericArguments()[0] == typeof(GameObject) || ft.GetGenericArguments()[0] == typeof(Sprite)

@@ -158,5 +158,23 @@ namespace Game.Tests
             Assert.Equal(server.Last() - server[0] + bet, win);
             AssertBalanceFromServer(run, 15);
         }
+
+        [Fact]
+        public void BFWildSpinTurnsItsCellsIntoTheServersWildsAndPaysTheMultipliedWin()
+        {
+            // A wild spin: the 128 cells of reels 1-3 take the multiplier wilds extras holds; the
+            // bottom line's pays come doubled (mul 2, ori the pay before), counted in two stages.
+            var run = Play("bf", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 4\nscreen SceneSlotGame/Slot/Reel2\nwait 5\nscreen UI/BottomUI/textTotalWin\nscreen "
+                + Balance + "\n", "syms=[1 128 128 128 16 4 128 128 128 32 2 2 2 2 64],extras=[0 2048 4096 2048 0 0 8192 16384 2048 0 0 0 0 0 0],mul=2");
+            string reel = After(run, "> screen SceneSlotGame/Slot/Reel2");
+            Assert.Matches(@"sym2\(Clone\)[^\n]*\n\s+sym16384\(Clone\)\n[\s\S]*sym4096\(Clone\)", reel);
+            Assert.DoesNotContain("sym128", reel);
+            List<long> coins = ServerCoins(run, 24);
+            long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
+            long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
+            Assert.True(win > 0);
+            Assert.Equal(coins.Last() - coins[0] + bet, win);
+            AssertBalanceFromServer(run, 24);
+        }
     }
 }
