@@ -176,5 +176,24 @@ namespace Game.Tests
             Assert.Equal(coins.Last() - coins[0] + bet, win);
             AssertBalanceFromServer(run, 24);
         }
+
+        [Fact]
+        public void BPPlaysTheJackpotAnimationOfItsBucks()
+        {
+            // A line -2 pay with 6 bucks: the second jackpot's animation plays in place of its
+            // label (index bucks-5) until the effects end; the win and balance are the server's.
+            var run = Play("bp", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 2\nscreen SceneSlotGame/Game\nscreen SceneSlotGame/Slot\nwait 5\n"
+                + "screen SceneSlotGame/Game\nscreen SceneSlotGame/Slot\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "win,bonus=6");
+            string[] game = run.Out.Split("> screen SceneSlotGame/Game\n"), slot = run.Out.Split("> screen SceneSlotGame/Slot\n");
+            Assert.Contains("AnyAnimation1", game[1]);
+            Assert.DoesNotContain("AnyAnimation0", game[1]);
+            Assert.DoesNotContain("JackpotUI1", slot[1].Substring(0, slot[1].IndexOf("\n> ")));
+            Assert.DoesNotContain("AnyAnimation", game[2]);
+            Assert.Contains("JackpotUI1", slot[2]);
+            List<long> coins = ServerCoins(run, 8);
+            long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
+            Assert.Equal(coins.Last() - coins[0] + bet, Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin"));
+            AssertBalanceFromServer(run, 8);
+        }
     }
 }
