@@ -163,12 +163,42 @@ namespace Player
 
             string prefix = (string)row["prefix"];
             JsonObject wiring = row["wiring"] as JsonObject;
-            // The row's own classes, and the other families' classes it names (AS's IGFreespin).
-            var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonValue>().Select(v => (string)v)
-                .Concat(((classes["others"] as JsonArray) ?? new JsonArray()).Select(v => (string)v)));
+            // The row's classes of another family (GS's IGFreespin) are filled as its own (not the core's CPayLines, which makes its own line renderers).
+            var named = new HashSet<string>(classes.Select(kv => kv.Value).OfType<JsonArray>().SelectMany(a => a).Select(x => (string)x));
+            // "fill": more of another family's classes the machine uses as its own (WR's IGFreespin).
+            var borrowed = ((row["fill"] as JsonArray) ?? new JsonArray()).Select(n => (string)n).ToList();
             foreach (Component c in owned.Where(c => c != null))
-                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || named.Contains(t.Name) && !typeof(CPayLines).IsAssignableFrom(t), wiring, reels);
+                Fill(c, root, t => t.Name.StartsWith(prefix) || t == typeof(CEffect) || (named.Contains(t.Name) || borrowed.Contains(t.Name)) && t != typeof(CPayLines), wiring, reels);
+            // Buttons the scene wired to a method ("buttons": path under the class's object ->
+            // "Class.Method(n)" or "Class.Method()"), as a pick panel's buttons.
+            foreach (var b in (row["buttons"] as JsonObject) ?? new JsonObject())
+            {
+                Action call = Call(owned, (string)b.Value);
+                if (call == null) continue;
+                Component at = owned.First(c => c != null && c.GetType().Name == ((string)b.Value).Split('.')[0]);
+                foreach (string part in b.Key.Split('/')) at = Child(at, part).transform;
+                at.gameObject.AddComponent<Button>().onClick.AddListener(() => call());
+            }
+            // Animation events that end the clip an effect slot starts ("effect_events": slot ->
+            // "Class.Method()"), raised a second after the slot is shown.
+            foreach (var e in (row["effect_events"] as JsonObject) ?? new JsonObject())
+            {
+                Action call = Call(owned, (string)e.Value);
+                int effect = int.Parse(e.Key);
+                if (call != null) slot.EffectShowCallback.AddListener(v => { if (v == effect) DG.Tweening.DOVirtual.DelayedCall(1f, () => call()); });
+            }
             root.SetActive(true);
+        }
+
+        /// <summary>"Class.Method(n)" or "Class.Method()" on the scene's component of that class.</summary>
+        static Action Call(List<Component> owned, string text)
+        {
+            Match m = Regex.Match(text, @"^(\w+)\.(\w+)\((-?\d*)\)$");
+            Component target = owned.FirstOrDefault(c => c != null && c.GetType().Name == m.Groups[1].Value);
+            MethodInfo method = target?.GetType().GetMethod(m.Groups[2].Value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (!m.Success || method == null) return null;
+            object[] args = m.Groups[3].Value.Length > 0 ? new object[] { int.Parse(m.Groups[3].Value) } : new object[0];
+            return () => method.Invoke(target, args);
         }
 
         static void Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
@@ -222,9 +252,14 @@ namespace Player
                     {
                         f.SetValue(c, Child(c, f.Name));
                     }
+                    else if (ft == typeof(AnimationCurve) && value == null)
+                    {
+                        // A curve the scene serialized (DF's wheel turn): linear from 0 to 1.
+                        f.SetValue(c, new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+                    }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
                     {
-                        Component found = root != null && ft.Assembly == typeof(CSlot).Assembly ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
+                        Component found = root != null && ft.Namespace == typeof(CSlot).Namespace ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).All(x => x == null))
