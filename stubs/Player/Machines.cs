@@ -235,7 +235,7 @@ namespace Player
 
         /// <summary>
         /// The fields that the types <paramref name="declares"/> picks declare, left empty: a blank
-        /// child named after the field (GameObject, component), or for the game's own component types
+        /// child named after the field (GameObject, component), or for the slot namespace's component types and the picked ones (BC's global BCFreespin)
         /// the one under <paramref name="root"/> (the scene's, when given); a GameObject array or an empty list of scene objects gets
         /// the length its wiring note gives ("GameObject[3]", "4 GameObjects"), else one a reel.
         /// </summary>
@@ -259,7 +259,7 @@ namespace Player
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
                     {
-                        Component found = root != null && ft.Namespace == typeof(CSlot).Namespace ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
+                        Component found = root != null && (ft.Namespace == typeof(CSlot).Namespace || declares(ft)) ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
                     else if (ft == typeof(GameObject[]) && ((GameObject[])value).All(x => x == null))
