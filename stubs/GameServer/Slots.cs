@@ -9,8 +9,8 @@
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
 // with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
-// bucks 5), "mul:3" (line pays multiplied by 3), "syms=[...]" (the
-// symbols themselves, drawn before the pays), "respin" (a paid spin answers respin 1, the next 'next'
+// bucks 5), "mul:3" (line pays multiplied by 3), "draw=[...]" (the
+// symbols drawn, the pays theirs), "respin" (a paid spin answers respin 1, the next 'next'
 // respins free), or "field=value" (that field of the reply, "[1 0 2]" an array; "coin=N" also sets the
 // player's coins).
 using System;
@@ -239,8 +239,9 @@ namespace GameServer
             for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
-                // "syms=[...]": the symbols themselves, so that the pays and extras follow them.
-                string given = forced.FirstOrDefault(f => f.StartsWith("syms="));
+                // "draw=[...]": the symbols drawn, so that the pays and extras follow them ("syms=" only
+                // replaces the reply's).
+                string given = forced.FirstOrDefault(f => f.StartsWith("draw="));
                 if (given != null)
                 {
                     syms = JsonNode.Parse(given.Substring(5).Replace(' ', ',')).AsArray().Select(v => (int)v).ToArray();
@@ -399,7 +400,7 @@ namespace GameServer
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
-            foreach (string f in forced.Where(f => f.Contains("=") && !f.StartsWith("bonus=")))
+            foreach (string f in forced.Where(f => f.Contains("=") && !f.StartsWith("bonus=") && !f.StartsWith("draw=")))
             {
                 string key = f.Substring(0, f.IndexOf('=')).Trim();
                 string value = f.Substring(f.IndexOf('=') + 1).Trim();

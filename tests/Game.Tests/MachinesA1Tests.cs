@@ -144,7 +144,7 @@ namespace Game.Tests
             // carries the value the server put in extras (the line bet times a coin multiplier),
             // and the line pays.
             var run = Play("be", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel4\nscreen SceneSlotGame/Slot/Line\n"
-                + "screen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "syms=[8 16 32 64 2048 4 4 4 4 4 128 256 512 1024 2048]");
+                + "screen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "draw=[8 16 32 64 2048 4 4 4 4 4 128 256 512 1024 2048]");
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
             var coins = Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel4"), @"\n\s+coin \[Sprite ([0-9,]+)\]").Cast<Match>()
                 .Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToList();
@@ -165,7 +165,7 @@ namespace Game.Tests
             // A wild spin: the 128 cells of reels 1-3 take the multiplier wilds extras holds; the
             // bottom line's pays come doubled (mul 2, ori the pay before), counted in two stages.
             var run = Play("bf", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 4\nscreen SceneSlotGame/Slot/Reel2\nwait 5\nscreen UI/BottomUI/textTotalWin\nscreen "
-                + Balance + "\n", "syms=[1 128 128 128 16 4 128 128 128 32 2 2 2 2 64],extras=[0 2048 4096 2048 0 0 8192 16384 2048 0 0 0 0 0 0],mul:2");
+                + Balance + "\n", "draw=[1 128 128 128 16 4 128 128 128 32 2 2 2 2 64],extras=[0 2048 4096 2048 0 0 8192 16384 2048 0 0 0 0 0 0],mul:2");
             string reel = After(run, "> screen SceneSlotGame/Slot/Reel2");
             Assert.Matches(@"sym2\(Clone\)[^\n]*\n\s+sym16384\(Clone\)\n[\s\S]*sym4096\(Clone\)", reel);
             Assert.DoesNotContain("sym128", reel);
