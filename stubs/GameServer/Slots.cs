@@ -9,9 +9,9 @@
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
 // with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
-// bucks 5), "mul:3" (line pays multiplied by 3), "respin" (a paid spin answers respin 1, the next 'next'
-// respins free), or "field=value" (that field of the reply, "[1 0 2]" an array, "\"5000\"" a string;
-// "coin=N" also sets the player's coins).
+// bucks 5), "mul:3" (line pays multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs),
+// "respin" (a paid spin answers respin 1, the next 'next' respins free), or "field=value" (that field
+// of the reply, "[1 0 2]" an array, "\"5000\"" a string; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -243,9 +243,16 @@ namespace GameServer
             JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
             // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
             JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
-            for (int tries = 0; tries < 200; tries++)
+            for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                // "draw=[...]": the symbols drawn, so that the pays and extras follow them ("syms=" only
+                // replaces the reply's).
+                string given = forced.FirstOrDefault(f => f.StartsWith("draw="));
+                if (given != null)
+                {
+                    syms = JsonNode.Parse(given.Substring(5).Replace(' ', ',')).AsArray().Select(v => (int)v).ToArray();
+                }
                 foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
                 {
                     syms[int.Parse(t.Key)] = (int)t.Value;
@@ -276,7 +283,7 @@ namespace GameServer
             if (bonus != null)
             {
                 long b = long.Parse(bonus.Substring(6)), pay = total * b;
-                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1, ["bucks"] = b, ["prog"] = pay });
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
             }
             // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
             foreach (string f in forced.Where(f => f.StartsWith("mul:")))
@@ -341,6 +348,13 @@ namespace GameServer
             o["pays"] = payArray;
             o["progs"] = Progs(m, bet);
             o["extras"] = offer;
+            // A row's coin_extras (BE): each coin symbol's value in extras, cell for cell as syms,
+            // the line bet times one of the row's multipliers.
+            if (m.Row["coin_extras"] is JsonArray muls)
+            {
+                int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
+                o["extras"] = Ints(syms.Select(v => v == coin ? (int)(bet * (long)muls[_random.Next(muls.Count)]) : 0));
+            }
             o["jackpot"] = 0;
             o["respin"] = 0;
             // "respin": a paid spin answers respin 1, and the next 'next' is the respin (WR).
@@ -409,7 +423,7 @@ namespace GameServer
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
-            foreach (string f in forced.Where(f => f.Contains("=")))
+            foreach (string f in forced.Where(f => f.Contains("=") && !f.StartsWith("bonus=") && !f.StartsWith("draw=")))
             {
                 string key = f.Substring(0, f.IndexOf('=')).Trim();
                 string value = f.Substring(f.IndexOf('=') + 1).Trim();

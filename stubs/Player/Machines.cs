@@ -13,7 +13,7 @@
 //     Effect                  the row's effect class (CEffect)
 // The SlotPop prefab (slotpop) gets the SlotPopup component it carried.
 //   ReelCamera, POPCamera, EffectCamera, PaytableCamera   the cameras the code looks for by name
-// Scene fields that the row's own classes (and CEffect) declare and that the code reads without
+// Scene fields that the row's own classes (and CEffect, and the classes the row names) declare and that the code reads without
 // finding them itself are filled with blank objects named after the field (a component field takes
 // the scene's component of that type when there is one).
 using System;
@@ -283,7 +283,7 @@ namespace Player
 
         /// <summary>
         /// The fields that the types <paramref name="declares"/> picks declare, left empty: a blank
-        /// child named after the field (GameObject, component), or for the game's own component types
+        /// child named after the field (GameObject, component), or for the slot namespace's component types and the picked ones (BC's global BCFreespin)
         /// the one under <paramref name="root"/> (the scene's, when given); a GameObject array or an empty list of scene objects gets
         /// the length its wiring note gives ("GameObject[3]", "4 GameObjects"), else one a reel.
         /// </summary>
@@ -307,21 +307,35 @@ namespace Player
                     }
                     else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && (Component)value == null && !IsSingleton(ft))
                     {
-                        Component found = root != null && ft.Namespace == typeof(CSlot).Namespace ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
+                        Component found = root != null && (ft.Namespace == typeof(CSlot).Namespace || declares(ft)) ? root.GetComponentsInChildren(ft, true).FirstOrDefault(x => x != c) : null;
                         f.SetValue(c, found != null ? found : Child(c, f.Name).GetComponent(ft));
                     }
-                    else if (ft == typeof(GameObject[]) && ((GameObject[])value).Length == 0)
+                    else if (ft == typeof(GameObject[]) && ((GameObject[])value).All(x => x == null))
                     {
-                        f.SetValue(c, Enumerable.Range(0, Count(wiring, t, f, reels)).Select(i => Child(c, f.Name + i)).ToArray());
+                        // Empty, or sized by the code and left unset (BF's new GameObject[4]).
+                        int n = ((GameObject[])value).Length > 0 ? ((GameObject[])value).Length : Count(wiring, t, f, reels);
+                        f.SetValue(c, Enumerable.Range(0, n).Select(i => Child(c, f.Name + i)).ToArray());
+                    }
+                    else if (ft == typeof(Sprite[]) && (value == null || ((Sprite[])value).All(x => x == null)))
+                    {
+                        // The art a scene field listed (BC's coin values): blank sprites named after the field.
+                        int n = value != null && ((Sprite[])value).Length > 0 ? ((Sprite[])value).Length : Count(wiring, t, f, reels);
+                        f.SetValue(c, Enumerable.Range(0, n).Select(i => (Sprite)Engine.LoadPlaceholderAsset(f.Name + i, typeof(Sprite))).ToArray());
                     }
                     else if (value is IList list && list.Count == 0 && ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
-                        && (ft.GetGenericArguments()[0] == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft.GetGenericArguments()[0])))
+                        && (ft.GetGenericArguments()[0] == typeof(GameObject) || ft.GetGenericArguments()[0] == typeof(Sprite)
+                            || typeof(Component).IsAssignableFrom(ft.GetGenericArguments()[0])))
                     {
-                        // A list of scene objects (jackpot labels and banners): as many as the wiring note says.
+                        // A list of scene objects (jackpot labels and banners) or sprites: as many as the wiring note says.
                         Type et = ft.GetGenericArguments()[0];
                         for (int i = Count(wiring, t, f, reels); i > 0; i--)
                         {
-                            GameObject go = Child(c, f.Name + (list.Count));
+                            if (et == typeof(Sprite))
+                            {
+                                list.Add(Engine.LoadPlaceholderAsset(f.Name + list.Count, et));
+                                continue;
+                            }
+                            GameObject go = Child(c, f.Name + list.Count);
                             list.Add(et == typeof(GameObject) ? (object)go : go.GetComponent(et));
                         }
                     }
