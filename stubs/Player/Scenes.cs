@@ -44,6 +44,10 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            if (c is ImageFontNonPool nonPool && nonPool.list.Count == 0)
+                nonPool.list = nonPool.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            if (c is InputField input && input.textComponent == null)
+                input.textComponent = Engine.CreatePlaceholder("Text", input.transform).AddComponent<Text>();
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
