@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.UI.InputField: keeps its text (shown in textComponent when one is
-// set) and its focus. There is no keyboard here; setting text raises onValueChanged.
+// set) and its focus. A tap focuses it; the Player's `type` command is the keyboard, typing into the
+// focused field. Setting text raises onValueChanged.
 using System;
 using UnityEngine.Events;
 
@@ -79,6 +80,13 @@ namespace UnityEngine.UI
             {
                 m_Focused = true;
             }
+        }
+
+        /// <summary>A tap selects the field and opens the keyboard on it.</summary>
+        public override void OnPointerDown(EventSystems.PointerEventData eventData)
+        {
+            base.OnPointerDown(eventData);
+            ActivateInputField();
         }
 
         public void DeactivateInputField()
