@@ -1,9 +1,12 @@
 // The host's part (stands in for the Unity player): starts the engine stand-in on build scene 0, runs
 // frames at about 60 a second and plays the commands read from standard input, one a line:
-//   click PATH     a tap on the active object at PATH (names from a root, joined by '/')
+//   click PATH     a tap on the active object at PATH (names from a root, joined by '/'; NAME#N is
+//                  the N-th active child of that name, as the pages of a page view)
 //   key NAME       a key (Escape, Space, ...) is down for one frame
+//   type TEXT      the keyboard types TEXT into the focused input field (a tap focuses one)
 //   wait SECONDS   frames run for that long before the next command
-//   screen [PATH]  prints the active objects (under PATH) as a tree
+//   screen [PATH]  prints the active objects (under PATH) as a tree (texts, fills, buttons, toggles,
+//                  image fonts, the page a page view shows)
 //   quit
 // At the end of its input it quits.
 using System;
@@ -84,6 +87,11 @@ namespace Player
                     if (Enum.TryParse<KeyCode>(arg, true, out var key)) Input.Press(key);
                     else Console.WriteLine("[key] unknown key " + arg);
                     return 0;
+                case "type":
+                    var field = Engine.AllRoots().SelectMany(r => r.GetComponentsInChildren<InputField>()).FirstOrDefault(f => f.isFocused);
+                    if (field == null) Console.WriteLine("[type] no input field has the focus");
+                    else field.text += arg;
+                    return 0;
                 case "wait":
                     return double.TryParse(arg, NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s : 0;
                 case "screen":
@@ -93,7 +101,7 @@ namespace Player
                     Engine.Quit();
                     return 0;
                 default:
-                    Console.WriteLine("[?] commands: click PATH, key NAME, wait SECONDS, screen [PATH], quit");
+                    Console.WriteLine("[?] commands: click PATH, key NAME, type TEXT, wait SECONDS, screen [PATH], quit");
                     return 0;
             }
         }
@@ -113,6 +121,17 @@ namespace Player
         {
             if (!go || !go.activeInHierarchy || go.name != parts[i]) return null;
             if (i == parts.Length - 1) return go;
+            string next = parts[i + 1];
+            int hash = next.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(next.Substring(hash + 1), out int nth))
+            {
+                // NAME#N: the N-th active child of that name.
+                parts = (string[])parts.Clone();
+                parts[i + 1] = next.Substring(0, hash);
+                var same = go.transform.Cast<Transform>().Select(t => t.gameObject)
+                    .Where(c => c && c.activeInHierarchy && c.name == parts[i + 1]).ToList();
+                return nth >= 1 && nth <= same.Count ? Walk(same[nth - 1], parts, i + 1) : null;
+            }
             foreach (Transform child in go.transform)
             {
                 var found = Walk(child.gameObject, parts, i + 1);
@@ -182,6 +201,9 @@ namespace Player
                         break;
                     case ImageFont f:
                         sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
+                        break;
+                    case PageView pv when pv.GetPageCount() > 0:
+                        sb.Append(" [Page ").Append(pv.CurrentIndex + 1).Append(" of ").Append(pv.GetPageCount()).Append(']');
                         break;
                 }
             }
