@@ -405,8 +405,12 @@ namespace GameServer
             List<Machine> machines = _machines.Machines;
 
             JsonArray events = new JsonArray();
-            events.Add(Event(1, baseUrl + "/images/banner/sale.png", "sale"));
-            events.Add(Event(2, baseUrl + "/images/banner/fanpage.png", "app_page"));
+            // One banner for each action the lobby's banner knows (CLobbyScene.OnButtonBanner).
+            string[] actions = { "sale", "vip", "bingo", "mystery", "mobile", "app_page" };
+            for (int i = 0; i < actions.Length; i++)
+            {
+                events.Add(Event(i + 1, baseUrl + "/images/banner/" + actions[i] + ".png", actions[i]));
+            }
 
             JsonObject landing = new JsonObject();
             landing["events"] = events;
@@ -427,6 +431,16 @@ namespace GameServer
             backgrounds.Add(bg);
             landing["backgrounds"] = backgrounds;
 
+            // The open-to-all period (SlotOpenToAll): every machine is open from the server's
+            // start for the set number of seconds; after it the lobby asks for the stage again.
+            bool openToAll = req.Now < _settings.OpenToAllUntil;
+            JsonObject period = new JsonObject();
+            period["begin"] = TimeStamp(_settings.Started);
+            period["expire"] = TimeStamp(_settings.OpenToAllUntil);
+            JsonObject opentoall = new JsonObject();
+            opentoall["activated"] = openToAll ? "Y" : "N";
+            opentoall["period"] = period;
+
             JsonArray stage = new JsonArray();
             JsonArray page = null;
             JsonObject unlocks = new JsonObject();
@@ -446,6 +460,11 @@ namespace GameServer
                 {
                     unlocks[m.Kind.ToString(CultureInfo.InvariantCulture)] = "1";
                 }
+                else if (openToAll)
+                {
+                    // "9": opened by the open-to-all period (SetUserUnlockSlotList).
+                    unlocks[m.Kind.ToString(CultureInfo.InvariantCulture)] = "9";
+                }
             }
 
             JsonObject o = new JsonObject();
@@ -454,6 +473,15 @@ namespace GameServer
             o["pages"] = stage.Count.ToString(CultureInfo.InvariantCulture);
             o["stage"] = stage;
             o["unlocks"] = unlocks;
+            o["opentoall"] = opentoall;
+            return o;
+        }
+
+        static JsonObject TimeStamp(long time)
+        {
+            JsonObject o = new JsonObject();
+            o["formatted"] = DateTimeOffset.FromUnixTimeSeconds(time).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            o["timestamp"] = time;
             return o;
         }
 
@@ -893,6 +921,10 @@ namespace GameServer
             {
                 t.Body = Str(req.Body, "help_text");
             }
+            // The stand-in support desk answers every ticket at once; the player reads the answer
+            // from the reply URL at the next lobby entry.
+            t.Reply = "Thank you for writing to us (ticket #" + t.Id + "). We have received your message and will look into it.";
+            t.ReplyTime = req.Now;
             p.Tickets.Add(t);
             JsonObject o = Envelope(req, "ttl_request");
             o["talkid"] = t.Id;
@@ -900,12 +932,33 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ttl_reply: nobody answers tickets here, so "reply" is left out (its presence alone
-        /// would light the help badge, ParseTTLReply).
+        /// ttl_reply: the TTL reply URL (ConfigData "check") hands out the answers not yet
+        /// delivered (ParseTTLReply: the "reply" array; its presence alone lights the help
+        /// badge, so it is left out when there is none). The bulk api.php part leaves it out, so
+        /// the same answers are not listed twice.
         /// </summary>
         JsonObject TtlReply(ApiRequest req, bool envelope)
         {
-            return Part(req, "ttl_reply", envelope);
+            JsonObject o = Part(req, "ttl_reply", envelope);
+            List<Ticket> answered = req.Player.Tickets.FindAll(t => t.Reply != null && !t.Delivered);
+            if (!envelope || answered.Count == 0)
+            {
+                return o;
+            }
+            JsonArray reply = new JsonArray();
+            foreach (Ticket t in answered)
+            {
+                JsonObject r = new JsonObject();
+                r["talkid"] = t.Id;
+                r["dt"] = t.Time;
+                r["replydate"] = DateTimeOffset.FromUnixTimeSeconds(t.ReplyTime).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                r["talkbody"] = t.Body;
+                r["content"] = t.Reply;
+                reply.Add(r);
+                t.Delivered = true;
+            }
+            o["reply"] = reply;
+            return o;
         }
 
         // ------------------------------------------------------------------ store

@@ -21,6 +21,10 @@ namespace GameServer
         public long Time;
         public string Date;
         public string Body;
+        // The support desk's answer, and whether the reply URL has handed it to the player.
+        public string Reply;
+        public long ReplyTime;
+        public bool Delivered;
     }
 
     public class PlayerState

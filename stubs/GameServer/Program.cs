@@ -4,6 +4,7 @@
 //   GAME_SERVER_ADDRESS  the address to listen on, port 80 (default 127.0.0.1)
 //   GAME_SERVER_SEED     an integer that makes the random answers repeatable
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
+//   GAME_SERVER_OPEN_TO_ALL seconds from the start during which every machine is open to all
 //   GAME_SERVER_MACHINES the machine table (default machines.json beside the program, a copy of the
 //                        shared stubs/machines.json); the packs are in packs.json beside the program
 using System;
@@ -26,6 +27,8 @@ namespace GameServer
         public string Mode = string.Empty;
         public string MachinesPath;
         public string PacksPath;
+        public long Started;
+        public long OpenToAllUntil;
 
         public string BaseUrl
         {
@@ -47,6 +50,14 @@ namespace GameServer
                 s.Seed = seed;
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
+            s.Started = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            s.OpenToAllUntil = s.Started;
+            v = Environment.GetEnvironmentVariable("GAME_SERVER_OPEN_TO_ALL");
+            int open;
+            if (!string.IsNullOrEmpty(v) && int.TryParse(v, out open))
+            {
+                s.OpenToAllUntil = s.Started + open;
+            }
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -315,6 +326,18 @@ namespace GameServer
                 if (reply["is_valid"] != null && (string)reply["is_valid"] != "ok")
                 {
                     d += " -> " + reply["is_valid"] + " " + reply["state"];
+                }
+                if (reply["talkid"] != null)
+                {
+                    d += " talkid " + reply["talkid"];
+                }
+                if (reply["reply"] is JsonArray replies)
+                {
+                    d += " replies " + replies.Count;
+                }
+                if (reply["lobby_stage"] is JsonObject stage && stage["opentoall"] is JsonObject open)
+                {
+                    d += " opentoall " + open["activated"];
                 }
                 if (reply["paycoin"] != null)
                 {
