@@ -1216,30 +1216,147 @@ namespace GameServer
             return o;
         }
 
+        static readonly int[] BingoPrizes = { 20000, 40000, 60000, 80000, 150000 };
+
+        /// <summary>The twelve lines of the board (rows, columns, diagonals), as indexes of the
+        /// matrix, in the order of the board's Line0..Line11 (the reply's "paylines" is 1-based).</summary>
+        static readonly int[][] BingoLines = MakeBingoLines();
+
+        static int[][] MakeBingoLines()
+        {
+            List<int[]> lines = new List<int[]>();
+            for (int r = 0; r < 5; r++)
+            {
+                lines.Add(Enumerable.Range(0, 5).Select(c => r * 5 + c).ToArray());
+            }
+            for (int c = 0; c < 5; c++)
+            {
+                lines.Add(Enumerable.Range(0, 5).Select(r => r * 5 + c).ToArray());
+            }
+            lines.Add(Enumerable.Range(0, 5).Select(i => i * 6).ToArray());
+            lines.Add(Enumerable.Range(0, 5).Select(i => i * 4 + 4).ToArray());
+            return lines.ToArray();
+        }
+
+        /// <summary>A board: column c holds five numbers of 15c+1..15c+15; the centre is free (0).</summary>
+        List<int> NewBingoBoard()
+        {
+            int[] m = new int[25];
+            for (int c = 0; c < 5; c++)
+            {
+                List<int> pool = Enumerable.Range(15 * c + 1, 15).OrderBy(n => _random.Next()).Take(5).ToList();
+                for (int r = 0; r < 5; r++)
+                {
+                    m[r * 5 + c] = pool[r];
+                }
+            }
+            m[12] = 0;
+            return m.ToList();
+        }
+
+        static bool BingoMarked(BingoState b, int index)
+        {
+            return b.Matrix[index] == 0 || b.Numbers.Contains(b.Matrix[index]);
+        }
+
         /// <summary>
-        /// Bingo (BingoGameData): the event is paused here.
+        /// Bingo (BingoGameData, BingoGame, BingoPopup): j 16 is the board and progress, j 48 a
+        /// draw. The stand-in draws generously: each ball is an unmarked number of the board's most
+        /// complete line, so a stage takes four or five draws. A completed line pays the stage's
+        /// prize at once (the client adds it to the balance at collect) and the next stage's board
+        /// is dealt for the next j 16; after stage 5 the event answers all stages cleared.
         /// </summary>
         JsonObject Bingo(ApiRequest req)
         {
+            PlayerState p = req.Player;
+            BingoState b = p.Bingo;
+            if (b.Matrix == null)
+            {
+                b.Matrix = NewBingoBoard();
+            }
+            long j = Num(req.Body, "j");
+            JsonObject o = Envelope(req, "bingo");
+            o["env"] = "standin";
+            o["code"] = b.Cleared ? "0x900000" : "ok";
+            if (j == 48)
+            {
+                if (b.Cleared || b.LeftDraws <= 0)
+                {
+                    o["code"] = b.Cleared ? "0x900000" : "0x300031";
+                    return o;
+                }
+                int[] best = BingoLines.Where(l => l.Any(i => !BingoMarked(b, i)))
+                    .OrderByDescending(l => l.Count(i => BingoMarked(b, i))).ThenBy(l => _random.Next()).First();
+                List<int> open = best.Where(i => !BingoMarked(b, i)).ToList();
+                int ball = b.Matrix[open[_random.Next(open.Count)]];
+                b.Numbers.Add(ball);
+                b.LeftDraws--;
+
+                int line = Array.FindIndex(BingoLines, l => l.All(i => BingoMarked(b, i)));
+                JsonObject prize = new JsonObject();
+                JsonObject turn = new JsonObject();
+                turn["lastball"] = ball;
+                turn["newballs"] = 1;
+                turn["balls"] = b.Numbers.Count;
+                turn["leftdraws"] = b.LeftDraws;
+                turn["matrix"] = new JsonArray(b.Matrix.Select(n => (JsonNode)n).ToArray());
+                turn["numbers"] = new JsonArray(b.Numbers.Select(n => (JsonNode)n).ToArray());
+                JsonArray flow = new JsonArray();
+                foreach (int n in b.Numbers.Where(n => b.Matrix.Contains(n)))
+                {
+                    flow.Add(new JsonArray(n, 1));
+                }
+                prize["thisturn"] = turn;
+                prize["matchflow"] = flow;
+                prize["matches"] = line >= 0 ? 1 : 0;
+                prize["payindex"] = line >= 0 ? line + 1 : 0;
+                prize["reward"] = 0;
+                if (line >= 0)
+                {
+                    int reward = BingoPrizes[b.Stage - 1];
+                    p.Coin += reward;
+                    prize["paylines"] = new JsonArray(line + 1);
+                    prize["reward"] = reward;
+                    o["paycoin"] = reward;
+                    if (b.Stage < 5)
+                    {
+                        b.Stage++;
+                        b.Matrix = NewBingoBoard();
+                        b.Numbers.Clear();
+                    }
+                    else
+                    {
+                        b.Cleared = true;
+                    }
+                }
+                o["prize"] = prize;
+                o["usercoin"] = p.Coin;
+                return o;
+            }
+
             JsonObject progress = new JsonObject();
             progress["configid"] = 1;
-            progress["playdt"] = string.Empty;
-            progress["stage"] = 0;
+            progress["playdt"] = DateTimeOffset.FromUnixTimeSeconds(req.Now).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            progress["stage"] = b.Stage;
             progress["stage_maxnum"] = 5;
-            progress["leftdraws"] = 0;
+            progress["vipclass"] = 0;
+            progress["userlevel"] = p.Level;
+            progress["matrix"] = new JsonArray(b.Matrix.Select(n => (JsonNode)n).ToArray());
+            progress["numbers"] = new JsonArray(b.Numbers.Select(n => (JsonNode)n).ToArray());
+            progress["newballs"] = 0;
+            progress["leftdraws"] = b.LeftDraws;
             progress["progress"] = 0;
+            progress["balls"] = b.Numbers.Count;
+            progress["balls_index"] = 0;
             JsonObject prizes = new JsonObject();
             for (int i = 1; i <= 5; i++)
             {
-                prizes[i.ToString(CultureInfo.InvariantCulture)] = 10000 * i;
+                prizes[i.ToString(CultureInfo.InvariantCulture)] = BingoPrizes[i - 1];
             }
             JsonObject body = new JsonObject();
-            body["config"] = EventConfig(req.Now, false);
+            body["config"] = EventConfig(req.Now, !b.Cleared);
             body["progress"] = progress;
             body["prizelist"] = prizes;
-            JsonObject o = Envelope(req, "bingo");
-            o["env"] = "standin";
-            o["code"] = "ok";
             o["body"] = body;
             return o;
         }

@@ -27,6 +27,17 @@ namespace GameServer
         public bool Delivered;
     }
 
+    /// <summary>The bingo event: the stage (1 to 5), its board (25 numbers, 0 in the free
+    /// centre), the balls drawn on it and the draws left.</summary>
+    public class BingoState
+    {
+        public int Stage = 1;
+        public List<int> Matrix;
+        public List<int> Numbers = new List<int>();
+        public int LeftDraws = 5;
+        public bool Cleared;
+    }
+
     public class PlayerState
     {
         public string Id;
@@ -64,6 +75,7 @@ namespace GameServer
 
         public bool RateUsClaimed;
         public List<Ticket> Tickets = new List<Ticket>();
+        public BingoState Bingo = new BingoState();
         public HashSet<string> Rewards = new HashSet<string>();
         public HashSet<string> Clicks = new HashSet<string>();
 

@@ -335,6 +335,20 @@ namespace GameServer
                 {
                     d += " replies " + replies.Count;
                 }
+                if (req.Proto == "bingo")
+                {
+                    JsonNode turn = reply["prize"] != null ? reply["prize"]["thisturn"] : null;
+                    JsonNode progress = reply["body"] != null ? reply["body"]["progress"] : null;
+                    if (turn != null)
+                    {
+                        d += " ball " + turn["lastball"] + " leftdraws " + turn["leftdraws"] + " matches " + reply["prize"]["matches"];
+                    }
+                    else if (progress != null)
+                    {
+                        d += " stage " + progress["stage"] + " leftdraws " + progress["leftdraws"];
+                    }
+                    d += " code " + reply["code"];
+                }
                 if (reply["lobby_stage"] is JsonObject stage && stage["opentoall"] is JsonObject open)
                 {
                     d += " opentoall " + open["activated"];

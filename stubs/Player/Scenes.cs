@@ -88,6 +88,15 @@ namespace Player
                 manager._sloteffect = List("sloteffect");
                 manager._slotbillboard = new List<GameObject>();
                 manager._lobby = new List<GameObject>();
+                // The bingo board's free centre holds no number: its stages have no Text_No12.
+                var bingo = manager._commonpop.First(p => p.name == "Bingo_Board");
+                for (int stage = 1; stage <= 5; stage++)
+                {
+                    var numbers = new GameObject("Text_All");
+                    numbers.transform.SetParent(Engine.CreatePlaceholder("Stage_" + stage, bingo.transform).transform, false);
+                    for (int n = 0; n < 25; n++)
+                        if (n != 12) Engine.CreatePlaceholder("Text_No" + n, numbers.transform);
+                }
             }
             Engine.CreatePlaceholder("Login", null).AddComponent<CLoginScene>();
         }
