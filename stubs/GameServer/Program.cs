@@ -5,6 +5,10 @@
 //   GAME_SERVER_SEED     an integer that makes the random answers repeatable
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
 //   GAME_SERVER_OPEN_TO_ALL seconds from the start during which every machine is open to all
+//   GAME_SERVER_CLOCK    a file holding seconds added to the server's clock, read on each request
+//                        (days pass for the daily bonuses and the welcome back without waiting)
+//   GAME_SERVER_POPUPS   the event popups the lobby shows at its start, targets separated by commas
+//                        (NEWSLOT, SALE, OPENTOALL; default none)
 //   GAME_SERVER_MACHINES the machine table (default machines.json beside the program, a copy of the
 //                        shared stubs/machines.json); the packs are in packs.json beside the program
 using System;
@@ -26,6 +30,20 @@ namespace GameServer
         public int? Seed;
         public string Mode = string.Empty;
         public string MachinesPath;
+        public string ClockPath;
+        public string[] Popups = new string[0];
+
+        /// <summary>The server's clock: unix time, moved on by the seconds in the clock file.</summary>
+        public long Now()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long shift;
+            if (!string.IsNullOrEmpty(ClockPath) && File.Exists(ClockPath) && long.TryParse(File.ReadAllText(ClockPath).Trim(), out shift))
+            {
+                now += shift;
+            }
+            return now;
+        }
         public string PacksPath;
         public long Started;
         public long OpenToAllUntil;
@@ -50,7 +68,8 @@ namespace GameServer
                 s.Seed = seed;
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
-            s.Started = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
+            s.Started = s.Now();
             s.OpenToAllUntil = s.Started;
             v = Environment.GetEnvironmentVariable("GAME_SERVER_OPEN_TO_ALL");
             int open;
@@ -58,6 +77,7 @@ namespace GameServer
             {
                 s.OpenToAllUntil = s.Started + open;
             }
+            s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -261,7 +281,7 @@ namespace GameServer
                 req.Path = path;
                 req.Body = body;
                 req.Proto = body["proto"] != null ? body["proto"].ToString() : string.Empty;
-                req.Now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                req.Now = _settings.Now();
                 req.SessId = !string.IsNullOrEmpty(sessId) ? sessId : (body["sessid"] != null ? body["sessid"].ToString() : null);
                 replyKey = d.AesKey;
 
@@ -276,6 +296,9 @@ namespace GameServer
                     reply = _api.Login(req);
                     line = path + " login user " + (req.Player != null ? req.Player.Id : "?") + " guest " + body["guest"]
                         + (reply["state"] != null ? " state " + reply["state"] : string.Empty)
+                        + ((long?)reply["reward_bonus"] > 0 ? " reward_bonus " + reply["reward_bonus"] : string.Empty)
+                        + ((long?)reply["welcomeback_bonus"] > 0 ? " welcomeback_bonus " + reply["welcomeback_bonus"] : string.Empty)
+                        + (req.Player != null && reply["coin"] != null ? " coin " + req.Player.Coin : string.Empty)
                         + (_settings.Mode.Length > 0 ? " mode " + _settings.Mode : string.Empty);
                 }
                 else
@@ -313,7 +336,7 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "productid", "users" })
+            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind" })
             {
                 if (body[key] != null)
                 {

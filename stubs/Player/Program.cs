@@ -32,6 +32,9 @@ namespace Player
             Console.OutputEncoding = new UTF8Encoding(false);
             Scenes.Register();
             Engine.LoadSceneNow(Engine.BuildScenes[0]);
+            // GAME_LAUNCH_LINK: the link the app was opened with, handed to the game as Android does.
+            string link = Environment.GetEnvironmentVariable("GAME_LAUNCH_LINK");
+            if (!string.IsNullOrEmpty(link)) SytaTo.UnityDeeplinks.Instance.onAndroidDeeplinkLaunch(link);
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>
             {
@@ -117,23 +120,16 @@ namespace Player
             return null;
         }
 
+        /// <summary>A name in a path may end in #N: the N-th active child of that name (pages of one prefab share a name).</summary>
         static GameObject Walk(GameObject go, string[] parts, int i)
         {
-            if (!go || !go.activeInHierarchy || go.name != parts[i]) return null;
+            if (!go || !go.activeInHierarchy || go.name != parts[i].Split('#')[0]) return null;
             if (i == parts.Length - 1) return go;
-            string next = parts[i + 1];
-            int hash = next.LastIndexOf('#');
-            if (hash > 0 && int.TryParse(next.Substring(hash + 1), out int nth))
-            {
-                // NAME#N: the N-th active child of that name.
-                parts = (string[])parts.Clone();
-                parts[i + 1] = next.Substring(0, hash);
-                var same = go.transform.Cast<Transform>().Select(t => t.gameObject)
-                    .Where(c => c && c.activeInHierarchy && c.name == parts[i + 1]).ToList();
-                return nth >= 1 && nth <= same.Count ? Walk(same[nth - 1], parts, i + 1) : null;
-            }
+            var next = parts[i + 1].Split('#');
+            int nth = next.Length > 1 ? int.Parse(next[1]) : 0, seen = 0;
             foreach (Transform child in go.transform)
             {
+                if (nth > 0 && (!child.gameObject.activeInHierarchy || child.name != next[0] || ++seen != nth)) continue;
                 var found = Walk(child.gameObject, parts, i + 1);
                 if (found != null) return found;
             }
@@ -205,12 +201,16 @@ namespace Player
                     case PageView pv when pv.GetPageCount() > 0:
                         sb.Append(" [Page ").Append(pv.CurrentIndex + 1).Append(" of ").Append(pv.GetPageCount()).Append(']');
                         break;
+                    case ImageFontNonPool f:
+                        sb.Append(" [ImageFont \"").Append(f.text).Append("\"]");
+                        break;
                 }
             }
             sb.AppendLine();
-            var font = go.GetComponents<ImageFont>().FirstOrDefault();
+            var container = go.GetComponents<ImageFont>().Select(f => f.container)
+                .Concat(go.GetComponents<ImageFontNonPool>().Select(f => f.container)).FirstOrDefault();
             foreach (Transform child in go.transform)
-                if (font == null || child.gameObject != font.container) Print(child.gameObject, depth + 1, sb);
+                if (container == null || child.gameObject != container) Print(child.gameObject, depth + 1, sb);
         }
     }
 }
