@@ -1643,12 +1643,12 @@ namespace SytaTo
         void RemoveSlotGame()
         {
             // Time held is the next check time minus the press time. The popup needs at least 3 s
-            // and _touchSlot set.
+            // and no slot entry under way (_touchSlot clear).
             float diffTime = _deltaSlotRemoveTime - _touchTime;
 
             if (_touchTarget != null)
             {
-                if (_touchTime > 0 && diffTime >= 3 && _touchSlot)
+                if (_touchTime > 0 && diffTime >= 3 && !_touchSlot)
                 {
                     SlotData slot = CGameManager.Instance.GetSlotInfo(_touchTarget.name);
 
