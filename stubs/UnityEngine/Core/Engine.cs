@@ -42,6 +42,9 @@ namespace StandIn
         public static bool QuitRequested { get; private set; }
         /// <summary>Raised when a placeholder is given a component it was asked for: the host may fill in what the prefab held.</summary>
         public static event Action<Component> PlaceholderComponentAdded;
+        /// <summary>Set by the host: the component types a placeholder does not conjure when asked for
+        /// them (what the code adds itself when it finds none, as the prefabs did not carry it).</summary>
+        public static Func<Type, bool> PlaceholderLacks;
 
         // ---- logging ----
         internal static void Log(string prefix, object message)
@@ -263,6 +266,7 @@ namespace StandIn
         internal static Component AddForPlaceholder(GameObject go, Type type)
         {
             if (type.IsInterface || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || type.ContainsGenericParameters) return null;
+            if (PlaceholderLacks != null && PlaceholderLacks(type)) return null;
             var c = AddComponent(go, type);
             PlaceholderComponentAdded?.Invoke(c);
             return c;
