@@ -3,6 +3,7 @@
 //   click PATH     a tap on the active object at PATH (names from a root, joined by '/'; NAME#N is
 //                  the N-th active child of that name, as the pages of a page view)
 //   key NAME       a key (Escape, Space, ...) is down for one frame
+//   hold PATH SECONDS  a long press on the object at PATH: down, held SECONDS, up (no tap)
 //   type TEXT      the keyboard types TEXT into the focused input field (a tap focuses one)
 //   wait SECONDS   frames run for that long before the next command
 //   screen [PATH]  prints the active objects (under PATH) as a tree (texts, fills, buttons, toggles,
@@ -50,6 +51,11 @@ namespace Player
             {
                 if (clock.Elapsed.TotalSeconds >= waitUntil)
                 {
+                    if (release != null)
+                    {
+                        release();
+                        release = null;
+                    }
                     if (commands.TryTake(out var command))
                     {
                         waitUntil = clock.Elapsed.TotalSeconds + Run(command.Trim());
@@ -66,6 +72,9 @@ namespace Player
             Engine.Quit();
             return 0;
         }
+
+        /// <summary>What ends a long press, once its time has run.</summary>
+        static Action release;
 
         /// <summary>Plays one command; returns the seconds to run frames before the next.</summary>
         static double Run(string command)
@@ -90,6 +99,22 @@ namespace Player
                     if (Enum.TryParse<KeyCode>(arg, true, out var key)) Input.Press(key);
                     else Console.WriteLine("[key] unknown key " + arg);
                     return 0;
+                case "hold":
+                    int last = arg.LastIndexOf(' ');
+                    var pressed = last > 0 ? FindActive(arg.Substring(0, last)) : null;
+                    if (pressed == null || !double.TryParse(arg.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var held))
+                    {
+                        Console.WriteLine("[hold] usage: hold PATH SECONDS, at an active object");
+                        return 0;
+                    }
+                    // The press as the event system sends it: the objects under the pointer are the
+                    // pressed one and its parents; a drag may start, then the press is held.
+                    var press = new PointerEventData(EventSystem.current);
+                    for (var t = pressed.transform; t != null; t = t.parent) press.hovered.Add(t.gameObject);
+                    Send<IInitializePotentialDragHandler>(pressed, h => h.OnInitializePotentialDrag(press));
+                    Send<IPointerDownHandler>(pressed, h => h.OnPointerDown(press));
+                    release = () => { if (pressed) Send<IPointerUpHandler>(pressed, h => h.OnPointerUp(press)); };
+                    return held;
                 case "type":
                     var field = Engine.AllRoots().SelectMany(r => r.GetComponentsInChildren<InputField>()).FirstOrDefault(f => f.isFocused);
                     if (field == null) Console.WriteLine("[type] no input field has the focus");
@@ -104,7 +129,7 @@ namespace Player
                     Engine.Quit();
                     return 0;
                 default:
-                    Console.WriteLine("[?] commands: click PATH, key NAME, type TEXT, wait SECONDS, screen [PATH], quit");
+                    Console.WriteLine("[?] commands: click PATH, hold PATH SECONDS, key NAME, type TEXT, wait SECONDS, screen [PATH], quit");
                     return 0;
             }
         }

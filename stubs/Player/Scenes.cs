@@ -37,13 +37,20 @@ namespace Player
             Engine.SceneBuilders["Login_Mobile"] = BuildLogin;
             Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
             Engine.PlaceholderComponentAdded += FillPrefabArt;
+            // The game adds its own event triggers where it finds none (the lobby's stage, the top
+            // bar's vault, the support field): the prefabs did not carry them.
+            Engine.PlaceholderLacks = t => t == typeof(UnityEngine.EventSystems.EventTrigger);
         }
 
         /// <summary>The art that prefabs carried in their components: blank sprites, named after what they showed.</summary>
         static void FillPrefabArt(Component c)
         {
             if (c is ImageFont font && font.list.Count == 0)
+            {
+                // The price and timer fonts (vault, store, deal) carried the '.', '%' and ':' glyphs too.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%", ":" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             if (c is CoinEffect coins && coins._coinPrefab == null)
