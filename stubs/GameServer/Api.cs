@@ -454,7 +454,7 @@ namespace GameServer
                 JsonObject slot = new JsonObject();
                 slot["slotid"] = m.Kind;
                 slot["level_limited"] = m.Level;
-                slot["shape"] = "NORMAL";
+                slot["shape"] = _settings.ComingSoon.Contains(m.Bundle) ? "COMING_NORMAL" : "NORMAL";
                 page.Add(slot);
                 if (m.Level <= p.Level)
                 {

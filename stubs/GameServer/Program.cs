@@ -5,6 +5,8 @@
 //   GAME_SERVER_SEED     an integer that makes the random answers repeatable
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
 //   GAME_SERVER_OPEN_TO_ALL seconds from the start during which every machine is open to all
+//   GAME_SERVER_COMING_SOON the machines (bundle names, separated by commas) the lobby shows as coming soon
+//   GAME_SERVER_CDN_SECONDS seconds a pack takes to download (a slow CDN; default 0)
 //   GAME_SERVER_CLOCK    a file holding seconds added to the server's clock, read on each request
 //                        (days pass for the daily bonuses and the welcome back without waiting)
 //   GAME_SERVER_POPUPS   the event popups the lobby shows at its start, targets separated by commas
@@ -47,6 +49,8 @@ namespace GameServer
         public string PacksPath;
         public long Started;
         public long OpenToAllUntil;
+        public double CdnSeconds;
+        public string[] ComingSoon = new string[0];
 
         public string BaseUrl
         {
@@ -78,6 +82,12 @@ namespace GameServer
                 s.OpenToAllUntil = s.Started + open;
             }
             s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            s.ComingSoon = (Environment.GetEnvironmentVariable("GAME_SERVER_COMING_SOON") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            double cdn;
+            if (double.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CDN_SECONDS"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out cdn))
+            {
+                s.CdnSeconds = cdn;
+            }
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -155,7 +165,18 @@ namespace GameServer
                 ctx.Response.ContentType = contentType;
                 ctx.Response.ContentLength = data.Length;
                 ctx.Response.Headers.Connection = "close";
-                if (HttpMethods.IsGet(ctx.Request.Method))
+                if (HttpMethods.IsGet(ctx.Request.Method) && contentType != "application/json" && _settings.CdnSeconds > 0)
+                {
+                    // A slow CDN: the pack comes in ten parts over CdnSeconds.
+                    for (int part = 0; part < 10; part++)
+                    {
+                        int from = data.Length * part / 10, to = data.Length * (part + 1) / 10;
+                        await ctx.Response.Body.WriteAsync(data, from, to - from);
+                        await ctx.Response.Body.FlushAsync();
+                        await Task.Delay(TimeSpan.FromSeconds(_settings.CdnSeconds / 10.0));
+                    }
+                }
+                else if (HttpMethods.IsGet(ctx.Request.Method))
                 {
                     await ctx.Response.Body.WriteAsync(data, 0, data.Length);
                 }
