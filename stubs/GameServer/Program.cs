@@ -32,6 +32,8 @@ namespace GameServer
         public int? Seed;
         public string Mode = string.Empty;
         public string MachinesPath;
+        // How long a new account is offered the welcome offer (GAME_SERVER_WELCOME_OFFER, seconds).
+        public long WelcomeOfferSeconds = 3600;
         public string ClockPath;
         public string[] Popups = new string[0];
 
@@ -72,6 +74,11 @@ namespace GameServer
                 s.Seed = seed;
             }
             s.Mode = (Environment.GetEnvironmentVariable("GAME_SERVER_MODE") ?? string.Empty).Trim().ToLowerInvariant();
+            long welcome;
+            if (long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_WELCOME_OFFER"), out welcome))
+            {
+                s.WelcomeOfferSeconds = welcome;
+            }
             s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
             s.Started = s.Now();
             s.OpenToAllUntil = s.Started;
@@ -357,7 +364,7 @@ namespace GameServer
             {
                 d += " " + string.Join(",", body["cmds"].AsArray());
             }
-            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind" })
+            foreach (string key in new[] { "kind", "type", "j", "productid", "users", "reward_kind", "push_onoff" })
             {
                 if (body[key] != null)
                 {
@@ -370,6 +377,10 @@ namespace GameServer
                 if (reply["is_valid"] != null && (string)reply["is_valid"] != "ok")
                 {
                     d += " -> " + reply["is_valid"] + " " + reply["state"];
+                }
+                if (reply["retcode"] != null)
+                {
+                    d += " retcode " + reply["retcode"];
                 }
                 if (reply["talkid"] != null)
                 {

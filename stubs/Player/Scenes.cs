@@ -40,6 +40,7 @@ namespace Player
             // The game adds its own event triggers where it finds none (the lobby's stage, the top
             // bar's vault, the support field): the prefabs did not carry them.
             Engine.PlaceholderLacks = t => t == typeof(UnityEngine.EventSystems.EventTrigger);
+            Machines.Register();
         }
 
         /// <summary>The art that prefabs carried in their components: blank sprites, named after what they showed.</summary>
@@ -47,12 +48,16 @@ namespace Player
         {
             if (c is ImageFont font && font.list.Count == 0)
             {
-                // The price and timer fonts (vault, store, deal) carried the '.', '%' and ':' glyphs too.
-                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%", ":" }).ToArray();
+                // The price, timer and free-spin count fonts (vault, store, deal, the bottom bar's "3/10")
+                // carried the '.', '%', ':' and '/' glyphs too.
+                font.GLYPHS = font.GLYPHS.Union(new[] { ".", "%", ":", "/" }).ToArray();
                 font.list = font.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
             }
             if (c is ImageFontNonPool plainFont && plainFont.list.Count == 0)
+            {
+                plainFont.GLYPHS = plainFont.GLYPHS.Union(new[] { ".", "%" }).ToArray();
                 plainFont.list = plainFont.GLYPHS.Select(g => (Sprite)Engine.LoadPlaceholderAsset("glyph_" + g, typeof(Sprite))).ToList();
+            }
             if (c is CoinEffect coins && coins._coinPrefab == null)
             {
                 coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
@@ -60,6 +65,8 @@ namespace Player
             }
             if (c is InputField input && input.textComponent == null)
                 input.textComponent = Engine.CreatePlaceholder("Text", input.transform).AddComponent<Text>();
+            if (c is Toggle tab && (tab.name == "RookieTab" || tab.name == "HighRollerTab") && tab.group == null)
+                tab.group = tab.transform.parent.GetComponent<ToggleGroup>(); // the store's two tabs: one on at a time
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");

@@ -62,11 +62,11 @@ namespace Game.Tests.LobbyEvents
                     Assert.Equal(first % 6 + 1, Page(player.Send("wait 5.5\nscreen " + Lobby.Banner)));
 
                     Assert.Contains("StoreShop", player.Send("click " + page + "1\nwait 2\nscreen PopUI(Clone)"));
-                    Assert.Contains("VIP", player.Send("click PopUI(Clone)/StoreShop/BT_Close\nwait 1\nclick " + page + "2\nwait 1\nscreen PopUI(Clone)"));
-                    Assert.Contains("BingoGame", player.Send("click PopUI(Clone)/VIP/BT_Close\nwait 1\nclick " + page + "3\nwait 1\nscreen PopUI(Clone)"));
-                    Assert.Contains("MysterySlotList", player.Send("click PopUI(Clone)/BingoGame/BT_Close\nwait 1\nclick " + page + "4\nwait 1\nscreen PopUI(Clone)"));
-                    Assert.Contains("MobilePop", player.Send("click PopUI(Clone)/MysterySlotList/CloseBT\nwait 1\nclick " + page + "5\nwait 1\nscreen PopUI(Clone)"));
-                    Assert.Contains("[OpenURL] https://www.facebook.com/", player.Send("click PopUI(Clone)/MobilePop/BT_Close\nwait 1\nclick " + page + "6"));
+                    Assert.Contains("[OpenURL] https://www.facebook.com/", player.Send("click PopUI(Clone)/StoreShop/BT_Close\nwait 1\nclick " + page + "2"));
+                    Assert.Contains("VIP", player.Send("click " + page + "3\nwait 1\nscreen PopUI(Clone)"));
+                    Assert.Contains("BingoGame", player.Send("click PopUI(Clone)/VIP/BT_Close\nwait 1\nclick " + page + "4\nwait 1\nscreen PopUI(Clone)"));
+                    Assert.Contains("MysterySlotList", player.Send("click PopUI(Clone)/BingoGame/BT_Close\nwait 1\nclick " + page + "5\nwait 1\nscreen PopUI(Clone)"));
+                    Assert.Contains("MobilePop", player.Send("click PopUI(Clone)/MysterySlotList/CloseBT\nwait 1\nclick " + page + "6\nwait 1\nscreen PopUI(Clone)"));
 
                     // 30 s after the server's start the period ends; 5 s later the lobby asks for the stage again.
                     string after = player.Send("wait 20\nscreen " + bc);
@@ -85,7 +85,7 @@ namespace Game.Tests.LobbyEvents
             using (var server = new GameServerRun())
             {
                 string board = "PopUI(Clone)/BingoGame/Stage_1/Btn_Play\nwait 5\n";
-                var run = server.Play(Lobby.Enter + "click " + Lobby.Banner + "/Content/Page(Clone)#3\nwait 2\n" +
+                var run = server.Play(Lobby.Enter + "click " + Lobby.Banner + "/Content/Page(Clone)#4\nwait 2\n" +
                     "screen PopUI(Clone)/BingoGame/Stage_1/DrawImg_Font\n" +
                     "click " + board + "click " + board + "click " + board + "click " + board + "wait 5\n" +
                     "screen PopUI(Clone)/BingoGamePopUp/Completed\nclick PopUI(Clone)/BingoGamePopUp/Completed/Btn_Collect\nwait 5\n" +
