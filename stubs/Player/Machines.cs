@@ -53,7 +53,8 @@ namespace Player
                 JsonObject row = n.AsObject();
                 string scene = (string)row["scene"];
                 if (scene == null || Engine.SceneBuilders.ContainsKey(scene)) continue;
-                Engine.BuildScenes.Add(scene);
+                // Loadable by name once its bundle is downloaded; not in the build settings, which
+                // would make the lobby take every machine as built in (never downloaded).
                 Engine.SceneBuilders[scene] = () => Build(row);
             }
             Engine.PlaceholderComponentAdded += FillPrefab;

@@ -16,14 +16,16 @@ namespace Game.Tests
 
         /// <summary>
         /// Signs in as a guest at a level where every card is open, taps the machine's card (its
-        /// bundle's name under the lobby stage), then plays <paramref name="script"/>.
+        /// bundle's name under the lobby stage) to download it and again to enter, then plays
+        /// <paramref name="script"/>.
         /// </summary>
         static PlayerRun.Result Play(string stage, string bundle, string script, string force)
         {
             var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force };
             using (var server = new GameServerRun(env))
             {
-                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/" + stage + "/" + bundle
+                string card = "LobbyMain/Stage/Content/" + stage + "/" + bundle;
+                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick " + card + "/Status/Unlock\nwait 2\nclick " + card
                     + "/MachineBT\nwait 8\n" + script);
                 run.Err += "\n[server]\n" + server.Output;
                 return run;

@@ -8,10 +8,10 @@ namespace Game.Tests
     /// <summary>The spin cycle every machine shares, played on TF (Triple Fortune Jewels, kind 21).</summary>
     public class SlotTests
     {
-        // Sign in as a guest, then tap TF's card in the lobby: enter.php, the bundle download, the
-        // slot loading layer, the scene.
+        // Sign in as a guest, then tap TF's card in the lobby: the bundle download (the card's
+        // Unlock), then enter.php, the slot loading layer, the scene.
         const string Card = "LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT";
-        const string EnterTF = "click Canvas/BT_Guest\nwait 12\nclick " + Card + "\nwait 5\n";
+        const string EnterTF = "click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/Stage(Clone)/tf/Status/Unlock\nwait 2\nclick " + Card + "\nwait 5\n";
 
         static PlayerRun.Result Play(string script, string force = null)
         {
