@@ -154,7 +154,7 @@ namespace Game.Tests
             string spin = "click UI/BottomUI/btnSpin\nwait 5\n";
             using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = "levelup" }))
             {
-                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT\nwait 5\n" +
+                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/Stage(Clone)/tf/Status/Unlock\nwait 2\nclick LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT\nwait 5\n" +
                     spin + spin + spin + spin + spin + "click UI/TopUI(Clone)/Btn_Lobby\nwait 6\nscreen PopUI(Clone)/RateUs\n" +
                     "click PopUI(Clone)/RateUs/01/BT_Yes\nwait 1\nclick PopUI(Clone)/RateUs/02/BT_OK\nwait 3\nscreen PopUI(Clone)\n");
                 Assert.Contains("RateUs\n  PopBG(Clone)\n  BT_Close [Button]\n  01\n    BT_Yes [Button]\n    BT_No [Button]", run.Out);
