@@ -36,6 +36,8 @@ namespace GameServer
         public long WelcomeOfferSeconds = 3600;
         public string ClockPath;
         public string[] Popups = new string[0];
+        // The mystery machines by bundle name (GAME_SERVER_MYSTERY, default "mf,za"); the first opens at level 1.
+        public string[] Mystery = { "mf", "za" };
 
         /// <summary>The server's clock: unix time, moved on by the seconds in the clock file.</summary>
         public long Now()
@@ -87,6 +89,11 @@ namespace GameServer
             if (!string.IsNullOrEmpty(v) && int.TryParse(v, out open))
             {
                 s.OpenToAllUntil = s.Started + open;
+            }
+            string mystery = Environment.GetEnvironmentVariable("GAME_SERVER_MYSTERY");
+            if (!string.IsNullOrEmpty(mystery))
+            {
+                s.Mystery = mystery.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             }
             s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             s.ComingSoon = (Environment.GetEnvironmentVariable("GAME_SERVER_COMING_SOON") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
