@@ -7,8 +7,11 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins), or "field=value" (that
-// field of the reply, "[1 0 2]" an array; "coin=N" also sets the player's coins).
+// level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
+// with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
+// bucks 5), "mul:3" (line pays multiplied by 3), "respin" (a paid spin answers respin 1, the next 'next'
+// respins free), or "field=value" (that field of the reply, "[1 0 2]" an array; "coin=N" also sets the
+// player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -27,6 +30,7 @@ namespace GameServer
             public int FreeSpins;
             public int FreeIndex;
             public long FreeWin;
+            public bool Respin;
         }
 
         readonly Dictionary<string, SlotPlay> _plays = new Dictionary<string, SlotPlay>();
@@ -175,7 +179,13 @@ namespace GameServer
             return o;
         }
 
-        /// <summary>A spin (or a free spin): SpinData's fields.</summary>
+        /// <summary>
+        /// A spin (or a free spin): SpinData's fields. Forced features for the rows that name them:
+        /// a granted free round (and the two below) lands the row's free_trigger, paid as a scatter;
+        /// "wheel" a wheel round (freegame 3) of the row's wheel multipliers; "choice" a pick of a
+        /// free round (freegame 2), choice.php then starts the row's choices[pick] free spins;
+        /// "linemul=N" multiplies each line pay by N (mul N, ori the pay before it).
+        /// </summary>
         JsonObject SlotSpin(ApiRequest req, Machine m, SlotPlay play)
         {
             PlayerState p = req.Player;
@@ -188,6 +198,15 @@ namespace GameServer
             {
                 line = lines.Count;
             }
+            // choice.php: the pick (the row's choices: the spins of each pick) starts the free round.
+            JsonObject choices = m.Row["choices"] as JsonObject;
+            long pick = Num(req.Body, "choice");
+            if (req.Path.EndsWith("/choice.php") && choices != null && choices[pick.ToString(CultureInfo.InvariantCulture)] != null)
+            {
+                play.FreeSpins = (int)choices[pick.ToString(CultureInfo.InvariantCulture)];
+                play.FreeIndex = 0;
+                play.FreeWin = 0;
+            }
             bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins;
             if (free)
             {
@@ -195,11 +214,14 @@ namespace GameServer
                 line = play.Line;
             }
             long total = bet * line;
-            if (!free && (bet <= 0 || p.Coin < total))
+            // The 'next' after a respin reply is the respin: the bet is not charged again.
+            bool respin = play.Respin && req.Path.EndsWith("/next.php");
+            play.Respin = false;
+            if (!free && !respin && (bet <= 0 || p.Coin < total))
             {
                 return Fail(req.Proto, "not_enough_coin");
             }
-            if (!free)
+            if (!free && !respin)
             {
                 p.Coin -= total;
             }
@@ -208,16 +230,70 @@ namespace GameServer
 
             int[] syms = null;
             List<JsonObject> pays = null;
+            // A granted free round lands the row's free_trigger (cell: code) and pays it as a scatter (line -1).
+            bool choice = !free && forced.Contains("choice") && choices != null;
+            JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
+            // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
+            JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
             for (int tries = 0; tries < 200; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
+                {
+                    syms[int.Parse(t.Key)] = (int)t.Value;
+                }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
+                if (trigger != null || wheel != null)
+                {
+                    int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
+                    long pay = wheel != null ? bet * (long)wheel[_random.Next(wheel.Count)] : total;
+                    pays.Add(new JsonObject { ["line"] = -1, ["pos"] = pos, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1 });
+                }
+                // "linemul=N": each line pay N times its ori (FS's multiplier lines).
+                foreach (JsonObject lp in pays.Where(x => (int)x["line"] >= 0 && forced.Any(f => f.StartsWith("linemul="))))
+                {
+                    lp["mul"] = int.Parse(forced.First(f => f.StartsWith("linemul=")).Substring(8));
+                    lp["pay"] = (long)lp["ori"] * (int)lp["mul"];
+                }
                 bool wins = pays.Count > 0;
                 if (forced.Contains("win") && !wins || forced.Contains("lose") && wins)
                 {
                     continue;
                 }
                 break;
+            }
+            // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
+            // N times the total bet, its prog the same.
+            string bonus = forced.FirstOrDefault(f => f.StartsWith("bonus="));
+            if (bonus != null)
+            {
+                long b = long.Parse(bonus.Substring(6)), pay = total * b;
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["mul"] = 1, ["bucks"] = b, ["prog"] = pay });
+            }
+            // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
+            foreach (string f in forced.Where(f => f.StartsWith("mul:")))
+            {
+                int times = int.Parse(f.Substring(4), CultureInfo.InvariantCulture);
+                foreach (JsonObject pay in pays)
+                {
+                    pay["mul"] = times;
+                    pay["pay"] = (long)pay["ori"] * times;
+                }
+            }
+            // "pay-2:5": a special pay on line -2 (or -1, ...) with bucks 5, as the features read it (jackpots, wheels).
+            foreach (string f in forced.Where(f => f.StartsWith("pay-")))
+            {
+                string[] parts = f.Substring(3).Split(':');
+                JsonObject special = new JsonObject();
+                special["line"] = int.Parse(parts[0], CultureInfo.InvariantCulture);
+                special["pos"] = 0;
+                special["pay"] = 20 * bet * line;
+                special["oripay"] = 20 * bet * line;
+                special["ori"] = 20 * bet * line;
+                special["mul"] = 0;
+                special["bucks"] = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
+                special["prog"] = 40 * bet * line;
+                pays.Add(special);
             }
             long won = pays.Sum(x => (long)x["pay"]);
             // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
@@ -251,6 +327,12 @@ namespace GameServer
             o["extras"] = offer;
             o["jackpot"] = 0;
             o["respin"] = 0;
+            // "respin": a paid spin answers respin 1, and the next 'next' is the respin (WR).
+            if (!free && !respin && forced.Contains("respin"))
+            {
+                o["respin"] = 1;
+                play.Respin = true;
+            }
             o["multiplier"] = 1;
             o["earn"] = won.ToString(CultureInfo.InvariantCulture);
 
@@ -260,7 +342,7 @@ namespace GameServer
                 play.FreeIndex++;
                 play.FreeWin += won;
             }
-            else if (forced.Contains("freespin"))
+            else if (forced.Contains("freespin") || forced.Contains("choice"))
             {
                 play.FreeSpins = m.Row["free_spins"] != null ? (int)m.Row["free_spins"] : FreeSpinRound;
                 play.FreeIndex = 0;
@@ -286,6 +368,20 @@ namespace GameServer
                 o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
             }
 
+            if (wheel != null)
+            {
+                o["freegame"] = 3;
+            }
+            // "choice": the pick of a free round (freegame 2), freespin the scatters landed.
+            if (choice)
+            {
+                o["freegame"] = 2;
+                o["freespin"] = Math.Max(3, trigger != null ? trigger.Count : 0);
+            }
+            if (req.Path.EndsWith("/choice.php"))
+            {
+                o["freekind"] = pick;
+            }
             // Xp: the total bet; a forced level-up gives what the next level needs.
             int before = p.Level;
             p.AddXp(forced.Contains("levelup") ? Math.Max(1, PlayerState.NeedXp(p.Level) - p.Xp) : total);
@@ -315,7 +411,7 @@ namespace GameServer
         {
             int[] syms = new int[reels * rows];
             JsonArray strips = m.Row["strips"] as JsonArray;
-            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank").Select(s => (int)s["code"]).ToList();
+            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank" && (string)s["role"] != "prefab").Select(s => (int)s["code"]).ToList();
             int wild = Symbols(m).Where(s => (string)s["role"] == "wild").Select(s => (int)s["code"]).FirstOrDefault();
             for (int reel = 0; reel < reels; reel++)
             {
@@ -411,7 +507,9 @@ namespace GameServer
                 pay["pos"] = pos;
                 pay["pay"] = mul * bet;
                 pay["oripay"] = mul * bet;
-                pay["mul"] = 1;
+                // mul > 0 marks a multiplied pay (TR, FS, BF, BE): pay is ori times mul.
+                pay["ori"] = mul * bet;
+                pay["mul"] = 0;
                 pays.Add(pay);
             }
             return pays;
