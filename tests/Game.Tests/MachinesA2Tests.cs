@@ -24,7 +24,8 @@ namespace Game.Tests
             var env = new Dictionary<string, string> { ["GAME_SERVER_LEVEL"] = "99", ["GAME_SERVER_FORCE"] = force };
             using (var server = new GameServerRun(env))
             {
-                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick LobbyMain/Stage/Content/" + stage + "/" + bundle
+                string card = "LobbyMain/Stage/Content/" + stage + "/" + bundle;
+                var run = server.Play("click Canvas/BT_Guest\nwait 12\nclick " + card + "/Status/Unlock\nwait 2\nclick " + card
                     + "/MachineBT\nwait 8\n" + script);
                 run.Err += "\n[server]\n" + server.Output;
                 return run;

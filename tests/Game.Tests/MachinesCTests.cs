@@ -14,12 +14,13 @@ namespace Game.Tests
     {
         static PlayerRun.Result Play(string bundle, string force, string script)
         {
-            string card = "click LobbyMain/Stage/Content/" + (bundle == "sp" ? "StageFirst" : "Stage") + "(Clone)/" + bundle + "/MachineBT\n";
+            string at = "click LobbyMain/Stage/Content/" + (bundle == "sp" ? "StageFirst" : "Stage") + "(Clone)/" + bundle;
+            string card = at + "/MachineBT\n";
             var env = new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_LEVEL"] = "90" };
             using (var server = new GameServerRun(env))
             {
-                // The first tap downloads the machine's bundle, the second enters.
-                var run = server.Play("click Canvas/BT_Guest\nwait 10\n" + card + "wait 3\n" + card + "wait 8\n" + script);
+                // The first tap (the card's Unlock) downloads the machine's bundle, the second enters.
+                var run = server.Play("click Canvas/BT_Guest\nwait 10\n" + at + "/Status/Unlock\nwait 3\n" + card + "wait 8\n" + script);
                 run.Err += "\n[server]\n" + server.Output;
                 return run;
             }
