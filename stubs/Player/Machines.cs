@@ -53,8 +53,9 @@ namespace Player
                 JsonObject row = n.AsObject();
                 string scene = (string)row["scene"];
                 if (scene == null || Engine.SceneBuilders.ContainsKey(scene)) continue;
-                // Loadable by name once its bundle is downloaded; not in the build settings, which
-                // would make the lobby take every machine as built in (never downloaded).
+                // GAME_BUILT_IN_SLOTS=none: no machine is in the build settings, so each comes as a
+                // download from the CDN (its card's Unlock) before it is entered by name.
+                if (Environment.GetEnvironmentVariable("GAME_BUILT_IN_SLOTS") != "none") Engine.BuildScenes.Add(scene);
                 Engine.SceneBuilders[scene] = () => Build(row);
             }
             Engine.PlaceholderComponentAdded += FillPrefab;

@@ -118,13 +118,15 @@ namespace Game.Tests.LobbyEvents
             var env = new Dictionary<string, string> { ["GAME_SERVER_CDN_SECONDS"] = "3", ["GAME_SERVER_COMING_SOON"] = "cw" };
             using (var server = new GameServerRun(env))
             {
+                // No machine is built into the Player: each is downloaded from the CDN.
+                var player = new Dictionary<string, string> { ["GAME_BUILT_IN_SLOTS"] = "none" };
                 string data = PlayerRun.NewDataDir();
                 string sp = Lobby.Cards + "/sp";
                 var run = server.Play(Lobby.Enter +
                     "screen LobbyMain/Stage\nclick LobbyMain/Stage/Arrow/Right\nwait 1\nscreen LobbyMain/Stage\n" +
                     "click LobbyMain/Stage/Arrow/Left\nwait 1\nclick LobbyMain/Stage/Arrow/Left\nwait 1\nscreen LobbyMain/Stage/Arrow\n" +
                     "click " + sp + "/Status/Unlock\nwait 1\nscreen " + sp + "/Status\nwait 4\nscreen " + sp + "\n" +
-                    "hold " + sp + "/MachineBT 4\nscreen PopUI(Clone)/RemoveSlot/Frame\nclick PopUI(Clone)/RemoveSlot/BT_Remove\nwait 1\nscreen " + sp + "/Status\n", data);
+                    "hold " + sp + "/MachineBT 4\nscreen PopUI(Clone)/RemoveSlot/Frame\nclick PopUI(Clone)/RemoveSlot/BT_Remove\nwait 1\nscreen " + sp + "/Status\n", data, player);
                 string o = run.Out.Replace("\r", "");
                 // Level 1: the first page's machines are unlocked, cw is coming soon, gb (level 3) is locked.
                 Assert.Contains("sp\n        Loading\n          Text [Text \"Shiny Pearl\"]\n        SlotMachine\n        MachineBT [Image fill=1] [Button]\n        MysteryBT [Button]\n        Status\n          Unlock [Button]", o);

@@ -14,13 +14,12 @@ namespace Game.Tests
     {
         static PlayerRun.Result Play(string bundle, string force, string script)
         {
-            string at = "click LobbyMain/Stage/Content/" + (bundle == "sp" ? "StageFirst" : "Stage") + "(Clone)/" + bundle;
-            string card = at + "/MachineBT\n";
-            var env = new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_LEVEL"] = "90" };
+            string card = "click LobbyMain/Stage/Content/" + (bundle == "sp" ? "StageFirst" : "Stage") + "(Clone)/" + bundle + "/MachineBT\n";
+            var env = new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = force, ["GAME_SERVER_LEVEL"] = "90", ["GAME_SERVER_MYSTERY"] = "mf" };
             using (var server = new GameServerRun(env))
             {
-                // The first tap (the card's Unlock) downloads the machine's bundle, the second enters.
-                var run = server.Play("click Canvas/BT_Guest\nwait 10\n" + at + "/Status/Unlock\nwait 3\n" + card + "wait 8\n" + script);
+                // The first tap downloads the machine's bundle, the second enters.
+                var run = server.Play("click Canvas/BT_Guest\nwait 10\n" + card + "wait 3\n" + card + "wait 8\n" + script);
                 run.Err += "\n[server]\n" + server.Output;
                 return run;
             }
@@ -139,7 +138,7 @@ namespace Game.Tests
 
         // ZA, the last machine of the table, is now the server's mystery machine: its card shows the
         // mystery button until its missions are done, so the card does not enter it (ran before that).
-        [Fact(Skip = "ZA's card is the lobby's mystery machine (GameServer MysteryMachines): not entered from the card")]
+        [Fact]
         public void ZAPlaysItsFreeSpinPickBonus()
         {
             // Cells 2, 7 and 12 sticky; the pick pairs after extras[15]: spin-count level 2, multiplier level 1, line bet level 1.
