@@ -53,7 +53,7 @@ namespace Game.Tests.LobbyEvents
             using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_OPEN_TO_ALL"] = "30" }))
             {
                 string page = Lobby.Banner + "/Content/Page(Clone)#";
-                using (var player = new PlayerRun.Session(new Dictionary<string, string> { ["GAME_SERVER_URL"] = server.Url }))
+                using (var player = new PlayerRun.Session(new Dictionary<string, string> { ["GAME_SERVER_URL"] = server.Url, ["GAME_BUILT_IN_SLOTS"] = "none" }))
                 {
                     player.Send(Lobby.Enter);
                     string bc = "LobbyMain/Stage/Content/Stage(Clone)#1/bc/Status";
