@@ -416,6 +416,10 @@ namespace GameServer
             events.Add(Event(1, baseUrl + "/images/banner/sale.png", "sale"));
             events.Add(Event(2, baseUrl + "/images/banner/fanpage.png", "app_page"));
             events.Add(Event(3, baseUrl + "/images/banner/vip.png", "vip"));
+            // The other actions the lobby's banner knows (CLobbyScene.OnButtonBanner).
+            events.Add(Event(4, baseUrl + "/images/banner/bingo.png", "bingo"));
+            events.Add(Event(5, baseUrl + "/images/banner/mystery.png", "mystery"));
+            events.Add(Event(6, baseUrl + "/images/banner/mobile.png", "mobile"));
 
             JsonObject landing = new JsonObject();
             landing["events"] = events;
@@ -436,6 +440,16 @@ namespace GameServer
             backgrounds.Add(bg);
             landing["backgrounds"] = backgrounds;
 
+            // The open-to-all period (SlotOpenToAll): every machine is open from the server's
+            // start for the set number of seconds; after it the lobby asks for the stage again.
+            bool openToAll = req.Now < _settings.OpenToAllUntil;
+            JsonObject period = new JsonObject();
+            period["begin"] = TimeStamp(_settings.Started);
+            period["expire"] = TimeStamp(_settings.OpenToAllUntil);
+            JsonObject opentoall = new JsonObject();
+            opentoall["activated"] = openToAll ? "Y" : "N";
+            opentoall["period"] = period;
+
             JsonArray stage = new JsonArray();
             JsonArray page = null;
             JsonObject unlocks = new JsonObject();
@@ -449,11 +463,16 @@ namespace GameServer
                 JsonObject slot = new JsonObject();
                 slot["slotid"] = m.Kind;
                 slot["level_limited"] = m.Level;
-                slot["shape"] = MysteryMachines().Contains(m) ? "MYSTERY" : "NORMAL";
+                slot["shape"] = MysteryMachines().Contains(m) ? "MYSTERY" : _settings.ComingSoon.Contains(m.Bundle) ? "COMING_NORMAL" : "NORMAL";
                 page.Add(slot);
                 if (m.Level <= p.Level)
                 {
                     unlocks[m.Kind.ToString(CultureInfo.InvariantCulture)] = "1";
+                }
+                else if (openToAll)
+                {
+                    // "9": opened by the open-to-all period (SetUserUnlockSlotList).
+                    unlocks[m.Kind.ToString(CultureInfo.InvariantCulture)] = "9";
                 }
             }
 
@@ -463,6 +482,15 @@ namespace GameServer
             o["pages"] = stage.Count.ToString(CultureInfo.InvariantCulture);
             o["stage"] = stage;
             o["unlocks"] = unlocks;
+            o["opentoall"] = opentoall;
+            return o;
+        }
+
+        static JsonObject TimeStamp(long time)
+        {
+            JsonObject o = new JsonObject();
+            o["formatted"] = DateTimeOffset.FromUnixTimeSeconds(time).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            o["timestamp"] = time;
             return o;
         }
 
@@ -963,6 +991,10 @@ namespace GameServer
             {
                 t.Body = Str(req.Body, "help_text");
             }
+            // The stand-in support desk answers every ticket at once; the player reads the answer
+            // from the reply URL at the next lobby entry.
+            t.Reply = "Thank you for writing to us (ticket #" + t.Id + "). We have received your message and will look into it.";
+            t.ReplyTime = req.Now;
             p.Tickets.Add(t);
             JsonObject o = Envelope(req, "ttl_request");
             o["talkid"] = t.Id;
@@ -970,12 +1002,33 @@ namespace GameServer
         }
 
         /// <summary>
-        /// ttl_reply: nobody answers tickets here, so "reply" is left out (its presence alone
-        /// would light the help badge, ParseTTLReply).
+        /// ttl_reply: the TTL reply URL (ConfigData "check") hands out the answers not yet
+        /// delivered (ParseTTLReply: the "reply" array; its presence alone lights the help
+        /// badge, so it is left out when there is none). The bulk api.php part leaves it out, so
+        /// the same answers are not listed twice.
         /// </summary>
         JsonObject TtlReply(ApiRequest req, bool envelope)
         {
-            return Part(req, "ttl_reply", envelope);
+            JsonObject o = Part(req, "ttl_reply", envelope);
+            List<Ticket> answered = req.Player.Tickets.FindAll(t => t.Reply != null && !t.Delivered);
+            if (!envelope || answered.Count == 0)
+            {
+                return o;
+            }
+            JsonArray reply = new JsonArray();
+            foreach (Ticket t in answered)
+            {
+                JsonObject r = new JsonObject();
+                r["talkid"] = t.Id;
+                r["dt"] = t.Time;
+                r["replydate"] = DateTimeOffset.FromUnixTimeSeconds(t.ReplyTime).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                r["talkbody"] = t.Body;
+                r["content"] = t.Reply;
+                reply.Add(r);
+                t.Delivered = true;
+            }
+            o["reply"] = reply;
+            return o;
         }
 
         // ------------------------------------------------------------------ store
@@ -1448,30 +1501,147 @@ namespace GameServer
             return o;
         }
 
+        static readonly int[] BingoPrizes = { 20000, 40000, 60000, 80000, 150000 };
+
+        /// <summary>The twelve lines of the board (rows, columns, diagonals), as indexes of the
+        /// matrix, in the order of the board's Line0..Line11 (the reply's "paylines" is 1-based).</summary>
+        static readonly int[][] BingoLines = MakeBingoLines();
+
+        static int[][] MakeBingoLines()
+        {
+            List<int[]> lines = new List<int[]>();
+            for (int r = 0; r < 5; r++)
+            {
+                lines.Add(Enumerable.Range(0, 5).Select(c => r * 5 + c).ToArray());
+            }
+            for (int c = 0; c < 5; c++)
+            {
+                lines.Add(Enumerable.Range(0, 5).Select(r => r * 5 + c).ToArray());
+            }
+            lines.Add(Enumerable.Range(0, 5).Select(i => i * 6).ToArray());
+            lines.Add(Enumerable.Range(0, 5).Select(i => i * 4 + 4).ToArray());
+            return lines.ToArray();
+        }
+
+        /// <summary>A board: column c holds five numbers of 15c+1..15c+15; the centre is free (0).</summary>
+        List<int> NewBingoBoard()
+        {
+            int[] m = new int[25];
+            for (int c = 0; c < 5; c++)
+            {
+                List<int> pool = Enumerable.Range(15 * c + 1, 15).OrderBy(n => _random.Next()).Take(5).ToList();
+                for (int r = 0; r < 5; r++)
+                {
+                    m[r * 5 + c] = pool[r];
+                }
+            }
+            m[12] = 0;
+            return m.ToList();
+        }
+
+        static bool BingoMarked(BingoState b, int index)
+        {
+            return b.Matrix[index] == 0 || b.Numbers.Contains(b.Matrix[index]);
+        }
+
         /// <summary>
-        /// Bingo (BingoGameData): the event is paused here.
+        /// Bingo (BingoGameData, BingoGame, BingoPopup): j 16 is the board and progress, j 48 a
+        /// draw. The stand-in draws generously: each ball is an unmarked number of the board's most
+        /// complete line, so a stage takes four or five draws. A completed line pays the stage's
+        /// prize at once (the client adds it to the balance at collect) and the next stage's board
+        /// is dealt for the next j 16; after stage 5 the event answers all stages cleared.
         /// </summary>
         JsonObject Bingo(ApiRequest req)
         {
+            PlayerState p = req.Player;
+            BingoState b = p.Bingo;
+            if (b.Matrix == null)
+            {
+                b.Matrix = NewBingoBoard();
+            }
+            long j = Num(req.Body, "j");
+            JsonObject o = Envelope(req, "bingo");
+            o["env"] = "standin";
+            o["code"] = b.Cleared ? "0x900000" : "ok";
+            if (j == 48)
+            {
+                if (b.Cleared || b.LeftDraws <= 0)
+                {
+                    o["code"] = b.Cleared ? "0x900000" : "0x300031";
+                    return o;
+                }
+                int[] best = BingoLines.Where(l => l.Any(i => !BingoMarked(b, i)))
+                    .OrderByDescending(l => l.Count(i => BingoMarked(b, i))).ThenBy(l => _random.Next()).First();
+                List<int> open = best.Where(i => !BingoMarked(b, i)).ToList();
+                int ball = b.Matrix[open[_random.Next(open.Count)]];
+                b.Numbers.Add(ball);
+                b.LeftDraws--;
+
+                int line = Array.FindIndex(BingoLines, l => l.All(i => BingoMarked(b, i)));
+                JsonObject prize = new JsonObject();
+                JsonObject turn = new JsonObject();
+                turn["lastball"] = ball;
+                turn["newballs"] = 1;
+                turn["balls"] = b.Numbers.Count;
+                turn["leftdraws"] = b.LeftDraws;
+                turn["matrix"] = new JsonArray(b.Matrix.Select(n => (JsonNode)n).ToArray());
+                turn["numbers"] = new JsonArray(b.Numbers.Select(n => (JsonNode)n).ToArray());
+                JsonArray flow = new JsonArray();
+                foreach (int n in b.Numbers.Where(n => b.Matrix.Contains(n)))
+                {
+                    flow.Add(new JsonArray(n, 1));
+                }
+                prize["thisturn"] = turn;
+                prize["matchflow"] = flow;
+                prize["matches"] = line >= 0 ? 1 : 0;
+                prize["payindex"] = line >= 0 ? line + 1 : 0;
+                prize["reward"] = 0;
+                if (line >= 0)
+                {
+                    int reward = BingoPrizes[b.Stage - 1];
+                    p.Coin += reward;
+                    prize["paylines"] = new JsonArray(line + 1);
+                    prize["reward"] = reward;
+                    o["paycoin"] = reward;
+                    if (b.Stage < 5)
+                    {
+                        b.Stage++;
+                        b.Matrix = NewBingoBoard();
+                        b.Numbers.Clear();
+                    }
+                    else
+                    {
+                        b.Cleared = true;
+                    }
+                }
+                o["prize"] = prize;
+                o["usercoin"] = p.Coin;
+                return o;
+            }
+
             JsonObject progress = new JsonObject();
             progress["configid"] = 1;
-            progress["playdt"] = string.Empty;
-            progress["stage"] = 0;
+            progress["playdt"] = DateTimeOffset.FromUnixTimeSeconds(req.Now).UtcDateTime.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            progress["stage"] = b.Stage;
             progress["stage_maxnum"] = 5;
-            progress["leftdraws"] = 0;
+            progress["vipclass"] = 0;
+            progress["userlevel"] = p.Level;
+            progress["matrix"] = new JsonArray(b.Matrix.Select(n => (JsonNode)n).ToArray());
+            progress["numbers"] = new JsonArray(b.Numbers.Select(n => (JsonNode)n).ToArray());
+            progress["newballs"] = 0;
+            progress["leftdraws"] = b.LeftDraws;
             progress["progress"] = 0;
+            progress["balls"] = b.Numbers.Count;
+            progress["balls_index"] = 0;
             JsonObject prizes = new JsonObject();
             for (int i = 1; i <= 5; i++)
             {
-                prizes[i.ToString(CultureInfo.InvariantCulture)] = 10000 * i;
+                prizes[i.ToString(CultureInfo.InvariantCulture)] = BingoPrizes[i - 1];
             }
             JsonObject body = new JsonObject();
-            body["config"] = EventConfig(req.Now, false);
+            body["config"] = EventConfig(req.Now, !b.Cleared);
             body["progress"] = progress;
             body["prizelist"] = prizes;
-            JsonObject o = Envelope(req, "bingo");
-            o["env"] = "standin";
-            o["code"] = "ok";
             o["body"] = body;
             return o;
         }

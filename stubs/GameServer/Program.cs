@@ -4,6 +4,9 @@
 //   GAME_SERVER_ADDRESS  the address to listen on, port 80 (default 127.0.0.1)
 //   GAME_SERVER_SEED     an integer that makes the random answers repeatable
 //   GAME_SERVER_MODE     "maintenance" or "update": the login answers with that popup's fields
+//   GAME_SERVER_OPEN_TO_ALL seconds from the start during which every machine is open to all
+//   GAME_SERVER_COMING_SOON the machines (bundle names, separated by commas) the lobby shows as coming soon
+//   GAME_SERVER_CDN_SECONDS seconds a pack takes to download (a slow CDN; default 0)
 //   GAME_SERVER_CLOCK    a file holding seconds added to the server's clock, read on each request
 //                        (days pass for the daily bonuses and the welcome back without waiting)
 //   GAME_SERVER_POPUPS   the event popups the lobby shows at its start, targets separated by commas
@@ -48,6 +51,10 @@ namespace GameServer
             return now;
         }
         public string PacksPath;
+        public long Started;
+        public long OpenToAllUntil;
+        public double CdnSeconds;
+        public string[] ComingSoon = new string[0];
 
         public string BaseUrl
         {
@@ -75,12 +82,26 @@ namespace GameServer
                 s.WelcomeOfferSeconds = welcome;
             }
             s.ClockPath = Environment.GetEnvironmentVariable("GAME_SERVER_CLOCK");
+            s.Started = s.Now();
+            s.OpenToAllUntil = s.Started;
+            v = Environment.GetEnvironmentVariable("GAME_SERVER_OPEN_TO_ALL");
+            int open;
+            if (!string.IsNullOrEmpty(v) && int.TryParse(v, out open))
+            {
+                s.OpenToAllUntil = s.Started + open;
+            }
             string mystery = Environment.GetEnvironmentVariable("GAME_SERVER_MYSTERY");
             if (!string.IsNullOrEmpty(mystery))
             {
                 s.Mystery = mystery.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             }
             s.Popups = (Environment.GetEnvironmentVariable("GAME_SERVER_POPUPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            s.ComingSoon = (Environment.GetEnvironmentVariable("GAME_SERVER_COMING_SOON") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            double cdn;
+            if (double.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_CDN_SECONDS"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out cdn))
+            {
+                s.CdnSeconds = cdn;
+            }
             v = Environment.GetEnvironmentVariable("GAME_SERVER_MACHINES");
             s.MachinesPath = !string.IsNullOrEmpty(v) ? v : Path.Combine(AppContext.BaseDirectory, "machines.json");
             s.PacksPath = Path.Combine(AppContext.BaseDirectory, "packs.json");
@@ -158,7 +179,18 @@ namespace GameServer
                 ctx.Response.ContentType = contentType;
                 ctx.Response.ContentLength = data.Length;
                 ctx.Response.Headers.Connection = "close";
-                if (HttpMethods.IsGet(ctx.Request.Method))
+                if (HttpMethods.IsGet(ctx.Request.Method) && contentType != "application/json" && _settings.CdnSeconds > 0)
+                {
+                    // A slow CDN: the pack comes in ten parts over CdnSeconds.
+                    for (int part = 0; part < 10; part++)
+                    {
+                        int from = data.Length * part / 10, to = data.Length * (part + 1) / 10;
+                        await ctx.Response.Body.WriteAsync(data, from, to - from);
+                        await ctx.Response.Body.FlushAsync();
+                        await Task.Delay(TimeSpan.FromSeconds(_settings.CdnSeconds / 10.0));
+                    }
+                }
+                else if (HttpMethods.IsGet(ctx.Request.Method))
                 {
                     await ctx.Response.Body.WriteAsync(data, 0, data.Length);
                 }
@@ -367,6 +399,32 @@ namespace GameServer
                 if (reply["retcode"] != null)
                 {
                     d += " retcode " + reply["retcode"];
+                }
+                if (reply["talkid"] != null)
+                {
+                    d += " talkid " + reply["talkid"];
+                }
+                if (reply["reply"] is JsonArray replies)
+                {
+                    d += " replies " + replies.Count;
+                }
+                if (req.Proto == "bingo")
+                {
+                    JsonNode turn = reply["prize"] != null ? reply["prize"]["thisturn"] : null;
+                    JsonNode progress = reply["body"] != null ? reply["body"]["progress"] : null;
+                    if (turn != null)
+                    {
+                        d += " ball " + turn["lastball"] + " leftdraws " + turn["leftdraws"] + " matches " + reply["prize"]["matches"];
+                    }
+                    else if (progress != null)
+                    {
+                        d += " stage " + progress["stage"] + " leftdraws " + progress["leftdraws"];
+                    }
+                    d += " code " + reply["code"];
+                }
+                if (reply["lobby_stage"] is JsonObject stage && stage["opentoall"] is JsonObject open)
+                {
+                    d += " opentoall " + open["activated"];
                 }
                 if (reply["paycoin"] != null)
                 {

@@ -37,6 +37,9 @@ namespace Player
             Engine.SceneBuilders["Login_Mobile"] = BuildLogin;
             Engine.SceneBuilders["Lobby"] = () => Engine.CreatePlaceholder("Lobby", null).AddComponent<CLobbyScene>();
             Engine.PlaceholderComponentAdded += FillPrefabArt;
+            // The game adds its own event triggers where it finds none (the lobby's stage, the top
+            // bar's vault, the support field): the prefabs did not carry them.
+            Engine.PlaceholderLacks = t => t == typeof(UnityEngine.EventSystems.EventTrigger);
             Animator.StatePlayed += RaiseAnimationEvents;
             Machines.Register();
         }
@@ -69,6 +72,8 @@ namespace Player
                 coins._coinPrefab = Engine.CreatePlaceholderAsset("Coin");
                 coins._coinLightPrefab = Engine.CreatePlaceholderAsset("CoinLight");
             }
+            if (c is InputField input && input.textComponent == null)
+                input.textComponent = Engine.CreatePlaceholder("Text", input.transform).AddComponent<Text>();
             if (c is Toggle tab && (tab.name == "RookieTab" || tab.name == "HighRollerTab") && tab.group == null)
                 tab.group = tab.transform.parent.GetComponent<ToggleGroup>(); // the store's two tabs: one on at a time
             if (c is PageView pages && pages.m_content == null)
@@ -131,6 +136,15 @@ namespace Player
                 manager._sloteffect = List("sloteffect");
                 manager._slotbillboard = new List<GameObject>();
                 manager._lobby = new List<GameObject>();
+                // The bingo board's free centre holds no number: its stages have no Text_No12.
+                var bingo = manager._commonpop.First(p => p.name == "Bingo_Board");
+                for (int stage = 1; stage <= 5; stage++)
+                {
+                    var numbers = new GameObject("Text_All");
+                    numbers.transform.SetParent(Engine.CreatePlaceholder("Stage_" + stage, bingo.transform).transform, false);
+                    for (int n = 0; n < 25; n++)
+                        if (n != 12) Engine.CreatePlaceholder("Text_No" + n, numbers.transform);
+                }
             }
             Engine.CreatePlaceholder("Login", null).AddComponent<CLoginScene>();
         }
