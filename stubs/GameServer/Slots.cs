@@ -458,6 +458,9 @@ namespace GameServer
                 for (int row = 0; row < rows; row++)
                 {
                     int v = strip != null ? (int)strip[(stop + row) % strip.Count] : codes[_random.Next(codes.Count)];
+                    // A strip's display placeholder (BC's 8192) is sent as one of the symbols it stands for.
+                    JsonArray stand = (m.Row["strip_placeholder"] as JsonObject)?[v.ToString(CultureInfo.InvariantCulture)] as JsonArray;
+                    if (stand != null) v = (int)stand[_random.Next(stand.Count)];
                     syms[row * reels + reel] = allWild && wild != 0 ? wild : v;
                 }
             }

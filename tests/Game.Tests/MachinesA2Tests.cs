@@ -133,6 +133,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FSMultipliesItsLinesAndBoomsTheWinningSymbols()
+        {
+            var run = Play("Stage(Clone)", "fs", Spin + "wait 3\nscreen SceneSlotGame/Slot\nwait 10\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "win,mul:3");
+            // A multiplied line (pays[].mul 3) plays Boom on its symbols and pays three times its line pay.
+            Assert.Contains("Boom", After(run, "> screen SceneSlotGame/Slot"));
+            long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
+            Assert.True(win > 0 && win % 3 == 0, run.Out);
+            AssertBalanceFromServer(run, 26);
+        }
+
+        [Fact]
         public void FWShowsTheServersJackpotsAndPaysItsWin()
         {
             var run = Play("Stage(Clone)", "fw", Spin + "wait 6\nscreen SceneSlotGame/Slot\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "win");

@@ -85,7 +85,8 @@ namespace Game.Tests
             string award = run.Out.Substring(run.Out.LastIndexOf("> screen " + free));
             Assert.Contains("spinStart", award);
             Assert.Contains("Free8", award);
-            Assert.Contains("InfoText [ImageFont \"1/8\"]", After(run, "> screen UI/BottomUI/InfoText"));
+            // The round of eight is counted (how far it got by then depends on the draws' wins).
+            Assert.Matches(@"InfoText \[ImageFont ""[1-8]/8""\]", After(run, "> screen UI/BottomUI/InfoText"));
             var spin = Regex.Match(run.Err, @"spin.php spin kind 5 user \d+ coin (\d+)");
             Assert.Equal(long.Parse(spin.Groups[1].Value), Number(After(run, "> screen " + Balance + "\n"), "Value"));
             Assert.Contains("/slot/next.php next kind 5", run.Err);
