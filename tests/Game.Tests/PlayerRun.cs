@@ -91,6 +91,15 @@ namespace Game.Tests
             return info;
         }
 
+        /// <summary>What the Player printed for the command at <paramref name="marker"/>, up to the next command.</summary>
+        public static string After(Result run, string marker)
+        {
+            int i = run.Out.IndexOf(marker);
+            Xunit.Assert.True(i >= 0, marker + " not played:\n" + run.Out + run.Err);
+            int next = run.Out.IndexOf("\n> ", i + marker.Length);
+            return next < 0 ? run.Out.Substring(i) : run.Out.Substring(i, next - i);
+        }
+
         public static string NewDataDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

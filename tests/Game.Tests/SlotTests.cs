@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Game.Tests.PlayerRun;
 
 namespace Game.Tests
 {
@@ -22,15 +23,6 @@ namespace Game.Tests
                 run.Err += "\n[server]\n" + server.Output;
                 return run;
             }
-        }
-
-        /// <summary>What the screen after the command at <paramref name="marker"/> printed.</summary>
-        static string After(PlayerRun.Result run, string marker)
-        {
-            int i = run.Out.IndexOf(marker);
-            Assert.True(i >= 0, marker + " not played:\n" + run.Out);
-            int next = run.Out.IndexOf("\n> ", i + marker.Length);
-            return next < 0 ? run.Out.Substring(i) : run.Out.Substring(i, next - i);
         }
 
         static long Number(string screen, string name)
