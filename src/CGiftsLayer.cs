@@ -1025,6 +1025,7 @@ namespace SytaTo
 					_sendList.Clear ();
 					RefreshSend ();
 					SendGift ();
+					ShowRecvHeartLayer ();
 				}
 			}
 			else {

@@ -817,7 +817,9 @@ namespace SytaTo {
 		/// </summary>
 		/// <param name="callback">Callback.</param>
 		public void GetInvitableFriends(FacebookCallback callback = null) {
-			return;
+			_invitableFriendCallback = callback;
+
+			FB.API("/me/invitable_friends?limit=100&fields=name,picture", HttpMethod.GET, OnInvitableFriendsCallback);
 		}
 
 		public void NextInvitableFriends(string nextUrl) {

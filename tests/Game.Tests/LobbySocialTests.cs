@@ -28,7 +28,7 @@ namespace Game.Tests
             string file = Path.Combine(PlayerRun.NewDataDir(), "account.json");
             File.WriteAllText(file, "{ \"id\": \"" + id + "\", \"first_name\": \"" + first + "\", \"last_name\": \"" + last +
                 "\", \"name\": \"" + first + " " + last + "\", \"granted\": [\"public_profile\", \"email\", \"user_friends\"], \"friends\": [" +
-                string.Join(", ", list) + "] }");
+                string.Join(", ", list) + "], \"invitable_friends\": [{ \"id\": \"invitable-1\", \"name\": \"Eli Brook\" }] }");
             return new Dictionary<string, string> { ["FB_ACCOUNT_FILE"] = file };
         }
     }
@@ -43,22 +43,32 @@ namespace Game.Tests
                 var alex = Lobby.Account(Lobby.Alex, "Alex", "Player", Lobby.Blair, Lobby.Casey);
                 string alexData = PlayerRun.NewDataDir();
                 const string Send = "PopUI(Clone)/Gifts/Tab/SendBox";
+                const string Invite = "PopUI(Clone)/Gifts/Tab/InviteBox";
                 var sent = server.Play(Lobby.FacebookStart + "click UI/LobbyUI/Gift/Friends\nwait 2\nclick PopUI(Clone)/Gifts/Tab/Toggle/SendTab\nwait 1\n" +
-                    "screen " + Send + "\nclick " + Send + "/SendBtn\nwait 2\nscreen " + Send + "\n", alexData, alex);
+                    "screen " + Send + "\nclick " + Send + "/SendBtn\nwait 2\nscreen PopUI(Clone)/MysteryGift\nclick PopUI(Clone)/MysteryGift/Mystery_PopUp/Collect\nwait 1\n" +
+                    "click PopUI(Clone)/Gifts/Tab/Toggle/SendTab\nwait 1\nscreen " + Send + "\nclick PopUI(Clone)/Gifts/Tab/Toggle/InviteTab\nwait 1\n" +
+                    "click " + Invite + "/InviteBtn\nwait 3\nscreen PopUI(Clone)/InviteGift/MoreFriends/Frame01\nclick PopUI(Clone)/InviteGift/BT_Close\nwait 4\nscreen UI/TopUI(Clone)/Balance\n",
+                    alexData, alex);
                 string[] lists = sent.Out.Split("> click " + Send + "/SendBtn");
                 Assert.Contains("Name [Text \"Friend " + Lobby.Blair + "\"]", lists[0]);
                 Assert.DoesNotContain("Friend " + Lobby.Blair, lists[1]);
                 Assert.Contains("gift_sent users [\"" + Lobby.Blair + "\",\"" + Lobby.Casey + "\"] user " + Lobby.Alex, server.Output);
+                Assert.Contains("MysteryGift\n  Mystery_PopUp\n    TextCount [Text \"1\"]", lists[1]);
+
+                // The invite tab lists the invitable friend; inviting pays the invite reward.
+                Assert.Contains("invite_claim users [\"invitable-1\"] user " + Lobby.Alex + " paycoin 2000 coin 54000", server.Output);
+                Assert.Contains("FriendValue [Text \"Invited 1 Friend(s)\"]\n  CoinValue [ImageFont \"2,000\"]", lists[1]);
+                Assert.Contains("Value [Text \"54,000\"]", PlayerRun.After(sent, "> screen UI/TopUI(Clone)/Balance"));
 
                 // Blair collects Alex's gift from its row (and sends one back); Casey collects all.
                 const string Collect = "PopUI(Clone)/Gifts/Tab/CollectBox";
                 var blair = Task.Run(() => server.Play(Lobby.FacebookStart + "click UI/LobbyUI/Gift/Friends\nwait 2\n" +
-                    "click " + Collect + "/collectTableCell1/collectCell/CollectBtn\nwait 1\nscreen " + Collect + "\nwait 3\nscreen UI/TopUI(Clone)/Balance\n",
+                    "click " + Collect + "/collectTableCell1/collectCell/CollectBtn\nwait 1\nscreen PopUI(Clone)/MysteryGift\nwait 3\nscreen UI/TopUI(Clone)/Balance\n",
                     null, Lobby.Account(Lobby.Blair, "Blair", "Stone", Lobby.Alex)));
                 var casey = Task.Run(() => server.Play(Lobby.FacebookStart + "click UI/LobbyUI/Gift/Friends\nwait 2\n" +
                     "click " + Collect + "/CollectBtn\nwait 2\nscreen PopUI(Clone)/CollectGift\nclick PopUI(Clone)/CollectGift/BT_Collect\nwait 2\nscreen UI/TopUI(Clone)/Balance\n",
                     null, Lobby.Account(Lobby.Casey, "Casey", "Reed", Lobby.Alex)));
-                Assert.Contains("Value [Text \"1,000 Coins\"]", (await blair).Out);
+                Assert.Contains("TextCount [Text \"1\"]", (await blair).Out);
                 Assert.Contains("Value [Text \"53,000\"]", (await blair).Out);
                 Assert.Contains("GiftValue [Text \"1\"]\n  Num [ImageFont \"1,000\"]", (await casey).Out);
                 Assert.Contains("Value [Text \"53,000\"]", (await casey).Out);
@@ -71,11 +81,11 @@ namespace Game.Tests
                     "click " + Collect + "/collectTableCell1/collectCell/CollectHeart\nwait 2\n" +
                     "click " + Mystery + "/Normal/Pick_Me_On/Pick_Me_Center\nwait 1\nscreen " + Mystery + "/Normal/Image_Font_All\n" +
                     "click " + Mystery + "/Normal/Collect\nwait 5\nclick " + Mystery + "/Get/Collect\nwait 2\nscreen " + Mystery + "\nscreen UI/TopUI(Clone)/Balance\n", alexData, alex);
-                Assert.Contains("gift_heart users [\"" + Lobby.Blair + "\"] user " + Lobby.Alex + " paycoin 5000 coin 57000", server.Output);
+                Assert.Contains("gift_heart users [\"" + Lobby.Blair + "\"] user " + Lobby.Alex + " paycoin 5000 coin 59000", server.Output);
                 Assert.Contains("Image_Font_Center [ImageFont \"5,000\"]", heart.Out);
                 Assert.Contains("OnPurchaseFailed", heart.Err);
                 Assert.Contains("Get\n    Pick_Me_On", heart.Out);
-                Assert.Contains("Value [Text \"57,000\"]", heart.Out);
+                Assert.Contains("Value [Text \"59,000\"]", heart.Out);
                 Assert.DoesNotContain("gift_lucky", server.Output);
             }
         }
