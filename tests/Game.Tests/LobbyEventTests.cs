@@ -21,21 +21,28 @@ namespace Game.Tests.LobbyEvents
     public class SupportTests
     {
         [Fact]
-        public void ATicketSentIsAnsweredAndTheReplyShowsAtTheNextStart()
+        public void ATicketsAnswerLightsTheHelpBadgeBackFromASlotAndAnotherShowsAtTheNextStart()
         {
             using (var server = new GameServerRun())
             {
                 string data = PlayerRun.NewDataDir();
-                var sent = server.Play(Lobby.Enter +
-                    "click UI/TopUI(Clone)/Btn_Help\nwait 1\nclick PopUI(Clone)/SupportHelp/SendOutput/Input\n" +
-                    "type My coins did not arrive.\nwait 1\nclick PopUI(Clone)/SupportHelp/Send/BT_Send\nwait 2\nscreen PopUI(Clone)\n", data);
+                const string Send = "click UI/TopUI(Clone)/Btn_Help\nwait 1\nclick PopUI(Clone)/SupportHelp/SendOutput/Input\n";
+                var sent = server.Play(Lobby.Enter + Send +
+                    "type My coins did not arrive.\nwait 1\nclick PopUI(Clone)/SupportHelp/Send/BT_Send\nwait 2\nscreen PopUI(Clone)\n" +
+                    "click PopUI(Clone)/SupportSendOK/BT_OK\nclick LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT\nwait 6\nclick UI/TopUI(Clone)/Btn_Lobby\nwait 6\n" +
+                    "screen UI/TopUI(Clone)/Btn_Help\nclick UI/TopUI(Clone)/Btn_Help\nwait 1\nscreen PopUI(Clone)/SupportHelp\nscreen UI/TopUI(Clone)/Btn_Help\n" +
+                    "click PopUI(Clone)/SupportHelp/Receive/BT_OK\nwait 1\n" + Send + "type Still waiting.\nwait 1\nclick PopUI(Clone)/SupportHelp/Send/BT_Send\nwait 2\n", data);
                 Assert.Contains("SupportSendOK", sent.Out);
                 Assert.Contains("/support/ttl_submit.php ttl_request user 9000000000000000001 talkid 1", server.Output);
+                // Back from a slot the answer lights the Help button's "New" badge; reading it puts it out.
+                Assert.Contains("Btn_Help [Button]\n  New", PlayerRun.After(sent, "> screen UI/TopUI(Clone)/Btn_Help"));
+                Assert.Contains("A. Thank you for writing to us (ticket #1)", PlayerRun.After(sent, "> screen PopUI(Clone)/SupportHelp"));
+                Assert.Contains("> screen UI/TopUI(Clone)/Btn_Help\nBtn_Help [Button]\n> click PopUI(Clone)/SupportHelp/Receive/BT_OK", sent.Out);
 
                 var read = server.Play("wait 10\nscreen PopUI(Clone)/SupportHelp\nclick PopUI(Clone)/SupportHelp/Receive/BT_OK\nwait 1\n" +
                     "click UI/TopUI(Clone)/Btn_Help\nwait 1\nscreen PopUI(Clone)/SupportHelp/Send\n", data);
-                Assert.Contains("Q. My coins did not arrive.", read.Out);
-                Assert.Contains("A. Thank you for writing to us (ticket #1)", read.Out);
+                Assert.Contains("Q. Still waiting.", read.Out);
+                Assert.Contains("A. Thank you for writing to us (ticket #2)", read.Out);
                 Assert.Contains("/support/ttl_check.php ttl_reply user 9000000000000000001 replies 1", server.Output);
                 // Read once: the Help button then opens the form to send a new ticket.
                 Assert.Contains("BT_Send [Button disabled]", read.Out);

@@ -138,12 +138,16 @@ namespace Game.Tests
 
                 // The next start: the finished card opens to its three prizes.
                 var prizes = server.Play("wait 10\n" + Lobby.CloseWheel + "click " + Card + "/MysteryBT\nwait 3\nscreen PopUI(Clone)/MysteryDeal\n" +
-                    "click PopUI(Clone)/MysteryDeal/BT_Inbox\nwait 2\nscreen PopUI(Clone)/MysteryLevelBooster\nclick PopUI(Clone)/MysteryLevelBooster/BT_OK\nwait 2\n" +
+                    "click PopUI(Clone)/MysteryDeal/BT_Inbox\nwait 2\nscreen PopUI(Clone)/MysteryLevelBooster\nclick PopUI(Clone)/MysteryLevelBooster/BT_OK\nwait 2\nscreen UI/TopUI(Clone)\n" +
                     "screen PopUI(Clone)/MysteryMultiplier\nclick PopUI(Clone)/MysteryMultiplier/BT_Inbox\nwait 2\n" +
                     "screen " + Card + "\nclick UI/LobbyUI/Gift/Inbox\nwait 2\nscreen PopUI(Clone)/Gifts/Tab/InboxBox\n", data);
                 Assert.Contains("mystery j 48 slotid 4 user 9000000000000000001", server.Output);
                 Assert.Contains("NowValue [ImageFont \"4.99\"]", prizes.Out);
                 Assert.Contains("MysteryLevelBooster\n  PopBG(Clone)\n  BT_OK [Button]", prizes.Out);
+                // The booster used at once: the top bar's 2x mark and booster bar with its day counting down.
+                string top = PlayerRun.After(prizes, "> screen UI/TopUI(Clone)\n");
+                Assert.Contains("2XImg\n  Boost\n", top);
+                Assert.Contains("Time [ImageFont \"23:59:", top);
                 Assert.Contains("MysteryMultiplier\n  PopBG(Clone)\n  BT_OK [Button]", prizes.Out);
                 Assert.Contains("mystery j 4099 slotid 4 rewardkey DEAL_2X_4.99 target INBOX", server.Output);
                 Assert.Contains("mystery j 4099 slotid 4 rewardkey LEVEL_BOOST_2X_24_HOUR target INSTANT", server.Output);
