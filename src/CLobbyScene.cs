@@ -222,7 +222,7 @@ namespace SytaTo
             // twice.
             scene.LoadingLayer.SetCompleteCallback(null);
 
-            // Guest refresh and Facebook friend fetches run only on entry from login, never on
+            // Guest refresh, VIP info and Facebook friend fetches run only on entry from login, never on
             // return from a slot.
             if (!_enterLobbyFromSlot)
             {
@@ -230,6 +230,7 @@ namespace SytaTo
                 {
                     CProtocolManager.Instance.RequestGameInfo(CProtocolManager.LoadingGameState.UserUpdate);
                 }
+                CProtocolManager.Instance.RequestGameInfo(CProtocolManager.LoadingGameState.VipInfo);
 
                 var fb = FacebookManager.Instance;
                 if (fb.IsLoggedIn())

@@ -126,7 +126,9 @@ namespace Game.Tests
                 Assert.Contains("OnPurchaseFailed: FAIL. Product: '8000500', PurchaseFailureReason: UserCancelled", run.Err);
                 Assert.DoesNotContain("payment_check", server.Output);
 
-                Assert.Contains("NextCardStatus\n    10\n", After(run.Out, "screen PopUI(Clone)/VIP/Status"));
+                // The grade and its benefits from the server's vip_info.
+                Assert.Contains("MyCardStatus\n    10\n  NextCardStatus\n    20\n", After(run.Out, "screen PopUI(Clone)/VIP/Status"));
+                Assert.Contains("/vip/vip_info.php vip_info user 9000000000000000001", server.Output);
                 Assert.Equal("Layer\n  FAQ\n", After(run.Out, "screen PopUI(Clone)/VIP/Layer"));
                 string benefit = After(run.Out, "screen PopUI(Clone)/VIP/Layer", 1);
                 Assert.StartsWith("Layer\n  Benefit\n    Benefits\n      BenefitLayerCard\n        10\n", benefit);
