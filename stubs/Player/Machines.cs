@@ -317,6 +317,8 @@ namespace Player
                         // Empty, or sized by the code and left unset (BF's new GameObject[4]).
                         int n = ((GameObject[])value).Length > 0 ? ((GameObject[])value).Length : Count(wiring, t, f, reels);
                         f.SetValue(c, Enumerable.Range(0, n).Select(i => Child(c, f.Name + i)).ToArray());
+                        // Objects the scene kept hidden until the code shows them (a wiring note saying "hidden": FW's chance popups).
+                        if (((string)wiring?[t.Name + "." + f.Name] ?? "").Contains("hidden")) foreach (GameObject go in (GameObject[])f.GetValue(c)) go.SetActive(false);
                     }
                     else if (ft == typeof(Sprite[]) && (value == null || ((Sprite[])value).All(x => x == null)))
                     {

@@ -136,15 +136,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FWShowsTheServersJackpotsAndPaysItsWin()
+        public void FWPicksItsFreeSpinsAndShowsTheStackedMultiplierWild()
         {
-            var run = Play("Stage(Clone)", "fw", Spin + "wait 6\nscreen SceneSlotGame/Slot\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "win");
+            const string free = "SceneSlotGame/Freespin", slot = "SceneSlotGame/Slot";
+            // Reels 0 and 1 full of the 4096 wild, paid on the top row; the paid spin's scatters open the pick.
+            var run = Play("Stage(Clone)", "fw", Spin + "wait 11\nscreen " + free + "\nscreen " + slot + "\nscreen UI/BottomUI/textTotalWin\nclick " + free
+                + "/intro/Free5\nwait 3\nscreen " + slot + "\nwait 8\nscreen " + slot + "/StackedMulWildSym2\nwait 4\nscreen UI/BottomUI/InfoText\nscreen " + Balance + "\n",
+                "choice,draw=[4096 4096 4096 2 1 4096 4096 8 16 32 4096 4096 64 128 256]");
+            Assert.Contains("intro\n    Free24 [Button]\n    Free12 [Button]\n    Free5 [Button]", After(run, "> screen " + free));
             // The jackpot labels show the server's progs from the end (the last one first).
-            string slot = After(run, "> screen SceneSlotGame/Slot");
-            Assert.Matches(@"JackpotUI0 \[Text ""[0-9,]+""\]", slot);
-            Assert.Contains("Win", slot);
+            Assert.Matches(@"JackpotUI0 \[Text ""[0-9,]+""\]", After(run, "> screen " + slot + "\n"));
             Assert.True(Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin") > 0, run.Out);
-            AssertBalanceFromServer(run, 27);
+            Assert.Contains("/slot/choice.php choice kind 27", run.Err);
+            // The first picked spin: the stacked-wild chance popup, then reel 1's stacked multiplier wild.
+            string chance = After(run, "/Free5\n> wait 3\n> screen " + slot + "\n");
+            Assert.Contains("ChancePopup2", chance);
+            Assert.DoesNotContain("ChancePopup0", chance);
+            Assert.Contains("StackedMulWildSym2\n  Reel1", After(run, "> screen " + slot + "/StackedMulWildSym2"));
+            // The second of the server's five spins (pick 3), the balance after the first.
+            Assert.Contains("InfoText [ImageFont \"2/5\"]", After(run, "> screen UI/BottomUI/InfoText"));
+            Assert.Equal(ServerCoins(run, 27, "choice").Last(), Number(After(run, "> screen " + Balance + "\n"), "Value"));
         }
     }
 }
