@@ -53,6 +53,20 @@ namespace SytaTo.Slot
 		}
 
 		/// <summary>
+		/// A respin (respinIndex above zero) is not charged: the bet CSlot.Spin takes is given back.
+		/// </summary>
+		public override SlotReturnCode Spin(string prototype)
+		{
+			if (respinIndex <= 0)
+				return base.Spin(prototype);
+			Balance += TotalBet;
+			SlotReturnCode code = base.Spin(prototype);
+			if (code != SlotReturnCode.FALSE)
+				Balance -= TotalBet;
+			return code;
+		}
+
+		/// <summary>
 		/// Slots 9 and 10 are run here; everything else, and the end of the queue, by CSlot.
 		/// </summary>
 		public override void Update()
