@@ -10,7 +10,8 @@
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
 // with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
 // bucks 5), "mul:3" (line pays multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs),
-// "respin" (a paid spin answers respin 1, the next 'next' respins free), or "field=value" (that field
+// "respin" (a paid spin answers respin 1, the next 'next' respins free; a row with a respin_symbol
+// holds it in a round of respins), or "field=value" (that field
 // of the reply, "[1 0 2]" an array, "\"5000\"" a string; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -31,6 +32,8 @@ namespace GameServer
             public int FreeIndex;
             public long FreeWin;
             public bool Respin;
+            public List<int> Held = new List<int>();
+            public int RespinsLeft;
             public long[] ChoiceRange;
         }
 
@@ -42,6 +45,7 @@ namespace GameServer
             new[] { 150, 200, 250, 500, 1000 },
         };
         const int FreeSpinRound = 5;
+        const int RespinRound = 3;
 
         static List<string> Forced()
         {
@@ -243,6 +247,11 @@ namespace GameServer
             JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
             // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
             JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
+            // A row's respin_symbol (FP's 0x80) holds: the forced respin lands it on the row's
+            // respin_trigger cells, and in the respins the held cells keep it, the others drawn anew.
+            int sticky = m.Row["respin_symbol"] != null ? (int)m.Row["respin_symbol"] : 0;
+            bool holding = sticky != 0 && (respin || !free && forced.Contains("respin"));
+            List<int> hold = !holding ? new List<int>() : respin ? play.Held : m.Row["respin_trigger"].AsArray().Select(c => (int)c).ToList();
             for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
@@ -256,6 +265,10 @@ namespace GameServer
                 foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
                 {
                     syms[int.Parse(t.Key)] = (int)t.Value;
+                }
+                foreach (int c in hold)
+                {
+                    syms[c] = sticky;
                 }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
                 if (trigger != null || wheel != null)
@@ -276,6 +289,25 @@ namespace GameServer
                     continue;
                 }
                 break;
+            }
+            // A new held symbol gives the round's respins back; the respins pay no lines, and when they
+            // run out (or every cell holds) the round pays the total bet a held symbol, on line -2
+            // with bucks their count (5-9 the jackpots).
+            if (holding)
+            {
+                int held = respin ? play.Held.Count : 0;
+                play.Held = Enumerable.Range(0, syms.Length).Where(c => syms[c] == sticky).ToList();
+                play.RespinsLeft = play.Held.Count > held ? RespinRound : play.RespinsLeft - 1;
+                if (respin)
+                {
+                    pays.Clear();
+                }
+                if (respin && (play.RespinsLeft == 0 || play.Held.Count == syms.Length))
+                {
+                    long pay = total * play.Held.Count;
+                    play.RespinsLeft = 0;
+                    pays.Add(new JsonObject { ["line"] = -2, ["pos"] = play.Held.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = play.Held.Count });
+                }
             }
             // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
             // N times the total bet, its prog the same.
@@ -362,6 +394,11 @@ namespace GameServer
             {
                 o["respin"] = 1;
                 play.Respin = true;
+            }
+            if (holding)
+            {
+                o["respin"] = play.RespinsLeft;
+                play.Respin = play.RespinsLeft > 0;
             }
             o["multiplier"] = 1;
             o["earn"] = won.ToString(CultureInfo.InvariantCulture);

@@ -107,20 +107,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FPOpensTheJackpotViewOfItsBucks()
+        public void FPHoldsItsPiggiesThroughTheRespinsAndPaysTheJackpotOfTheirCount()
         {
-            const string free = "SceneSlotGame/Freespin";
-            var run = Play("Stage(Clone)", "fp", Spin + "wait 5\nscreen SceneSlotGame/Game\nscreen UI/BottomUI/textTotalBet\nwait 12\nscreen " + free
-                + "\nscreen " + Balance + "\n", "bonus=5");
-            // Bucks 5: the first jackpot view and the second jackpot animation; the view counts up to the line -2 pay.
-            Assert.Contains("jackpotAni1", After(run, "> screen SceneSlotGame/Game"));
-            string view = After(run, "> screen " + free);
-            Assert.Contains("jackpotView0", view);
-            Assert.Contains("OKBT", view);
+            const string free = "SceneSlotGame/Freespin", slot = "SceneSlotGame/Slot";
+            var run = Play("Stage(Clone)", "fp", Spin + "wait 4\nscreen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 28\nscreen " + slot
+                + "\nscreen SceneSlotGame/Game\nscreen " + free + "\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "respin");
+            // The respin lands piggies (0x80) on the middle row; they fly in and are held.
+            Assert.Matches(@"Reel3\n    sym128\(Clone\)\n      Seclect\n  Reel4\n    sym128\(Clone\)\n      Seclect\n  Reel5\n    sym128\(Clone\)\n      Seclect", After(run, "> screen " + slot + "\n"));
+            // The respins (three, given back by each new piggy) run by themselves and the held piggies stay.
+            string end = run.Out.Substring(run.Out.LastIndexOf("> screen " + slot));
+            int held = Regex.Matches(end, @"Reel\d\n    sym128\(Clone\)").Count;
+            Assert.Matches(@"Reel3\n    sym128\(Clone\)[^R]*Reel4\n    sym128\(Clone\)[^R]*Reel5\n    sym128\(Clone\)", end);
+            // The last respin pays the total bet a piggy, a jackpot of their count (bucks): its view counts to the win.
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
-            Assert.Equal(5 * bet, Number(view, "JackpotText", "ImageFont"));
-            List<long> coins = ServerCoins(run, 13);
-            Assert.True(coins.Last() >= coins.First() - bet + 5 * bet, run.Err);
+            long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
+            Assert.Equal(held * bet, win);
+            Assert.Contains("jackpotAni" + (held - 4), After(run, "> screen SceneSlotGame/Game"));
+            string view = After(run, "> screen " + free);
+            Assert.Contains("jackpotView" + (held - 5), view);
+            Assert.Equal(win, Number(view, "JackpotText", "ImageFont"));
+            // The respins are not charged: the server's coins stay until the last one adds the win.
+            List<long> coins = ServerCoins(run, 13, "next");
+            Assert.True(coins.Count >= 3, run.Err);
+            Assert.All(coins.Take(coins.Count - 1), c => Assert.Equal(ServerCoins(run, 13, "spin").Last(), c));
+            Assert.Equal(coins[coins.Count - 2] + win, coins.Last());
             AssertBalanceFromServer(run, 13);
         }
 
