@@ -8,10 +8,11 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
-// with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
-// bucks 5), "mul:3" (line pays multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs),
-// "respin" (a paid spin answers respin 1, the next 'next' respins free), or "field=value" (that field
-// of the reply, "[1 0 2]" an array, "\"5000\"" a string; "coin=N" also sets the player's coins).
+// with bucks N; with "extras=[...]" the coin symbol under its nonzero cells), "choice" (the round
+// opens with the free-game pick), "pay-2:5" (a pay on line -2 with bucks 5), "mul:3" (line pays
+// multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs), "respin" (a paid spin answers
+// respin 1, the next 'next' respins free), or "field=value" (that field of the reply, "[1 0 2]" an
+// array, "\"5000\"" a string; "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -243,6 +244,12 @@ namespace GameServer
             JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
             // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
             JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
+            // "bonus=N" with "extras=[...]" (BC's coin values): the row's coin symbol under each
+            // nonzero value, and those cells the bonus pay's pos.
+            int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
+            string values = coin != 0 && forced.Any(f => f.StartsWith("bonus=")) ? forced.FirstOrDefault(f => f.StartsWith("extras=")) : null;
+            int[] coinCells = values == null ? new int[0] : JsonNode.Parse(values.Substring(7).Replace(' ', ',')).AsArray()
+                .Select((v, i) => (int)v > 0 ? i : -1).Where(i => i >= 0).ToArray();
             for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
@@ -256,6 +263,10 @@ namespace GameServer
                 foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
                 {
                     syms[int.Parse(t.Key)] = (int)t.Value;
+                }
+                foreach (int c in coinCells)
+                {
+                    syms[c] = coin;
                 }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
                 if (trigger != null || wheel != null)
@@ -283,7 +294,7 @@ namespace GameServer
             if (bonus != null)
             {
                 long b = long.Parse(bonus.Substring(6)), pay = total * b;
-                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = coinCells.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
             }
             // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
             foreach (string f in forced.Where(f => f.StartsWith("mul:")))
@@ -352,7 +363,6 @@ namespace GameServer
             // the line bet times one of the row's multipliers.
             if (m.Row["coin_extras"] is JsonArray muls)
             {
-                int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
                 o["extras"] = Ints(syms.Select(v => v == coin ? (int)(bet * (long)muls[_random.Next(muls.Count)]) : 0));
             }
             o["jackpot"] = 0;

@@ -111,11 +111,12 @@ namespace Game.Tests
             AssertBalanceFromServer(run, 23);
         }
 
-        [Fact(Skip = "Depends on where the seeded draw puts BC's coin symbols; since the server's draws moved, cell 8 holds a coin and shows no value (issue 7, open)")]
+        [Fact]
         public void BCCountsItsCoinBonusThenPaysIt()
         {
-            // Coins of 50 and 100 in extras (cells 6 and 8) with a line -2 pay: the coin bonus panel,
-            // each coin shown on its cell and counted in the banner, then the pay added to the win.
+            // Coins of 50 and 100 in extras (cells 6 and 8, the server's coin symbols under them) with a
+            // line -2 pay on those cells: the coin bonus panel, each coin counted in the banner and
+            // shown on its cell when the bonus ends, then the pay added to the win.
             var run = Play("bc", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 5\nscreen SceneSlotGame/Freespin\nwait 13\nscreen SceneSlotGame/Game/bonusBanner\n"
                 + "screen SceneSlotGame/Slot/Reel1\nscreen SceneSlotGame/Slot/Reel3\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n",
                 "win,bonus=6,extras=[0 0 0 0 0 0 50 0 100 0 0 0 0 0 0]");
