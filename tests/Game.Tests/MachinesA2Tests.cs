@@ -110,7 +110,7 @@ namespace Game.Tests
         public void FPHoldsItsPiggiesThroughTheRespinsAndPaysTheJackpotOfTheirCount()
         {
             const string free = "SceneSlotGame/Freespin", slot = "SceneSlotGame/Slot";
-            var run = Play("Stage(Clone)", "fp", Spin + "wait 4\nscreen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 28\nscreen " + slot
+            var run = Play("Stage(Clone)", "fp", "click UI/BottomUI/btnBetPlus\nwait 1\nscreen " + slot + "/JackpotUI5\n" + Spin + "wait 4\nscreen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 28\nscreen " + slot
                 + "\nscreen SceneSlotGame/Game\nscreen " + free + "\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "respin");
             // The respin lands piggies (0x80) on the middle row; they fly in and are held.
             Assert.Matches(@"Reel3\n    sym128\(Clone\)\n      Seclect\n  Reel4\n    sym128\(Clone\)\n      Seclect\n  Reel5\n    sym128\(Clone\)\n      Seclect", After(run, "> screen " + slot + "\n"));
@@ -122,6 +122,8 @@ namespace Game.Tests
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
             long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
             Assert.Equal(held * bet, win);
+            // A bet change answers the jackpots; the last shows three total bets.
+            Assert.Equal(3 * bet, Number(After(run, "> screen " + slot + "/JackpotUI5"), "JackpotUI5", "ImageFont"));
             Assert.Contains("jackpotAni" + (held - 4), After(run, "> screen SceneSlotGame/Game"));
             string view = After(run, "> screen " + free);
             Assert.Contains("jackpotView" + (held - 5), view);
