@@ -8,10 +8,12 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
-// with bucks N), "choice" (the round opens with the free-game pick), "pay-2:5" (a pay on line -2 with
-// bucks 5), "mul:3" (line pays multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs),
-// "respin" (a paid spin answers respin 1, the next 'next' respins free), or "field=value" (that field
-// of the reply, "[1 0 2]" an array, "\"5000\"" a string; "coin=N" also sets the player's coins).
+// with bucks N; with "extras=[...]" the coin symbol under its nonzero cells), "choice" (the round
+// opens with the free-game pick), "pay-2:5" (a pay on line -2 with bucks 5), "mul:3" (line pays
+// multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs), "respin" (a paid spin answers
+// respin 1, the next 'next' respins free; a row with a respin_symbol holds it in a round of
+// respins), or "field=value" (that field of the reply, "[1 0 2]" an array, "\"5000\"" a string;
+// "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,6 +33,8 @@ namespace GameServer
             public int FreeIndex;
             public long FreeWin;
             public bool Respin;
+            public List<int> Held = new List<int>();
+            public int RespinsLeft;
             public long[] ChoiceRange;
         }
 
@@ -42,6 +46,7 @@ namespace GameServer
             new[] { 150, 200, 250, 500, 1000 },
         };
         const int FreeSpinRound = 5;
+        const int RespinRound = 3;
 
         static List<string> Forced()
         {
@@ -97,7 +102,7 @@ namespace GameServer
         JsonArray Progs(Machine m, long bet)
         {
             JsonArray a = new JsonArray();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < (m.Row["progs"] != null ? (int)m.Row["progs"] : 4); i++)
             {
                 a.Add(Math.Max(1, bet) * Lines(m).Count * (10L << (2 * i)) + m.Kind);
             }
@@ -243,6 +248,17 @@ namespace GameServer
             JsonObject trigger = !free && (forced.Contains("freespin") || forced.Contains("wheel") || choice) ? m.Row["free_trigger"] as JsonObject : null;
             // "wheel" (the row's wheel multipliers): a wheel round (freegame 3), its win one multiplier times the line bet.
             JsonArray wheel = forced.Contains("wheel") ? m.Row["wheel"] as JsonArray : null;
+            // A row's respin_symbol (FP's 0x80) holds: the forced respin lands it on the row's
+            // respin_trigger cells, and in the respins the held cells keep it, the others drawn anew.
+            int sticky = m.Row["respin_symbol"] != null ? (int)m.Row["respin_symbol"] : 0;
+            bool holding = sticky != 0 && (respin || !free && forced.Contains("respin"));
+            List<int> hold = !holding ? new List<int>() : respin ? play.Held : m.Row["respin_trigger"].AsArray().Select(c => (int)c).ToList();
+            // "bonus=N" with "extras=[...]" (BC's coin values): the row's coin symbol under each
+            // nonzero value, and those cells the bonus pay's pos.
+            int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
+            string values = coin != 0 && forced.Any(f => f.StartsWith("bonus=")) ? forced.FirstOrDefault(f => f.StartsWith("extras=")) : null;
+            int[] coinCells = values == null ? new int[0] : JsonNode.Parse(values.Substring(7).Replace(' ', ',')).AsArray()
+                .Select((v, i) => (int)v > 0 ? i : -1).Where(i => i >= 0).ToArray();
             for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"));
@@ -256,6 +272,14 @@ namespace GameServer
                 foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
                 {
                     syms[int.Parse(t.Key)] = (int)t.Value;
+                }
+                foreach (int c in hold)
+                {
+                    syms[c] = sticky;
+                }
+                foreach (int c in coinCells)
+                {
+                    syms[c] = coin;
                 }
                 pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
                 if (trigger != null || wheel != null)
@@ -277,13 +301,32 @@ namespace GameServer
                 }
                 break;
             }
+            // A new held symbol gives the round's respins back; the respins pay no lines, and when they
+            // run out (or every cell holds) the round pays the total bet a held symbol, on line -2
+            // with bucks their count (5-9 the jackpots).
+            if (holding)
+            {
+                int held = respin ? play.Held.Count : 0;
+                play.Held = Enumerable.Range(0, syms.Length).Where(c => syms[c] == sticky).ToList();
+                play.RespinsLeft = play.Held.Count > held ? RespinRound : play.RespinsLeft - 1;
+                if (respin)
+                {
+                    pays.Clear();
+                }
+                if (respin && (play.RespinsLeft == 0 || play.Held.Count == syms.Length))
+                {
+                    long pay = total * play.Held.Count;
+                    play.RespinsLeft = 0;
+                    pays.Add(new JsonObject { ["line"] = -2, ["pos"] = play.Held.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = play.Held.Count });
+                }
+            }
             // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
             // N times the total bet, its prog the same.
             string bonus = forced.FirstOrDefault(f => f.StartsWith("bonus="));
             if (bonus != null)
             {
                 long b = long.Parse(bonus.Substring(6)), pay = total * b;
-                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = 0, ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
+                pays.Add(new JsonObject { ["line"] = -2, ["pos"] = coinCells.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
             }
             // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).
             foreach (string f in forced.Where(f => f.StartsWith("mul:")))
@@ -352,7 +395,6 @@ namespace GameServer
             // the line bet times one of the row's multipliers.
             if (m.Row["coin_extras"] is JsonArray muls)
             {
-                int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
                 o["extras"] = Ints(syms.Select(v => v == coin ? (int)(bet * (long)muls[_random.Next(muls.Count)]) : 0));
             }
             o["jackpot"] = 0;
@@ -362,6 +404,11 @@ namespace GameServer
             {
                 o["respin"] = 1;
                 play.Respin = true;
+            }
+            if (holding)
+            {
+                o["respin"] = play.RespinsLeft;
+                play.Respin = play.RespinsLeft > 0;
             }
             o["multiplier"] = 1;
             o["earn"] = won.ToString(CultureInfo.InvariantCulture);
