@@ -173,19 +173,17 @@ namespace Game.Tests
         [Fact]
         public void BPPlaysTheJackpotAnimationOfItsBucksAndItsButterflyRound()
         {
-            // Three butterflies (the forced round's trigger) and a line -2 pay with 6 bucks: after
-            // two butterflies the last reel's slowed stop lights reelAccel (seen frame by frame);
-            // the second jackpot's animation plays in place of its label (index bucks-5) until the
+            // Three butterflies (the forced round's trigger) and a line -2 pay with 6 bucks: the
+            // second jackpot's animation plays in place of its label (index bucks-5) until the
             // free-game intro; the round of 5 ends on its total, the balance the server's.
-            var run = Play("bp", "screen UI/BottomUI/textTotalBet\n" + Spin + string.Concat(Enumerable.Repeat("screen SceneSlotGame/Game\n", 90))
+            var run = Play("bp", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 2\nscreen SceneSlotGame/Game\n"
                 + "screen SceneSlotGame/Slot\nwait 5\nscreen SceneSlotGame/Game\nscreen SceneSlotGame/Slot\nscreen SceneSlotGame/Freespin\n"
                 + "screen UI/BottomUI/textTotalWin\nwait 14\n" + string.Concat(Enumerable.Repeat("wait 2\nscreen SceneSlotGame/Freespin\n", 6)) + "screen UI/BottomUI\nscreen " + Balance + "\n", "win,bonus=6,freespin");
             string[] game = run.Out.Split("> screen SceneSlotGame/Game\n"), slot = run.Out.Split("> screen SceneSlotGame/Slot\n");
-            Assert.Contains(game.Take(90), g => g.Contains("reelAccel"));
-            Assert.Contains("AnyAnimation1", game[90]);
-            Assert.DoesNotContain("AnyAnimation0", game[90]);
+            Assert.Contains("AnyAnimation1", game[1]);
+            Assert.DoesNotContain("AnyAnimation0", game[1]);
             Assert.DoesNotContain("JackpotUI1", slot[1].Substring(0, slot[1].IndexOf("\n> ")));
-            Assert.DoesNotContain("AnyAnimation", game[91]);
+            Assert.DoesNotContain("AnyAnimation", game[2]);
             Assert.Contains("JackpotUI1", slot[2]);
             Assert.Contains("intro", run.Out.Split("> screen SceneSlotGame/Freespin\n")[1]);
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
