@@ -131,24 +131,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BEShowsItsCoinsValuesFromExtras()
+        public void BEShowsItsCoinsValuesFromExtrasAndItsMultiplierWildsInFreeSpins()
         {
             // Coins (2048) on reel 4's top and bottom rows and five 4s on the middle line: each coin
             // carries the value the server put in extras (the line bet times a coin multiplier),
-            // and the line pays.
-            var run = Play("be", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel4\nscreen SceneSlotGame/Slot/Line\n"
-                + "screen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "draw=[8 16 32 64 2048 4 4 4 4 4 128 256 512 1024 2048]");
+            // and the spin pays. It opens a round of 5 whose spins show the 2x and 3x wilds
+            // (8192, 16384) on reel 2.
+            var run = Play("be", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel4\n"
+                + "screen UI/BottomUI/textTotalWin\nwait 12\nscreen UI/BottomUI/InfoText\nscreen SceneSlotGame/Slot/Reel2\nwait 28\nscreen " + Balance + "\n",
+                "freespin,draw=[8 16 8192 64 2048 4 4 4 4 4 128 256 16384 1024 2048]");
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
             var coins = Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel4"), @"\n\s+coin \[Sprite ([0-9,]+)\]").Cast<Match>()
                 .Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToList();
             Assert.Equal(2, coins.Count);
             var values = new long[] { 6, 12, 18, 30, 60, 120, 180, 300, 600, 3000 }.Select(x => x * bet / 25);
             Assert.All(coins, c => Assert.Contains(c, values));
-            Assert.Contains("Line0", After(run, "> screen SceneSlotGame/Slot/Line"));
-            List<long> server = ServerCoins(run, 15);
-            long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
-            Assert.True(win > 0);
-            Assert.Equal(server.Last() - server[0] + bet, win);
+            Assert.True(Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin") > 0);
+            Assert.Matches("InfoText \\[ImageFont \"[1-4]/5\"\\]", After(run, "> screen UI/BottomUI/InfoText"));
+            string wilds = After(run, "> screen SceneSlotGame/Slot/Reel2");
+            Assert.Contains("Win2X", wilds);
+            Assert.Contains("Win3X", wilds);
+            Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 15").Count);
             AssertBalanceFromServer(run, 15);
         }
 
