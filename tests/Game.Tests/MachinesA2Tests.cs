@@ -39,20 +39,6 @@ namespace Game.Tests
             return long.Parse(m.Groups[1].Value.Replace(",", ""));
         }
 
-        /// <summary>The coins the server gave the player in its slot replies, in order.</summary>
-        static List<long> ServerCoins(PlayerRun.Result run, int kind, string proto = @"\w+")
-        {
-            var coins = Regex.Matches(run.Err, @"/slot/\w+\.php " + proto + " kind " + kind + @" user \d+ coin (\d+)").Cast<Match>()
-                .Select(m => long.Parse(m.Groups[1].Value)).ToList();
-            Assert.True(coins.Count > 0, run.Err);
-            return coins;
-        }
-
-        static void AssertBalanceFromServer(PlayerRun.Result run, int kind)
-        {
-            Assert.Equal(ServerCoins(run, kind).Last(), Number(After(run, "> screen " + Balance + "\n"), "Value"));
-        }
-
         [Fact]
         public void CWLandsItsScattersIntoFreeSpinsAndShowsTheRoundsTotal()
         {

@@ -38,19 +38,6 @@ namespace Game.Tests
             return long.Parse(m.Groups[1].Value.Replace(",", ""));
         }
 
-        /// <summary>The coins the server gave the player in its last slot reply.</summary>
-        static long ServerCoin(PlayerRun.Result run, int kind)
-        {
-            var coins = Regex.Matches(run.Err, @"/slot/\w+\.php \w+ kind " + kind + @" user \d+ coin (\d+)").Cast<Match>().ToList();
-            Assert.True(coins.Count > 0, run.Err);
-            return long.Parse(coins.Last().Groups[1].Value);
-        }
-
-        static void AssertBalanceFromServer(PlayerRun.Result run, int kind)
-        {
-            Assert.Equal(ServerCoin(run, kind), Number(After(run, "> screen " + Balance + "\n"), "Value"));
-        }
-
         [Fact]
         public void MFOffersItsBonusAndPaysTheTakenOffer()
         {
@@ -63,8 +50,8 @@ namespace Game.Tests
             long win = Number(offer, "WinValue");
             Assert.True(win > 0, offer);
             var spin = Regex.Match(run.Err, @"spin.php spin kind 4 user \d+ coin (\d+)");
-            Assert.Equal(long.Parse(spin.Groups[1].Value) + win, ServerCoin(run, 4));
-            AssertBalanceFromServer(run, 4);
+            Assert.Equal(long.Parse(spin.Groups[1].Value) + win, ServerCoins(run, 4).Last());
+            PlayerRun.AssertBalanceFromServer(run, 4);
         }
 
         [Fact]

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Game.Tests
 {
@@ -98,6 +100,24 @@ namespace Game.Tests
             Xunit.Assert.True(i >= 0, marker + " not played:\n" + run.Out + run.Err);
             int next = run.Out.IndexOf("\n> ", i + marker.Length);
             return next < 0 ? run.Out.Substring(i) : run.Out.Substring(i, next - i);
+        }
+
+        /// <summary>The coins the server gave the player in its slot replies to <paramref name="proto"/>, in order.</summary>
+        public static List<long> ServerCoins(Result run, int kind, string proto = @"\w+")
+        {
+            var coins = Regex.Matches(run.Err, @"/slot/\w+\.php " + proto + " kind " + kind + @" user \d+ coin (\d+)").Cast<Match>()
+                .Select(m => long.Parse(m.Groups[1].Value)).ToList();
+            Xunit.Assert.True(coins.Count > 0, run.Err);
+            return coins;
+        }
+
+        /// <summary>The top bar's balance, as the last screen of it shows, is the coins of the server's last slot reply.</summary>
+        public static void AssertBalanceFromServer(Result run, int kind)
+        {
+            string screen = After(run, "> screen UI/TopUI(Clone)/Balance\n");
+            var m = Regex.Match(screen, @"Value \[(?:Text|ImageFont) ""\$? ?([0-9,]+)""\]");
+            Xunit.Assert.True(m.Success, "Value not on the screen:\n" + screen);
+            Xunit.Assert.Equal(ServerCoins(run, kind).Last(), long.Parse(m.Groups[1].Value.Replace(",", "")));
         }
 
         public static string NewDataDir()
