@@ -102,7 +102,8 @@ namespace GameServer
         JsonArray Progs(Machine m, long bet)
         {
             JsonArray a = new JsonArray();
-            for (int i = 0; i < (m.Row["progs"] != null ? (int)m.Row["progs"] : 4); i++)
+            int count = m.Row["progs"] != null ? (int)m.Row["progs"] : 4;
+            for (int i = 0; i < count; i++)
             {
                 a.Add(Math.Max(1, bet) * Lines(m).Count * (10L << (2 * i)) + m.Kind);
             }
