@@ -142,8 +142,8 @@ namespace SytaTo
 		public void InvokeCallback(Texture2D texture)
 		{
 			// Every waiting callback gets the same texture together with this request's URL.
-			foreach (var callback in _callbacks)
-				callback.Invoke(texture, _url);
+			for (int i = 0; i < _callbacks.Count; i++)
+				_callbacks[i].Invoke(texture, _url);
 		}
 	}
 }

@@ -128,12 +128,13 @@ namespace Game.Tests.LobbyEvents
                 // No machine is built into the Player: each is downloaded from the CDN.
                 var player = new Dictionary<string, string> { ["GAME_BUILT_IN_SLOTS"] = "none" };
                 string data = PlayerRun.NewDataDir();
-                string sp = Lobby.Cards + "/sp";
+                string sp = Lobby.Cards + "/sp", df = Lobby.Cards + "/df";
                 var run = server.Play(Lobby.Enter +
                     "screen LobbyMain/Stage\nclick LobbyMain/Stage/Arrow/Right\nwait 1\nscreen LobbyMain/Stage\n" +
                     "click LobbyMain/Stage/Arrow/Left\nwait 1\nclick LobbyMain/Stage/Arrow/Left\nwait 1\nscreen LobbyMain/Stage/Arrow\n" +
                     "click " + sp + "/Status/Unlock\nwait 1\nscreen " + sp + "/Status\nwait 4\nscreen " + sp + "\n" +
-                    "hold " + sp + "/MachineBT 4\nscreen PopUI(Clone)/RemoveSlot/Frame\nclick PopUI(Clone)/RemoveSlot/BT_Remove\nwait 1\nscreen " + sp + "/Status\n", data, player);
+                    "hold " + sp + "/MachineBT 4\nscreen PopUI(Clone)/RemoveSlot/Frame\nclick PopUI(Clone)/RemoveSlot/BT_Remove\nwait 1\nscreen " + sp + "/Status\n" +
+                    "click " + df + "/Status/Unlock\nwait 5\nclick " + df + "/MachineBT\nwait 6\nclick UI/TopUI(Clone)/Btn_Lobby\nwait 8\nscreen " + sp + "\n", data, player);
                 string o = run.Out.Replace("\r", "");
                 // Level 1: the first page's machines are unlocked, cw is coming soon, gb (level 3) is locked.
                 Assert.Contains("sp\n        Loading\n          Text [Text \"Shiny Pearl\"]\n        SlotMachine\n        MachineBT [Image fill=1] [Button]\n        MysteryBT [Button]\n        Status\n          Unlock [Button]", o);
@@ -149,7 +150,9 @@ namespace Game.Tests.LobbyEvents
                 Assert.Contains("sp\n  Loading\n    Text [Text \"Shiny Pearl\"]\n  SlotMachine\n  MachineBT [Image fill=1] [Button]\n  MysteryBT [Button]\n  Status\n  MachineAni", o);
                 // A long press removes it: the bundle is gone and the card unlocked again.
                 Assert.Contains("01 [Text \"REMOVE 'Shiny Pearl'\"]", o);
-                Assert.EndsWith("> screen " + sp + "/Status\nStatus\n  Unlock [Button]\n[Quit]\n", o);
+                Assert.Contains("> screen " + sp + "/Status\nStatus\n  Unlock [Button]\n> click", o);
+                // Back from df, whose image the featured and last-played landing cards share, the cards load again.
+                Assert.EndsWith("  MachineBT [Image fill=1] [Button]\n  MysteryBT [Button]\n  Status\n    Unlock [Button]\n[Quit]\n", o);
                 Assert.False(File.Exists(Path.Combine(data, "assetBundle", "sp_1.0")));
             }
         }
