@@ -527,8 +527,9 @@ namespace SytaTo
 					
 					if( _dealRemain != null	)
 					{
-						_dealRemain.text = TimeUtil.GetLeftTime(GameUser.Instance.DealReamin--);
+						_dealRemain.text = TimeUtil.GetLeftTime(GameUser.Instance.DealReamin);
 					}
+					GameUser.Instance.DealReamin--;
 
 					// 종료 체크!!
 					if (GameUser.Instance.DealReamin <= 0)

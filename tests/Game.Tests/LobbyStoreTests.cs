@@ -46,8 +46,7 @@ namespace Game.Tests
                     + "click PopUI(Clone)/StoreShop/Product/Toggle/HighRollerTab\nwait 0.5\nscreen PopUI(Clone)/StoreShop/Product\n"
                     + "click PopUI(Clone)/StoreShop/Product/HighRoller/05/BT_BG/BT_Buy\nwait 2\n"
                     + "screen PopUI(Clone)/StoreShop/Product/Toggle\nscreen " + TopUI + "/Balance\n"
-                    + "click PopUI(Clone)/StoreShop/BT_Close\nwait 8\n"
-                    + "click " + TopUI + "/BuyCoins/Type06/Btn_Buy\nwait 2\nclick PopUI(Clone)/StoreShop/BT_Close\nwait 0.5\n"
+                    + "click PopUI(Clone)/StoreShop/BT_Close\nwait 10\n"
                     + "click " + TopUI + "/BuyCoins/Type06/Btn_Deal\nwait 1\nscreen PopUI(Clone)/FirstPurchase\n", data);
 
                 // Restore: the left-over receipt is checked again, not paid, and cleared.
@@ -70,7 +69,7 @@ namespace Game.Tests
                 Assert.Contains("Value [Text \"50,000\"]", After(run.Out, "screen " + TopUI + "/Balance"));
                 Assert.DoesNotContain("productid 1005000", server.Output);
 
-                // Once the welcome offer is over, the deal button offers the first purchase.
+                // Once the welcome offer's time has run down in the lobby, the deal button offers the first purchase.
                 Assert.Contains("CoinValue [ImageFont \"30,000\"]", After(run.Out, "screen PopUI(Clone)/FirstPurchase"));
             }
         }
