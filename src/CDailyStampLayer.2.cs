@@ -77,7 +77,7 @@ namespace SytaTo
 		}
 		public void ClickRandomBox(Button ramdomBox)
 		{
-			ramdomBox.onClick.RemoveListener (() => {ClickRandomBox (ramdomBox);});
+			ramdomBox.onClick.RemoveAllListeners ();
 			CWebProtocol.DailyStamp("claim").Call(okWebEnterCallback, errWebEnterCallBack, false);
 
 		}

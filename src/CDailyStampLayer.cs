@@ -107,8 +107,7 @@ namespace SytaTo
 			//RamdomBox
 			if(_Today != null)
 			{
-				// Box days only: cells 1 and 3 open a random box instead of collecting, and their
-				// listener is never removed.
+				// Box days only: cells 1 and 3 open a random box instead of collecting.
 				if( _index == _toDay )
 				{
 					if( _index == 1 || _index == 3 )

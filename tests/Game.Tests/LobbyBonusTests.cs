@@ -91,10 +91,12 @@ namespace Game.Tests
                 Assert.Contains("Value [Text \"52,000\"]", first.Out);
 
                 File.WriteAllText(clock, "86400");
-                var next = server.Play("wait 10\nclick " + Stamp + "/Days/Day02/Today\nwait 2\nclick " + Stamp + "/GiftBox/Gift02\nwait 1\n"
+                // A double tap on Today claims once.
+                var next = server.Play("wait 10\nclick " + Stamp + "/Days/Day02/Today\nclick " + Stamp + "/Days/Day02/Today\nwait 2\nclick " + Stamp + "/GiftBox/Gift02\nwait 1\n"
                     + "screen " + Stamp + "/GiftBox\nclick " + Stamp + "/GiftBox/CollectBT\nwait 4\nscreen " + Stamp + "/Days/Day02\n"
                     + "screen UI/TopUI(Clone)/Balance\n", data);
                 long pay = Paycoin(server.Output, "daily_stamp");
+                Assert.Equal(2, Regex.Matches(server.Output, "daily_stamp kind claim").Count);
                 Assert.Contains("Gift02 [Button]\n    Open\n      ImgFont [ImageFont \"" + pay.ToString("#,##0") + "\"]", next.Out);
                 Assert.Equal(2, Regex.Matches(next.Out, "Close\n      ImgFont \\[ImageFont \"[0-9,]+\"\\]").Count);
                 Assert.Contains("Day02\n  Done", next.Out);
