@@ -510,11 +510,8 @@ namespace SytaTo.Slot
             {
                 EffectCount[0] = 1;
             }
-            // An initial free spin adds totalPay to FreeSpinTotalWins here. A spin that also has
-            // isFreeSpin set would be counted twice.
             if (sd.initFreeSpin)
             {
-                FreeSpinTotalWins += sd.totalPay;
                 EffectCount[9] = 1;
             }
             if (sd.isEndFreeSpin)

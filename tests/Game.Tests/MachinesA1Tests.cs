@@ -124,7 +124,7 @@ namespace Game.Tests
             // and the spin pays. It opens a round of 5 whose spins show the 2x and 3x wilds
             // (8192, 16384) on reel 2.
             var run = Play("be", "screen UI/BottomUI/textTotalBet\n" + Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel4\n"
-                + "screen UI/BottomUI/textTotalWin\nwait 12\nscreen UI/BottomUI/InfoText\nscreen SceneSlotGame/Slot/Reel2\nwait 28\nscreen " + Balance + "\n",
+                + "screen UI/BottomUI/textTotalWin\nwait 12\nscreen UI/BottomUI/InfoText\nscreen SceneSlotGame/Slot/Reel2\nwait 28\nscreen UI/BottomUI\nscreen " + Balance + "\n",
                 "freespin,draw=[8 16 8192 64 2048 4 4 4 4 4 128 256 16384 1024 2048]");
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
             var coins = Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel4"), @"\n\s+coin \[Sprite ([0-9,]+)\]").Cast<Match>()
@@ -138,6 +138,9 @@ namespace Game.Tests
             Assert.Contains("Win2X", wilds);
             Assert.Contains("Win3X", wilds);
             Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 15").Count);
+            // The round's total win is what the server paid over the bet: its first spin counted once.
+            List<long> paid = ServerCoins(run, 15);
+            Assert.Equal(paid.Last() - paid[0] + bet, Number(After(run, "> screen UI/BottomUI\n"), "textTotalWin"));
             AssertBalanceFromServer(run, 15);
         }
 
