@@ -31,6 +31,14 @@ namespace Player
             ["sloteffect"] = new[] { "NewEffect" },
         };
 
+        // What the prefabs held inactive until the code shows them (it never hides them first), by their
+        // path in the prefab: the connection popup (CLoginScene, CTopScene), the top bar's multiplier ADD,
+        // GaugeEFF (CTopScene.cs:641 starts the gauge only while ADD is hidden) and timer, the vault's hover
+        // boxes, and the VIP popup's FAQ and Benefit layers (it opens on its first tab, MyCard).
+        static readonly string[] HeldInactive = { "ConnectFail", "TopUI/Multiplier/ADD", "TopUI/Multiplier/GaugeEFF",
+            "TopUI/Multiplier/Time", "TopUI/Btn_Vault/OverPop", "TopUI/Btn_Vault/OverPopMax", "TopUI/Btn_Vault_S/OverPop",
+            "TopUI/Btn_Vault_S/OverPopMax", "VIP/Layer/FAQ", "VIP/Layer/Benefit" };
+
         public static void Register()
         {
             Engine.BuildScenes.AddRange(new[] { "Login_Mobile", "Lobby" });
@@ -40,6 +48,7 @@ namespace Player
             // The game adds its own event triggers where it finds none (the lobby's stage, the top
             // bar's vault, the support field): the prefabs did not carry them.
             Engine.PlaceholderLacks = t => t == typeof(UnityEngine.EventSystems.EventTrigger);
+            Engine.PlaceholderHeldInactive = go => HeldInactive.Any(p => PrefabPath(go.transform).EndsWith("/" + p));
             Animator.StatePlayed += RaiseAnimationEvents;
             Machines.Register();
         }
@@ -76,6 +85,8 @@ namespace Player
                 input.textComponent = Engine.CreatePlaceholder("Text", input.transform).AddComponent<Text>();
             if (c is Toggle tab && (tab.name == "RookieTab" || tab.name == "HighRollerTab") && tab.group == null)
                 tab.group = tab.transform.parent.GetComponent<ToggleGroup>(); // the store's two tabs: one on at a time
+            if (c is Toggle first && PrefabPath(first.transform).EndsWith("/VIP/Toggle/MyCard"))
+                first.isOn = true; // the VIP popup's first tab: CVipLayer turns none on
             if (c is PageView pages && pages.m_content == null)
             {
                 pages.m_content = (RectTransform)pages.transform.Find("Content");
@@ -106,6 +117,8 @@ namespace Player
                     tabs.Find(name).GetComponent<Toggle>().group = group;
             }
         }
+
+        static string PrefabPath(Transform t) => t == null ? "" : PrefabPath(t.parent) + "/" + t.name.Replace("(Clone)", "");
 
         static GameObject PrefabWith(string name, params string[] children)
         {

@@ -78,12 +78,16 @@ namespace Game.Tests
         [Fact]
         public void TopBarCountsTheBalanceUpAndShowsLevelAndMultiplier()
         {
-            using (var server = new GameServerRun())
+            // TF's spins send a multiplier of 5; the lobby's time bonus sends the player's, 1.
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_FORCE"] = "lose,multiplier=5" }))
             {
                 var run = server.Play(Lobby
                     + "click PopUI(Clone)/DailyStamp/Days/Day01/Today\nwait 0.5\nscreen " + TopUI + "/Balance\nwait 4\nscreen " + TopUI + "/Balance\n"
                     + "click " + TopUI + "/Level\nwait 0.5\nscreen " + TopUI + "/LevelCheck\nscreen " + TopUI + "/Level\n"
-                    + "screen " + TopUI + "/Multiplier/Time\nclick " + TopUI + "/Multiplier\nwait 0.5\nscreen " + TopUI + "/Multiplier\n");
+                    + "screen " + TopUI + "/Multiplier\n"
+                    + "click LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT\nwait 5\nclick UI/BottomUI/btnSpin\nwait 4\nscreen " + TopUI + "/Multiplier\n"
+                    + "click " + TopUI + "/Btn_Lobby\nwait 8\nscreen " + TopUI + "/Multiplier\n"
+                    + "click " + TopUI + "/Multiplier\nwait 0.5\nscreen " + TopUI + "/Multiplier/Time\n");
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 
                 // The claim is paid at once on the server; the top bar counts up to it after a second.
@@ -96,12 +100,24 @@ namespace Game.Tests
                 Assert.Contains("NextLevelReward\n    Value [Text \"10,000\"]", level);
                 Assert.Contains("Value [Text \"1\"]\n  Bar [Image fill=0]\n  Percent [Text \"0%\"]", After(run.Out, "screen " + TopUI + "/Level"));
 
-                // The multiplier's timer counts down to the server's end of the day; a tap hides it.
+                // The multiplier's gauge has run to the player's 1 (ADD and GaugeEFF gone with it), its timer hidden.
+                string multiplier = After(run.Out, "screen " + TopUI + "/Multiplier");
+                Assert.Contains("Bar [Image fill=0]", multiplier);
+                Assert.DoesNotContain("ADD", multiplier);
+                Assert.DoesNotContain("GaugeEFF", multiplier);
+                Assert.DoesNotContain("Time", multiplier);
+
+                // A spin's 5x shows in the machine; back in the lobby the multiplier is 1 again.
+                Assert.Contains("5x", After(run.Out, "screen " + TopUI + "/Multiplier", 1));
+                string back = After(run.Out, "screen " + TopUI + "/Multiplier", 2);
+                Assert.Contains("1x", back);
+                Assert.DoesNotContain("5x", back);
+
+                // A tap shows the timer, which counts down to the server's end of the day.
                 string time = After(run.Out, "screen " + TopUI + "/Multiplier/Time");
                 string shown = time.Substring(time.IndexOf("[Text \"", StringComparison.Ordinal) + 7, 8);
                 long left = (long)TimeSpan.Parse(shown).TotalSeconds;
                 Assert.InRange(left - (86400 - now % 86400) + 86400 * 2, 86400 * 2 - 20, 86400 * 2 + 5);
-                Assert.DoesNotContain("Time", After(run.Out, "screen " + TopUI + "/Multiplier"));
             }
         }
 
@@ -111,14 +127,18 @@ namespace Game.Tests
             using (var server = new GameServerRun())
             {
                 var run = server.Play(Lobby
-                    + "screen " + TopUI + "/Btn_Vault/Processing\nclick " + TopUI + "/Btn_Vault\nwait 1\n"
+                    + "screen " + TopUI + "/Btn_Vault\nclick " + TopUI + "/Btn_Vault\nwait 1\n"
                     + "click PopUI(Clone)/VaultPop/Contents/Buy_BT\nwait 2\nscreen PopUI(Clone)/VaultPop/Contents\n"
                     + "click PopUI(Clone)/VaultPop/Close_BT\nwait 1\n"
                     + "click LobbyMain/Stage/Content/Landing(Clone)/Landing_Event/Banner/Content/Page(Clone)#3\nwait 1\n"
-                    + "screen PopUI(Clone)/VIP/Status\nclick PopUI(Clone)/VIP/Toggle/FAQ\nwait 0.5\nscreen PopUI(Clone)/VIP/Layer\n"
+                    + "screen PopUI(Clone)/VIP/Status\nscreen PopUI(Clone)/VIP/Toggle\nscreen PopUI(Clone)/VIP/Layer\n"
+                    + "click PopUI(Clone)/VIP/Toggle/FAQ\nwait 0.5\nscreen PopUI(Clone)/VIP/Layer\n"
                     + "click PopUI(Clone)/VIP/Toggle/Benefit\nwait 0.5\nscreen PopUI(Clone)/VIP/Layer\n");
 
-                Assert.Contains("Text [Text \"100K\"]", After(run.Out, "screen " + TopUI + "/Btn_Vault/Processing"));
+                // The vault button: its coins, and no hover boxes (the prefab held them hidden).
+                string button = After(run.Out, "screen " + TopUI + "/Btn_Vault");
+                Assert.Contains("Processing\n    Text [Text \"100K\"]", button);
+                Assert.DoesNotContain("OverPop", button);
                 string vault = After(run.Out, "screen PopUI(Clone)/VaultPop/Contents");
                 Assert.Contains("Saved\n", vault);
                 Assert.Contains("CoinValue [Text \"100,000\"]", vault);
@@ -129,8 +149,14 @@ namespace Game.Tests
                 // The grade and its benefits from the server's vip_info.
                 Assert.Contains("MyCardStatus\n    10\n  NextCardStatus\n    20\n", After(run.Out, "screen PopUI(Clone)/VIP/Status"));
                 Assert.Contains("/vip/vip_info.php vip_info user 9000000000000000001", server.Output);
-                Assert.Equal("Layer\n  FAQ\n", After(run.Out, "screen PopUI(Clone)/VIP/Layer"));
-                string benefit = After(run.Out, "screen PopUI(Clone)/VIP/Layer", 1);
+                // VIP opens on its first tab, one layer shown; each tab shows its own.
+                Assert.Contains("MyCard [Toggle on]", After(run.Out, "screen PopUI(Clone)/VIP/Toggle"));
+                string first = After(run.Out, "screen PopUI(Clone)/VIP/Layer");
+                Assert.StartsWith("Layer\n  MyCard\n", first);
+                Assert.DoesNotContain("FAQ", first);
+                Assert.DoesNotContain("Benefit", first);
+                Assert.Equal("Layer\n  FAQ\n", After(run.Out, "screen PopUI(Clone)/VIP/Layer", 1));
+                string benefit = After(run.Out, "screen PopUI(Clone)/VIP/Layer", 2);
                 Assert.StartsWith("Layer\n  Benefit\n    Benefits\n      BenefitLayerCard\n        10\n", benefit);
             }
         }
@@ -172,6 +198,7 @@ namespace Game.Tests
                 string login = After(run.Out, "screen Canvas");
                 Assert.Contains("BT_Guest [Button]", login);
                 Assert.Contains("BT_Facebook [Button]", login);
+                Assert.DoesNotContain("ConnectFail", login);
             }
         }
     }

@@ -78,6 +78,7 @@ namespace Game.Tests
                 string start = player.Send("screen Canvas");
                 Assert.Contains("BT_Guest [Button]", start);
                 Assert.Contains("BT_Facebook [Button]", start);
+                Assert.DoesNotContain("ConnectFail", start);
                 Assert.Contains("ConnectFail(Clone)\n    PopBG(Clone)", player.Send("click Canvas/BT_Guest\nwait 12\nscreen Canvas/PopUI"));
                 Assert.Contains("http://" + address + ":80/initstub.php", player.Err);
                 Assert.Contains("ConnectProblem(Clone)\n    PopBG(Clone)", player.Send("wait 21\nscreen Canvas/PopUI"));

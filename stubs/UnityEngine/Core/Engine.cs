@@ -45,6 +45,8 @@ namespace StandIn
         /// <summary>Set by the host: the component types a placeholder does not conjure when asked for
         /// them (what the code adds itself when it finds none, as the prefabs did not carry it).</summary>
         public static Func<Type, bool> PlaceholderLacks;
+        /// <summary>Set by the host: the placeholders that the prefabs held inactive (the code shows them later).</summary>
+        public static Func<GameObject, bool> PlaceholderHeldInactive;
 
         // ---- logging ----
         internal static void Log(string prefix, object message)
@@ -159,11 +161,17 @@ namespace StandIn
                 go.transform.parentTr = parent;
                 parent.children.Add(go.transform);
             }
-            return go;
+            return HeldInactive(go);
         }
 
         /// <summary>A blank prefab (an asset: not in a scene, no lifecycle) standing in for missing art.</summary>
-        public static GameObject CreatePlaceholderAsset(string name) => new GameObject(name, true, true);
+        public static GameObject CreatePlaceholderAsset(string name) => HeldInactive(new GameObject(name, true, true));
+
+        static GameObject HeldInactive(GameObject go)
+        {
+            go.selfActive = PlaceholderHeldInactive == null || !PlaceholderHeldInactive(go);
+            return go;
+        }
 
         internal static UnityEngine.Object LoadAsset(string path, Type type)
         {
