@@ -29,7 +29,7 @@ namespace Game.Tests
                     p.Kill(true);
                     throw new TimeoutException("the Player did not quit:\n" + output.Result);
                 }
-                return new Result { Out = output.Result, Err = err.Result };
+                return new Result { Out = output.Result, Err = NoException(err.Result) };
             }
         }
 
@@ -65,7 +65,11 @@ namespace Game.Tests
                 {
                     string text = Out.Substring(start);
                     int end = text.IndexOf("> screen " + Mark);
-                    if (end >= 0) return text.Substring(0, end);
+                    if (end >= 0)
+                    {
+                        NoException(Err);
+                        return text.Substring(0, end);
+                    }
                     System.Threading.Thread.Sleep(100);
                 }
                 throw new TimeoutException("the Player did not answer " + command + ":\n" + Out.Substring(start));
@@ -76,6 +80,13 @@ namespace Game.Tests
                 if (!process.HasExited) process.Kill(true);
                 process.WaitForExit();
             }
+        }
+
+        /// <summary>A run whose Player printed an exception fails: a job that throws does not work.</summary>
+        static string NoException(string err)
+        {
+            Xunit.Assert.False(err.Contains("Exception:"), "the Player printed an exception:\n" + err);
+            return err;
         }
 
         static ProcessStartInfo StartInfo(IDictionary<string, string> env, string dataDir)
