@@ -227,7 +227,16 @@ namespace GameServer
             o["nru"] = created ? 1 : 0;
             o["reward_bonus"] = reward;
             o["payment_start"] = 0;
-            o["sale_category"] = "1x";
+            // The SALE popup (GAME_SERVER_POPUPS) announces a 2x coin sale, which runs through the
+            // popup's window (the client checks it against its own clock).
+            o["sale_category"] = Sale() ? "2x" : "1x";
+            if (Sale())
+            {
+                long clock = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                o["sale_from"] = clock - 86400;
+                o["sale_to"] = clock + 30 * 86400;
+                o["sale_title"] = "2X COINS";
+            }
             o["vcache"] = 1;
             if (_settings.Mode == "update")
             {
@@ -262,7 +271,7 @@ namespace GameServer
         /// </summary>
         public JsonObject Handle(ApiRequest req)
         {
-            if (req.Path.StartsWith("/slot/") && HandleSlot(req) is JsonObject slot) return slot;
+            if (req.Path.StartsWith("/slot/") && HandleSlot(req) is JsonObject slot) return SpinVault(req, slot);
             switch (req.Proto)
             {
                 case "api": return RequestAll(req);
@@ -573,10 +582,19 @@ namespace GameServer
 
         // ------------------------------------------------------------------ bonuses
 
-        long TimeBonusPay(PlayerState p, int index)
+        long TimeBonusPay(PlayerState p, int index, long now)
         {
-            long pay = TimeBonusBase + 100L * (p.Level - 1);
+            long pay = (TimeBonusBase + 100L * (p.Level - 1)) * (long)CollectMultiplier(p, now);
             return index == 5 ? pay * 5 : pay;
+        }
+
+        /// <summary>
+        /// The collect multiplier of the time bonus and the daily spin: 20 while a mystery 20X
+        /// multiplier runs (used at once, MysteryReward), else the player's.
+        /// </summary>
+        static double CollectMultiplier(PlayerState p, long now)
+        {
+            return p.MultiplierUntil > now ? 20 : p.Multiplier;
         }
 
         /// <summary>
@@ -596,7 +614,7 @@ namespace GameServer
                 {
                     return Fail("time_bonus", "wait");
                 }
-                paycoin = TimeBonusPay(p, p.TimeBonusIndex);
+                paycoin = TimeBonusPay(p, p.TimeBonusIndex, req.Now);
                 p.Coin += paycoin;
                 p.TimeBonusLast = req.Now;
                 p.TimeBonusIndex = p.TimeBonusIndex % 5 + 1;
@@ -612,10 +630,11 @@ namespace GameServer
             o["indx"] = p.TimeBonusIndex;
             o["paycoin"] = paycoin;
             o["usercoin"] = p.Coin;
-            o["nextcoin"] = TimeBonusPay(p, p.TimeBonusIndex);
-            // The collect multiplier (the top bar): the player's, until the day ends (UTC).
-            o["multiplier"] = p.Multiplier;
-            o["multiplier_remain"] = 86400 - req.Now % 86400;
+            o["nextcoin"] = TimeBonusPay(p, p.TimeBonusIndex, req.Now);
+            // The collect multiplier (the top bar): a running 20X multiplier until its end, else
+            // the player's until the day ends (UTC).
+            o["multiplier"] = CollectMultiplier(p, req.Now);
+            o["multiplier_remain"] = p.MultiplierUntil > req.Now ? p.MultiplierUntil - req.Now : 86400 - req.Now % 86400;
             o["status"] = status;
             return o;
         }
@@ -639,7 +658,8 @@ namespace GameServer
                     return Fail("daily_bonus", "claimed");
                 }
                 spin = FreeWheel[_random.Next(FreeWheel.Length)];
-                paycoin = spin;
+                // The result counts the spin's value times the collect multiplier (CDailySpinResultLayer).
+                paycoin = spin * (long)CollectMultiplier(p, req.Now);
                 p.Coin += paycoin;
                 p.DailySpinDay = today;
                 p.DailySpinDays = days;
@@ -652,7 +672,7 @@ namespace GameServer
             o["enter_days"] = days;
             o["enter_ok"] = ok ? 1 : 0;
             o["enter_remain"] = ok ? 0 : nextDay - req.Now;
-            o["spin_mul"] = 1;
+            o["spin_mul"] = CollectMultiplier(p, req.Now);
             o["daily_bonus"] = 0;
             o["spin_bonus"] = spin;
             o["vip_grade"] = 0;
@@ -1051,12 +1071,18 @@ namespace GameServer
             o["coin"] = coin + more;
             o["category"] = category;
             o["pay_late"] = 0;
+            // An offer's origin (the welcome offer's and the deals' "was"): the price of the
+            // first regular pack that gives its coins, and the coins of the regular pack at its price.
+            bool offer = (category == "etc" || category == "mystery_deal") && coin > 0;
+            object[] price = offer ? Regular.FirstOrDefault(r => (long)r[2] >= coin) : null;
+            object[] same = offer ? Regular.FirstOrDefault(r => (double)r[1] == amount) : null;
+            long was = same != null ? (long)same[2] : coin;
             JsonObject origin = new JsonObject();
-            origin["amount"] = amount;
-            origin["coin"] = coin;
+            origin["amount"] = price != null ? (double)price[1] : amount;
+            origin["coin"] = was;
             o["origin"] = origin;
             JsonObject calc = new JsonObject();
-            calc["origin"] = coin;
+            calc["origin"] = was;
             calc["more"] = more;
             calc["morepct"] = bonus;
             calc["level"] = 0;
@@ -1115,18 +1141,25 @@ namespace GameServer
             return null;
         }
 
+        bool Sale()
+        {
+            return _settings.Popups.Contains("SALE");
+        }
+
         /// <summary>
         /// The store catalogue (ParseStoreItem): "payouts" and "highroller" are objects keyed by
-        /// product id; each tab needs at least five products of the "1x" category.
+        /// product id; each tab needs at least five products of the "1x" category, or in a sale of
+        /// the "2x" category (twice the coins, and the level bonus).
         /// </summary>
         JsonObject StoreItems(ApiRequest req, bool envelope)
         {
             PlayerState p = req.Player;
-            int bonus = LevelBonus(p);
+            string category = Sale() ? "2x" : "1x";
+            int bonus = LevelBonus(p) + (Sale() ? 100 : 0);
             JsonObject payouts = new JsonObject();
             foreach (object[] row in Regular)
             {
-                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1, bonus);
+                payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], category, 1, bonus);
             }
             foreach (object[] row in Others)
             {
@@ -1136,17 +1169,17 @@ namespace GameServer
             JsonObject high = new JsonObject();
             foreach (object[] row in HighRoller)
             {
-                high[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1, bonus);
+                high[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], category, 1, bonus);
                 if (payouts[(string)row[0]] == null)
                 {
-                    payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], "1x", 1, bonus);
+                    payouts[(string)row[0]] = Product((string)row[0], (double)row[1], (long)row[2], category, 1, bonus);
                 }
             }
             JsonObject o = Part(req, "payment_payout", envelope);
             o["payouts"] = payouts;
             o["highroller"] = high;
             o["level"] = req.Player.Level;
-            o["levelbonus"] = bonus;
+            o["levelbonus"] = LevelBonus(p);
             o["taborder"] = "rookie";
             Offers(req, o);
             return o;
@@ -1154,19 +1187,34 @@ namespace GameServer
 
         /// <summary>
         /// The offers the buy button shows (the store list and the payment check carry them): no
-        /// purchase is paid here (PaymentCheck), so the first-purchase pack stays offered; the
-        /// welcome offer runs in the first hour (a setting) of a new account.
+        /// purchase is paid here (PaymentCheck), so the first-purchase pack stays offered unless
+        /// the player counts as having bought before (a setting); the welcome offer runs in the
+        /// first hour (a setting) of a new account; a mystery deal won and not bought (waiting or
+        /// kept in the inbox) is offered until its time is up.
         /// </summary>
         void Offers(ApiRequest req, JsonObject o)
         {
+            PlayerState p = req.Player;
             JsonObject starter = new JsonObject();
-            starter["enabled"] = 1;
+            starter["enabled"] = p.Paid ? 0 : 1;
             o["starterpack"] = starter;
-            long welcomeLeft = req.Player.Created + _settings.WelcomeOfferSeconds - req.Now;
+            long welcomeLeft = p.Created + _settings.WelcomeOfferSeconds - req.Now;
             JsonObject welcome = new JsonObject();
             welcome["enabled"] = welcomeLeft > 0 ? 1 : 0;
             welcome["remain"] = Math.Max(welcomeLeft, 0);
             o["welcomeoffer"] = welcome;
+            MysteryPrize deal = p.MysteryPrizes.Find(x => x.ProductId.Length > 0 && x.Due > req.Now);
+            InboxItem kept = p.Inbox.Find(x => x.ProductId.Length > 0 && x.Due > req.Now);
+            if (deal != null || kept != null)
+            {
+                JsonObject dealparams = new JsonObject();
+                dealparams["productid"] = deal != null ? deal.ProductId : kept.ProductId;
+                dealparams["completed_slotid"] = deal != null ? deal.SlotId : kept.SlotId;
+                JsonObject mystery = new JsonObject();
+                mystery["remain"] = (deal != null ? deal.Due : kept.Due) - req.Now;
+                mystery["params"] = dealparams;
+                o["mysterydeal"] = mystery;
+            }
         }
 
         /// <summary>
@@ -1231,6 +1279,13 @@ namespace GameServer
             vip["point"] = 0;
             vip["bonus"] = 0;
             vip["claim"] = "N";
+            // The member card (CVipLayer's My Card): its number from the user id, in fours, valid
+            // for a year from the account's start.
+            string digits = req.Player.Id.PadLeft(16, '0');
+            vip["card_no"] = string.Join(" ", Enumerable.Range(0, 4).Select(i => digits.Substring(digits.Length - 16 + i * 4, 4)));
+            DateTime expiry = DateTimeOffset.FromUnixTimeSeconds(req.Player.Created + 365 * 86400).UtcDateTime;
+            vip["card_expiry"] = expiry.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            vip["card_expiry_human"] = expiry.ToString("MM/yy", CultureInfo.InvariantCulture);
             JsonObject grades = new JsonObject();
             for (int g = 10; g <= 110; g += 10)
             {
@@ -1669,6 +1724,21 @@ namespace GameServer
             o["code"] = "ok";
             o["body"] = body;
             return o;
+        }
+
+        /// <summary>
+        /// A paid spin (spin.php; free spins are next.php) saves a tenth of its total bet in the
+        /// vault, up to VaultMax; the reply carries the vault (SpinData.GetLevelInfo).
+        /// </summary>
+        JsonObject SpinVault(ApiRequest req, JsonObject reply)
+        {
+            if (req.Path.EndsWith("/spin.php") && (string)reply["is_valid"] == "ok")
+            {
+                SlotPlay play = _plays[req.Player.Id];
+                req.Player.Vault = Math.Min(VaultMax, req.Player.Vault + play.Bet * play.Line / 10);
+                reply["vault"] = Vault(req);
+            }
+            return reply;
         }
 
         /// <summary>A short form of a coin amount: 950, 100K, 2.5M.</summary>

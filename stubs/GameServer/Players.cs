@@ -95,8 +95,10 @@ namespace GameServer
         public List<MysteryPrize> MysteryPrizes = new List<MysteryPrize>();
         public long XpBoostUntil;
         public long MultiplierUntil;
-        // The vault's coins (CVaultLayer): it opens with a starting amount.
+        // The vault's coins (CVaultLayer): it opens with a starting amount and fills from spins.
         public long Vault = Api.VaultStart;
+        // Bought before (no first-purchase pack offered).
+        public bool Paid;
         // The collect multiplier of the top bar (1 to 20; the time bonus sends it).
         public double Multiplier = 1;
         // The push setting the client sends with each user update.
@@ -268,6 +270,10 @@ namespace GameServer
             // GAME_SERVER_LEVEL: the level a new player starts at (tests of machines that open later).
             int level;
             p.Level = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_LEVEL"), out level) ? level : 1;
+            // GAME_SERVER_VAULT: a new player's vault coins; GAME_SERVER_PAID=1: a new player has bought before.
+            long vault;
+            p.Vault = long.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_VAULT"), out vault) ? vault : Api.VaultStart;
+            p.Paid = Environment.GetEnvironmentVariable("GAME_SERVER_PAID") == "1";
             p.Created = now;
             p.Inbox.Add(new InboxItem
             {

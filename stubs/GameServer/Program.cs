@@ -10,7 +10,7 @@
 //   GAME_SERVER_CLOCK    a file holding seconds added to the server's clock, read on each request
 //                        (days pass for the daily bonuses and the welcome back without waiting)
 //   GAME_SERVER_POPUPS   the event popups the lobby shows at its start, targets separated by commas
-//                        (NEWSLOT, SALE, OPENTOALL; default none)
+//                        (NEWSLOT, SALE, OPENTOALL; default none); SALE also runs a 2x coin sale
 //   GAME_SERVER_MACHINES the machine table (default machines.json beside the program, a copy of the
 //                        shared stubs/machines.json); the packs are in packs.json beside the program
 using System;

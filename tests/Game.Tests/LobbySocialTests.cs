@@ -121,7 +121,7 @@ namespace Game.Tests
         [Fact]
         public void MysteryCardsShowTheirLockAndMissionsAndAFinishedCardOpensToPrizesUsedAtOnceOrKeptInTheInbox()
         {
-            using (var server = new GameServerRun())
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_PAID"] = "1" }))
             {
                 string data = PlayerRun.NewDataDir();
                 const string Card = "LobbyMain/Stage/Content/StageFirst(Clone)/mf";
@@ -139,7 +139,8 @@ namespace Game.Tests
                 // The next start: the finished card opens to its three prizes.
                 var prizes = server.Play("wait 10\n" + Lobby.CloseWheel + "click " + Card + "/MysteryBT\nwait 3\nscreen PopUI(Clone)/MysteryDeal\n" +
                     "click PopUI(Clone)/MysteryDeal/BT_Inbox\nwait 2\nscreen PopUI(Clone)/MysteryLevelBooster\nclick PopUI(Clone)/MysteryLevelBooster/BT_OK\nwait 2\nscreen UI/TopUI(Clone)\n" +
-                    "screen PopUI(Clone)/MysteryMultiplier\nclick PopUI(Clone)/MysteryMultiplier/BT_Inbox\nwait 2\n" +
+                    "screen PopUI(Clone)/MysteryMultiplier\nclick PopUI(Clone)/MysteryMultiplier/BT_OK\nwait 3\nscreen UI/LobbyUI\n" +
+                    "click UI/TopUI(Clone)/BuyCoins/Type03/Btn_Deal\nwait 1\nscreen PopUI(Clone)/MysteryDeal/PopImage\nclick PopUI(Clone)/MysteryDeal/BT_Buy\nwait 2\n" +
                     "screen " + Card + "\nclick UI/LobbyUI/Gift/Inbox\nwait 2\nscreen PopUI(Clone)/Gifts/Tab/InboxBox\n", data);
                 Assert.Contains("mystery j 48 slotid 4 user 9000000000000000001", server.Output);
                 Assert.Contains("NowValue [ImageFont \"4.99\"]", prizes.Out);
@@ -148,13 +149,18 @@ namespace Game.Tests
                 string top = PlayerRun.After(prizes, "> screen UI/TopUI(Clone)\n");
                 Assert.Contains("2XImg\n  Boost\n", top);
                 Assert.Contains("Time [ImageFont \"23:59:", top);
+                // The deal kept in the inbox: the top bar's deal button counts its 3 days; its purchase ends unpaid.
+                Assert.Contains("Type03\n      Btn_Buy [Button]\n      Btn_Deal [Button]\n      Time [ImageFont \"71:59:", top);
+                Assert.Contains("WasValue [ImageFont \"9.99\"]", PlayerRun.After(prizes, "> screen PopUI(Clone)/MysteryDeal/PopImage"));
+                Assert.Contains("OnPurchaseFailed: FAIL. Product: '7000500'", prizes.Err);
                 Assert.Contains("MysteryMultiplier\n  PopBG(Clone)\n  BT_OK [Button]", prizes.Out);
                 Assert.Contains("mystery j 4099 slotid 4 rewardkey DEAL_2X_4.99 target INBOX", server.Output);
                 Assert.Contains("mystery j 4099 slotid 4 rewardkey LEVEL_BOOST_2X_24_HOUR target INSTANT", server.Output);
-                Assert.Contains("mystery j 4099 slotid 4 rewardkey MULTIPLIER_20X_24_HOUR target INBOX", server.Output);
+                Assert.Contains("mystery j 4099 slotid 4 rewardkey MULTIPLIER_20X_24_HOUR target INSTANT", server.Output);
+                // The 20X multiplier used at once: the lobby's daily spin and time bonus show 20x.
+                Assert.Contains("Multiplier\n      20x\n  TimeBonus\n    TimeBar\n      Bar\n      20x\n", PlayerRun.After(prizes, "> screen UI/LobbyUI"));
                 Assert.Contains("MachineBT [Image fill=1] [Button]", prizes.Out);
                 Assert.Contains("SUPER SPECIAL DEAL", prizes.Out);
-                Assert.Contains("20X MULTIPLIER", prizes.Out);
             }
         }
     }

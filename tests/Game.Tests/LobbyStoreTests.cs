@@ -73,6 +73,14 @@ namespace Game.Tests
                 // Once the welcome offer is over, the deal button offers the first purchase.
                 Assert.Contains("CoinValue [ImageFont \"30,000\"]", After(run.Out, "screen PopUI(Clone)/FirstPurchase"));
             }
+            // A 2x sale (its popup's): the store shows the sale's tabs, twice the coins; a purchase ends unpaid.
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_POPUPS"] = "SALE" }))
+            {
+                var run = server.Play(Lobby + "click " + TopUI + "/BuyCoins/Type05/Btn_Buy\nwait 3\nscreen PopUI(Clone)/StoreShop/Product2X/Rookie/05\n"
+                    + "click PopUI(Clone)/StoreShop/Product2X/Rookie/05/BT_BG/BT_Buy\nwait 2\n");
+                Assert.Contains("WasCoins [ImageFont \"130,000\"]\n    Mark\n  Percent [ImageFont \"110%\"]\n    Mark\n  Coins [ImageFont \"273,000\"]", run.Out);
+                Assert.Contains("OnPurchaseFailed: FAIL. Product: '1001000', PurchaseFailureReason: UserCancelled", run.Err);
+            }
         }
 
         [Fact]
@@ -115,7 +123,7 @@ namespace Game.Tests
                     + "click PopUI(Clone)/VaultPop/Contents/Buy_BT\nwait 2\nscreen PopUI(Clone)/VaultPop/Contents\n"
                     + "click PopUI(Clone)/VaultPop/Close_BT\nwait 1\n"
                     + "click LobbyMain/Stage/Content/Landing(Clone)/Landing_Event/Banner/Content/Page(Clone)#3\nwait 1\n"
-                    + "screen PopUI(Clone)/VIP/Status\nclick PopUI(Clone)/VIP/Toggle/FAQ\nwait 0.5\nscreen PopUI(Clone)/VIP/Layer\n"
+                    + "screen PopUI(Clone)/VIP/Status\nscreen PopUI(Clone)/VIP/Layer/MyCard\nclick PopUI(Clone)/VIP/Toggle/FAQ\nwait 0.5\nscreen PopUI(Clone)/VIP/Layer\n"
                     + "click PopUI(Clone)/VIP/Toggle/Benefit\nwait 0.5\nscreen PopUI(Clone)/VIP/Layer\n");
 
                 Assert.Contains("Text [Text \"100K\"]", After(run.Out, "screen " + TopUI + "/Btn_Vault/Processing"));
@@ -132,6 +140,17 @@ namespace Game.Tests
                 Assert.Equal("Layer\n  FAQ\n", After(run.Out, "screen PopUI(Clone)/VIP/Layer"));
                 string benefit = After(run.Out, "screen PopUI(Clone)/VIP/Layer", 1);
                 Assert.StartsWith("Layer\n  Benefit\n    Benefits\n      BenefitLayerCard\n        10\n", benefit);
+                // The member card: its number from the user id, valid a year from the account's start.
+                string card = After(run.Out, "screen PopUI(Clone)/VIP/Layer/MyCard");
+                Assert.Contains("ValidValue [Text \"" + DateTime.UtcNow.AddDays(365).ToString("MM'/'yy") + "\"]\n  CardNumber [Text \"0000 0000 0000 0001\"]", card);
+            }
+            // A paid spin saves a tenth of its bet: the vault fills up and shows full.
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_VAULT"] = "4999999" }))
+            {
+                var run = server.Play(Lobby + "click LobbyMain/Stage/Content/Stage(Clone)/tf/MachineBT\nwait 5\nclick UI/BottomUI/btnSpin\nwait 5\n"
+                    + "screen " + TopUI + "/Btn_Vault/Max\nclick " + TopUI + "/Btn_Vault\nwait 1\nscreen PopUI(Clone)/VaultPop/Contents\n");
+                Assert.Contains("Text01 [Text \"5M\"]", After(run.Out, "screen " + TopUI + "/Btn_Vault/Max"));
+                Assert.Contains("Full\n  CoinValue [Text \"5,000,000\"]", After(run.Out, "screen PopUI(Clone)/VaultPop/Contents"));
             }
         }
 
