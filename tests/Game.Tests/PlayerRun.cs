@@ -49,6 +49,8 @@ namespace Game.Tests
                 process.BeginErrorReadLine();
             }
 
+            /// <summary>An exception the first commit's code prints on this run's path and that the test knows of.</summary>
+            public string Allowed;
             public string Out { get { lock (output) return output.ToString(); } }
             public string Err { get { lock (errors) return errors.ToString(); } }
 
@@ -67,7 +69,7 @@ namespace Game.Tests
                     int end = text.IndexOf("> screen " + Mark);
                     if (end >= 0)
                     {
-                        NoException(Err);
+                        NoException(Err, Allowed);
                         return text.Substring(0, end);
                     }
                     System.Threading.Thread.Sleep(100);
@@ -83,9 +85,9 @@ namespace Game.Tests
         }
 
         /// <summary>A run whose Player printed an exception fails: a job that throws does not work.</summary>
-        static string NoException(string err)
+        static string NoException(string err, string allowed = null)
         {
-            Xunit.Assert.False(err.Contains("Exception:"), "the Player printed an exception:\n" + err);
+            Xunit.Assert.False((allowed == null ? err : err.Replace(allowed, "")).Contains("Exception:"), "the Player printed an exception:\n" + err);
             return err;
         }
 

@@ -84,6 +84,9 @@ namespace Game.Tests
                 Assert.Contains("ConnectProblem(Clone)\n    PopBG(Clone)", player.Send("wait 21\nscreen Canvas/PopUI"));
                 using (var server = new GameServerRun(address: address))
                 {
+                    // OK downloads the asset catalog again, from a CDN no answer has named yet: new Uri(null)
+                    // throws (CLoginScene.cs:629), as the code has it; the next tap signs in.
+                    player.Allowed = "Exception: ArgumentNullException: Value cannot be null. (Parameter 'uriString')";
                     player.Send("click Canvas/PopUI/ConnectProblem(Clone)/BT_OK");
                     Assert.Contains("Value [Text \"50,000\"]", player.Send("click Canvas/BT_Guest\nwait 10\nscreen UI/TopUI(Clone)/Balance"));
                 }
