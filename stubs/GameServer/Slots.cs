@@ -7,7 +7,7 @@
 // row's line_pays. The coins, the level and the xp are the player's state.
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
-// level), "freespin" (a free-spin round of 5, or of the row's free_spins), "bonus=N" (a line -2 pay
+// level), "freespin" (a free-spin round of 5, of the row's free_spins, or of ZA's pick), "bonus=N" (a line -2 pay
 // with bucks N; with "extras=[...]" the coin symbol under its nonzero cells), "choice" (the round
 // opens with the free-game pick), "pay-2:5" (a pay on line -2 with bucks 5), "mul:3" (line pays
 // multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs), "respin" (a paid spin answers
@@ -36,6 +36,8 @@ namespace GameServer
             public List<int> Held = new List<int>();
             public int RespinsLeft;
             public long[] ChoiceRange;
+            public long PickMul;
+            public long[] PickExtras;
         }
 
         readonly Dictionary<string, SlotPlay> _plays = new Dictionary<string, SlotPlay>();
@@ -221,6 +223,11 @@ namespace GameServer
             {
                 play.FreeSpins = 0;
             }
+            // MF's Take (MFBonusGame.OnTake) ends its round of offers without a request: a paid spin ends it.
+            if (req.Path.EndsWith("/spin.php") && m.Row["offer_tiles"] != null)
+            {
+                play.FreeSpins = 0;
+            }
             bool free = play.FreeSpins > 0 && play.FreeIndex < play.FreeSpins || pickBonus;
             if (free)
             {
@@ -262,7 +269,7 @@ namespace GameServer
                 .Select((v, i) => (int)v > 0 ? i : -1).Where(i => i >= 0).ToArray();
             for (int tries = 0; tries < 5000; tries++)
             {
-                syms = Draw(m, reels, rows, forced.Contains("bigwin"));
+                syms = Draw(m, reels, rows, forced.Contains("bigwin"), free);
                 // "draw=[...]": the symbols drawn, so that the pays and extras follow them ("syms=" only
                 // replaces the reply's).
                 string given = forced.FirstOrDefault(f => f.StartsWith("draw="));
@@ -282,7 +289,9 @@ namespace GameServer
                 {
                     syms[c] = coin;
                 }
-                pays = LinePays(m, syms, reels, lines.Take(line).ToList(), bet);
+                // A row's line_reels (GB: 4) numbers the line cells that many a row, not reels a row.
+                int lineReels = m.Row["line_reels"] != null ? (int)m.Row["line_reels"] : reels;
+                pays = LinePays(m, syms, reels, lines.Take(line).Select(l => l.Select(c => c / lineReels * reels + c % lineReels).ToArray()).ToList(), bet);
                 if (trigger != null || wheel != null)
                 {
                     int pos = (trigger ?? new JsonObject()).Select(t => 1 << int.Parse(t.Key)).Sum();
@@ -301,6 +310,52 @@ namespace GameServer
                     continue;
                 }
                 break;
+            }
+            // ZA's pick (the row's pick): a granted round draws 1-4 picks, or takes the forced extras'
+            // pairs after the 15 sticky cells; a kind's level picks its value: 61440 adds spins to the
+            // first ones, 61441 to the round's line pay multiplier (from 1), any other pays its value
+            // times the line bet at once, as the line -1 pay that ZASlot.calcPay leaves to the pick
+            // (ZAFreespin.initPickSymbols and endMoveSym, ZAGame.updatePickCoin).
+            JsonObject pickRow = m.Row["pick"] as JsonObject;
+            long pickSpins = 0, prize = 0;
+            if (pickRow != null && !free && forced.Contains("freespin"))
+            {
+                string given = forced.FirstOrDefault(f => f.StartsWith("extras="));
+                List<long> extras = given != null ? JsonNode.Parse(given.Substring(7).Replace(' ', ',')).AsArray().Select(v => (long)v).ToList() : new List<long>(new long[15]);
+                for (int n = given != null ? 0 : 1 + _random.Next(4); n > 0; n--)
+                {
+                    long kind = 61440 + _random.Next(3);
+                    extras.Add(kind);
+                    extras.Add(1 + _random.Next(pickRow[kind.ToString(CultureInfo.InvariantCulture)].AsArray().Count));
+                }
+                pickSpins = (long)pickRow["spins"];
+                play.PickMul = 1;
+                for (int i = 15; i + 1 < extras.Count; i += 2)
+                {
+                    long v = (long)(pickRow[extras[i].ToString(CultureInfo.InvariantCulture)] ?? pickRow["61442"])[(int)extras[i + 1] - 1];
+                    pickSpins += extras[i] == 61440 ? v : 0;
+                    play.PickMul += extras[i] == 61441 ? v : 0;
+                    prize += extras[i] != 61440 && extras[i] != 61441 ? v * bet : 0;
+                }
+                play.PickExtras = extras.ToArray();
+                if (prize > 0)
+                {
+                    pays.Add(new JsonObject { ["line"] = -1, ["pos"] = 0, ["pay"] = prize, ["oripay"] = prize, ["mul"] = 1 });
+                }
+            }
+            foreach (JsonObject lp in pays.Where(x => pickRow != null && free && play.PickMul > 1 && (int)x["line"] >= 0))
+            {
+                lp["mul"] = play.PickMul;
+                lp["pay"] = (long)lp["ori"] * play.PickMul;
+            }
+            // GB's extra reel (extra_reel_strips): its middle symbol multiplies the line pays
+            // (10102-10110: x2-x10), makes the next spin a free chance (10200: extras [200]) or adds
+            // free spins (101, 102) (GBSlot.ApplyResult, GBGame.Spin2 and ExtraSpinCoroutine).
+            int extraSym = m.Row["extra_reel_strips"] != null ? syms[rows / 2 * reels + reels - 1] : 0;
+            foreach (JsonObject lp in pays.Where(x => extraSym > 10100 && extraSym < 10200 && (int)x["line"] >= 0))
+            {
+                lp["mul"] = extraSym - 10100;
+                lp["pay"] = (long)lp["ori"] * (extraSym - 10100);
             }
             // A new held symbol gives the round's respins back; the respins pay no lines, and when they
             // run out (or every cell holds) the round pays the total bet a held symbol, on line -2
@@ -340,6 +395,12 @@ namespace GameServer
                 }
             }
             // "pay-2:5": a special pay on line -2 (or -1, ...) with bucks 5, as the features read it (jackpots, wheels).
+            // On a row with wheels (TC) the line -1 pay is the wheels' win, their stops (extras) forced
+            // or drawn (left and right): each side wheel pays the line bet times its value, and the
+            // center's value multiplies that (2, 3) or adds its line bets (100-400; its jackpots are
+            // pay-2's) (TCWheel.showWheelCount, TCSlot.calcPay).
+            JsonObject wheels = m.Row["wheels"] as JsonObject;
+            long[] stops = null;
             foreach (string f in forced.Where(f => f.StartsWith("pay-")))
             {
                 string[] parts = f.Substring(3).Split(':');
@@ -352,6 +413,17 @@ namespace GameServer
                 special["mul"] = 0;
                 special["bucks"] = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
                 special["prog"] = 40 * bet * line;
+                if (wheels != null && (int)special["line"] == -1)
+                {
+                    string given = forced.FirstOrDefault(g => g.StartsWith("extras="));
+                    stops = given != null ? JsonNode.Parse(given.Substring(7).Replace(' ', ',')).AsArray().Select(v => (long)v).ToArray()
+                        : new long[] { _random.Next(wheels["left"].AsArray().Count), _random.Next(wheels["right"].AsArray().Count), -1 };
+                    long sides = bet * ((stops[0] >= 0 ? (long)wheels["left"][(int)stops[0]] : 0) + (stops[1] >= 0 ? (long)wheels["right"][(int)stops[1]] : 0));
+                    long center = stops[2] >= 0 ? (long)wheels["center"][(int)stops[2]] : 1;
+                    special["pay"] = center < 10 ? sides * center : center < 10000 ? sides + bet * center : sides;
+                    special["oripay"] = (long)special["pay"];
+                    special["ori"] = (long)special["pay"];
+                }
                 pays.Add(special);
             }
             if (pickBonus)
@@ -362,13 +434,13 @@ namespace GameServer
                 play.ChoiceRange = null;
             }
             long won = pays.Sum(x => (long)x["pay"]);
-            // A round of offers (the row's offer_tiles, MF's bonus): each free 'next' reveals three
-            // tiles (2 doubles the others), then the win; it replaces the offer before it.
+            // A round of offers (the row's offer_tiles, MF's board): each free 'next' reveals three
+            // of the board's tiles (2 doubles the others), then the win; it replaces the offer before it.
             // Rows whose code reads a fixed number of extras (LF's five reels) get zeros.
             JsonArray tiles = m.Row["offer_tiles"] as JsonArray, offer = Ints(new int[m.Row["extras_count"] != null ? (int)m.Row["extras_count"] : 0]);
             if (free && tiles != null)
             {
-                long[] picks = Enumerable.Range(0, 3).Select(i => (long)tiles[_random.Next(tiles.Count)]).ToArray();
+                long[] picks = Enumerable.Range(0, tiles.Count).OrderBy(i => _random.Next()).Take(3).Select(i => (long)tiles[i]).ToArray();
                 long win = total * picks.Where(t => t != 2).Sum() << picks.Count(t => t == 2);
                 pays.Clear();
                 won = win - play.FreeWin;
@@ -391,7 +463,7 @@ namespace GameServer
             }
             o["pays"] = payArray;
             o["progs"] = Progs(m, bet);
-            o["extras"] = offer;
+            o["extras"] = stops != null ? Ints(stops.Select(v => (int)v)) : pickRow != null && play.PickExtras != null && (free || pickSpins > 0) ? new JsonArray(play.PickExtras.Select(v => (JsonNode)v).ToArray()) : offer;
             // A row's coin_extras (BE): each coin symbol's value in extras, cell for cell as syms,
             // the line bet times one of the row's multipliers.
             if (m.Row["coin_extras"] is JsonArray muls)
@@ -419,10 +491,11 @@ namespace GameServer
             {
                 play.FreeIndex++;
                 play.FreeWin += won;
+                play.FreeSpins += extraSym == 101 || extraSym == 102 ? extraSym - 100 : 0;
             }
             else if (forced.Contains("freespin") || forced.Contains("choice"))
             {
-                play.FreeSpins = m.Row["free_spins"] != null ? (int)m.Row["free_spins"] : FreeSpinRound;
+                play.FreeSpins = pickSpins > 0 ? (int)pickSpins : m.Row["free_spins"] != null ? (int)m.Row["free_spins"] : FreeSpinRound;
                 play.FreeIndex = 0;
                 play.FreeWin = 0;
             }
@@ -446,6 +519,11 @@ namespace GameServer
                 o["totwin"] = won.ToString(CultureInfo.InvariantCulture);
             }
 
+            if (extraSym == 10200 && play.FreeSpins == 0)
+            {
+                o["extras"] = Ints(new[] { 200 });
+                play.Respin = true;
+            }
             if (wheel != null)
             {
                 o["freegame"] = 3;
@@ -491,17 +569,20 @@ namespace GameServer
 
         /// <summary>
         /// Row-major symbols (syms[row*reels+reel]): each reel a run of its strip from a random stop,
-        /// or random symbols when the row has none; "bigwin" puts wilds on every cell.
+        /// or random symbols when the row has none; "bigwin" puts wilds on every cell. A row's
+        /// extra_reel_strips (GB) give its last reel ("base", or "after_free_spin" in a free round),
+        /// and the other reels draw no bonus symbols.
         /// </summary>
-        int[] Draw(Machine m, int reels, int rows, bool allWild)
+        int[] Draw(Machine m, int reels, int rows, bool allWild, bool free)
         {
             int[] syms = new int[reels * rows];
             JsonArray strips = m.Row["strips"] as JsonArray;
-            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank" && (string)s["role"] != "prefab").Select(s => (int)s["code"]).ToList();
+            JsonObject extra = m.Row["extra_reel_strips"] as JsonObject;
+            List<int> codes = Symbols(m).Where(s => (string)s["role"] != "blank" && (string)s["role"] != "prefab" && (extra == null || (string)s["role"] != "bonus")).Select(s => (int)s["code"]).ToList();
             int wild = Symbols(m).Where(s => (string)s["role"] == "wild").Select(s => (int)s["code"]).FirstOrDefault();
             for (int reel = 0; reel < reels; reel++)
             {
-                JsonArray strip = strips != null && reel < strips.Count ? strips[reel].AsArray() : null;
+                JsonArray strip = extra != null && reel == reels - 1 ? extra[free ? "after_free_spin" : "base"].AsArray() : strips != null && reel < strips.Count ? strips[reel].AsArray() : null;
                 int stop = strip != null ? _random.Next(strip.Count) : 0;
                 for (int row = 0; row < rows; row++)
                 {

@@ -46,7 +46,9 @@ namespace Game.Tests
                 + bonus + "/ObjSave\nclick " + bonus + "/ObjSave/BT_Take\nwait 26\nscreen " + Balance + "\n", "freespin");
             string offer = After(run, "> screen " + bonus + "/ObjSave");
             Assert.Contains("BT_Take [Button]", offer);
-            Assert.Contains("OfferValue [Text \"2\"]", offer);
+            // The round is four offers; the first is labelled so, three more to go.
+            Assert.Contains("OfferText [Text \"FIRST OFFER\"]", offer);
+            Assert.Contains("OfferValue [Text \"3\"]", offer);
             long win = Number(offer, "WinValue");
             Assert.True(win > 0, offer);
             var spin = Regex.Match(run.Err, @"spin.php spin kind 4 user \d+ coin (\d+)");
@@ -58,8 +60,11 @@ namespace Game.Tests
         public void GBBombsItsExtraReelIntoEightFreeSpins()
         {
             const string free = "SceneSlotGame/Freespin";
-            var run = Play("Stage(Clone)", "gb", "click UI/BottomUI/btnSpin\nwait 9\nscreen " + Balance + "\nscreen " + free + "\nclick " + free
-                + "/intro/BT_Spin\nwait 8\nscreen " + free + "\nwait 4\nscreen UI/BottomUI/InfoText\n", "freespin");
+            // Row 1 (GB's line 1, cells 4-7 of its 4-a-row numbering) holds four 1s; the extra reel a blank.
+            var run = Play("Stage(Clone)", "gb", "click UI/BottomUI/btnSpin\nwait 3\nscreen SceneSlotGame/Slot/Line\nwait 6\nscreen " + Balance + "\nscreen " + free
+                + "\nclick " + free + "/intro/BT_Spin\nwait 8\nscreen " + free + "\nwait 4\nscreen UI/BottomUI/InfoText\n",
+                "freespin,draw=[2 4 8 16 32768 1 1 1 1 32768 2 4 8 16 32768 4 8 16 2 32768 8 16 2 4 32768]");
+            Assert.Equal("Line1", Regex.Match(After(run, "> screen SceneSlotGame/Slot/Line"), @"Line\d+").Value);
             Assert.Contains("BT_Spin [Button]", After(run, "> screen " + free + "\n"));
             string award = run.Out.Substring(run.Out.LastIndexOf("> screen " + free));
             Assert.Contains("spinStart", award);

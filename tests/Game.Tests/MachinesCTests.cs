@@ -39,15 +39,19 @@ namespace Game.Tests
         [Fact]
         public void SPOpensTheChoiceFreeGameAndPlaysThePick()
         {
-            var run = Play("sp", "choice", "click UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Freespin\nclick SceneSlotGame/Freespin/BT02\n"
-                + "wait 6\nscreen UI/BottomUI/InfoText\nwait 24\nscreen UI\n");
+            var run = Play("sp", "choice", "click UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Freespin\nclick SceneSlotGame/Freespin/BT03\n"
+                + "wait 6\nscreen UI/BottomUI/InfoText\nwait 36\nscreen UI\n");
             string pick = After(run, "> screen SceneSlotGame/Freespin");
             Assert.Contains("BT01 [Button]", pick);
             Assert.Contains("BT03 [Button]", pick);
             Assert.Contains("/slot/choice.php choice kind 2", run.Err);
             Assert.Contains("/slot/next.php next kind 2", run.Err);
-            Assert.Matches(@"InfoText \[ImageFont ""[1-5]/5""\]", After(run, "> screen UI/BottomUI/InfoText"));
-            BalanceFromServer(run, 2, After(run, "> screen UI\n"));
+            // The third pick is a round of 9 (SPFreespin.ClickFreeGame), its total the server's.
+            Assert.Matches(@"InfoText \[ImageFont ""[1-9]/9""\]", After(run, "> screen UI/BottomUI/InfoText"));
+            string screen = After(run, "> screen UI\n");
+            Assert.Contains("InfoText [ImageFont \"9/9\"]", screen);
+            Assert.Equal(Paid(run, 2, screen), Number(screen, "textTotalWin"));
+            BalanceFromServer(run, 2, screen);
         }
 
         [Fact]
@@ -92,7 +96,10 @@ namespace Game.Tests
             Assert.Contains("intro", After(run, "> screen SceneSlotGame/Freespin"));
             // extras[0] = 3 stops the left wheel on its fourth value, 75.
             Assert.Contains("LeftCountText [ImageFont \"75\"]", After(run, "> screen SceneSlotGame/Slot/TCWheel"));
-            BalanceFromServer(run, 34, After(run, "> screen UI\n"));
+            // The server pays what it shows: 75 line bets (9 lines).
+            string screen = After(run, "> screen UI\n");
+            Assert.Equal(75 * Number(screen, "textTotalBet") / 9, Paid(run, 34, screen));
+            BalanceFromServer(run, 34, screen);
         }
 
         static long Number(string screen, string name)
@@ -101,6 +108,10 @@ namespace Game.Tests
             Assert.True(m.Success, name + " not on the screen:\n" + screen);
             return long.Parse(m.Groups[1].Value.Replace(",", ""));
         }
+
+        /// <summary>What the server paid since the bet, for the one spin (of textTotalBet) and its round.</summary>
+        static long Paid(PlayerRun.Result run, int kind, string screen) =>
+            ServerCoins(run, kind).Last() - ServerCoins(run, kind, "bet").Last() + Number(screen, "textTotalBet");
 
         [Fact]
         public void TRShowsAMultipliedWin()
@@ -141,8 +152,11 @@ namespace Game.Tests
             Assert.Contains("mulSymbolsArray0(Clone)", pick);
             // The multiplier pick of level 1 adds its 1 to the free spins' multiplier.
             Assert.Contains("mulValue [Text \"2\"]", After(run, "> screen SceneSlotGame/Slot/mulValue"));
+            // 3 spins and the spin pick's 2; the round total shown (with the line-bet pick's 25 line bets) the server's.
             Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 37").Count);
-            BalanceFromServer(run, 37, After(run, "> screen UI\n"));
+            string screen = After(run, "> screen UI\n");
+            Assert.Equal(Paid(run, 37, screen), Number(screen, "textTotalWin"));
+            BalanceFromServer(run, 37, screen);
         }
     }
 }
