@@ -94,11 +94,11 @@ namespace Player
             Add(owned, slotGo, (string)classes["callbacks"]);
             slot.RowCount = rows;
 
-            // One blank prefab per symbol code, its sprite named after the symbol.
+            // One blank prefab per symbol code, its sprite named after the symbol (its id, else sym and its code).
             slot.Symbols = new List<Symbol>();
             foreach (JsonNode s in row["symbols"].AsArray())
             {
-                string id = ((string)s["id"] ?? "sym" + s["code"]).Split(' ')[0];
+                string id = (string)s["id"] ?? "sym" + s["code"];
                 var prefab = Engine.CreatePlaceholderAsset(id);
                 prefab.AddComponent<SpriteRenderer>().sprite = (Sprite)Engine.LoadPlaceholderAsset(id, typeof(Sprite));
                 string role = (string)s["role"];
@@ -158,7 +158,14 @@ namespace Player
             Button(paytable.transform, "BT_Prev", game.OnButtonPayTablePrev);
             Button(paytable.transform, "BT_Next", game.OnButtonPayTableNext);
             Button(paytable.transform, "BT_Close", paytable.Hide);
-            Add(owned, Engine.CreatePlaceholder("Effect", root.transform), (string)classes["effect"] ?? "CEffect");
+            var winEffect = (CEffect)Add(owned, Engine.CreatePlaceholder("Effect", root.transform), (string)classes["effect"] ?? "CEffect");
+            // The effect popup's buttons (CEffect.Start finds Share, Close and OK under PopupEffect and
+            // shows them through its *BtnObject fields), wired in the scene to its own handlers.
+            winEffect.PopupEffect = Child(winEffect, "PopupEffect");
+            winEffect.shareBtnObject = Button(winEffect.PopupEffect.transform, "Share", winEffect.OnCollect);
+            winEffect.okBtnObject = Button(winEffect.PopupEffect.transform, "OK", winEffect.OnCollect);
+            winEffect.closeBtnObject = Button(winEffect.PopupEffect.transform, "Close", winEffect.OnClose);
+            winEffect.skipBtnObject = Button(winEffect.PopupEffect.transform, "Skip", winEffect.onSkip);
             Add(owned, Engine.CreatePlaceholder("Freespin", root.transform), (string)classes["freespin"]);
 
             // The slot popup prefab carried its component (SlotPopup.Show needs its instance).
@@ -251,9 +258,11 @@ namespace Player
             }
         }
 
-        static void Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
+        static GameObject Button(Transform parent, string name, UnityEngine.Events.UnityAction call)
         {
-            Engine.CreatePlaceholder(name, parent).AddComponent<Button>().onClick.AddListener(call);
+            var go = Engine.CreatePlaceholder(name, parent);
+            go.AddComponent<Button>().onClick.AddListener(call);
+            return go;
         }
 
         static Component Add(List<Component> owned, GameObject go, string className)
@@ -301,6 +310,7 @@ namespace Player
                     if (ft == typeof(GameObject) && (GameObject)value == null)
                     {
                         f.SetValue(c, Child(c, f.Name));
+                        if (Hidden(wiring, t, f)) ((GameObject)f.GetValue(c)).SetActive(false);
                     }
                     else if (ft == typeof(AnimationCurve) && value == null)
                     {
@@ -317,8 +327,7 @@ namespace Player
                         // Empty, or sized by the code and left unset (BF's new GameObject[4]).
                         int n = ((GameObject[])value).Length > 0 ? ((GameObject[])value).Length : Count(wiring, t, f, reels);
                         f.SetValue(c, Enumerable.Range(0, n).Select(i => Child(c, f.Name + i)).ToArray());
-                        // Objects the scene kept hidden until the code shows them (a wiring note saying "hidden": FW's chance popups).
-                        if (((string)wiring?[t.Name + "." + f.Name] ?? "").Contains("hidden")) foreach (GameObject go in (GameObject[])f.GetValue(c)) go.SetActive(false);
+                        if (Hidden(wiring, t, f)) foreach (GameObject go in (GameObject[])f.GetValue(c)) go.SetActive(false);
                     }
                     else if (ft == typeof(Sprite[]) && (value == null || ((Sprite[])value).All(x => x == null)))
                     {
@@ -353,6 +362,12 @@ namespace Player
             string note = (string)wiring?[t.Name + "." + f.Name] ?? string.Empty;
             Match m = Regex.Match(note, @"GameObject\[(\d+)\]|^(\d+) ");
             return m.Success ? int.Parse(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value) : reels;
+        }
+
+        /// <summary>Objects the scene kept hidden until the code shows them (a wiring note saying "hidden": FW's chance popups, BB's top animation).</summary>
+        static bool Hidden(JsonObject wiring, Type t, FieldInfo f)
+        {
+            return ((string)wiring?[t.Name + "." + f.Name] ?? "").Contains("hidden");
         }
 
         static GameObject Child(Component c, string name)

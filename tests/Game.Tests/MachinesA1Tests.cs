@@ -86,12 +86,13 @@ namespace Game.Tests
         {
             // A win on the middle row: the 4th reel (BBExtraReel) stops on its own symbols (256-8192
             // and blanks), and as it settles BBGame lights the top animation for the win.
-            var run = Play("bb", Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel3\nscreen SceneSlotGame/Game\nscreen " + Balance + "\n", "win");
+            var run = Play("bb", "screen SceneSlotGame/Game\n" + Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel3\nscreen SceneSlotGame/Game\nscreen " + Balance + "\n", "win");
+            Assert.DoesNotContain("topAni", After(run, "> screen SceneSlotGame/Game"));
             var syms = Regex.Matches(After(run, "> screen SceneSlotGame/Slot/Reel3"), @"\[Sprite (\w+)\]").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             Assert.Equal(5, syms.Count);
             Assert.All(syms, s => Assert.Matches("^(sym(256|512|1024|2048|4096|8192)|BB_BLANK)$", s));
             Assert.Contains(syms, s => s != "BB_BLANK");
-            Assert.Contains("topAni", After(run, "> screen SceneSlotGame/Game"));
+            Assert.Contains("topAni", run.Out.Substring(run.Out.LastIndexOf("> screen SceneSlotGame/Game")));
             List<long> coins = ServerCoins(run, 23);
             Assert.True(coins.Last() > coins[0], run.Err);
             AssertBalanceFromServer(run, 23);

@@ -96,8 +96,15 @@ namespace Game.Tests
         public void FPHoldsItsPiggiesThroughTheRespinsAndPaysTheJackpotOfTheirCount()
         {
             const string free = "SceneSlotGame/Freespin", slot = "SceneSlotGame/Slot";
-            var run = Play("Stage(Clone)", "fp", "click UI/BottomUI/btnBetPlus\nwait 1\nscreen " + slot + "/JackpotUI5\n" + Spin + "wait 4\nscreen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 28\nscreen " + slot
-                + "\nscreen SceneSlotGame/Game\nscreen " + free + "\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "respin");
+            // The jackpot pays three times the held piggies' total bets (mul:3), a big win as the game's jackpots are:
+            // its popup holds the reels until its OK (the count ends at about 40 s).
+            string ok = string.Concat(Enumerable.Range(0, 5).Select(i => "click " + free + "/jackpotView" + i + "/OKBT\n"));
+            var run = Play("Stage(Clone)", "fp", "click UI/BottomUI/btnBetPlus\nwait 1\nscreen " + slot + "/JackpotUI5\n" + Spin + string.Concat(Enumerable.Repeat("wait 0.5\nscreen " + free + "\n", 8)) + "screen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 28\nscreen " + slot
+                + "\nscreen SceneSlotGame/Game\nwait 14\nscreen " + free + "\nscreen UI/BottomUI/btnSpin\n" + ok + "wait 1\nscreen " + free + "\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "respin,mul:3");
+            // The respin popup shows no jackpot view.
+            var popups = Regex.Matches(run.Out, @"> wait 0.5\n> screen SceneSlotGame/Freespin\n([^>]*)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Contains(popups, p => p.Contains("respin"));
+            Assert.All(popups, p => Assert.DoesNotContain("jackpot", p));
             // The respin lands piggies (0x80) on the middle row; they fly in and are held.
             Assert.Matches(@"Reel3\n    sym128\(Clone\)\n      Seclect\n  Reel4\n    sym128\(Clone\)\n      Seclect\n  Reel5\n    sym128\(Clone\)\n      Seclect", After(run, "> screen " + slot + "\n"));
             // The respins (three, given back by each new piggy) run by themselves and the held piggies stay.
@@ -107,13 +114,15 @@ namespace Game.Tests
             // The last respin pays the total bet a piggy, a jackpot of their count (bucks): its view counts to the win.
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
             long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
-            Assert.Equal(held * bet, win);
+            Assert.Equal(3 * held * bet, win);
             // A bet change answers the jackpots; the last shows three total bets.
             Assert.Equal(3 * bet, Number(After(run, "> screen " + slot + "/JackpotUI5"), "JackpotUI5", "ImageFont"));
             Assert.Contains("jackpotAni" + (held - 4), After(run, "> screen SceneSlotGame/Game"));
-            string view = After(run, "> screen " + free);
-            Assert.Contains("jackpotView" + (held - 5), view);
+            string view = After(run, "> wait 14\n> screen " + free);
+            Assert.Contains("jackpotView" + (held - 5) + "\n    OKBT [Button]", view);
             Assert.Equal(win, Number(view, "JackpotText", "ImageFont"));
+            Assert.Contains("btnSpin [Button disabled]", After(run, "> screen UI/BottomUI/btnSpin"));
+            Assert.Contains("[screen] no active object", After(run, "> wait 1\n> screen " + free));
             // The respins are not charged: the server's coins stay until the last one adds the win.
             List<long> coins = ServerCoins(run, 13, "next");
             Assert.True(coins.Count >= 3, run.Err);

@@ -160,7 +160,8 @@ namespace Game.Tests
         [Fact]
         public void GoldCountsItsJackpotOfBucksFive()
         {
-            Session("gold", "bonus=5", (player, server) =>
+            // Bucks 5, paid 15 times the total bet (mul:3): a big win, as the game's jackpots are.
+            Session("gold", "bonus=5,mul:3", (player, server) =>
             {
                 player.Send("click UI/BottomUI/btnSpin");
                 // The full layout (its background) opens 2 s after the coin effect.
@@ -168,8 +169,11 @@ namespace Game.Tests
                 Assert.Contains("jackpotCnt0", popup);
                 Assert.True(!popup.Contains("jackpotCnt1"), popup);
                 Assert.True(Number(popup, "CountText") > 0, popup);
-                // The jackpot pay: five times the total bet of 450.
-                Assert.True(ServerCoin(server, 30) >= 50000 - 450 + 2250, server.Output);
+                // Skip ends the count, OK closes the popup.
+                player.Send("click SceneSlotGame/Freespin/jackpot/SkipBT\nwait 1");
+                Assert.Contains("OKBT [Button]", player.Send("screen SceneSlotGame/Freespin/jackpot"));
+                Assert.Contains("[screen] no active object", player.Send("click SceneSlotGame/Freespin/jackpot/OKBT\nwait 1\nscreen SceneSlotGame/Freespin"));
+                Assert.True(ServerCoin(server, 30) >= 50000 - 450 + 6750, server.Output);
                 AssertBalanceFromServer(player, server, 30);
             });
         }
@@ -178,11 +182,12 @@ namespace Game.Tests
         public void IGFillsItsFortuneBoxAndPicksItsMegaJackpot()
         {
             const string free = "SceneSlotGame/Freespin";
-            Session("ig", "gauge=\"5000\",bonus=1,syms=[1 1 2048 8 16 1 1 4 8 16 1 1 4 8 16]", (player, server) =>
+            // A full gauge shows the ninth box step.
+            Session("ig", "gauge=\"22000\",bonus=1,syms=[1 1 2048 8 16 1 1 4 8 16 1 1 4 8 16]", (player, server) =>
             {
                 player.Send("click UI/BottomUI/btnSpin");
                 Until(player, free, "pickSym", 20);
-                Assert.Contains("jackpotBoxStep2", player.Send("screen SceneSlotGame/Slot"));
+                Assert.Contains("jackpotBoxStep8", player.Send("screen SceneSlotGame/Slot"));
                 for (int i = 0; i < 12 && !player.Send("screen " + free).Contains("MegaBg"); i++)
                     player.Send("click " + free + "/pickSym\nwait 1");
                 string jackpot = Until(player, free, "MegaBg", 5);
@@ -250,8 +255,9 @@ namespace Game.Tests
             const string free = "SceneSlotGame/Freespin";
             Session("rs", "freespin,win", (player, server) =>
             {
+                Assert.DoesNotContain("FreeCnt", player.Send("screen " + free));
                 player.Send("click UI/BottomUI/btnSpin");
-                Until(player, free, "FreeCnt0", 12);
+                Assert.Single(Regex.Matches(Until(player, free, "FreeCnt0", 12), "FreeCnt"));
                 Until(player, "UI/BottomUI/InfoText", "\"1/7\"", 12);
                 AssertFreeRound(player, server, 32, 7);
                 Assert.True(Number(player.Send("screen " + free), "CreditValue") > 0);

@@ -36,14 +36,28 @@ namespace Game.Tests
             Assert.Equal(spins.Last().Groups[1].Value, shown.Groups[1].Value.Replace(",", ""));
         }
 
+        /// <summary>The four jackpot labels show the server's four progs, read in reverse (ZA in order).</summary>
+        static void JackpotLabels(PlayerRun.Result run, bool reversed)
+        {
+            string screen = After(run, "> screen SceneSlotGame/Slot\n");
+            var shown = Regex.Matches(screen, @"JackpotUI\d \[ImageFont ""([0-9,]+)""\]").Cast<Match>().Select(m => long.Parse(m.Groups[1].Value.Replace(",", ""))).ToList();
+            Assert.True(shown.Count == 4 && !screen.Contains("JackpotUI4"), screen);
+            Assert.Equal(reversed ? shown.OrderByDescending(v => v) : shown.OrderBy(v => v), shown);
+        }
+
         [Fact]
         public void SPOpensTheChoiceFreeGameAndPlaysThePick()
         {
-            var run = Play("sp", "choice", "click UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Freespin\nclick SceneSlotGame/Freespin/BT02\n"
-                + "wait 6\nscreen UI/BottomUI/InfoText\nwait 24\nscreen UI\n");
+            // The pick's buttons are under its intro: the total-win popup shows none.
+            var run = Play("sp", "choice", "screen SceneSlotGame/Slot\nclick UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Freespin\nclick SceneSlotGame/Freespin/intro/BT02\n"
+                + "wait 6\nscreen UI/BottomUI/InfoText\n" + string.Concat(Enumerable.Repeat("wait 1\nscreen SceneSlotGame/Freespin\n", 9)) + "wait 15\nscreen UI\n");
+            JackpotLabels(run, true);
             string pick = After(run, "> screen SceneSlotGame/Freespin");
             Assert.Contains("BT01 [Button]", pick);
             Assert.Contains("BT03 [Button]", pick);
+            var after = Regex.Matches(run.Out, @"> wait 1\n> screen SceneSlotGame/Freespin\n([^>]*)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.Contains(after, shot => shot.Contains("totalwin"));
+            Assert.All(after, shot => Assert.DoesNotContain("BT0", shot));
             Assert.Contains("/slot/choice.php choice kind 2", run.Err);
             Assert.Contains("/slot/next.php next kind 2", run.Err);
             Assert.Matches(@"InfoText \[ImageFont ""[1-5]/5""\]", After(run, "> screen UI/BottomUI/InfoText"));
@@ -55,8 +69,9 @@ namespace Game.Tests
         {
             var picks = string.Concat(new[] { "01", "02", "03", "11", "12", "13", "21", "22", "23", "31", "32", "33" }.Select(m => "click SceneSlotGame/Freespin/pick/Moon" + m + "\n"));
             var run = Play("wj", "win,pay-2:0,jackpot=1,extras=[2],syms=[2049 1 2 4 8 16 1 2 4 8 32 1 2 4 8]",
-                "click UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\n" + picks + "wait 4\nscreen SceneSlotGame/Freespin\n"
+                "screen SceneSlotGame/Slot\nclick UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\n" + picks + "wait 4\nscreen SceneSlotGame/Freespin\n"
                 + "click SceneSlotGame/Freespin/jackpot/OKBT\nwait 32\nscreen UI\n");
+            JackpotLabels(run, true);
             Assert.Equal(12, Regex.Matches(After(run, "> screen SceneSlotGame/Freespin"), @"Moon\d\d \[Button\]").Count);
             string jackpot = run.Out.Substring(run.Out.LastIndexOf("> screen SceneSlotGame/Freespin"));
             Assert.Contains("Major", jackpot);
@@ -67,7 +82,8 @@ namespace Game.Tests
         [Fact]
         public void SSPlaysItsFreeSpins()
         {
-            var run = Play("ss", "freespin,win", "click UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\nwait 20\nscreen UI\n");
+            var run = Play("ss", "freespin,win", "screen SceneSlotGame/Slot\nclick UI/BottomUI/btnSpin\nwait 7\nscreen SceneSlotGame/Freespin\nwait 20\nscreen UI\n");
+            JackpotLabels(run, true);
             Assert.Contains("intro", After(run, "> screen SceneSlotGame/Freespin"));
             Assert.Equal(5, Regex.Matches(run.Err, "/slot/next.php next kind 11").Count);
             string screen = After(run, "> screen UI\n");
@@ -135,7 +151,8 @@ namespace Game.Tests
         {
             // Cells 2, 7 and 12 sticky; the pick pairs after extras[15]: spin-count level 2, multiplier level 1, line bet level 1.
             var run = Play("za", "freespin,extras=[0 0 1 0 0 0 0 1 0 0 0 0 1 0 0 61440 2 61441 1 5 1]",
-                "click UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Slot/PickLayer\nwait 10\nscreen SceneSlotGame/Slot/mulValue\nwait 25\nscreen UI\n");
+                "screen SceneSlotGame/Slot\nclick UI/BottomUI/btnSpin\nwait 6\nscreen SceneSlotGame/Slot/PickLayer\nwait 10\nscreen SceneSlotGame/Slot/mulValue\nwait 25\nscreen UI\n");
+            JackpotLabels(run, false);
             string pick = After(run, "> screen SceneSlotGame/Slot/PickLayer");
             Assert.Contains("spinSymbolsArray1(Clone)", pick);
             Assert.Contains("mulSymbolsArray0(Clone)", pick);

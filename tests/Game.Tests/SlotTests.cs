@@ -118,10 +118,14 @@ namespace Game.Tests
         [Fact]
         public void ABigWinShowsTheEffect()
         {
-            var run = Play("click UI/BottomUI/btnSpin\nwait 4.5\nscreen SceneSlotGame/Effect\n", "bigwin");
+            // Skip ends the count (a guest gets OK and Close), OK collects and closes the effect.
+            var run = Play("click UI/BottomUI/btnSpin\nwait 4.5\nscreen SceneSlotGame/Effect\nclick SceneSlotGame/Effect/PopupEffect/Skip\nwait 1\n"
+                + "click SceneSlotGame/Effect/PopupEffect/OK\nwait 1\nscreen SceneSlotGame/Effect\nscreen UI/BottomUI/btnSpin\n", "bigwin");
             string screen = After(run, "> screen SceneSlotGame/Effect");
             Assert.Contains("PopupEffect", screen);
             Assert.Matches("Bigwin|Megawin|Greatwin", screen);
+            Assert.Contains("[screen] no active object", After(run, "> wait 1\n> screen SceneSlotGame/Effect"));
+            Assert.Contains("btnSpin [Button]", After(run, "> screen UI/BottomUI/btnSpin"));
         }
 
         [Fact]
