@@ -197,6 +197,14 @@ namespace Player
                 at.gameObject.AddComponent<Button>().onClick.AddListener(() => call());
             }
             AnimationEvents(root, row["animation_events"] as JsonObject);
+            // What the clips of an animator state or trigger showed and hid ("state_objects": state ->
+            // {object path under the scene: active}), set as the state plays.
+            foreach (var s in (row["state_objects"] as JsonObject) ?? new JsonObject())
+            {
+                var set = s.Value.AsObject().Select(o => (go: root.transform.Find(o.Key).gameObject, active: (bool)o.Value)).ToList();
+                stateEvents.TryGetValue(s.Key, out Action fire);
+                stateEvents[s.Key] = fire + (() => set.ForEach(x => x.go.SetActive(x.active)));
+            }
             // Animation events that end the clip an effect slot starts ("effect_events": slot ->
             // "Class.Method()"), raised a second after the slot is shown.
             foreach (var e in (row["effect_events"] as JsonObject) ?? new JsonObject())

@@ -260,12 +260,17 @@ namespace Game.Tests
             const string free = "SceneSlotGame/Freespin";
             Session("rs", "freespin,win", (player, server) =>
             {
-                Assert.DoesNotContain("FreeCnt", player.Send("screen " + free));
+                Assert.DoesNotMatch("FreeCnt|CreditValue", player.Send("screen " + free));
                 player.Send("click UI/BottomUI/btnSpin");
                 Assert.Single(Regex.Matches(Until(player, free, "FreeCnt0", 12), "FreeCnt"));
                 Until(player, "UI/BottomUI/InfoText", "\"1/7\"", 12);
+                Until(player, "UI/BottomUI/InfoText", "\"7/7\"", 40);
+                // The result popup shows the round's win for its clip (a second): looked at each quarter second.
+                string result = Enumerable.Range(0, 80).Select(i => player.Send("wait 0.25\nscreen " + free)).First(s => s.Contains("CreditValue"));
+                Assert.True(Number(result, "CreditValue") > 0);
                 AssertFreeRound(player, server, 32, 7);
-                Assert.True(Number(player.Send("screen " + free), "CreditValue") > 0);
+                // The popup's end (Title's Default) hides its badge and win.
+                Assert.DoesNotMatch("FreeCnt|CreditValue", player.Send("screen " + free));
             });
         }
     }
