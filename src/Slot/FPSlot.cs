@@ -142,6 +142,16 @@ namespace SytaTo.Slot
 			EffectActive = 0;
 		}
 
+		/// <summary>
+		/// A skip during the win count also ends the jackpot popup's count (as GoldSlot.SkipResult).
+		/// </summary>
+		public override void SkipResult()
+		{
+			if (InWinCount)
+				FPFreespin.Skip();
+			base.SkipResult();
+		}
+
 		public bool isJackpotPopup()
 		{
 			return bucks >= 5 && bucks <= 9;

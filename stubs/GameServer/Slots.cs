@@ -8,11 +8,12 @@
 // Setting GAME_SERVER_FORCE (comma-separated) forces a feature on every spin, so that a run or a test
 // reaches it: "win", "lose", "bigwin" (wilds on every shown cell), "levelup" (the xp of the next
 // level), "freespin" (a free-spin round of 5, of the row's free_spins, or of ZA's pick), "bonus=N" (a line -2 pay
-// with bucks N; with "extras=[...]" the coin symbol under its nonzero cells), "choice" (the round
+// with bucks N, N total bets or on a row with jackpot_progs that jackpot's prog; with "extras=[...]"
+// the coin symbol under its nonzero cells), "choice" (the round
 // opens with the free-game pick), "pay-2:5" (a pay on line -2 with bucks 5), "mul:3" (line pays
 // multiplied by 3), "draw=[...]" (the symbols drawn, the pays theirs), "respin" (a paid spin answers
 // respin 1, the next 'next' respins free; a row with a respin_symbol holds it in a round of
-// respins), or "field=value" (that field of the reply, "[1 0 2]" an array, "\"5000\"" a string;
+// respins, 5-9 held paying a jackpot), or "field=value" (that field of the reply, "[1 0 2]" an array, "\"5000\"" a string;
 // "coin=N" also sets the player's coins).
 using System;
 using System.Collections.Generic;
@@ -357,9 +358,13 @@ namespace GameServer
                 lp["mul"] = extraSym - 10100;
                 lp["pay"] = (long)lp["ori"] * (extraSym - 10100);
             }
+            // A row's jackpot_progs (FP, Gold): the index in progs of the jackpot of bucks 5, 6, ... (the
+            // label that shows it); that jackpot pays its prog.
+            JsonArray jackpots = m.Row["jackpot_progs"] as JsonArray;
+            Func<long, long, long> jackpot = (b, pay) => jackpots != null && b >= 5 && b - 5 < jackpots.Count ? (long)Progs(m, bet)[(int)jackpots[(int)b - 5]] : pay;
             // A new held symbol gives the round's respins back; the respins pay no lines, and when they
             // run out (or every cell holds) the round pays the total bet a held symbol, on line -2
-            // with bucks their count (5-9 the jackpots).
+            // with bucks their count (5-9 the jackpots, their progs).
             if (holding)
             {
                 int held = respin ? play.Held.Count : 0;
@@ -371,17 +376,17 @@ namespace GameServer
                 }
                 if (respin && (play.RespinsLeft == 0 || play.Held.Count == syms.Length))
                 {
-                    long pay = total * play.Held.Count;
+                    long pay = jackpot(play.Held.Count, total * play.Held.Count);
                     play.RespinsLeft = 0;
-                    pays.Add(new JsonObject { ["line"] = -2, ["pos"] = play.Held.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = play.Held.Count });
+                    pays.Add(new JsonObject { ["line"] = -2, ["pos"] = play.Held.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = play.Held.Count, ["prog"] = pay });
                 }
             }
             // "bonus=N": a line -2 pay (the jackpot or coin bonus the features read) with bucks N,
-            // N times the total bet, its prog the same.
+            // N times the total bet (a row's jackpot of bucks N its prog), its prog the same.
             string bonus = forced.FirstOrDefault(f => f.StartsWith("bonus="));
             if (bonus != null)
             {
-                long b = long.Parse(bonus.Substring(6)), pay = total * b;
+                long b = long.Parse(bonus.Substring(6)), pay = jackpot(b, total * b);
                 pays.Add(new JsonObject { ["line"] = -2, ["pos"] = coinCells.Sum(c => 1 << c), ["pay"] = pay, ["oripay"] = pay, ["ori"] = pay, ["mul"] = 0, ["bucks"] = b, ["prog"] = pay });
             }
             // "mul:3": every line pay multiplied by 3 (pays[].mul, ori the pay before it).

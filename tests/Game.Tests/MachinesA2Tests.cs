@@ -96,11 +96,10 @@ namespace Game.Tests
         public void FPHoldsItsPiggiesThroughTheRespinsAndPaysTheJackpotOfTheirCount()
         {
             const string free = "SceneSlotGame/Freespin", slot = "SceneSlotGame/Slot";
-            // The jackpot pays three times the held piggies' total bets (mul:3), a big win as the game's jackpots are:
-            // its popup holds the reels until its OK (the count ends at about 40 s).
-            string ok = string.Concat(Enumerable.Range(0, 5).Select(i => "click " + free + "/jackpotView" + i + "/OKBT\n"));
-            var run = Play("Stage(Clone)", "fp", "click UI/BottomUI/btnBetPlus\nwait 1\nscreen " + slot + "/JackpotUI5\n" + Spin + string.Concat(Enumerable.Repeat("wait 0.5\nscreen " + free + "\n", 8)) + "screen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 28\nscreen " + slot
-                + "\nscreen SceneSlotGame/Game\nwait 14\nscreen " + free + "\nscreen UI/BottomUI/btnSpin\n" + ok + "wait 1\nscreen " + free + "\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "respin,mul:3");
+            // The jackpot, a big win: its popup holds the reels until its OK; Skip ends its count.
+            string views = string.Concat(Enumerable.Range(0, 5).Select(i => "click " + free + "/jackpotView" + i + "/{0}\n"));
+            var run = Play("Stage(Clone)", "fp", "click UI/BottomUI/btnBetPlus\nwait 1\nscreen " + slot + "/JackpotUI5\n" + Spin + string.Concat(Enumerable.Repeat("wait 0.5\nscreen " + free + "\n", 8)) + "screen " + slot + "\nscreen UI/BottomUI/textTotalBet\nwait 30\nscreen " + slot
+                + "\nscreen SceneSlotGame/Game\nscreen " + free + "\n" + string.Format(views, "SkipBT") + "wait 2\nscreen " + free + "\nscreen UI/BottomUI/btnSpin\n" + string.Format(views, "OKBT") + "wait 1\nscreen " + free + "\nscreen UI/BottomUI/textTotalWin\nscreen " + Balance + "\n", "respin");
             // The respin popup shows no jackpot view.
             var popups = Regex.Matches(run.Out, @"> wait 0.5\n> screen SceneSlotGame/Freespin\n([^>]*)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             Assert.Contains(popups, p => p.Contains("respin"));
@@ -111,15 +110,17 @@ namespace Game.Tests
             string end = run.Out.Substring(run.Out.LastIndexOf("> screen " + slot));
             int held = Regex.Matches(end, @"Reel\d\n    sym128\(Clone\)").Count;
             Assert.Matches(@"Reel3\n    sym128\(Clone\)[^R]*Reel4\n    sym128\(Clone\)[^R]*Reel5\n    sym128\(Clone\)", end);
-            // The last respin pays the total bet a piggy, a jackpot of their count (bucks): its view counts to the win.
+            // The last respin pays the jackpot of the piggies' count (bucks): the prog its label shows (bucks-5).
             long bet = Number(After(run, "> screen UI/BottomUI/textTotalBet"), "textTotalBet");
             long win = Number(After(run, "> screen UI/BottomUI/textTotalWin"), "textTotalWin");
-            Assert.Equal(3 * held * bet, win);
+            Assert.Equal(Number(end, "JackpotUI" + (held - 5), "ImageFont"), win);
             // A bet change answers the jackpots; the last shows three total bets.
             Assert.Equal(3 * bet, Number(After(run, "> screen " + slot + "/JackpotUI5"), "JackpotUI5", "ImageFont"));
             Assert.Contains("jackpotAni" + (held - 4), After(run, "> screen SceneSlotGame/Game"));
-            string view = After(run, "> wait 14\n> screen " + free);
-            Assert.Contains("jackpotView" + (held - 5) + "\n    OKBT [Button]", view);
+            Assert.Contains("jackpotView" + (held - 5) + "\n    SkipBT [Button]", end);
+            // Skipped, the view's count shows the win and OK and Close come; the spin waits for OK.
+            string view = After(run, "> wait 2\n> screen " + free);
+            Assert.Contains("jackpotView" + (held - 5) + "\n    OKBT [Button]\n    CloseBT [Button]", view);
             Assert.Equal(win, Number(view, "JackpotText", "ImageFont"));
             Assert.Contains("btnSpin [Button disabled]", After(run, "> screen UI/BottomUI/btnSpin"));
             Assert.Contains("[screen] no active object", After(run, "> wait 1\n> screen " + free));

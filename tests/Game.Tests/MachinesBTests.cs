@@ -165,20 +165,25 @@ namespace Game.Tests
         [Fact]
         public void GoldCountsItsJackpotOfBucksFive()
         {
-            // Bucks 5, paid 15 times the total bet (mul:3): a big win, as the game's jackpots are.
-            Session("gold", "bonus=5,mul:3", (player, server) =>
+            // Bucks 5: the jackpot of the first label (progs read from the end), a big win.
+            Session("gold", "bonus=5", (player, server) =>
             {
+                long prog = Number(player.Send("screen SceneSlotGame/Slot/JackpotUI0"), "JackpotUI0");
                 player.Send("click UI/BottomUI/btnSpin");
                 // The full layout (its background) opens 2 s after the coin effect.
                 string popup = Until(player, "SceneSlotGame/Freespin", "jackpotBg", 15);
                 Assert.Contains("jackpotCnt0", popup);
                 Assert.True(!popup.Contains("jackpotCnt1"), popup);
                 Assert.True(Number(popup, "CountText") > 0, popup);
-                // Skip ends the count, OK closes the popup.
-                player.Send("click SceneSlotGame/Freespin/jackpot/SkipBT\nwait 1");
-                Assert.Contains("OKBT [Button]", player.Send("screen SceneSlotGame/Freespin/jackpot"));
+                // Skip ends the count and OK and Close come; the spin waits for OK, which closes the popup.
+                string skipped = player.Send("click SceneSlotGame/Freespin/jackpot/SkipBT\nwait 1\nscreen SceneSlotGame/Freespin");
+                Assert.Contains("OKBT [Button]\n    CloseBT [Button]", skipped);
+                Assert.Contains("btnSpin [Button disabled]", player.Send("screen UI/BottomUI/btnSpin"));
                 Assert.Contains("[screen] no active object", player.Send("click SceneSlotGame/Freespin/jackpot/OKBT\nwait 1\nscreen SceneSlotGame/Freespin"));
-                Assert.True(ServerCoin(server, 30) >= 50000 - 450 + 6750, server.Output);
+                // The pay is the label's prog (the label counts up to it from 90 % of it).
+                long win = Number(skipped, "CountText");
+                Assert.InRange(prog, win * 9 / 10, win);
+                Assert.Equal(50000 - 450 + win, ServerCoin(server, 30));
                 AssertBalanceFromServer(player, server, 30);
             });
         }
