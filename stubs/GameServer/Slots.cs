@@ -57,6 +57,13 @@ namespace GameServer
             return v.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).ToList();
         }
 
+        /// <summary>A forced array ("extras=[1 0 2]", "draw=[...]"); null when not forced.</summary>
+        static long[] ForcedArray(List<string> forced, string field)
+        {
+            string f = forced.FirstOrDefault(x => x.StartsWith(field + "="));
+            return f == null ? null : JsonNode.Parse(f.Substring(field.Length + 1).Replace(' ', ',')).AsArray().Select(v => (long)v).ToArray();
+        }
+
         /// <summary>The slot requests, by path; null for the others.</summary>
         JsonObject HandleSlot(ApiRequest req)
         {
@@ -265,18 +272,17 @@ namespace GameServer
             // "bonus=N" with "extras=[...]" (BC's coin values): the row's coin symbol under each
             // nonzero value, and those cells the bonus pay's pos.
             int coin = Symbols(m).Where(s => (string)s["role"] == "coin").Select(s => (int)s["code"]).FirstOrDefault();
-            string values = coin != 0 && forced.Any(f => f.StartsWith("bonus=")) ? forced.FirstOrDefault(f => f.StartsWith("extras=")) : null;
-            int[] coinCells = values == null ? new int[0] : JsonNode.Parse(values.Substring(7).Replace(' ', ',')).AsArray()
-                .Select((v, i) => (int)v > 0 ? i : -1).Where(i => i >= 0).ToArray();
+            long[] values = coin != 0 && forced.Any(f => f.StartsWith("bonus=")) ? ForcedArray(forced, "extras") : null;
+            int[] coinCells = values == null ? new int[0] : values.Select((v, i) => v > 0 ? i : -1).Where(i => i >= 0).ToArray();
             for (int tries = 0; tries < 5000; tries++)
             {
                 syms = Draw(m, reels, rows, forced.Contains("bigwin"), free);
                 // "draw=[...]": the symbols drawn, so that the pays and extras follow them ("syms=" only
                 // replaces the reply's).
-                string given = forced.FirstOrDefault(f => f.StartsWith("draw="));
+                long[] given = ForcedArray(forced, "draw");
                 if (given != null)
                 {
-                    syms = JsonNode.Parse(given.Substring(5).Replace(' ', ',')).AsArray().Select(v => (int)v).ToArray();
+                    syms = given.Select(v => (int)v).ToArray();
                 }
                 foreach (KeyValuePair<string, JsonNode> t in trigger ?? new JsonObject())
                 {
@@ -321,8 +327,8 @@ namespace GameServer
             long pickSpins = 0, prize = 0;
             if (pickRow != null && !free && forced.Contains("freespin"))
             {
-                string given = forced.FirstOrDefault(f => f.StartsWith("extras="));
-                List<long> extras = given != null ? JsonNode.Parse(given.Substring(7).Replace(' ', ',')).AsArray().Select(v => (long)v).ToList() : new List<long>(new long[15]);
+                long[] given = ForcedArray(forced, "extras");
+                List<long> extras = new List<long>(given ?? new long[15]);
                 for (int n = given != null ? 0 : 1 + _random.Next(4); n > 0; n--)
                 {
                     long kind = 61440 + _random.Next(3);
@@ -420,9 +426,7 @@ namespace GameServer
                 special["prog"] = 40 * bet * line;
                 if (wheels != null && (int)special["line"] == -1)
                 {
-                    string given = forced.FirstOrDefault(g => g.StartsWith("extras="));
-                    stops = given != null ? JsonNode.Parse(given.Substring(7).Replace(' ', ',')).AsArray().Select(v => (long)v).ToArray()
-                        : new long[] { _random.Next(wheels["left"].AsArray().Count), _random.Next(wheels["right"].AsArray().Count), -1 };
+                    stops = ForcedArray(forced, "extras") ?? new long[] { _random.Next(wheels["left"].AsArray().Count), _random.Next(wheels["right"].AsArray().Count), -1 };
                     long sides = bet * ((stops[0] >= 0 ? (long)wheels["left"][(int)stops[0]] : 0) + (stops[1] >= 0 ? (long)wheels["right"][(int)stops[1]] : 0));
                     long center = stops[2] >= 0 ? (long)wheels["center"][(int)stops[2]] : 1;
                     special["pay"] = center < 10 ? sides * center : center < 10000 ? sides + bet * center : sides;
