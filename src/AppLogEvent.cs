@@ -122,9 +122,8 @@ namespace SytaTo
 			Dictionary<string, object> eventParams = new Dictionary<string, object>();
 			const string eventName = "app-login";
 
-			// The cast binds before the multiply, so seconds are cut to a whole number first and
-			// then scaled: 1.7 becomes 1, sent as 1000; 0.9 is sent as 0.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds are scaled to milliseconds before the cast: 1.7 is sent as 1700; 0.9 as 900.
+			eventParams["elap"] = (int)(elap * 1000);
 			eventParams["state"] = state? 1:0;
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
@@ -151,8 +150,8 @@ namespace SytaTo
 			Dictionary<string, object> eventParams = new Dictionary<string, object>();
 			const string eventName = "app-load";
 
-			// Same whole-second cut as the login event: 2.4 seconds is sent as 2000.
-			eventParams["elap"] = (int)elap * 1000;
+			// Same millisecond scaling as the login event: 2.4 seconds is sent as 2400.
+			eventParams["elap"] = (int)(elap * 1000);
 			eventParams["state"] = state? 1:0;
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
@@ -163,8 +162,8 @@ namespace SytaTo
 			Dictionary<string, object> eventParams = new Dictionary<string, object>();
 			const string eventName = "app-meta";
 
-			// Whole seconds times 1000, so any fraction of a second is dropped before scaling.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast, so fractions of a second are kept as milliseconds.
+			eventParams["elap"] = (int)(elap * 1000);
 			eventParams["state"] = state? 1:0;
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
@@ -175,8 +174,8 @@ namespace SytaTo
 			Dictionary<string, object> eventParams = new Dictionary<string, object>();
 			const string eventName = "app-info";
 			
-			// Whole seconds times 1000; a value under one second is sent as 0.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast; a value under one second keeps its milliseconds.
+			eventParams["elap"] = (int)(elap * 1000);
 			eventParams["state"] = state? 1:0;
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
@@ -196,8 +195,8 @@ namespace SytaTo
 			Dictionary<string, object> eventParams = new Dictionary<string, object>();
 			const string eventName = "conn-lost";
 			
-			// Whole seconds times 1000, so a 0.5 second loss is sent as 0.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast, so a 0.5 second loss is sent as 500.
+			eventParams["elap"] = (int)(elap * 1000);
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
 		}
@@ -207,8 +206,8 @@ namespace SytaTo
 			Dictionary<string, object> eventParams = new Dictionary<string, object>();
 			const string eventName = "conn-problem";
 			
-			// Whole seconds times 1000, fraction dropped before scaling.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast, fraction kept as milliseconds.
+			eventParams["elap"] = (int)(elap * 1000);
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
 		}
@@ -622,8 +621,8 @@ namespace SytaTo
 
 			eventParams["slotid"] = slotKind;
 			eventParams["initbet"] = initbet;
-			// Whole seconds times 1000: 3.8 is sent as 3000.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast: 3.8 is sent as 3800.
+			eventParams["elap"] = (int)(elap * 1000);
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
 			// Only the name goes to the social network; slot id, bet and timing stay in the
@@ -637,8 +636,8 @@ namespace SytaTo
 			const string eventName = "slot-enter";
 
 			eventParams["slotid"] = slotKind;
-			// Whole seconds times 1000, fraction dropped before scaling.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast, fraction kept as milliseconds.
+			eventParams["elap"] = (int)(elap * 1000);
 
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
 			// As with the initial bet event, the social network copy carries no parameters.
@@ -686,8 +685,8 @@ namespace SytaTo
 			eventParams["lob"] = lob;
 			eventParams["bet"] = bet;
 			eventParams["line"] = line;
-			// Whole seconds times 1000, fraction dropped before scaling.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast, fraction kept as milliseconds.
+			eventParams["elap"] = (int)(elap * 1000);
 			
 			AWSManager.Instance.SendLogEvent(eventName, 0, eventParams);
 		}
@@ -719,8 +718,8 @@ namespace SytaTo
 			// auto is sent as 1 or 0.
 			eventParams["auto"] = auto? 1:0;
 			eventParams["pay"] = pay;
-			// Whole seconds times 1000, fraction dropped before scaling.
-			eventParams["elap"] = (int)elap * 1000;
+			// Seconds times 1000 before the cast, fraction kept as milliseconds.
+			eventParams["elap"] = (int)(elap * 1000);
 			
 			// The free-game keys are sent only when freegame is positive, so for a plain spin they
 			// are absent rather than zero.
