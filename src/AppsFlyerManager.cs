@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using LitJson;
 using UnityEngine;
 
@@ -124,9 +125,9 @@ namespace SytaTo
         {
             var dic = new Dictionary<string, string>();
             dic.Add("af_currency", currency);
-            // The "##.##" format drops leading zeros, so 0.99 becomes ".99", and a value of 0
-            // gives an empty string.
-            dic.Add("af_revenue", value.ToString("##.##"));
+            // The "0.##" format keeps the leading zero, and the invariant culture always uses a
+            // dot as the decimal separator.
+            dic.Add("af_revenue", value.ToString("0.##", CultureInfo.InvariantCulture));
             dic.Add("af_quantity", "1");
             AppsFlyer.trackRichEvent("af_purchase", dic);
         }
