@@ -117,6 +117,11 @@ namespace AssetBundles
 			{
 				_instance = (AssetBundleManager)this;
 			}
+			else if (_instance != this)
+			{
+				Destroy(this);
+				return;
+			}
 
 			// Set only once per process so a second instance keeps the same timestamp passed to
 			// catalog parsing.
@@ -186,7 +191,10 @@ namespace AssetBundles
                 return;
             }
 
-            AssetBundleManager.SetAssetBundleMeta(json);
+            if (!AssetBundleManager.SetAssetBundleMeta(json))
+            {
+                return;
+            }
 
             meta.state = DownloadState.COMPLETE;
             lock (lockObj)
@@ -833,8 +841,8 @@ namespace AssetBundles
 				}
 			}
 
-			// When no pack is complete the old file is left untouched, so a deleted last pack
-			// still appears in it.
+			// When no pack is complete the old file is removed, so a deleted last pack does not
+			// remain in it.
 			if (downloadedMetas.Count > 0)
 			{
 				string json = Utility.ToJsonAssetBundleMeta(downloadedMetas);
@@ -842,6 +850,10 @@ namespace AssetBundles
 				{
 					File.WriteAllText(download_meta, json);
 				}
+			}
+			else if (File.Exists(download_meta))
+			{
+				File.Delete(download_meta);
 			}
 
         }
@@ -1009,8 +1021,18 @@ namespace AssetBundles
                 // only past one decimal share a file name.
                 bundle.fileName = $"{bundle.name}_{bundle.version:#0.0}";
 
-                if(AssetBundleManager.metas.ContainsKey(bundle.name))
+                AssetBundleMeta oldItem = null;
+                if(AssetBundleManager.metas.TryGetValue(bundle.name, out oldItem))
                 {
+                    bundle.assetBundle = oldItem.assetBundle;
+                    if (oldItem.state == DownloadState.COMPLETE && !oldItem.permanent && !oldItem.meta)
+                    {
+                        downloadedSlots--;
+                        if (downloadedSlots < 0)
+                        {
+                            downloadedSlots = 0;
+                        }
+                    }
                     AssetBundleManager.metas.Remove(bundle.name);
                 }
                 AssetBundleManager.metas.Add(bundle.name, bundle);
