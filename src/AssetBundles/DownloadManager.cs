@@ -158,7 +158,7 @@ namespace AssetBundles
                 }
                 else
                 {
-                    if (AssetBundleManager.IsStop() == false)
+                    if (AssetBundleManager.IsStop() == false && !(item.status_code >= 400 && item.status_code < 500))
                     {
                         availableSize = AssetBundleManager.CheckAvailableSpace();
 
@@ -363,7 +363,7 @@ namespace AssetBundles
                 success = true;
                 item.progress = 1f;
 
-                if (appQuit == true)
+                if (appQuit == true || AssetBundleManager.IsStop() == true || (item.meta == true && item.recv_bytes < item.content_length))
                 {
                     success = false;
                     item.progress = 0f;
