@@ -204,6 +204,8 @@ namespace AssetBundles
         public static void MakeAssetBundleMeta(string path, string[] assetBundleList, bool gzipCompress)
         {
             string platform = Utility.GetPlatformName();
+            if (string.IsNullOrEmpty(platform))
+                return;
             string outFileName = GetAssetBundleMetaName();
             bool progressive = false;
             if (platform.Equals("Android") || platform.Equals("iOS"))
@@ -236,9 +238,6 @@ namespace AssetBundles
 
                 // get practical file size
                 meta.orgSize = GetFileSize(originPath);
-
-                // Copy file bundle version with ZIP! compress and rename manifest file
-                path2 = Utility.CopyBundleVersion(path, assetBundleName, meta.version, gzipCompress);
 
                 // Create hashcode
                 meta.code = GetAssetBundleHash128(meta.name, meta.version);
@@ -276,6 +275,9 @@ namespace AssetBundles
 
                 if (assetBundle != null)
                     assetBundle.Unload(true);
+
+                // Copy file bundle version with ZIP! compress and rename manifest file
+                path2 = Utility.CopyBundleVersion(path, assetBundleName, meta.version, gzipCompress);
             }
 
             path2 = Path.Combine(path, outFileName);
