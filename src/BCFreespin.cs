@@ -120,6 +120,7 @@ public class BCFreespin : MonoBehaviour {
 
 	public void Hide()
 	{
+		CancelInvoke ("Hide");
 		gameObject.SetActive (false);
 		intro.SetActive (false);
 		totalwin.SetActive (false);
