@@ -122,15 +122,15 @@ namespace SytaTo
 				return;
 			}
 
-			// Only checks within the last 24 hours. The banner hides only on the tick where the
-			// remaining seconds are exactly 0.
+			// Only checks within the last 24 hours. The banner hides on the first tick where the
+			// remaining seconds are 0 or less.
 			int nSec = (int)(_bingoData.etime - TimeUtil.GetTimeStamp (true));
 			if( nSec > 24*60*60) {
 				return;
 			}
 
 			long _diffSec = _bingoData.etime - TimeUtil.GetTimeStamp (true);
-			if (_diffSec == 0)
+			if (_diffSec <= 0)
 			{
 				_bingoData.isStart = false;
 				Hide (false);

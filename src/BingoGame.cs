@@ -323,7 +323,7 @@ namespace SytaTo
 				long expireTime = bingoData.etime - TimeUtil.GetTimeStamp (true);
 				_eventTime.text = TimeUtil.GetLeftTime(expireTime);
 
-				if (expireTime == 0L) {
+				if (expireTime <= 0L) {
 
 					Hide (false);
 					bingoData.isStart = false;

@@ -1468,14 +1468,14 @@ namespace SytaTo
             }
 
             // The expiry string is parsed with Convert.ToDateTime and compared to UTC now. Within
-            // a day of it, the game is stopped only when the timestamps match to the exact second.
+            // a day of it, the game is stopped on the first check at or past the expiry second.
             System.DateTime nowTime = System.DateTime.UtcNow;
             var diff = System.Convert.ToDateTime(bingo.expire).Subtract(nowTime);
             if (diff.Days <= 1)
             {
                 long diffSec = bingo.etime - TimeUtil.GetTimeStamp(true);
 
-                if (diffSec == 0)
+                if (diffSec <= 0)
                 {
                     bingo.isStart = false;
                 }
