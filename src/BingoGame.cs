@@ -206,7 +206,7 @@ namespace SytaTo
 				}
 
 				BoardMatrix matrix = new BoardMatrix();
-				matrix.number = bingoData.matrix[i];
+				matrix.number = bingoData.matrix.Count > 0 ? bingoData.matrix[i] : 0;
 				matrix.target = no;
 
 				_matrix.Add(matrix);
