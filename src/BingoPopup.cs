@@ -234,9 +234,11 @@ namespace SytaTo {
             BingoGameData bingoData = CGameManager.Instance.BingoGameData;
 
             Button okButton = ObjectUtil.Find(parent, "Btn_Close", true).GetComponent<Button>();
+            okButton.onClick.RemoveAllListeners();
             okButton.onClick.AddListener(OnButtonClose);
 
             Button collectButton = ObjectUtil.Find(parent, "Btn_Collect", true).GetComponent<Button>();
+            collectButton.onClick.RemoveAllListeners();
             // bingoData is captured by reference, so the stage read happens at click time.
             collectButton.onClick.AddListener(() => { OnButtonGoToStage(bingoData.stage); });
 
