@@ -212,7 +212,7 @@ namespace SytaTo
 
         IEnumerator ActiveState()
         {
-            while (!_imageDownload &&
+            while (!_imageDownload ||
                 !_isShow)
             {
                 yield return null;
