@@ -188,6 +188,7 @@ namespace SytaTo
 			// Sends a gift back to the sender before _sendUserId is cleared; this relies on the
 			// single id set by OnCollectGift.
 			_parent.SendGiftBack (_sendUserId);
+			string claimedId = _sendUserId;
 
 			_sendUserId = string.Empty;
 			_collectUI.btnCollect.enabled = true;		// normal(밝은 텍스처)
@@ -204,21 +205,10 @@ namespace SytaTo
 			// The cell stays visible with the coin amount for 1.5 seconds before the gift is
 			// removed and the list is rebuilt.
 			DOVirtual.DelayedCall(1.5f, delegate {
-				RemoveGiftCell (GiftType.facebook);
-			});
-		}
-
-		/// <summary>
-		/// After removal the table reloads and this cell may be rebound to another gift, so it must
-		/// run last.
-		/// </summary>
-		private void RemoveGiftCell(GiftType kind)
-		{
-			if (_collectGift != null) {
-				GiftManager.Instance.RemoveFBGift(_collectGift.fromid, kind);
+				GiftManager.Instance.RemoveFBGift(claimedId, GiftType.facebook);
 				_parent.RefreshTableView ();
-                _parent.GiftLayer.RefreshCollect();
-			}
+				_parent.GiftLayer.RefreshCollect();
+			});
 		}
 
 		/// <summary>
@@ -243,6 +233,7 @@ namespace SytaTo
 
 			_parent.RefreshNewBadge ();
 
+			string claimedId = _sendUserId;
 			_sendUserId = string.Empty;
 			_collectUI.btnHeart.enabled = true;			// normal(밝은 텍스처)
 			_collectUI.btnHeart.interactable = false;	// Hilight(어두운 텍스처)
@@ -265,7 +256,7 @@ namespace SytaTo
 			}
 			// Removed from the gift manager right away, but the table is refreshed only through
 			// the close callback.
-			GiftManager.Instance.RemoveFBGift (_collectGift.fromid, GiftType.heart);
+			GiftManager.Instance.RemoveFBGift (claimedId, GiftType.heart);
 
 			dlg.Init (giftClaim, _parent.GiftLayer.LobbyScene);
 			dlg.SetMoreCollectCallback (MoreHeartGiftCallback);
@@ -283,7 +274,8 @@ namespace SytaTo
         private void OnMysteryGiftCallback() 
 		{
 			DOVirtual.DelayedCall(0.1f, delegate {
-				RemoveGiftCell (GiftType.heart);
+				_parent.RefreshTableView ();
+				_parent.GiftLayer.RefreshCollect();
 			});
 		}
         
