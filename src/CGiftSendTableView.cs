@@ -166,7 +166,7 @@ namespace SytaTo
                 int cnt2 = (_lstSend.Count - 1) % 2;
                 m_numRows = cnt1 + cnt2 + 1;
             } else {
-                m_numRows = 1;
+                m_numRows = _lstSend.Count > 0 ? 1 : 0;
             }
 
             ReloadData ();
