@@ -376,10 +376,11 @@ namespace SytaTo
             _downloadingImages.TryGetValue(www.url, out download);
             if (www.isDone && www.error == null && download != null)
             {
-                if (www.texture)
+                Texture2D downloaded = www.texture;
+                if (downloaded)
                 {
-                    SaveAndCacheDownloadImage(download, www.texture);
-                    download.InvokeCallback(www.texture);
+                    SaveAndCacheDownloadImage(download, downloaded);
+                    download.InvokeCallback(downloaded);
                 }
                 else
                 {
