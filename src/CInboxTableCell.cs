@@ -181,8 +181,8 @@ namespace SytaTo {
         string remainTime = TimeUtil.GetDueDate(inboxGift.remain);
         _inboxUI.txtContent.text = string.Format("{0} <color=#AFAFAFFF><size=23>  / {1}</size></color>", inboxGift.content, remainTime);
 
-        _inboxUI.btnCollect.onClick.RemoveAllListeners();
-        _inboxUI.btnCollect.gameObject.SetActive(false);
+        _inboxUI.btnClaim.onClick.RemoveAllListeners();
+        _inboxUI.btnClaim.gameObject.SetActive(false);
 
         _inboxUI.btnMysteryTexts.gameObject.SetActive(true);
         _inboxUI.btnMysteryTexts.onClick.RemoveAllListeners();
@@ -198,8 +198,8 @@ namespace SytaTo {
         string remainTime = TimeUtil.GetDueDate(inboxGift.remain);
         _inboxUI.txtContent.text = string.Format("{0} <color=#AFAFAFFF><size=23>  / {1}</size></color>", inboxGift.content, remainTime);
 
-        _inboxUI.btnCollect.onClick.RemoveAllListeners();
-        _inboxUI.btnCollect.gameObject.SetActive(false);
+        _inboxUI.btnClaim.onClick.RemoveAllListeners();
+        _inboxUI.btnClaim.gameObject.SetActive(false);
 
         _inboxUI.btnMysteryTexts.gameObject.SetActive(true);
         _inboxUI.btnMysteryTexts.onClick.RemoveAllListeners();
