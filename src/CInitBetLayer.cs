@@ -218,8 +218,9 @@ namespace SytaTo
                 {
                     ObjectUtil.Find(go, "BTEFF", true).SetActive(true);
                 }
-                // A new listener is added on every call, and OnButtonPlay calls this method again,
-                // so each press adds one more listener to every button.
+                // Runtime listeners are cleared before adding one, because OnButtonPlay calls this
+                // method again; each button keeps a single listener.
+                btn.onClick.RemoveAllListeners();
                 btn.onClick.AddListener(() => OnButtonPlay(go, btn, slot));
             }
         }
