@@ -444,7 +444,8 @@ namespace SytaTo
                 else
                 {
                     int store = (int)PlatformInfo.GetDeviceKind();
-                    if(store == User.UpdateStoreId && User.SupportVersion.CompareTo("1.3.4") > 0)
+                    Version supportVersion;
+                    if(store == User.UpdateStoreId && Version.TryParse(User.SupportVersion, out supportVersion) && supportVersion > new Version("1.3.4"))
                     {
                         CreateUpdateCheckLayer();
                         _updateAppLayer.Show(_popUI);
@@ -641,7 +642,7 @@ namespace SytaTo
 
             while (meta != null)
             {
-                if (meta.IsDownloaded())
+                if (meta.IsDownloaded() || meta.GetState() == DownloadState.ERROR)
                 {
                     break;
                 }

@@ -1205,9 +1205,8 @@ namespace SytaTo
 				GameObject objBtnOption = ObjectUtil.Find(_topUI, "Btn_Option", true);
 				GameObject objNew		= ObjectUtil.Find(objBtnOption, "New", true);
 
-				// This is an ordinal string comparison, not a numeric one: "1.3.10" sorts before
-				// "1.3.4".
-				if (GameUser.Instance.SupportVersion.CompareTo("1.3.4") > 0)
+				Version supportVersion;
+				if (Version.TryParse(GameUser.Instance.SupportVersion, out supportVersion) && supportVersion > new Version("1.3.4"))
 				{
 					objNew.SetActive(true);
 				}
