@@ -116,6 +116,7 @@ namespace SytaTo
             if (_layer == null)
                 return false;
 
+            _popupMap[prefabName] = _layer;
             return true;
         }
 
