@@ -74,7 +74,7 @@ namespace SytaTo
       TimeSpan span = Now - (new System.DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime());
       int ts = (int)span.TotalSeconds;
       param.Add("ts", ts);
-      param.Add("version", _version.ToString("F1"));
+      param.Add("version", _version.ToString("F1", System.Globalization.CultureInfo.InvariantCulture));
       param.Add("appid", CGameManager.Instance.APP_ID);
       param.Add("sessid", sessId);
       param.Add("domain", "7L");
@@ -168,13 +168,13 @@ namespace SytaTo
       }
       else if(method == HTTPMethods.Post && param != null)
       {
-        _uri += string.Format(DEFAULT_QUERY_FORMAT, sessId, CGameManager.Instance.APP_ID, _version);
+        _uri += string.Format(System.Globalization.CultureInfo.InvariantCulture, DEFAULT_QUERY_FORMAT, sessId, CGameManager.Instance.APP_ID, _version);
 
         DateTime Now = System.DateTime.Now.ToLocalTime();
         TimeSpan span = Now - (new System.DateTime(1970, 1, 1, 0, 0, 0, 0).ToLocalTime());
         int ts = (int)span.TotalSeconds;
         param.Add("ts", ts);
-        param.Add("version", _version.ToString("F1"));
+        param.Add("version", _version.ToString("F1", System.Globalization.CultureInfo.InvariantCulture));
         param.Add("appid", CGameManager.Instance.APP_ID);
 
         param.Add("sessid", sessId);
