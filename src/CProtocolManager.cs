@@ -71,6 +71,10 @@ public class CProtocolManager : MonoBehaviour
 
   public void CheckProtocolStatus(string status)
   {
+    if (_loadingCallback != null)
+    {
+      _loadingCallback(false, status);
+    }
   }
 
   public void errWebEnterCallBack(string obj)
@@ -111,6 +115,12 @@ public class CProtocolManager : MonoBehaviour
         break;
         case RequestItem.Vault:
           CWebProtocol.Vault((int)Slot.SlotGameType.Golden16Lines).Call(okRequestCallback, errWebEnterCallBack);
+        break;
+        default:
+          if(CGameManager.Instance.Place > -1)
+          {
+          CTopScene.Instance.ShowWaitSpinner(false);
+          }
         break;
       }
 
