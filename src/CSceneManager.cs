@@ -644,9 +644,11 @@ namespace SytaTo {
                     foreach (var mat in render.materials)
                     {
                         var shader = mat.shader;
-                        // The shader found by name is kept only in a local variable and is not
-                        // assigned back to the material.
+                        // The shader found by name is assigned back to the material.
                         shader = Shader.Find(shader.name);
+                        if (null != shader) {
+                            mat.shader = shader;
+                        }
                     }
                 }
             }
@@ -695,6 +697,8 @@ namespace SytaTo {
 
             AssetBundleMeta asset = AssetBundleManager.Instance.Load(assetBundle);
             if (null == asset) {
+                _loadingScene = false;
+                ReplaceScene = false;
                 yield break;
             }
 
@@ -708,6 +712,8 @@ namespace SytaTo {
             totalTime += elapsedTime;
             
             if (asset.GetState() == DownloadState.ERROR) {
+                _loadingScene = false;
+                ReplaceScene = false;
                 yield break;
             }
 
@@ -849,7 +855,7 @@ namespace SytaTo {
             CTopScene.Instance.ShowWaitSpinner(true);
 
             // Asks the server for entry before anything is downloaded. Entry is never attempted on
-            // error, and ReplaceScene stays set.
+            // error, and ReplaceScene is then cleared.
             CSlotProtocol.SlotEnter(-1).Call(okEnterCallback, errEnterCallBack, false);
         }
 
@@ -933,6 +939,7 @@ namespace SytaTo {
 
         private void errEnterCallBack(string obj) {
             CTopScene.Instance.ShowWaitSpinner(false);
+            ReplaceScene = false;
             CProtocolManager.Instance.CheckProtocolStatus(obj);
         }        
 
