@@ -108,9 +108,9 @@ public class CSettingLayer : CPopupLayer
         GameObject newBadge = ObjectUtil.Find(updateBtn.gameObject, "New");
         newBadge.SetActive(false);
         Text version = ObjectUtil.Find(updateBtn.gameObject, "Version").GetComponent<Text>();
-        // Ordinal string comparison, not numeric: "1.10.0" sorts below "1.3.4", so a two-digit
-        // part is not treated as newer.
-        if (GameUser.Instance.SupportVersion.CompareTo("1.3.4") > 0)
+        // Numeric comparison of each dot-separated part, so "1.10.0" is newer than "1.3.4".
+        Version supportVersion;
+        if (Version.TryParse(GameUser.Instance.SupportVersion, out supportVersion) && supportVersion > new Version("1.3.4"))
         {
             newBadge.SetActive(true);
             updateBtn.interactable = true;
