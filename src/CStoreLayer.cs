@@ -156,8 +156,11 @@ namespace SytaTo
                 _rookieCheck.enabled = false;
                 _highCheck.enabled = true;
 
-                InitRookieTab(_isSale, _isFirst, rookieTab, _category);
-                _initRookieTab = true;
+                if (_initRookieTab == false)
+                {
+                    InitRookieTab(_isSale, _isFirst, rookieTab, _category);
+                    _initRookieTab = true;
+                }
             }
             else
             {
@@ -168,8 +171,11 @@ namespace SytaTo
                 _rookieCheck.enabled = true;
                 _highCheck.enabled = false;
 
-                InitHighRollerTab(_isSale, _isFirst, highTab, _category);
-                _initHighRollerTab = true;
+                if (_initHighRollerTab == false)
+                {
+                    InitHighRollerTab(_isSale, _isFirst, highTab, _category);
+                    _initHighRollerTab = true;
+                }
             }
         }
 
