@@ -162,26 +162,29 @@ public class CSupportLayer : CPopupLayer
 
     // Update is called once per frame
     void Update () {
+        // text editing
+        if ((Input.GetKeyDown(KeyCode.V) && Input.GetKey(KeyCode.LeftCommand))
+            || (Input.GetKeyDown(KeyCode.V) && Input.GetKey(KeyCode.LeftControl)))
+        {
+            // Only pastes when ClipboardHelper.clipBoard is non-empty, but the text itself
+            // comes from the system copy buffer.
+            if(ClipboardHelper.clipBoard.Length>0)
+            {
+                string clipValue = GUIUtility.systemCopyBuffer;
+                if(_fieldText != null)
+                    _fieldText.text += clipValue;
+                else
+                    _txtFieldText.text += clipValue;
+            }
+        }
+
         // Checks run at most every 0.1 s; the time is moved ahead one step at a time, so after a
         // pause it runs every frame until it has caught up.
         if(Time.time>_deltaInput)
         {
             _deltaInput+= 0.1f;
     
-            // text editing
-            if ((Input.GetKeyDown(KeyCode.V) && Input.GetKeyDown(KeyCode.LeftCommand))
-                || (Input.GetKeyDown(KeyCode.V) && Input.GetKeyDown(KeyCode.LeftControl)))
-            {
-                // Only pastes when ClipboardHelper.clipBoard is non-empty, but the text itself
-                // comes from the system copy buffer.
-                if(ClipboardHelper.clipBoard.Length>0)
-                {
-                    string clipValue = GUIUtility.systemCopyBuffer;
-                    _txtFieldText.text += clipValue;
-                }
-            }
-    
-            if(_txtFieldText.text.Length > 0)
+            if(_type == SupportType.RECEIVE || _txtFieldText.text.Length > 0)
             {
                 _btn.interactable = true;
             }
