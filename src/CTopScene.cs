@@ -688,7 +688,7 @@ namespace SytaTo
 
 			CheckSaleTime();
 
-			if (Application.platform == RuntimePlatform.Android && Input.GetKey (KeyCode.Escape) && CGameManager.Instance.GameKind > 0) {
+			if (Application.platform == RuntimePlatform.Android && Input.GetKeyDown (KeyCode.Escape) && CGameManager.Instance.GameKind > 0) {
 				ToLobby ();
 			}
 		}
