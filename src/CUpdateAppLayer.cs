@@ -37,9 +37,10 @@ namespace SytaTo
             {
                 int deviceKind = (int)PlatformInfo.GetDeviceKind();
                 // The optional view is switched on only when the device kind matches the store id
-                // and the supported version string compares after "1.3.4". CompareTo is an ordinal
-                // string comparison, not a numeric one.
-                if (deviceKind == gameUser.UpdateStoreId && gameUser.SupportVersion.CompareTo("1.3.4") > 0)
+                // and the supported version compares after "1.3.4". The comparison is numeric,
+                // part by part.
+                System.Version supportVersion;
+                if (deviceKind == gameUser.UpdateStoreId && System.Version.TryParse(gameUser.SupportVersion, out supportVersion) && supportVersion > new System.Version("1.3.4"))
                 {
                     mustObj.SetActive(false);
                     freeObj.SetActive(true);
