@@ -629,7 +629,7 @@ namespace SytaTo
 			
 			// The reward shown is the bonus of the grade ten above the current one, while the card
 			// shown is the current grade. At the top grade GetVipInfo may find nothing, and Init
-			// then reads bonus from that result.
+			// then shows a reward of zero.
 			int grade = vip.grade + 10;
 			VipInfoData vipStatus = vipInfo.GetVipInfo(grade);
 			
@@ -652,7 +652,7 @@ namespace SytaTo
 			}
 
 			_rewardNum = ObjectUtil.Find(this.gameObject, "Num").GetComponent<ImageFont>();
-			_rewardNum.text = string.Format("{0:##,##0}", vipStatus.bonus);
+			_rewardNum.text = string.Format("{0:##,##0}", vipStatus != null ? vipStatus.bonus : 0);
 			
 			GameObject coupon = ObjectUtil.Find(this.gameObject, "Coupon");
 			Text value = ObjectUtil.Find(coupon, "PointValue").GetComponent<Text>();
