@@ -326,7 +326,7 @@ namespace SytaTo
 				return;
 			}
 
-			foreach (EventListenerItem item in itemList)
+			foreach (EventListenerItem item in new List<EventListenerItem>(itemList))
 			{
 				if (item != null) {
 					item.listener(evt);
