@@ -299,6 +299,12 @@ namespace SytaTo
 				{
 					// Aborted(full)..
 				}
+				else if(rep != null)
+				{
+					// The server answered with an unhandled status; report it instead of resending.
+					ResponseDelay(false);
+					OnFail(req);
+				}
 				else
 				{
 					// No response. Retry 1.
@@ -306,6 +312,17 @@ namespace SytaTo
 				}
 				break;
 			}
+		}
+
+		private void OnFail(HTTPRequest req)
+		{
+			CProtocol proto = GetProto(req);
+			if(proto == null) return;
+			RemoveProto(req);
+			_startTime = (_dicProto.Count() == 0) ? 0 : TimeUtil.GetTimeStamp(true);
+			_allSuccess = false;
+			if(proto._errCB != null)
+				proto._errCB("Error");
 		}
 
 		private void OnOK(HTTPRequest req, HTTPResponse rep)
