@@ -3,6 +3,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 
 
@@ -65,6 +66,7 @@ public class ImageFont : MonoBehaviour {
 			}
 			
 			float rate = 0;
+			container.transform.localScale = Vector3.one;
 			if (_width < textWidth) {
 				rate = _width / textWidth;
 				container.transform.localScale = new Vector3 (rate, rate, 1);
@@ -99,8 +101,8 @@ public class ImageFont : MonoBehaviour {
 		Texture2D texture = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height, TextureFormat.RGBA32, false);
 
 		// 기존 이미지 픽셀 값 가져오기
-		Color[] pixels = sprite.texture.GetPixels(0, 
-		                                          0, 
+		Color[] pixels = sprite.texture.GetPixels(Mathf.FloorToInt(sprite.rect.x), 
+		                                          Mathf.FloorToInt(sprite.rect.y), 
 		                                          Mathf.FloorToInt(sprite.rect.width), 
 		                                          Mathf.FloorToInt(sprite.rect.height));
 
@@ -325,11 +327,11 @@ public class ImageFont : MonoBehaviour {
 	double fCurrent;
 
 	public void Reset() {
-		fCurrent = 0;
-
 		if( tweener != null ) {
 			tweener.Complete ();
 		}
+
+		fCurrent = 0;
 	}
 
 	public void ChangeTo(double target, float duration=1.5f) {
@@ -357,7 +359,7 @@ public class ImageFont : MonoBehaviour {
 			text = "0";
 		}
 		else{
-			text = fCurrent.ToString("##,###");
+			text = fCurrent.ToString("##,###", CultureInfo.InvariantCulture);
 		}
 		
 		if (m_EventTarget != null) {
@@ -375,7 +377,7 @@ public class ImageFont : MonoBehaviour {
 			text = "0";
 		}
 		else{
-			text = fCurrent.ToString("##,###");
+			text = fCurrent.ToString("##,###", CultureInfo.InvariantCulture);
 
 		}
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 
 
@@ -67,6 +68,7 @@ public class ImageFontNonPool : MonoBehaviour {
 			}
 
 			float scale = 0f;
+			container.transform.localScale = Vector3.one;
 			// Only shrinks, never enlarges; with _width 200 and textWidth 306 the scale is about
 			// 0.65 and textWidth becomes 200.
 			if (_width < textWidth) {
@@ -102,14 +104,14 @@ public class ImageFontNonPool : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Copies pixels from the texture's origin rather than from sprite.rect's position, so the
+	/// Copies pixels from sprite.rect's position in the texture, so the
 	/// source texture must be readable.
 	/// </summary>
 	private Texture2D Image2Texture(Sprite sprite){
 		Texture2D texture2D = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height, TextureFormat.RGBA32, false);
 		Color[] pixels                 = sprite.texture.GetPixels(
-			0, 
-			0, 
+			Mathf.FloorToInt(sprite.rect.x), 
+			Mathf.FloorToInt(sprite.rect.y), 
 			Mathf.FloorToInt(sprite.rect.width), 
 			Mathf.FloorToInt(sprite.rect.height)
 		);
@@ -263,9 +265,9 @@ public class ImageFontNonPool : MonoBehaviour {
 
 	public void Reset()
 	{
-		fCurrent = 0;
 		if(tweener != null)
 			tweener.Complete ();
+		fCurrent = 0;
 	}
 
 	/// <summary>
@@ -295,7 +297,7 @@ public class ImageFontNonPool : MonoBehaviour {
 		}
 		else
 		{
-			text = fCurrent.ToString("##,###");
+			text = fCurrent.ToString("##,###", CultureInfo.InvariantCulture);
 		}
 		// The message goes out only after the text shows the final value; with no receiver set the
 		// call is skipped.
@@ -315,7 +317,7 @@ public class ImageFontNonPool : MonoBehaviour {
 		}
 		else
 		{
-			text = fCurrent.ToString("##,###");
+			text = fCurrent.ToString("##,###", CultureInfo.InvariantCulture);
 		}
 	}
 
