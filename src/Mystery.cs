@@ -363,16 +363,16 @@ namespace SytaTo
         }
 
         /// <summary>
-        /// Returns the slotid of the first non-null slot in list order, whatever its completed
-        /// state; -1 when there are no slots.
+        /// Returns the slotid of the last completed slot in list order; -1 when no slot is
+        /// completed.
         /// </summary>
         public int GetLastCompletedSlotKind()
         {
-            for(int i=0; i < slots.Count; i++)
+            for(int i = slots.Count - 1; i >= 0; i--)
             {
                 LobbyMysterySlot task = slots[i];
 
-                if (task != null)
+                if (task != null && task.iscompleted)
                 {
                     return task.slotid;
                 }
