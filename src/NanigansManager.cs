@@ -37,6 +37,7 @@ namespace SytaTo
 
 		private string _baseUrl;
 		private string _adsid = string.Empty;
+		private bool _installPending = false;
 
 		public static NanigansManager Instance
 		{
@@ -149,14 +150,14 @@ namespace SytaTo
 		/// <param name="userid"></param>
 		public void AppInstall_Canvas(string userid)
 		{
-			// The stored flag is set before anything is sent, so a failed send is never retried by
-			// this method.
+			// The stored flag is set only when the page-side call is made, so a call made after it
+			// is never retried by this method.
 			int installonce = Settings.Instance.GetInstallOnce_Nani ();
 			if (installonce == 0) {
-				Settings.Instance.SetInstallOnce_Nani();
 				long time = TimeUtil.GetTimeStamp(true);
 				string nanPid = GameUser.Instance.NaniNanPid;
 				if (!string.IsNullOrEmpty(nanPid)) {
+					Settings.Instance.SetInstallOnce_Nani();
 					string appCategoryApi = string.Format(APPINSTALL_WEB, userid, time, nanPid);
 					string url = _baseUrl + appCategoryApi + NANIGANS_TEST;
 					// The page-side function receives the raw fields rather than the built URL.
@@ -171,8 +172,10 @@ namespace SytaTo
 		public void AppInstall_Mobile()
 		{
 			var installOnce = Settings.Instance.GetInstallOnce_Nani ();
-			if (installOnce == 0) {
-				Settings.Instance.SetInstallOnce_Nani();
+			// Without the advertising ID nothing is sent and the flag stays clear, so a later call
+			// sends it.
+			if (installOnce == 0 && !_installPending && !string.IsNullOrEmpty(_adsid)) {
+				_installPending = true;
 
 				GameUser user = GameUser.Instance;
 				string appCategoryApi = string.Empty;
@@ -180,8 +183,20 @@ namespace SytaTo
 
 				string url = _baseUrl + appCategoryApi + NANIGANS_TEST;
 
-                StartCoroutine(SendLog(url));
+                StartCoroutine(SendInstallLog(url));
 			}
+		}
+
+		IEnumerator SendInstallLog(string url)
+		{
+			UnityWebRequest www = UnityWebRequest.Get (url);
+			yield return www.Send ();
+
+			if (string.IsNullOrEmpty(www.error) && www.responseCode >= 200 && www.responseCode < 300)
+			{
+				Settings.Instance.SetInstallOnce_Nani();
+			}
+			_installPending = false;
 		}
 
 
