@@ -514,8 +514,8 @@ namespace SytaTo
 				return false;
 			}
 			
-			// Until a first block is decrypted the header fields are not valid.
-			if (decryptSize == 0) {
+			// Until the header is parsed the header fields are not valid.
+			if (!receiveHeaderParse) {
 				return false;
 			}
 			
@@ -909,7 +909,7 @@ namespace SytaTo
 
 			if (readLen <= 0) {
 				if (requireLen > 0) {
-					Skip (requireLen);
+					mStream.Position += requireLen;
 				}
 				return string.Empty;
 			}
@@ -924,7 +924,7 @@ namespace SytaTo
 			
 			if (readLen < requireLen) {
 				int remainSkipSize = requireLen - readLen;
-				Skip (remainSkipSize);
+				mStream.Position += remainSkipSize;
 			}
 			
 			return str;
