@@ -74,7 +74,7 @@ namespace SytaTo
                     return;
                 }
 
-                Dictionary<string, SchedulerItem>.Enumerator it = schedulers.GetEnumerator();
+                Dictionary<string, SchedulerItem>.Enumerator it = new Dictionary<string, SchedulerItem>(schedulers).GetEnumerator();
                 KeyValuePair<string, SchedulerItem> item;
                 // Finished one-shot items are removed after the loop, since removing during
                 // enumeration would invalidate the enumerator.
@@ -84,14 +84,26 @@ namespace SytaTo
                 {
                     item = it.Current;
                     SchedulerItem scheduler = item.Value;
+                    SchedulerItem current;
+                    if (!schedulers.TryGetValue(item.Key, out current) || current != scheduler)
+                    {
+                        continue;
+                    }
                     
                     scheduler.nextTime = scheduler.nextTime - deltaTime;
                     scheduler.deltaTime = scheduler.deltaTime + deltaTime;
                     if (scheduler.nextTime <= 0)
                     {
-                        // A callback that changes the schedule invalidates the enumerator; the
-                        // exception is swallowed and the rest of this frame's items are skipped.
-                        scheduler.callback(scheduler.deltaTime);
+                        // The loop runs over a copy, so a callback may change the schedule; an
+                        // exception from one callback is logged and the other items still run.
+                        try
+                        {
+                            scheduler.callback(scheduler.deltaTime);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.LogException(e);
+                        }
                         
                         if (scheduler.type == SchedulerType.ONCE)
                         {
@@ -116,8 +128,9 @@ namespace SytaTo
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Debug.LogException(e);
             }
         }
 
