@@ -149,10 +149,9 @@ public class PageView : MonoBehaviour, UnityEngine.EventSystems.IEndDragHandler 
 			m_currPageIndex = index;
 			if(m_onNavigateArrow != null)
 				m_onNavigateArrow(m_currPageIndex);
+			SwicthIndexFlag();
 
 		});
-		// This runs before the tween ends, so it uses the index held before this move.
-		SwicthIndexFlag();
 	}
 
 	//페이지 번호 버튼(Flag__)에서 페이지를 넘길 때
@@ -222,6 +221,8 @@ public class PageView : MonoBehaviour, UnityEngine.EventSystems.IEndDragHandler 
 	{
 		if(m_flags != null && m_indexBar != null && m_currPageIndex < m_flags.Count)
 		{
+			for(int i=0;i<m_flags.Count;i++)
+				m_flags[i].GetComponent<UnityEngine.UI.Image>().sprite = m_spriteOff;
 			m_flags[m_currPageIndex].GetComponent<UnityEngine.UI.Image>().sprite = m_spriteOn;
 		}
 	}
@@ -251,7 +252,7 @@ public class PageView : MonoBehaviour, UnityEngine.EventSystems.IEndDragHandler 
 		//최소 거리를 감지해 가장 가운데에 있는 페이지 찾기.
 		for (int i = 0; i < m_pages.Count; i++) 
 		{
-			_distance[i] = Mathf.Abs(_center.anchoredPosition.x - m_pages[i].transform.position.x);
+			_distance[i] = Mathf.Abs(_center.position.x - m_pages[i].transform.position.x);
 		}
 
 		float minDistance = Mathf.Min(_distance);
