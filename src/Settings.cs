@@ -459,6 +459,7 @@ public class SharedData : MonoBehaviour {
 
 		Logger.Log ("SharedData::Init","Awake");
 		_facebookManager = FacebookManager.Instance;
+		_pushManager = CPushManager.Instance;
 		_loginManager = CLoginManager.Instance;
 		_gameManager = CGameManager.Instance;
 
