@@ -363,12 +363,12 @@ namespace SytaTo.Slot
 				}
 				else if (lastData.isBigwin > 1)
 				{// 슈퍼
-					CEffect.ShowCoin(lastData.isBigwin, coinAnimationTime, -1);
+					CEffect.ShowCoin(1, coinAnimationTime, -1);
 					onStartEffect(1);
 				}
 				else if (lastData.isBigwin == 1)
 				{// 빅
-					CEffect.ShowCoin(lastData.isBigwin, coinAnimationTime, -1);
+					CEffect.ShowCoin(0, coinAnimationTime, -1);
 					onStartEffect(1);
 				}
 				else
