@@ -535,8 +535,8 @@ namespace SytaTo.Slot
 
         /// <summary>
         /// Clears freeSpinWildIndex and then, for each cell holding 8192 or 16384, marks the reel
-        /// if a line win passes through it. The return value comes only from the last wild found,
-        /// but freeSpinWildIndex keeps every marked reel.
+        /// if a line win passes through it. The return value is true if any wild found is on a
+        /// winning line, and freeSpinWildIndex keeps every marked reel.
         /// </summary>
         public bool isFreeSpinWild()
         {
@@ -557,7 +557,7 @@ namespace SytaTo.Slot
                     // The cell index i maps to reel i % 5, so syms is taken to be laid out five
                     // per row.
                     x = i % 5;
-                    isWildAni = checkWinWildPay(x);
+                    isWildAni |= checkWinWildPay(x);
                 }
             }
 

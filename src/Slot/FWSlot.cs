@@ -755,13 +755,12 @@ namespace SytaTo.Slot
                 {
                     // Symbols above 512 and below 32768 count as wild kinds. All three rows of
                     // reel i must hold one, at indices i, i+5 and i+10, which assumes 5 reels and
-                    // 3 rows. temp is overwritten on each reel, so only the last reel checked
-                    // decides the return value.
+                    // 3 rows. temp is true if any such reel is on a winning line.
                     if(sd.syms[i] > 512 && sd.syms[i] < 32768
                             && sd.syms[i + 5] > 512 && sd.syms[i + 5] < 32768
                             && sd.syms[i + 10] > 512 && sd.syms[i + 10] < 32768)
                     {
-                        temp = checkWinWildPay(i);
+                        temp |= checkWinWildPay(i);
                     }
                 }
                 return temp;
