@@ -119,7 +119,7 @@ namespace SytaTo.Slot {
 				SpinData data = CGameManager.Instance.CurrentSpinData;
 				SingletonMonoBehaviour<CBottomUI>.Instance.InfoText.text = "1/" + data.freespin;
 				SingletonMonoBehaviour<CSlot>.Instance.StartFreeSpin();
-			} else {
+			} else if (Type != SpinData.BONUS_MORE_FREE_GAME) {
 				SingletonMonoBehaviour<CSlot>.Instance.DefaultFrame.SetActive(true);
 				SingletonMonoBehaviour<CSlot>.Instance.FreeSpinFrame.SetActive(false);
 			}
