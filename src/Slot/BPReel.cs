@@ -192,7 +192,7 @@ namespace SytaTo.Slot {
     public override void ReelBounceDN() {
       SoundPlayer.Instance.SoundPlayByName("ReelStop" + ID, 0);
       SpinData sd = CGameManager.Instance.CurrentSpinData;
-      if (sd == null) return;
+      if (sd != null) {
 
       // One sound is played for each matching code in this reel's column, so several matches play
       // several sounds.
@@ -208,6 +208,7 @@ namespace SytaTo.Slot {
             SoundPlayer.Instance.SoundPlayByName("Pearl3", 0);
           }
         }
+      }
       }
 
       // The "IsMove" animation is stopped on whichever frame is showing, the default one or the
