@@ -227,7 +227,7 @@ namespace SytaTo.Slot
             SpinData sd = m_gm.CurrentSpinData;
             for (int i = 0; i < sd.pays.Length; i++)
             {
-                if (sd.pays[i].line == -2)
+                if (sd.pays[i].line == -2 && sd.pays[i].bucks > 4)
                 {
                     // Here the index is bucks-5 directly, unlike the reversed mapping in
                     // setProgressive. pays must be non-null here, unlike the null check in

@@ -943,7 +943,7 @@ public override void stopSymbolAni()
                     for (int i = 0; i < sd.pays.Length; i++)
                     {
                         PayData pd= sd.pays[i];
-            if (pd.line == -2)
+            if (pd.line == -2 && pd.bucks > 4)
             {
 
                 // bucks 5 maps to counter 0, matching CheckWin's rule that jackpots have bucks
