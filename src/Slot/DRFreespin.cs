@@ -63,12 +63,12 @@ namespace SytaTo.Slot
         }
 
         /// <summary>
-        /// Types 9 and 4 close on their own once fLife seconds pass. Type 8 waits for a button
-        /// click.
+        /// Every type other than 8 closes on its own once fLife seconds pass. Type 8 waits for a
+        /// button click.
         /// </summary>
         private void Update()
         {
-            if (Type == 9 || Type == 4)
+            if (Type != 8)
             {
                 fAge += UnityEngine.Time.deltaTime;
                 if (fAge > fLife)
