@@ -129,7 +129,7 @@ namespace SytaTo.Slot {
             }
             // The hidden row gets the real symbol back in place of the blurred one that was shown
             // during the spin.
-            this.SetSymbol(1, this.bonuceSymbol, false);
+            this.SetSymbol(base.game.RowCount, this.bonuceSymbol, false);
             base.State = REEL_STATE_BOUNCE_DN;
             base.tr.localPosition = new Vector3(0f, 0f, 0f);
             // The move coroutine is stopped before the bounce so the two never move the reel in
