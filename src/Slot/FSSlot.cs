@@ -265,7 +265,7 @@ namespace SytaTo.Slot
             isMulWin = false;
 
             float friendsTotalBet = (float)SingletonMonoBehaviour<CSlot>.Instance.TotalBet;
-            for (int p = 0; p < sd.pays.Length; p++)
+            for (int p = 0; sd.pays != null && p < sd.pays.Length; p++)
             {
                 if (sd.pays[p].mul > 0)
                 {
@@ -417,7 +417,7 @@ namespace SytaTo.Slot
             // Sorted by pay, largest first, so both the full-line pass and the one-by-one pass
             // open with the biggest win. The ori total above is summed before the sort; the order
             // of the sum does not change it.
-            Array.Sort(sd.pays, (x, y) => y.pay.CompareTo(x.pay));            
+            if (sd.pays != null) Array.Sort(sd.pays, (x, y) => y.pay.CompareTo(x.pay));
             for (int i = 0; i < Reels.Count; i++)
             {
                 int[] final = new int[RowCount];
