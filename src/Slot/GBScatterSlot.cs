@@ -131,9 +131,9 @@ namespace SytaTo.Slot
             // then point at the last reel or past it.
             if (value > 2) { return; }
             // Reel index value+1 is checked for the predicted rotate distance, but the accel
-            // object used is value-1, so value 0 reaches reelAccel[-1] whenever reel 1 matches;
+            // object used is value-1, so value 0 is skipped here;
             // only values 1 and 2 map onto the two accel objects that OnReelStop clears.
-            if (Slot.Reels[value+1].MinimumRotateDistance == Slot.MinimumRotateDistancePredict)
+            if (value > 0 && Slot.Reels[value+1].MinimumRotateDistance == Slot.MinimumRotateDistancePredict)
             {
                 reelAccel[value-1].SetActive(true);
             }
