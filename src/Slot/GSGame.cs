@@ -247,9 +247,9 @@ namespace SytaTo.Slot
 			{
 				if (obj.pays[i].line == -2)
 				{
-					// Jackpot pays use line -2; bucks maps to a display slot as 3 - bucks, and the
-					// shown value is 90 percent of prog.
-					int tmp2 = 3 - obj.pays[i].bucks;
+					// Jackpot pays use line -2; bucks maps to a display slot as 9 - bucks, as in
+					// GSSlot.initJackpotCount, and the shown value is 90 percent of prog.
+					int tmp2 = 9 - obj.pays[i].bucks;
 					((GSSlot)Slot).JackPotTextAnimation[tmp2].setCurrent((ulong)(obj.pays[i].prog * 0.9));
 				} 
 			}

@@ -286,9 +286,8 @@ namespace SytaTo.Slot
 
                 if (sd.pays[i].line == -2)
                 {
-                    // bucks 3 maps to JackpotUI[0], so bucks must be 3 or less and no lower than 3
-                    // minus the last index.
-                    int progIndex = 3 -sd.pays[i].bucks;
+                    // bucks 5 maps to JackpotUI[0], as in GoldSlot.initJackpotCount.
+                    int progIndex = sd.pays[i].bucks - 5;
                     (Slot as GoldSlot).JackpotUI[progIndex].text = sd.pays[i].prog.ToString("#,###");
                 }
             }
