@@ -124,6 +124,7 @@ namespace SytaTo.Slot
             fLife = 60.0f;
             jackpotType = type;
             jackpotTime = time;
+            Type = type;
 
             isJackpot = true;
             gameObject.SetActive(true);
@@ -290,8 +291,7 @@ namespace SytaTo.Slot
         }
         public void _setText(float time)
         {
-            // Type must already be 3 here. Show calls jackpotInit first, and that does not set
-            // Type.
+            // Type must already be 3 here. Show calls jackpotInit first, and that sets Type.
             ulong value = (SingletonMonoBehaviour<CSlot>.Instance.getBigWinPay(Type));
 
             WinText.ChangeTo(value, time);
