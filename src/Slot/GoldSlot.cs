@@ -681,8 +681,8 @@ public override void stopSymbolAni()
             isScatterIndex[i] = false;
         }
 
-        // Indexes per-reel arrays by grid position, so a 512 at a position of Reels.Count or more
-        // runs past their length.
+        // syms is row-major, so each grid position is mapped to its reel before indexing the
+        // per-reel arrays.
         for (int i = 0; i < sd.syms.Length; i++)
         {
             if (sd.syms[i] == 512)
@@ -691,13 +691,13 @@ public override void stopSymbolAni()
                 // the second.
                 if(iSceatter < 2)
                 {
-                    isScatterIndex[i] = true; 
+                    isScatterIndex[i % Reels.Count] = true; 
                     iSceatter += 1;
-                    lastScatterIndex = i;
+                    lastScatterIndex = i % Reels.Count;
                 }
                 else
                 {
-                    isScatterIndex[i] = true;
+                    isScatterIndex[i % Reels.Count] = true;
                 }
             }
         }
