@@ -335,7 +335,7 @@ namespace SytaTo.Slot
                 {
                     // A spin made while the previous result is a free spin or a respin is not
                     // charged. Only plain paid spins deduct the bet.
-                    if (lastSd.isFreeSpin == false)
+                    if (lastSd.isFreeSpin == false && lastSd.respin == 0)
                     {
                         //프리스핀이 아니고 서버에서 프리로 넘어오는게 아닐때 돈깎음
                         if (Balance < TotalBet)
