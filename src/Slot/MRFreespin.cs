@@ -131,9 +131,8 @@ namespace SytaTo.Slot
                             this.ClickFreeGame(2);
                         });
                 SpinData currentSpinData = CGameManager.Instance.CurrentSpinData;
-                // Reads extras[0] and extras[1] whenever the array is not empty, so a single extra
-                // would index past the end.
-                if (currentSpinData.extras.Length > 0)
+                // Reads extras[0] and extras[1] only when the array holds at least two values.
+                if (currentSpinData.extras.Length > 1)
                 {
                     string format = "#,##0";
                     this.MinValue.text = currentSpinData.extras[0].ToString(format);
