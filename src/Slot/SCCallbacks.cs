@@ -104,6 +104,7 @@ namespace SytaTo.Slot
                 SoundPlayer.Instance.SoundStopByName("Main_BGM");
                 init(7);
                 CBottomUI.Instance.AnimationHide();
+                FreeSpinCount.text = cur.freespin.ToString();
             }
             else
             {
