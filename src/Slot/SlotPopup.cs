@@ -240,8 +240,8 @@ namespace SytaTo.Slot
                 string invite_text = CGameManager.Instance.CurrentSpinData.reward.ToString();
 
                 // The share request is sent and the pop-up closes at once; the callback runs later
-                // against whatever Type is current.
-                CWebProtocol.FiveClicker("levelup", txid, invite_text).Call(okWebFeedCallback, errWebCallBack);
+                // as a level-up share.
+                CWebProtocol.FiveClicker("levelup", txid, invite_text).Call((JsonData data) => OnShareFeedReply(data, TYPE_LEVELUP), errWebCallBack);
             }
             else
             {
@@ -272,6 +272,11 @@ namespace SytaTo.Slot
 
         private void okWebFeedCallback(JsonData data)
         {
+            OnShareFeedReply(data, Type);
+        }
+
+        private void OnShareFeedReply(JsonData data, int shareType)
+        {
             string proto = JsonWrapper.GetString(data, "proto");
             string isValid = JsonWrapper.GetString(data, "is_valid");
             // The response is dropped only when proto is not daily_bonus and is_valid is not ok;
@@ -281,13 +286,12 @@ namespace SytaTo.Slot
             string rewardKey = JsonWrapper.GetString(data, "reward_key");
             long rewardPay = JsonWrapper.GetLong(data, "reward_pay");
             int person = JsonWrapper.GetInt(data, "person");
-            // The share feed depends on which pop-up is open when the reply arrives, not when the
-            // request was sent.
-            if (Type == TYPE_LEVELUP)
+            // The share feed depends on the pop-up type given for the reply.
+            if (shareType == TYPE_LEVELUP)
             {
                 ShareFeed.LevelUp(person, rewardPay, rewardKey);
             }
-            else if (Type == 6)
+            else if (shareType == 6)
             {
                 ShareFeed.UnLock(person, rewardPay, rewardKey);
             }
