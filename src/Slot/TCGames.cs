@@ -95,6 +95,7 @@ namespace SytaTo.Slot
             {
                 activeScatter = false;
                 activeScatter1 = false;
+                activeScatter2 = false;
                 activeWild = false;
                 activeWild1 = false;
             }
