@@ -518,12 +518,12 @@ namespace SytaTo.Slot
         public void setMulWinCount()
         {
             SpinData sd = CGameManager.Instance.CurrentSpinData;
-            // After the multiplier is applied, a big win moves the state to stage 2. Otherwise the
-            // count finishes at stage 0.
+            // After the multiplier is applied, a big win or jackpot moves the state to stage 2.
+            // Otherwise the count finishes at stage 0.
             if ((Slot as TRSlot).WinCountValue == 1)
             {
 				(Slot as TRSlot).setMulWinAni();
-                if(sd.isBigwin > 0)
+                if(sd.isBigwin > 0 || sd.jackpot == 1)
                 {
                     (Slot as TRSlot).WinCountValue = 2;
                 }
