@@ -729,8 +729,9 @@ namespace SytaTo.Slot
             }
 
             // Sorts pays by pay, highest first, so WinOffset 1 shows the largest win. This runs
-            // after oriPay is summed, and it runs even when pays is null, where Array.Sort throws.
-            Array.Sort(nsd.pays, (x, y) => -x.pay.CompareTo(y.pay));
+            // after oriPay is summed, and only when pays is not null.
+            if (nsd.pays != null)
+                Array.Sort(nsd.pays, (x, y) => -x.pay.CompareTo(y.pay));
 
             for (int i = 0; i < Reels.Count; i++)
             {
