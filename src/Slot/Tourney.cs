@@ -292,8 +292,11 @@ namespace SytaTo.Slot
             if (index == 0)
             {
                 _playerData[0] = getUserData(data.Ranks, index + 0);
-                _playerData[0].Rank = data.Myrank;
-                _playerData[0].IsMe = true;
+                if (_playerData[0] != null)
+                {
+                    _playerData[0].Rank = data.Myrank;
+                    _playerData[0].IsMe = true;
+                }
                 _playerData[1] = getUserData(data.Ranks, index + 1);
                 if (_playerData[1] != null)
                 {
@@ -316,8 +319,11 @@ namespace SytaTo.Slot
                     _playerData[0].IsMe = false;
                 }
                 _playerData[1] = getUserData(data.Ranks, index + 0);
-                _playerData[1].Rank = data.Myrank;
-                _playerData[1].IsMe = true;
+                if (_playerData[1] != null)
+                {
+                    _playerData[1].Rank = data.Myrank;
+                    _playerData[1].IsMe = true;
+                }
                 _playerData[2] = getUserData(data.Ranks, index + 1);
                 if (_playerData[2] != null)
                 {
