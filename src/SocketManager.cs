@@ -219,6 +219,11 @@ namespace SytaTo
 
                     socket.BeginSend(buf, offset, size, SocketFlags.None, new AsyncCallback(OnSendCallBack), item);
                 }
+                else
+                {
+                    NetPacketPool.Instance.ReturnNetPacket(packet);
+                    return false;
+                }
             }
             catch (Exception)
             {
@@ -244,13 +249,10 @@ namespace SytaTo
 
                     if (socket != null)
                     {
-                        if (socket.Connected)
-                        {
-                            socket.Close();
+                        socket.Close();
 
-                            if (evtFired)
-                                ProcessDisconnect();//socket error or socket close
-                        }
+                        if (evtFired)
+                            ProcessDisconnect();//socket error or socket close
                         socket = null;
                     }
                 }
