@@ -308,7 +308,7 @@ namespace SytaTo
             string strMonth = strYYYYMMDD.Substring(4, 2);
             string strDay = strYYYYMMDD.Substring(6, 2);
 
-            DateTime myDateTime = Convert.ToDateTime(strDay + "/" + strMonth + "/" + strYear);
+            DateTime myDateTime = DateTime.ParseExact(strDay + "/" + strMonth + "/" + strYear, "dd/MM/yyyy", CultureInfo.InvariantCulture);
 
             Debug.Log("StringToDateTime " + strYYYYMMDD + "->" + myDateTime.ToString());
 
@@ -374,7 +374,7 @@ namespace SytaTo
         public static long CSharpToJavaUTC(long ticks)
         {
             DateTime Time1970 = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            return ticks - Time1970.Ticks;
+            return (ticks - Time1970.Ticks) / TimeSpan.TicksPerMillisecond;
         }
 
 
