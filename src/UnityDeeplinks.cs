@@ -23,7 +23,10 @@ namespace SytaTo
 		{
 			get {
 				if (_instance == null) {
-					_instance = new UnityDeeplinks ();
+					_instance = FindObjectOfType<UnityDeeplinks> ();
+					if (_instance == null) {
+						_instance = new GameObject (typeof(UnityDeeplinks).Name).AddComponent<UnityDeeplinks> ();
+					}
 				}
 				return _instance;
 			}
