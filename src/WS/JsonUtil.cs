@@ -38,7 +38,7 @@ public class JsonUtil
         {
             return ret;
         }
-        if (json[key] != null) { ret = true; }
+        if (json.Keys.Contains(key) && json[key] != null) { ret = true; }
         return ret;
     }
     public static string GetString(JsonData json, string key, string dv = "")
