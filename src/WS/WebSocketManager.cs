@@ -22,6 +22,7 @@ public class WebSocketRequest
     public const int AUTH_VALID = 1;
     #endregion
     protected long reqId;
+    static long lastReqId = 0;
     public long ReqId { get { return reqId; } }
     public bool IsLogin
     {
@@ -78,6 +79,11 @@ public class WebSocketRequest
         if (!req.ContainsKey(REQID_KEY))
         {
             reqId = WebSocketManager.GetTimeStamp();
+            if (reqId <= lastReqId)
+            {
+                reqId = lastReqId + 1;
+            }
+            lastReqId = reqId;
             req.Add(REQID_KEY, reqId);
         }
         jsonStr = JsonMapper.ToJson(req);
