@@ -113,7 +113,7 @@ namespace SytaTo
 
 		/// <summary>
 		/// True when no version is set, when the rule is "below" and the item's version is above
-		/// the current one, or when the rule is "above-eq" and the versions are equal.
+		/// the current one, or when the rule is "above-eq" and the current one is at or above it.
 		/// </summary>
 		public bool IsSupportVersionBelow()
 		{
@@ -121,7 +121,7 @@ namespace SytaTo
 
 			if( this.version.Length == 0 ||
 				(this.code == WebPop.BELOW && this.version.CompareTo( curVersion ) > 0 ) ||
-				(this.code == WebPop.ABOVE_EQUAL && this.version.CompareTo( curVersion ) == 0 ) )
+				(this.code == WebPop.ABOVE_EQUAL && this.version.CompareTo( curVersion ) <= 0 ) )
 				return true;
 			return false;
 		}
