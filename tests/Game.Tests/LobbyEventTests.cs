@@ -156,6 +156,22 @@ namespace Game.Tests.LobbyEvents
                 Assert.False(File.Exists(Path.Combine(data, "assetBundle", "sp_1.0")));
             }
         }
+
+        [Fact]
+        public void ASlotRemovedWhenNoOtherIsDownloadedIsToUnlockAgainAtTheNextStart()
+        {
+            using (var server = new GameServerRun())
+            {
+                var player = new Dictionary<string, string> { ["GAME_BUILT_IN_SLOTS"] = "none" };
+                string data = PlayerRun.NewDataDir();
+                string sp = Lobby.Cards + "/sp";
+                server.Play(Lobby.Enter + "click " + sp + "/Status/Unlock\nwait 5\n" +
+                    "hold " + sp + "/MachineBT 4\nclick PopUI(Clone)/RemoveSlot/BT_Remove\nwait 1\n", data, player);
+                // The guest signs in again by itself; the removed slot is not taken for downloaded.
+                var run = server.Play("wait 10\nscreen " + sp + "/Status\n", data, player);
+                Assert.Contains("> screen " + sp + "/Status\nStatus\n  Unlock [Button]\n", run.Out.Replace("\r", ""));
+            }
+        }
     }
 
     public class LobbyBackKeyTests
