@@ -117,6 +117,21 @@ namespace Game.Tests.LobbyEvents
         }
     }
 
+    public class BingoEndTests
+    {
+        [Fact]
+        public void AnEventWhoseEndHasPassedShowsOopsNotTheBoard()
+        {
+            string clock = Path.GetTempFileName();
+            File.WriteAllText(clock, "-86500");
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_CLOCK"] = clock }))
+            {
+                var run = server.Play(Lobby.Enter + "click " + Lobby.Banner + "/Content/Page(Clone)#4\nwait 2\nscreen PopUI(Clone)\n");
+                Assert.Contains("BingoGamePopUp\n    PopBG(Clone)\n    Oops", run.Out.Replace("\r", ""));
+            }
+        }
+    }
+
     public class SlotCardTests
     {
         [Fact]
