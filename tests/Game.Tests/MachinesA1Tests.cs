@@ -146,6 +146,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BEPlaysTheMultiplierWildOfAWinningReelThoughALaterWildIsOffTheLines()
+        {
+            // A 2x wild on reel 2 inside the 4s' win and a 3x wild on reel 4 that no line reaches:
+            // the winning reel's wild still plays its 2x effect.
+            var run = Play("be", Spin + "wait 6\nscreen SceneSlotGame/Slot/Reel2\n", "draw=[4 4 8192 8 16 4 4 4 8 16 128 256 1024 64 16384]");
+            Assert.Contains("Win2X", After(run, "> screen SceneSlotGame/Slot/Reel2"));
+        }
+
+        [Fact]
         public void BFWildSpinTurnsItsCellsIntoTheServersWildsAndPaysTheMultipliedWin()
         {
             // A wild spin: the 128 cells of reels 1-3 take the multiplier wilds extras holds; the
