@@ -224,6 +224,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LFChargesNoBetForItsRespin()
+        {
+            Session("lf", "respin", (player, server) =>
+            {
+                player.Send("click UI/BottomUI/btnSpin");
+                // The respin runs by itself as a 'next', which the server does not charge: the
+                // balance never drops below the coins left after the paid spin.
+                var shown = new List<long>();
+                for (int i = 0; i < 60 && !(server.Output.Contains("/slot/next.php next kind 31 ")
+                    && player.Send("screen UI/BottomUI/btnSpin").Contains("btnSpin [Button]")); i++)
+                    shown.Add(Number(player.Send("wait 0.5\nscreen " + Balance), "Value"));
+                Assert.Single(Regex.Matches(server.Output, @"/slot/next.php next kind 31 "));
+                var spin = Regex.Match(server.Output, @"spin.php spin kind 31 user \d+ coin (\d+)");
+                Assert.Equal(long.Parse(spin.Groups[1].Value), shown.Min());
+                AssertBalanceFromServer(player, server, 31);
+            });
+        }
+
+        [Fact]
         public void MRPaysTheBonusOfItsThirdChoice()
         {
             const string free = "SceneSlotGame/Freespin";
