@@ -206,7 +206,7 @@ namespace SytaTo
 				}
 
 				BoardMatrix matrix = new BoardMatrix();
-				matrix.number = bingoData.matrix[i];
+				matrix.number = bingoData.matrix.Count > 0 ? bingoData.matrix[i] : 0;
 				matrix.target = no;
 
 				_matrix.Add(matrix);
@@ -323,7 +323,7 @@ namespace SytaTo
 				long expireTime = bingoData.etime - TimeUtil.GetTimeStamp (true);
 				_eventTime.text = TimeUtil.GetLeftTime(expireTime);
 
-				if (expireTime == 0L) {
+				if (expireTime <= 0L) {
 
 					Hide (false);
 					bingoData.isStart = false;

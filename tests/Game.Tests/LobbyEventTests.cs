@@ -117,6 +117,21 @@ namespace Game.Tests.LobbyEvents
         }
     }
 
+    public class BingoEndTests
+    {
+        [Fact]
+        public void AnEventWhoseEndHasPassedShowsOopsNotTheBoard()
+        {
+            string clock = Path.GetTempFileName();
+            File.WriteAllText(clock, "-86500");
+            using (var server = new GameServerRun(new Dictionary<string, string> { ["GAME_SERVER_CLOCK"] = clock }))
+            {
+                var run = server.Play(Lobby.Enter + "click " + Lobby.Banner + "/Content/Page(Clone)#4\nwait 2\nscreen PopUI(Clone)\n");
+                Assert.Contains("BingoGamePopUp\n    PopBG(Clone)\n    Oops", run.Out.Replace("\r", ""));
+            }
+        }
+    }
+
     public class SlotCardTests
     {
         [Fact]
@@ -154,6 +169,22 @@ namespace Game.Tests.LobbyEvents
                 // Back from df, whose image the featured and last-played landing cards share, the cards load again.
                 Assert.EndsWith("  MachineBT [Image fill=1] [Button]\n  MysteryBT [Button]\n  Status\n    Unlock [Button]\n[Quit]\n", o);
                 Assert.False(File.Exists(Path.Combine(data, "assetBundle", "sp_1.0")));
+            }
+        }
+
+        [Fact]
+        public void ASlotRemovedWhenNoOtherIsDownloadedIsToUnlockAgainAtTheNextStart()
+        {
+            using (var server = new GameServerRun())
+            {
+                var player = new Dictionary<string, string> { ["GAME_BUILT_IN_SLOTS"] = "none" };
+                string data = PlayerRun.NewDataDir();
+                string sp = Lobby.Cards + "/sp";
+                server.Play(Lobby.Enter + "click " + sp + "/Status/Unlock\nwait 5\n" +
+                    "hold " + sp + "/MachineBT 4\nclick PopUI(Clone)/RemoveSlot/BT_Remove\nwait 1\n", data, player);
+                // The guest signs in again by itself; the removed slot is not taken for downloaded.
+                var run = server.Play("wait 10\nscreen " + sp + "/Status\n", data, player);
+                Assert.Contains("> screen " + sp + "/Status\nStatus\n  Unlock [Button]\n", run.Out.Replace("\r", ""));
             }
         }
     }
