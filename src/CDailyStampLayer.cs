@@ -1,210 +1,265 @@
-#define USE_TWEEN_ANIMATION
-
-using UnityEngine;
-using UnityEngine.UI;
-using UnityEngine.Animations;
-using UnityEngine.Playables;
+using System;
+using System.Collections.Generic;
+using System.Collections;
 using DG.Tweening;
 using LitJson;
-
-#pragma warning disable 219
+using SytaTo.Slot;
+using UnityEngine;
+using UnityEngine.UI;
 
 namespace SytaTo
 {
-	/// <summary>
-	/// A single day cell in the stamp calendar. _toDay is the zero-based day (days − 1), which is
-	/// compared against the cell index.
-	/// </summary>
-	public class CDailyStampUnit
+	//매일 출석 체크
+	public class CDailyStampLayer : CPopupLayer
 	{
-		public int 		 _index;
-		public CDailyStampLayer _parent;
-		public GameObject _ui;
-		public GameObject _Default;
-		public GameObject _Today;
-		public GameObject _Done;
-		public GameObject _ImgFontObject;
-		public ImageFont  _imgFont;
-		public DailyStampData _data;
-		public int _toDay;
+		GameObject _days;
+		GameObject _giftbox;
+		CDailyStampUnit[] _dayList;
+		CRandomBox[] _giftList;
 
 		/// <summary>
-		/// init true draws the state before today's stamp; false draws it after collection, where
-		/// today's cell turns Done, the next cell reads "Tomorrow", and click listeners are
-		/// removed.
+		/// Five stamp days. The children are looked up as "Day01" to "Day05", so the scene needs
+		/// one object for each index.
 		/// </summary>
-		public void SetUi( CDailyStampLayer parent, int index, GameObject g, DailyStampData stamp, bool init = true )
+		const int STAMP_TOTAL_DAY = 5;
+		const int GIFTBOX_COUNT = 3;
+		/// <summary>
+		/// The table must stay in ascending order. OpenRandomBox splits it by index into a low band
+		/// (0-4), a middle band (5-8) and a high band (9-13).
+		/// </summary>
+		public int[] _BoxData = new int[] { 500, 1000, 1500, 2000, 3000, 5000, 6000, 7000, 7500, 10000, 15000, 20000, 30000, 50000 };
+		GameObject _collectBtn;
+		Button _BoxCollectBtn;
+
+		public List<int> Result;
+
+		protected override void OnInit()
 		{
-			int toDay = _toDay = stamp.days - 1;
-			_parent = parent;
-			_index  = index;
-			_data   = stamp;
-			_ui 	= g;
+			base.OnInit ();
 
-			_Default 	 = ObjectUtil.Find( _ui, "Default" );
-			_Today  	 = ObjectUtil.Find( _ui, "Today" );
-			_Done 		 = ObjectUtil.Find( _ui, "Done" );
-			_ImgFontObject = ObjectUtil.Find( _ui, "ImgFont" );
-			
-			// This checks the cell after today first, because the later toDay < _index branch
-			// would catch it too.
-			if( toDay+1 == _index )
-			{
-				_Done.SetActive(false);
-				_Today.SetActive(false);
-				_Default.SetActive(true);
-				if( init )
-				{
-					(ObjectUtil.Find(_Default, "Day")).SetActive(true);
-					(ObjectUtil.Find(_Default, "Tomorrow")).SetActive(false);
-				}
-				else
-				{
-					(ObjectUtil.Find(_Default, "Day")).SetActive(false);
-					(ObjectUtil.Find(_Default, "Tomorrow")).SetActive(true);
-				}
-			}
-			else if( toDay < _index )
-			{
-				_Done.SetActive(false);
-				_Today.SetActive(false);
-				_Default.SetActive(true);
-
-				(ObjectUtil.Find(_Default, "Day")).SetActive(true);
-				(ObjectUtil.Find(_Default, "Tomorrow")).SetActive(false);
-			}
-			else if( toDay == _index )
-			{
-				if( init == true )
-				{
-					_Done.SetActive(false);
-					_Today.SetActive(true);
-					if (_Default != null)
-					{
-						_Default.SetActive(false);
-					}
-				}
-				else
-				{
-					_Done.SetActive(true);
-					_Today.SetActive(false);
-					if (_Default != null)
-					{
-						_Default.SetActive(false);
-					}
-				}
-			}
-			else if( toDay > _index )
-			{
-				_Done.SetActive(true);
-				_Today.SetActive(false);
-				if (_Default != null)
-				{
-					_Default.SetActive(false);
-				}
-			}
-			
-			//RamdomBox
-			if(_Today != null)
-			{
-				// Box days only: cells 1 and 3 open a random box instead of collecting.
-				if( _index == _toDay )
-				{
-					if( _index == 1 || _index == 3 )
-					{
-						(ObjectUtil.Find( _Default, "UpFont")).GetComponent<ImageFont>().text = "50,000";
-						(ObjectUtil.Find( _Today, "UpFont")).GetComponent<ImageFont>().text = "50,000";
-						Button ramdomBox = _Today.GetComponent<Button>();
-						if( ramdomBox != null )
-						{
-							ramdomBox.onClick.AddListener( () => { _parent.ClickRandomBox( ramdomBox ); } );
-						}
-					}
-					else
-					{
-						Button todayCollect = _Today.GetComponent<Button>();
-						if( todayCollect != null )
-						{
-							if( init )
-								todayCollect.onClick.AddListener(_parent.ClickToDay);
-							else
-								todayCollect.onClick.RemoveListener(_parent.ClickToDay);
-						}
-					}
-				}
-				else
-				{
-					Button todayCollect = _Today.GetComponent<Button>();
-					if( todayCollect != null )
-					{
-						if( init )
-							todayCollect.onClick.AddListener(_parent.ClickToDay);
-						else
-							todayCollect.onClick.RemoveListener(_parent.ClickToDay);
-					}
-				}
-			}
-
-			//coin
-			if(_ImgFontObject)
-			{
-				_imgFont = _ImgFontObject.GetComponent<ImageFont>();
-				// The data list is indexed by cell index, so it needs an entry for every cell. The
-				// "#,###" format renders zero as an empty string.
-				_imgFont.text = stamp.data[index].ToString("#,###");
-			}
-		}
-	}
-
-	/// <summary>
-	/// A random reward box. The Animator's "state" value 1 plays the opening and 2 the closed one.
-	/// </summary>
-	public class CRandomBox
-	{
-		public int 		 _index;
-		public CDailyStampLayer _parent;
-		public GameObject _ui;
-		public GameObject _Open;
-		public GameObject _Close;
-		public ImageFont  _OpenImgFont;
-		public ImageFont  _CloseImgFont;
-		public Animator	  _OpenAni;
-
-		public void SetUi( CDailyStampLayer parent, int index, GameObject g, DailyStampData stamp )
-		{
-			_index 	= index;
-			_ui 	= g;
-			_parent = parent;
-
-			_Open  	  		= ObjectUtil.Find( _ui, "Open" );
-			_Close 	  		= ObjectUtil.Find( _ui, "Close" );
-			_OpenImgFont  	= ObjectUtil.Find( _Open, "ImgFont" ).GetComponent<ImageFont>();
-			_CloseImgFont 	= ObjectUtil.Find( _Close, "ImgFont" ).GetComponent<ImageFont>();
-
-			Button ramdomBox = _ui.GetComponent<Button>();
-			if( ramdomBox != null)
-			{
-				// The lambda captures the index argument, so each box reports its own slot.
-				ramdomBox.onClick.AddListener( () => { _parent.OpenRandomBox( index ); } );
-			}
-
-			_OpenAni = ObjectUtil.Find(_ui, "BoxAni").GetComponent<Animator>();
+			InitDaysBtn ();
 		}
 
-		public void Open( int val )
+		void InitDaysBtn()
 		{
-			// The "#,###" format renders a value of zero as an empty string.
-			_OpenImgFont.text = val.ToString("#,###");
-			_OpenAni.SetInteger("state", 1);			
+			DailyStampData data = CGameManager.Instance.DailyStampData;
+			_days = ObjectUtil.Find (gameObject, "Days");
+			_giftbox = ObjectUtil.Find (gameObject, "GiftBox");
+			_giftbox.SetActive (false);
+
+			_dayList = new CDailyStampUnit[STAMP_TOTAL_DAY];
+			_giftList = new CRandomBox[GIFTBOX_COUNT];
+
+			for(int i=0; i<STAMP_TOTAL_DAY; i++)
+			{
+				_dayList [i] = new CDailyStampUnit ();
+				// The final true argument is used only on first setup; every later rebuild passes
+				// false.
+				_dayList [i].SetUi (this, i, ObjectUtil.Find (_days, "Day0" + (i + 1)), data,true);
+			}
+
+			for (int i = 0; i < GIFTBOX_COUNT; i++) 
+			{
+				_giftList [i] = new CRandomBox();
+				_giftList [i].SetUi (this, i, ObjectUtil.Find (_giftbox, "Gift0" + (i + 1)),data);
+			}
+
+			_BoxCollectBtn = ObjectUtil.Find (_giftbox, "CollectBT").GetComponent<Button>();
+			if (_BoxCollectBtn != null) 
+			{
+				_BoxCollectBtn.onClick.AddListener(OnBoxCollect);
+			}
+			_BoxCollectBtn.gameObject.SetActive (false);
+			_collectBtn.gameObject.SetActive(false);
+			ObjectUtil.Find (_giftbox, "CollectBT").SetActive (false);
+			Result = new List<int> ();
+
+		}
+		public void ClickRandomBox(Button ramdomBox)
+		{
+			ramdomBox.onClick.RemoveAllListeners ();
+			CWebProtocol.DailyStamp("claim").Call(okWebEnterCallback, errWebEnterCallBack, false);
+
 		}
 
-		public void Close( int val )
+		public void ClickToDay()
 		{
-			_CloseImgFont.text = val.ToString("#,###");
+			DailyStampData data = CGameManager.Instance.DailyStampData;
+			for (int i=0; i<STAMP_TOTAL_DAY; i++)
+			{
+				_dayList [i] = new CDailyStampUnit ();
+				_dayList [i].SetUi (this, i, ObjectUtil.Find (_days, "Day0" + (i + 1)), data,false);
+			}
+			_BoxCollectBtn.gameObject.SetActive (false);
+			_collectBtn.gameObject.SetActive (true);
+			CWebProtocol.DailyStamp ("claim").Call (okWebEnterCallback, errWebEnterCallBack, false);
+		}
 
-			_OpenAni.SetInteger("state", 2);
-			_Open.SetActive(false);
-			_Close.SetActive(true);
+		public void OpenRandomBox(int index)
+		{
+			SoundPlayer.Instance.SoundPlayByName ("DailyStampBoxOpen", 0);
+			DailyStampData data = CGameManager.Instance.DailyStampData;
+			// The claimed paycoin is added and later removed, so after this block Result holds
+			// exactly the two decoy values for the unpicked boxes.
+			Result.Add (data.paycoin);
+			int testResult = 0;
+			for (int i = 0; i < _BoxData.Length; i++) 
+			{
+				if (_BoxData [i] == data.paycoin) 
+				{
+					testResult = i;
+					break;
+				}
+			}
+			int ran;
+			// Random.Range with int arguments excludes the upper bound, so this picks from indices
+			// 0 to 4 only.
+			ran = _BoxData [UnityEngine.Random.Range (0, 5)];
+			Result.Add (ran);
+			// testResult stays 0 when paycoin is not in the table, so an unlisted reward is
+			// treated as low. For example, 7500 is index 8, so its second decoy comes from 10000
+			// to 50000. A paycoin of 10000 or more instead gets a decoy from 5000 to 7500.
+			if (testResult < 9) 
+			{
+				ran = _BoxData [UnityEngine.Random.Range (9, _BoxData.Length)];
+				Result.Add (ran);
+			}
+			else if (testResult >= 9) 
+			{
+				ran = _BoxData [UnityEngine.Random.Range (5, 9)];
+				Result.Add (ran);
+			}
+			Result.Remove(data.paycoin);
+			// The picked box always shows the real reward. The other two take the decoys in order
+			// from the front of Result, which empties it again for the next open.
+			for (int i = 0; i < GIFTBOX_COUNT; i++) 
+			{
+				if (i == index) 
+				{
+					_giftList [i].Open (data.paycoin);
+				} 
+				else 
+				{
+					ran = Result [0];
+
+					_giftList [i].Close (ran);
+					Result.Remove(ran);
+				}
+			}
+			ObjectUtil.Find (_giftbox, "CollectBT").SetActive (true);
+		}
+		public void OnBoxCollect()
+		{
+			_BoxCollectBtn.gameObject.SetActive (false);
+			DailyStampData data = CGameManager.Instance.DailyStampData;
+			GameUser user = GameUser.Instance;
+			ulong prevBalance = user.Coin;
+			ulong toBalance = (ulong)data.paycoin;
+			CTopScene.Instance.SetCoinBalance(prevBalance, toBalance, 1, true , "DailySpin");
+			// The slot's own balance is raised only while a game is running (GameKind > 0); the
+			// top bar is updated either way.
+			if (CGameManager.Instance.GameKind > 0)
+			{
+				CSlot.Instance.Balance += toBalance;
+			}
+			SoundPlayer.Instance.SoundPlayByName ("CommonTimebonus", 0);
+			// After a 2.5 s pause the days slide back and the gift boxes slide off to the right.
+			// BoxCollectComplete runs when the gift box tween ends.
+			_days.transform.DOLocalMoveX (0, 0.5f).SetDelay(2.5f);
+			_giftbox.transform.DOLocalMoveX(1100,0.5f).SetDelay(2.5f).OnComplete(BoxCollectComplete);
+		}
+		public void BoxCollectComplete()
+		{
+			_giftbox.SetActive (false);
+			DailyStampData data = CGameManager.Instance.DailyStampData;
+			for (int i=0; i<STAMP_TOTAL_DAY; i++)
+			{
+				_dayList [i] = new CDailyStampUnit ();
+				_dayList [i].SetUi (this, i, ObjectUtil.Find (_days, "Day0" + (i + 1)), data,false);
+			}
+			_BoxCollectBtn.gameObject.SetActive (false);
+			_collectBtn.gameObject.SetActive(true);
+		}
+
+		public override void OnButtonClose()
+		{
+			SoundPlayer.Instance.SoundPlayByName("CommonButtonClick");
+			AppLogEvent.Instance.SendLogEvent(0, 0, "popup", "daily_stamp", "close", null);
+			DailyStampData data = CGameManager.Instance.DailyStampData;
+
+
+			if (data.days == 1 || data.days == 3 || data.days == 5) {
+				Hide (false);
+			} else {
+
+				Hide (false);
+			}
+		}
+		void okWebEnterCallback(JsonData data)
+		{
+			DailyStampData daily = CGameManager.Instance.DailyStampData;
+			daily.SetJsonData(data);
+
+			if (daily.is_valid == "ok") 
+			{
+				// On days 2 and 4 nothing is credited here. The gift boxes are shown instead, and
+				// the coins are added in OnBoxCollect after a box is picked.
+				if (daily.days == 2 || daily.days == 4 ) 
+				{		
+					_giftbox.SetActive (true);
+					// These positions mirror the ones in OnBoxCollect: the days slide out to -1624
+					// while the gift boxes come in to 0.
+					_days.transform.DOLocalMoveX (-1624, 0.5f);
+					_giftbox.transform.DOLocalMoveX (0, 0.5f);
+				} 
+				else
+				{
+					Hashtable tbl = new Hashtable();
+					tbl["coins"] = daily.paycoin.ToString("##.##");
+					AppLogEvent.Instance.SendLogEvent(0, 0, "popup", "daily_stamp", "claim", tbl);
+					GameUser user = GameUser.Instance;
+					ulong prevBalance = user.Coin;
+					ulong toBalance = (ulong)daily.paycoin;
+					CTopScene.Instance.SetCoinBalance(prevBalance, toBalance, 1, true , "DailySpin");
+					if (CGameManager.Instance.GameKind > 0)
+					{
+						CSlot.Instance.Balance += toBalance;
+					}
+					SoundPlayer.Instance.SoundPlayByName ("CommonTimebonus", 0);
+				}
+			}
+		}
+
+		void errWebEnterCallBack(string obj)
+		{
+			CProtocolManager.Instance.CheckProtocolStatus(obj);
+			// Any claim error closes the popup after the status check.
+			Hide(false);
+		}
+
+
+		void Start()
+		{
+			AppLogEvent.Instance.SendLogEvent(0, 0, "popup", "daily_stamp", "open", null);
+		}
+
+		void Update()
+		{
+		}
+
+		protected override void SetCloseClickListerner() 
+		{
+			// The "CollectBT" under the root also serves as the close button, and OnInit and
+			// ClickToDay show and hide it through _collectBtn.
+			_collectBtn = ObjectUtil.Find( gameObject, "CollectBT" );
+			if ( _collectBtn != null )
+			{
+				_btnClose = _collectBtn.GetComponent<Button>();
+				if ( _btnClose != null )
+				{
+					_btnClose.onClick.AddListener( OnButtonClose );
+				}
+			}
 		}
 	}
 }

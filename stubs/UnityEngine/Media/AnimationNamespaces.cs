@@ -1,5 +1,5 @@
 // Stand-in for the UnityEngine.Animations and UnityEngine.Playables namespaces. src/ only names
-// them in using directives (CDailyStampLayer.cs); one small type each makes the namespaces exist.
+// them in using directives (CDailyStampUnit.cs); one small type each makes the namespaces exist.
 namespace UnityEngine.Animations
 {
     [System.Flags]
