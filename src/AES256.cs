@@ -37,8 +37,7 @@ namespace SytaTo {
                 encrypted = ms.ToArray();
             }
 
-            string Output = Convert.ToBase64String(encrypted);
-            return Output;
+            return Convert.ToBase64String(encrypted);
         }
 
         public static string AES_decrypt(String Input, byte[] key)
@@ -66,8 +65,7 @@ namespace SytaTo {
                 decrypted = ms.ToArray();
             }
 
-            string Output = Encoding.UTF8.GetString(decrypted);
-            return Output;
+            return Encoding.UTF8.GetString(decrypted);
         }
     }
 

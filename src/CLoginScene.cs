@@ -405,8 +405,7 @@ namespace SytaTo
             if (_downloadFileIndex < _downloadFileList.Count)
             {
                 string key = _downloadFileList[_downloadFileIndex++];
-                AssetBundleMeta meta = AssetBundleManager.Instance.Download(key, true);
-                return meta;
+                return AssetBundleManager.Instance.Download(key, true);
             }
 
             return null;

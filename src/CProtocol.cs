@@ -205,8 +205,7 @@ namespace SytaTo
       hmac.Initialize();
 
       byte[] msg = ascii.GetBytes(json);
-      string sHashVal = json +"|"+ BitConverter.ToString(hmac.ComputeHash(msg)).Replace("-", string.Empty).ToLower();
-      return sHashVal;
+      return json +"|"+ BitConverter.ToString(hmac.ComputeHash(msg)).Replace("-", string.Empty).ToLower();
     }
 
     public string Sha1Sum(string strToEncrypt)

@@ -608,8 +608,7 @@ namespace SytaTo {
                 return null;
             }
 
-            GameObject result = asset;
-            return result;
+            return asset;
         }
 
         public GameObject LoadAssetPrefab(string assetBundleName, string prefabName) {
@@ -628,8 +627,7 @@ namespace SytaTo {
             }
 
             // Each call returns a new instance that the caller owns and must destroy.
-            GameObject result = Instantiate<GameObject>(asset);
-            return result;
+            return Instantiate<GameObject>(asset);
         }
 
         

@@ -47,8 +47,7 @@ namespace SytaTo
 		{
 			TimeBonusData data = CGameManager.Instance.TimebonusData;
 
-			long nowTime = data.remain;
-			return nowTime;
+			return data.remain;
 		}
 
 		void InitCollectButton()

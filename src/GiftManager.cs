@@ -297,8 +297,7 @@ namespace SytaTo
 		
 		public int SevenGiftCount()
 		{
-			int num = _seventGifts.Count;
-			return num;
+			return _seventGifts.Count;
 		}
 		
 		public void SetGiftRefreshTime()

@@ -208,8 +208,7 @@ namespace SytaTo
             DateTime dueDateTime;
             if (DateTime.TryParseExact(due, dateFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dueDateTime))
             {
-                TimeSpan remainTime = dueDateTime - DateTime.Now;
-                return remainTime;
+                return dueDateTime - DateTime.Now;
             }
 
             // A parse failure returns zero, which cannot be told apart from "due right now".
@@ -297,8 +296,7 @@ namespace SytaTo
                 nHour -= 24;
             }
 
-            DateTime time = new DateTime(nYear, nMonth, nDay, nHour, nMin, nSecond);
-            return time;
+            return new DateTime(nYear, nMonth, nDay, nHour, nMin, nSecond);
         }
 
         public DateTime StringToDateTime(string strYYYYMMDD)
@@ -367,8 +365,7 @@ namespace SytaTo
             DateTime Time1970 = new DateTime(1970, 1, 1,0,0,0,DateTimeKind.Utc);
             // javaLong is milliseconds since the epoch. The value is already Utc, so
             // ToUniversalTime leaves it unchanged.
-            DateTime javaTime = Time1970.AddMilliseconds(javaLong).ToUniversalTime();
-            return javaTime;
+            return Time1970.AddMilliseconds(javaLong).ToUniversalTime();
         }
 
         public static long CSharpToJavaUTC(long ticks)
