@@ -506,11 +506,11 @@ namespace SytaTo
             int VipGradeValue = spin.vip_grade / 10;
             if (VipGradeValue > 0)
             {
-                string temp = string.Format("0{0}", VipGradeValue);
+                string gradeName = string.Format("0{0}", VipGradeValue);
 
                 GameObject vipBoard = ObjectUtil.Find(_freeLayer, "VipBoard");
                 GameObject vipIndicator = ObjectUtil.Find(vipBoard, "Grade");
-                GameObject grade = ObjectUtil.Find(vipIndicator, temp);
+                GameObject grade = ObjectUtil.Find(vipIndicator, gradeName);
                 GameObject gradeImage = ObjectUtil.Find(grade, "Select");
                 if (gradeImage)
                 {

@@ -296,8 +296,8 @@ namespace SytaTo
 				// The version suffix changes the URL, so the memory cache and the download dedup
 				// use a different key from the plain URL. The file name was already taken from the
 				// plain URL above.
-				string temp = string.Format("{0}?q={1}", url, CGameManager.Instance.AssetBundleVersionUpdateTime);
-				InternalDownloadImage(temp, image, callback, fileName, folder, save, cache, cacheType, true);
+				string versionedUrl = string.Format("{0}?q={1}", url, CGameManager.Instance.AssetBundleVersionUpdateTime);
+				InternalDownloadImage(versionedUrl, image, callback, fileName, folder, save, cache, cacheType, true);
 			}
 			else
 			{

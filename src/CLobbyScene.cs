@@ -272,8 +272,8 @@ namespace SytaTo
             subBG.SetActive(false);
 
             var img = subBG.GetComponent<Image>();
-            Color32 temp = img.color;
-            img.color = new Color32(temp.r, temp.g, temp.b, 0);
+            Color32 color = img.color;
+            img.color = new Color32(color.r, color.g, color.b, 0);
 
             var landingBGUrl = CGameManager.Instance.LandingBGUrl;
             if (!string.IsNullOrEmpty(landingBGUrl))
@@ -875,9 +875,9 @@ namespace SytaTo
                 {
                     target.overrideSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
-                    Color32 temp = target.color;
+                    Color32 color = target.color;
 
-                    target.color = new Color32(temp.r, temp.g, temp.b, 255);
+                    target.color = new Color32(color.r, color.g, color.b, 255);
 
                     // The event background stays hidden on return from a slot. UpdateEventBGAni
                     // shows it later only on page 0.
@@ -906,9 +906,9 @@ namespace SytaTo
                 {
                     target.overrideSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
-                    Color32 temp = target.color;
+                    Color32 color = target.color;
 
-                    target.color = new Color32(temp.r, temp.g, temp.b, 255);
+                    target.color = new Color32(color.r, color.g, color.b, 255);
                 }
             }
         }
@@ -2575,9 +2575,9 @@ namespace SytaTo
                     Image img = imgBtn.GetComponent<Image>();
                     if (img != null)
                     {
-                        Color32 temp = img.color;
+                        Color32 color = img.color;
                         // Landing button art starts fully transparent.
-                        img.color = new Color32(temp.r, temp.g, temp.b, 0);
+                        img.color = new Color32(color.r, color.g, color.b, 0);
                     }
                 }
 
@@ -3087,8 +3087,8 @@ namespace SytaTo
             _slotOpenTarget.mysteryBT.SetActive(false);
             _slotOpenTarget.machineBT.SetActive(true);
             Image img = _slotOpenTarget.machineBT.GetComponent<Image>();
-            Color32 temp = img.color;
-            img.color = new Color32(temp.r, temp.g, temp.b, 0);
+            Color32 color = img.color;
+            img.color = new Color32(color.r, color.g, color.b, 0);
 
             _mysteryOpenSlot = CGameManager.Instance.GetMysterySlotInfo(_slotOpenTarget.kind);
             _mysteryOpenSlot.isprizewait = false;
@@ -3098,7 +3098,7 @@ namespace SytaTo
             PlaySlotMachineAni(_slotOpenTarget, true);
 
 
-            img.DOBlendableColor(new Color32(temp.r, temp.g, temp.b, 255), 1.5f);
+            img.DOBlendableColor(new Color32(color.r, color.g, color.b, 255), 1.5f);
             _slotOpenTarget.statusObject.SetActive(true);
             _slotOpenTarget.mysteryFirstObject.SetActive(true);
             _slotOpenTarget.mysteryFirstOpen = true;
