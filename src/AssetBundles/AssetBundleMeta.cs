@@ -116,11 +116,7 @@ namespace AssetBundles
 
 		public bool IsDownloaded()
 		{
-			bool r = false;
-
-			r = this.state == DownloadState.COMPLETE;
-
-			return r;
+			return this.state == DownloadState.COMPLETE;
 		}
 
 		public bool IsDownloading()
