@@ -231,10 +231,10 @@ namespace SytaTo
             int beti = CGameManager.Instance.Paylines.initbets[4 - index];
             // beti packs a row and column into one number, five columns per row. For example, 12
             // becomes betchans[2][2], and the total bet is payline times that value.
-            int val1 = beti / 5;
-            int val2 = beti % 5;
+            int row = beti / 5;
+            int column = beti % 5;
 
-            value = string.Format("{0:##,##0}", (CGameManager.Instance.Paylines.payline * CGameManager.Instance.Paylines.betchans[val1][val2]));
+            value = string.Format("{0:##,##0}", (CGameManager.Instance.Paylines.payline * CGameManager.Instance.Paylines.betchans[row][column]));
 
             return value;
         }
