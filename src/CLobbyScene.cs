@@ -4083,13 +4083,13 @@ namespace SytaTo
 
             // betIndex is split as row = /5 and column = %5: 7 gives row 1, column 2. betchans
             // needs 5 columns per row.
-            int tableIndexClone = betIndex / 5;
-            int betIndexClone = betIndex % 5;
-            long initialBet = (long)CGameManager.Instance.Paylines.payline * (long)CGameManager.Instance.Paylines.betchans[tableIndexClone][betIndexClone];
+            int row = betIndex / 5;
+            int column = betIndex % 5;
+            long initialBet = (long)CGameManager.Instance.Paylines.payline * (long)CGameManager.Instance.Paylines.betchans[row][column];
 
             // Picks the largest bet, from this row down, that is within the balance. If none fit,
             // the bet stays 0.
-            for (int i = tableIndexClone; i >= 0; i--)
+            for (int i = row; i >= 0; i--)
             {
                 for (int j = 0; j <= 4; j++)
                 {
