@@ -147,21 +147,21 @@ namespace SytaTo
 
 		protected override void SetCloseClickListerner()
 		{
-			GameObject gameObject = null;
+			GameObject panel = null;
 			// _type must be set before this runs. Each Init* method sets it first.
 			if (_type == MyteryGiftLayer.GiftType.Free)
 			{
-				gameObject = _normal;
+				panel = _normal;
 			}
 			else if (_type == MyteryGiftLayer.GiftType.Purchase)
 			{
-				gameObject = _purchase;
+				panel = _purchase;
 			}
 			else if (_type == MyteryGiftLayer.GiftType.Popup)
 			{
-				gameObject = _popup;
+				panel = _popup;
 			}
-			_closeBtn = ObjectUtil.Find(gameObject, "BT_Close");
+			_closeBtn = ObjectUtil.Find(panel, "BT_Close");
 			if (_closeBtn != null)
 			{
 				_btnClose = _closeBtn.GetComponent<Button>();
@@ -254,15 +254,15 @@ namespace SytaTo
 		private void InitPopup()
 		{
 			_type = MyteryGiftLayer.GiftType.Popup;
-			Text component = ObjectUtil.Find(_popup, "TextCount").GetComponent<Text>();
-			component.text = _heartCount.ToString();
+			Text countText = ObjectUtil.Find(_popup, "TextCount").GetComponent<Text>();
+			countText.text = _heartCount.ToString();
 			// Each heart is shown as 200,000 coins. For example, 3 hearts display "600,000", and 0
 			// displays "0".
-			long num = _heartCount * 200000;
-			ImageFont component2 = ObjectUtil.Find(_popup, "Image_Font").GetComponent<ImageFont>();
-			component2.text = num.ToString("##,##0");
-			Button component3 = ObjectUtil.Find(_popup, "Collect").GetComponent<Button>();
-			component3.onClick.AddListener(new UnityEngine.Events.UnityAction(OnButtonSendOk));
+			long coins = _heartCount * 200000;
+			ImageFont coinFont = ObjectUtil.Find(_popup, "Image_Font").GetComponent<ImageFont>();
+			coinFont.text = coins.ToString("##,##0");
+			Button collectButton = ObjectUtil.Find(_popup, "Collect").GetComponent<Button>();
+			collectButton.onClick.AddListener(new UnityEngine.Events.UnityAction(OnButtonSendOk));
 			SetCloseClickListerner();
 		}
 
@@ -375,7 +375,7 @@ namespace SytaTo
 		{
 			pick.SetActive(value: true);
 			SetPickMeBeforeAfter(pick, bf: true, af: false);
-			Button component = pick.GetComponent<Button>();
+			Button button = pick.GetComponent<Button>();
 			if (init)
 			{
 				EventTrigger eventTrigger = pick.GetComponent<EventTrigger>();
@@ -386,15 +386,15 @@ namespace SytaTo
 					eventTrigger = pick.AddComponent<EventTrigger>();
 					AddEventTriggerEntry(eventTrigger, EventTriggerType.PointerEnter, OnPointerEnter);
 				}
-				component.onClick.AddListener(delegate
+				button.onClick.AddListener(delegate
 				{
 					OnButtonPickMeOn(index);
 				});
-				component.enabled = true;
+				button.enabled = true;
 			}
 			else
 			{
-				component.enabled = false;
+				button.enabled = false;
 			}
 		}
 
@@ -405,24 +405,24 @@ namespace SytaTo
 
 		private void SetPickMeBeforeAfter(GameObject pick, bool bf, bool af)
 		{
-			GameObject gameObject = ObjectUtil.Find(pick, "Before");
-			GameObject gameObject2 = ObjectUtil.Find(pick, "After");
-			GameObject gameObject3 = ObjectUtil.Find(pick, "Click_Smoke");
-			gameObject.SetActive(bf);
-			gameObject2.SetActive(af);
+			GameObject before = ObjectUtil.Find(pick, "Before");
+			GameObject after = ObjectUtil.Find(pick, "After");
+			GameObject smoke = ObjectUtil.Find(pick, "Click_Smoke");
+			before.SetActive(bf);
+			after.SetActive(af);
 			// A revealed box shows its After art and smoke, and its button is disabled so it
 			// cannot be picked again.
 			if (af)
 			{
-				gameObject3.SetActive(value: true);
-				Animator component = pick.GetComponent<Animator>();
-				component.SetBool("Normal", value: true);
-				Button component2 = pick.GetComponent<Button>();
-				component2.enabled = false;
+				smoke.SetActive(value: true);
+				Animator animator = pick.GetComponent<Animator>();
+				animator.SetBool("Normal", value: true);
+				Button button = pick.GetComponent<Button>();
+				button.enabled = false;
 			}
 			else
 			{
-				gameObject3.SetActive(value: false);
+				smoke.SetActive(value: false);
 			}
 		}
 
@@ -445,82 +445,82 @@ namespace SytaTo
 			// Random.Range with int arguments excludes the upper bound. With 14 entries, indices
 			// 0..12 are drawn, so the last entry (10000 here, 100000 in the purchase table) never
 			// appears as a decoy.
-			int num = _giftFree.Length - 1;
-			int num2 = UnityEngine.Random.Range(0, num);
-			long num3 = _giftFree[num2];
+			int lastIndex = _giftFree.Length - 1;
+			int index = UnityEngine.Random.Range(0, lastIndex);
+			long coin = _giftFree[index];
 			// Redraws until the decoy differs from the real prize. This always ends because the
 			// drawable range holds several distinct values. The two decoys may still match each
 			// other.
-			while (num3 == payCoin)
+			while (coin == payCoin)
 			{
-				num2 = UnityEngine.Random.Range(0, num);
-				num3 = _giftFree[num2];
+				index = UnityEngine.Random.Range(0, lastIndex);
+				coin = _giftFree[index];
 			}
-			return num3.ToString("##,##0");
+			return coin.ToString("##,##0");
 		}
 
 		private string GetPickCoinPurchase(long payCoin)
 		{
-			int num = _giftPurcahse.Length - 1;
-			int num2 = UnityEngine.Random.Range(0, num);
-			long num3 = _giftPurcahse[num2];
-			while (num3 == payCoin)
+			int lastIndex = _giftPurcahse.Length - 1;
+			int index = UnityEngine.Random.Range(0, lastIndex);
+			long coin = _giftPurcahse[index];
+			while (coin == payCoin)
 			{
-				num2 = UnityEngine.Random.Range(0, num);
-				num3 = _giftPurcahse[num2];
+				index = UnityEngine.Random.Range(0, lastIndex);
+				coin = _giftPurcahse[index];
 			}
-			return num3.ToString("##,##0");
+			return coin.ToString("##,##0");
 		}
 
 		private void SetPickMeCoins(MyteryGiftLayer.ButtonIndex index, long payCoin, GameObject coinImages)
 		{
-			ImageFont component = ObjectUtil.Find(coinImages, "Image_Font_Center").GetComponent<ImageFont>();
-			ImageFont component2 = ObjectUtil.Find(coinImages, "Image_Font_Left").GetComponent<ImageFont>();
-			ImageFont component3 = ObjectUtil.Find(coinImages, "Image_Font_Right").GetComponent<ImageFont>();
+			ImageFont centerFont = ObjectUtil.Find(coinImages, "Image_Font_Center").GetComponent<ImageFont>();
+			ImageFont leftFont = ObjectUtil.Find(coinImages, "Image_Font_Left").GetComponent<ImageFont>();
+			ImageFont rightFont = ObjectUtil.Find(coinImages, "Image_Font_Right").GetComponent<ImageFont>();
 			// All three slots are reset first. The picked slot then shows the real prize and the
 			// other two show decoys from the table for the current mode.
-			component.text = "0";
-			component2.text = "0";
-			component3.text = "0";
+			centerFont.text = "0";
+			leftFont.text = "0";
+			rightFont.text = "0";
 			switch (index)
 			{
 			case MyteryGiftLayer.ButtonIndex.Center:
-				component.text = payCoin.ToString("##,##0");
+				centerFont.text = payCoin.ToString("##,##0");
 				if (_type == MyteryGiftLayer.GiftType.Free)
 				{
-					component2.text = GetPickCoinFree(payCoin);
-					component3.text = GetPickCoinFree(payCoin);
+					leftFont.text = GetPickCoinFree(payCoin);
+					rightFont.text = GetPickCoinFree(payCoin);
 				}
 				else
 				{
-					component2.text = GetPickCoinPurchase(payCoin);
-					component3.text = GetPickCoinPurchase(payCoin);
+					leftFont.text = GetPickCoinPurchase(payCoin);
+					rightFont.text = GetPickCoinPurchase(payCoin);
 				}
 				break;
 			case MyteryGiftLayer.ButtonIndex.Left:
-				component2.text = payCoin.ToString("##,##0");
+				leftFont.text = payCoin.ToString("##,##0");
 				if (_type == MyteryGiftLayer.GiftType.Free)
 				{
-					component.text = GetPickCoinFree(payCoin);
-					component3.text = GetPickCoinFree(payCoin);
+					centerFont.text = GetPickCoinFree(payCoin);
+					rightFont.text = GetPickCoinFree(payCoin);
 				}
 				else
 				{
-					component.text = GetPickCoinPurchase(payCoin);
-					component3.text = GetPickCoinPurchase(payCoin);
+					centerFont.text = GetPickCoinPurchase(payCoin);
+					rightFont.text = GetPickCoinPurchase(payCoin);
 				}
 				break;
 			case MyteryGiftLayer.ButtonIndex.Right:
-				component3.text = payCoin.ToString("##,##0");
+				rightFont.text = payCoin.ToString("##,##0");
 				if (_type == MyteryGiftLayer.GiftType.Free)
 				{
-					component2.text = GetPickCoinFree(payCoin);
-					component.text = GetPickCoinFree(payCoin);
+					leftFont.text = GetPickCoinFree(payCoin);
+					centerFont.text = GetPickCoinFree(payCoin);
 				}
 				else
 				{
-					component2.text = GetPickCoinPurchase(payCoin);
-					component.text = GetPickCoinPurchase(payCoin);
+					leftFont.text = GetPickCoinPurchase(payCoin);
+					centerFont.text = GetPickCoinPurchase(payCoin);
 				}
 				break;
 			}
