@@ -234,21 +234,21 @@ namespace SytaTo
 		
 		public int FBGiftCount()
 		{
-			int num = 0;
+			int count = 0;
 			for(int i=0;i<_fbGifts.Count;i++)
 			{
 				SevenGift gift = _fbGifts[i];
 				if(gift.state == GiftState.DISABLED)
 					continue;
 				else
-					num++;
+					count++;
 			}
-			return num;
+			return count;
 		}
 		
 		public bool IsAllHeartGift()
 		{
-			int num = 0, num2 = 0;
+			int otherCount = 0, helpCount = 0;
 			for(int i=0;i<_fbGifts.Count;i++)
 			{
 				SevenGift gift = _fbGifts[i];
@@ -257,13 +257,13 @@ namespace SytaTo
 				else
 				{
 					if(gift.kind == GiftType.HELP)
-						num2++;
+						helpCount++;
 					else
-						num++;
+						otherCount++;
 				}
 			}
 			// True only when every active FB gift is HELP and at least one exists.
-			if( num2 > 0 && num == 0)
+			if( helpCount > 0 && otherCount == 0)
 				return true;
 			else
 				return false;
@@ -274,7 +274,7 @@ namespace SytaTo
 		/// </summary>
 		public bool HasFriendGift()
 		{
-			int num = 0, num2 = 0;
+			int otherCount = 0, helpCount = 0;
 			for(int i=0;i<_fbGifts.Count;i++)
 			{
 				SevenGift gift = _fbGifts[i];
@@ -283,12 +283,12 @@ namespace SytaTo
 				else
 				{
 					if(gift.kind == GiftType.HELP)
-						num2++;
+						helpCount++;
 					else
-						num++;
+						otherCount++;
 				}
 			}
-			if( num > 0)
+			if( otherCount > 0)
 				return true;
 			else
 				return false;
