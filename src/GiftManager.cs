@@ -227,9 +227,7 @@ namespace SytaTo
 		
 		public int Count()
 		{
-			int result;
-			result = FBGiftCount() + SevenGiftCount();
-			return result;
+			return FBGiftCount() + SevenGiftCount();
 		}
 		
 		public int FBGiftCount()
