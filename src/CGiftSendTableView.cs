@@ -162,7 +162,7 @@ namespace SytaTo
         private void RefreshTableView ()
         {
             if (_lstSend.Count > 1) {
-                int cnt1 = (int)((_lstSend.Count - 1) / 2);
+                int cnt1 = (_lstSend.Count - 1) / 2;
                 int cnt2 = (_lstSend.Count - 1) % 2;
                 m_numRows = cnt1 + cnt2 + 1;
             } else {
