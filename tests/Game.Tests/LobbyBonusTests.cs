@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The lobby's own bonuses (issue 4, part 1): played through the Player against the server stand-in.</summary>
+    /// <summary>The lobby's own bonuses: played through the Player against the server stand-in.</summary>
     public class LobbyBonusTests
     {
         const string Stamp = "PopUI(Clone)/DailyStamp";

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.LobbyEvents
 {
-    /// <summary>The lobby's own jobs, part 2 (issue 5, jobs 5-9): support, the event banner, bingo, the slot cards, the back key.</summary>
+    /// <summary>The lobby's own jobs: support, the event banner, bingo, the slot cards, the back key.</summary>
     static class Lobby
     {
         /// <summary>Signs in as a guest and closes the start-up popups (daily stamp collected, daily spin closed).</summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The lobby's own jobs, part 1 (jobs 5-8): rate us, gifts, inbox, mystery slots.</summary>
+    /// <summary>The lobby's own jobs: rate us, gifts, inbox, mystery slots.</summary>
     static class Lobby
     {
         public const string Alex = "100000000000001";

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The lobby's own jobs, part 2: the store, the top bar, the vault and VIP, the settings.</summary>
+    /// <summary>The lobby's own jobs: the store, the top bar, the vault and VIP, the settings.</summary>
     public class LobbyStoreTests
     {
         /// <summary>What the Player printed for one command of a script (up to the next command).</summary>

@@ -7,7 +7,7 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// Machines of issue 7 (ALLS, AS, BB, BC, BE, BF, BP): each entered from its lobby card, spun with
+    /// The machines ALLS, AS, BB, BC, BE, BF and BP: each entered from its lobby card, spun with
     /// its feature forced by the server, its own result on the screen and the balance the server keeps.
     /// </summary>
     public class MachinesA1Tests

@@ -7,7 +7,7 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// The machines of issue 7, second part (CW, DF, DR, FP, FS, FW): each entered from its lobby
+    /// The machines CW, DF, DR, FP, FS and FW: each entered from its lobby
     /// card, spun with its feature forced by the server, its own result on the screen and the
     /// balance the server keeps.
     /// </summary>

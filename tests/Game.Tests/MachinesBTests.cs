@@ -7,7 +7,7 @@ using static Game.Tests.PlayerRun;
 namespace Game.Tests
 {
     /// <summary>
-    /// The machines of issue 8 (GB, GD, GD2, GS, Gold, IG, LF, MF, MR, QA, RS): each entered from its
+    /// The machines GB, GD, GD2, GS, Gold, IG, LF, MF, MR, QA and RS: each entered from its
     /// lobby card, spun with its feature forced by the server, its own result on the screen and the
     /// balance the server keeps.
     /// </summary>

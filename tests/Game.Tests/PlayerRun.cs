@@ -49,7 +49,7 @@ namespace Game.Tests
                 process.BeginErrorReadLine();
             }
 
-            /// <summary>An exception the first commit's code prints on this run's path and that the test knows of.</summary>
+            /// <summary>An exception the game's code prints on this run's path and that the test knows of.</summary>
             public string Allowed;
             public string Out { get { lock (output) return output.ToString(); } }
             public string Err { get { lock (errors) return errors.ToString(); } }

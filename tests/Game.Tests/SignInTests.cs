@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Signing in to the lobby against the game server stand-in (issue: sign-in).</summary>
+    /// <summary>Signing in to the lobby against the game server stand-in.</summary>
     public class GuestSignInTests
     {
         [Fact]
