@@ -135,7 +135,7 @@ namespace SytaTo.Slot {
         /// </summary>
         private void addJackpotSym()
         {
-            int num = 0;
+            int i = 0;
             // Clears pending effect 0 so its symbol animation is not shown again during the respin
             // setup.
             this.Slot.EffectCount[0] = 0;
@@ -145,22 +145,22 @@ namespace SytaTo.Slot {
             // undoes any dimming left from the win display.
             if (currentSpinData.extras.Length > 0)
             {
-                num = 0;
-                while (num < currentSpinData.extras.Length)
+                i = 0;
+                while (i < currentSpinData.extras.Length)
                 {
-                    if (currentSpinData.extras[num] > 0L)
+                    if (currentSpinData.extras[i] > 0L)
                     {
-                        this.Slot.Reels[num].Symbols[0].GetComponent<SpriteRenderer>().material.color = Color.white;
+                        this.Slot.Reels[i].Symbols[0].GetComponent<SpriteRenderer>().material.color = Color.white;
                     }
-                    num++;
+                    i++;
                 }
             }
-            num = 0;
-            while (num < ((FPSlot) this.Slot).newjackpotSymbolIndex.Count)
+            i = 0;
+            while (i < ((FPSlot) this.Slot).newjackpotSymbolIndex.Count)
             {
                 float y;
                 float x;
-                int index = ((FPSlot) this.Slot).newjackpotSymbolIndex[num];
+                int index = ((FPSlot) this.Slot).newjackpotSymbolIndex[i];
                 // A cell index is row * 3 + column on a 3x3 grid; index 5 gives row 1 (y 0.014)
                 // and column 2 (x 3.713).
                 if ((index / 3) == 0)
@@ -202,7 +202,7 @@ namespace SytaTo.Slot {
                 go.transform.DOLocalMove(new Vector3(x, y), 0.5f, false).SetDelay<Tweener>(0.2f).SetEase<Tweener>(Ease.InCubic).OnComplete(delegate {
                     this.EndMove(go, index);
                 });
-                num++;
+                i++;
             }
         }
 
@@ -243,38 +243,38 @@ namespace SytaTo.Slot {
         /// </summary>
         private void freespinIntroAddJackpotSym()
         {
-            int num = 0;
+            int reel = 0;
             SoundPlayer.Instance.SoundPlayByName("Freespin_Intro", 0f, false);
-            num = 0;
-            while (num < this.Slot.Reels.Count)
+            reel = 0;
+            while (reel < this.Slot.Reels.Count)
             {
-                float f;
-                float num4;
-                int i = num;
-                int num3 = i / 3;
-                if (num3 == 0)
+                float y;
+                float x;
+                int i = reel;
+                int row = i / 3;
+                if (row == 0)
                 {
-                    f = 1.715f;
+                    y = 1.715f;
                 }
-                else if (num3 == 1)
+                else if (row == 1)
                 {
-                    f = 0.014f;
+                    y = 0.014f;
                 }
                 else
                 {
-                    f = -1.685f;
+                    y = -1.685f;
                 }
                 if ((i % 3) == 0)
                 {
-                    num4 = -0.672f;
+                    x = -0.672f;
                 }
                 else if ((i % 3) == 1)
                 {
-                    num4 = 1.523f;
+                    x = 1.523f;
                 }
                 else
                 {
-                    num4 = 3.713f;
+                    x = 3.713f;
                 }
                 GameObject go = UnityEngine.Object.Instantiate<GameObject>(this.Slot.GetSymbolByCode(0x80).prfab);
                 go.transform.parent = this.jackpotLayer.transform;
@@ -285,11 +285,11 @@ namespace SytaTo.Slot {
                 go.layer = 0x10;
                 // The "introFree" name lets removeFreeSpinSym find these temporary copies.
                 go.name = "introFree";
-                go.transform.DOScale(new Vector3(1f, 1.035f), 0.5f).SetDelay<Tweener>((float) (0.2f * num)).SetEase<Tweener>(Ease.InCubic);
-                go.transform.DOLocalMove(new Vector3(num4, f), 0.5f, false).SetDelay<Tweener>((float) (0.2f * num)).SetEase<Tweener>(Ease.InCubic).OnComplete(delegate {
+                go.transform.DOScale(new Vector3(1f, 1.035f), 0.5f).SetDelay<Tweener>((float) (0.2f * reel)).SetEase<Tweener>(Ease.InCubic);
+                go.transform.DOLocalMove(new Vector3(x, y), 0.5f, false).SetDelay<Tweener>((float) (0.2f * reel)).SetEase<Tweener>(Ease.InCubic).OnComplete(delegate {
                     this.EndFreeIntroMove(go, i);
                 });
-                num++;
+                reel++;
             }
         }
 
@@ -300,16 +300,16 @@ namespace SytaTo.Slot {
             // the end of the intro.
             if (index == (this.Slot.Reels.Count - 1))
             {
-                int num = 0;
-                num = 0;
-                while (num < this.Slot.Reels.Count)
+                int reel = 0;
+                reel = 0;
+                while (reel < this.Slot.Reels.Count)
                 {
-                    ((FPSlot) this.Slot).ChangeJackpotSym(num, 0x80);
+                    ((FPSlot) this.Slot).ChangeJackpotSym(reel, 0x80);
                     // Called inside the loop, so the cleanup and the 1 s end call are repeated
                     // once per reel.
                     this.removeFreeSpinSym();
                     DOVirtual.DelayedCall(1f, new TweenCallback(this.endFreeIntro), true);
-                    num++;
+                    reel++;
                 }
             }
         }
@@ -395,13 +395,13 @@ namespace SytaTo.Slot {
                 if ((((FPSlot) this.Slot).reelAccelIndex - 1) == value)
                 {
                     SoundPlayer.Instance.SoundPlayByName("Reel_Acc", 0f, false);
-                    GameObject obj1 = UnityEngine.Object.Instantiate<GameObject>(this.Slot.GetSymbolByCode(10000).prfab);
-                    obj1.transform.parent = this.reelMask[((FPSlot) this.Slot).reelAccelIndex].transform;
-                    obj1.name = "accel";
-                    obj1.GetComponent<SpriteRenderer>().sortingOrder = 0x3e;
-                    float num = 0f;
-                    num = 1.66f;
-                    obj1.transform.localPosition = new Vector3(0f, num);
+                    GameObject accel = UnityEngine.Object.Instantiate<GameObject>(this.Slot.GetSymbolByCode(10000).prfab);
+                    accel.transform.parent = this.reelMask[((FPSlot) this.Slot).reelAccelIndex].transform;
+                    accel.name = "accel";
+                    accel.GetComponent<SpriteRenderer>().sortingOrder = 0x3e;
+                    float y = 0f;
+                    y = 1.66f;
+                    accel.transform.localPosition = new Vector3(0f, y);
                 }
                 // The accelerated reel stopping removes its marker; "Reel_Acc" was already stopped
                 // at the top of this method.
@@ -415,10 +415,10 @@ namespace SytaTo.Slot {
 
         private void removeAccelSymbol(int value)
         {
-            GameObject obj2 = ObjectUtil.Find(this.reelMask[value], "accel", true);
-            if (obj2 != null)
+            GameObject accel = ObjectUtil.Find(this.reelMask[value], "accel", true);
+            if (accel != null)
             {
-                UnityEngine.Object.Destroy(obj2);
+                UnityEngine.Object.Destroy(accel);
             }
         }
 
@@ -669,20 +669,20 @@ namespace SytaTo.Slot {
             {
                 isBigwin = 1;
             }
-            float num2 = 0f;
+            float time = 0f;
             if (amnt == 0f)
             {
                 amnt = (float) this.Slot.GameWin;
             }
-            int num4 = (int) (amnt / (((float) this.Slot.TotalBet) / 25f));
-            num2 = (((((float) Math.Log10((double) num4)) * 0.43f) * 2f) + (isBigwin * 5)) + ((isBigwin > 0) ? 5 : 0);
+            int multiple = (int) (amnt / (((float) this.Slot.TotalBet) / 25f));
+            time = (((((float) Math.Log10((double) multiple)) * 0.43f) * 2f) + (isBigwin * 5)) + ((isBigwin > 0) ? 5 : 0);
             // Wins under one unit make the log negative or undefined; the floor keeps at least 0.3
             // s.
-            if (num2 < 0.3f)
+            if (time < 0.3f)
             {
-                num2 = 0.3f;
+                time = 0.3f;
             }
-            return num2;
+            return time;
         }
 
         /// <summary>

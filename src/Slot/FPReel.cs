@@ -29,9 +29,9 @@ namespace SytaTo.Slot {
                 if (base.InStop && (base.MinimumRotateDistance <= 0f))
                 {
                     base.Speed = base.SpeedMax;
-                    float f = base.Speed * dt;
-                    yPos -= f;
-                    base.BreakY -= f;
+                    float distance = base.Speed * dt;
+                    yPos -= distance;
+                    base.BreakY -= distance;
                     // The first RowCount shifts bring in the final values, one more strip symbol
                     // fills the row above, then damping begins.
                     if (base.StopOffset < (base.game.RowCount + 1))
@@ -69,11 +69,11 @@ namespace SytaTo.Slot {
                 else
                 {
                     base.Speed = base.SpeedMax;
-                    float f = base.Speed * dt;
-                    yPos -= f;
+                    float distance = base.Speed * dt;
+                    yPos -= distance;
                     if (base.InStop)
                     {
-                        base.MinimumRotateDistance -= f;
+                        base.MinimumRotateDistance -= distance;
                     }
                     if (yPos < -symSize)
                     {
@@ -97,18 +97,18 @@ namespace SytaTo.Slot {
             // cell so the reel never has an empty slot.
             try
             {
-                GameObject obj2 = CObjectPool.Spawn(base.game.GetSymbolByCode(Value).prfab, base.tr, base.SymbolPos[y]);
-                obj2.GetComponent<SpriteRenderer>().material.color = Color.white;
-                base.Symbols[y] = obj2;
+                GameObject symbol = CObjectPool.Spawn(base.game.GetSymbolByCode(Value).prfab, base.tr, base.SymbolPos[y]);
+                symbol.GetComponent<SpriteRenderer>().material.color = Color.white;
+                base.Symbols[y] = symbol;
                 base.Symbols[y].transform.localScale = new Vector3(1f, 1.035f, 1f);
             }
             catch
             {
-                GameObject obj3 = CObjectPool.Spawn(base.game.GetSymbolByCode(1).prfab);
-                obj3.transform.SetParent(base.tr);
-                obj3.transform.localScale = Vector3.one;
-                obj3.transform.localPosition = base.SymbolPos[y];
-                base.Symbols[y] = obj3;
+                GameObject symbol = CObjectPool.Spawn(base.game.GetSymbolByCode(1).prfab);
+                symbol.transform.SetParent(base.tr);
+                symbol.transform.localScale = Vector3.one;
+                symbol.transform.localPosition = base.SymbolPos[y];
+                base.Symbols[y] = symbol;
                 base.Symbols[y].transform.localScale = Vector3.one;
             }
         }
