@@ -568,7 +568,7 @@ namespace SytaTo.Slot
         {
             SpinData sd = CGameManager.Instance.CurrentSpinData;
             int x = 0;
-            int xxx = -1;
+            int payReel = -1;
             bool isCheckReel = false;
 
             for (int i = 0; i < sd.pays.Length; i++)
@@ -584,8 +584,8 @@ namespace SytaTo.Slot
                         if (binaryString2.Substring(j, 1) == "1")
                         {
                             x = binaryString2.Length - (j + 1);
-                            xxx = x % CSlot.Instance.Reels.Count;
-                            if (xxx == reel)
+                            payReel = x % CSlot.Instance.Reels.Count;
+                            if (payReel == reel)
                             {
                                 isCheckReel = true;
                                 freeSpinWildIndex[reel] = true;
@@ -822,8 +822,8 @@ namespace SytaTo.Slot
         public override void playSymbolAni(string index)
         {
             int x = 0;
-            int xxx = 0;
-            int yyy = 0;
+            int reel = 0;
+            int row = 0;
 
             for (int i = 0; i < index.Length; i++)
             {
@@ -832,31 +832,31 @@ namespace SytaTo.Slot
                     // The bit index is counted from the right end of the binary string, so the
                     // least significant bit of pos is bit 0.
                     x = index.Length - (i + 1);
-                    xxx = x % Reels.Count;
+                    reel = x % Reels.Count;
                     // The position bits in pd.pos run row by row with five per row, and the row
                     // index is flipped so the lowest bit row maps to Symbols[RowCount - 1]. With
                     // five reels and three rows, bit 7 gives reel 7 % 5 = 2 and row |7 / 5 - 2| =
                     // 1.
-                    yyy = Mathf.Abs((x / Reels.Count) - (RowCount - 1));
-                    Reels[xxx].Symbols[yyy].GetComponent<SpriteRenderer>().enabled = false;
+                    row = Mathf.Abs((x / Reels.Count) - (RowCount - 1));
+                    Reels[reel].Symbols[row].GetComponent<SpriteRenderer>().enabled = false;
 
                     // Symbols above 4096 other than 32768 are drawn with the multiplier-wild win
                     // animation. Here 8192 uses the 2X object and every other such value uses the
                     // 3X object.
-                    if (Reels[xxx].RealtimeValues[yyy] > 4096 && Reels[xxx].RealtimeValues[yyy] != 32768)
+                    if (Reels[reel].RealtimeValues[row] > 4096 && Reels[reel].RealtimeValues[row] != 32768)
                     {
-                        if(Reels[xxx].RealtimeValues[yyy] == 8192)
+                        if(Reels[reel].RealtimeValues[row] == 8192)
                         {
-                            ObjectUtil.Find(Reels[xxx].Symbols[yyy], "Win2X_Nomal").SetActive(true);
+                            ObjectUtil.Find(Reels[reel].Symbols[row], "Win2X_Nomal").SetActive(true);
                         }
                         else
                         {
-                            ObjectUtil.Find(Reels[xxx].Symbols[yyy], "Win3X_Nomal").SetActive(true);
+                            ObjectUtil.Find(Reels[reel].Symbols[row], "Win3X_Nomal").SetActive(true);
                         }
 
-                    } else if(ObjectUtil.Find(Reels[xxx].Symbols[yyy], "Win"))
+                    } else if(ObjectUtil.Find(Reels[reel].Symbols[row], "Win"))
                     {
-                        ObjectUtil.Find(Reels[xxx].Symbols[yyy], "Win").SetActive(true);
+                        ObjectUtil.Find(Reels[reel].Symbols[row], "Win").SetActive(true);
                     }
                 }
             }
@@ -986,7 +986,7 @@ namespace SytaTo.Slot
         public void initCoinImgFont(int bet)
         {
             int i = 0;
-            int tmp = 0;
+            int coinValue = 0;
             if (CoinImgFont.Count > 0)
             {
                 i = CoinImgFont.Count - 1;
@@ -1000,9 +1000,9 @@ namespace SytaTo.Slot
 
             for (i = 0; i < coinMul.Length; i++)
             {
-                // tmp is an int, so bet * 3000 wraps around for bets above about 715,000.
-                tmp = bet * coinMul[i];
-                CoinImgFont.Add(coinimg.getImageFontSprite(getCashFontComma(tmp)));
+                // coinValue is an int, so bet * 3000 wraps around for bets above about 715,000.
+                coinValue = bet * coinMul[i];
+                CoinImgFont.Add(coinimg.getImageFontSprite(getCashFontComma(coinValue)));
             }
         }
 
@@ -1114,30 +1114,30 @@ namespace SytaTo.Slot
         void freeWildAni(int index)
         {
             SpinData sd = CGameManager.Instance.CurrentSpinData;
-            int x = 0;
-            int xxx = 0;
+            int reel = 0;
+            int row = 0;
             // Every cell on the chosen reel that holds a wild multiplier (8192 or 16384) is
             // animated, and 8192 plays the 2X effect and sound.
             for (int i = 0; i < sd.syms.Length; i++)
             {
-                x = i % 5;
+                reel = i % 5;
                 // This uses the same mapping as playSymbolAni, with the five reels and three rows
                 // written in: index 7 gives reel 2 and row 2 - 1 = 1.
-                xxx = 2 - (i / 5);
-                if (index == x)
+                row = 2 - (i / 5);
+                if (index == reel)
                 {
                     if (sd.syms[i] == 8192 || sd.syms[i] == 16384)
                     {
-                        Reels[x].Symbols[xxx].GetComponent<SpriteRenderer>().enabled = false;
-                        if (Reels[x].RealtimeValues[xxx] == 8192)
+                        Reels[reel].Symbols[row].GetComponent<SpriteRenderer>().enabled = false;
+                        if (Reels[reel].RealtimeValues[row] == 8192)
                         {
                             SoundPlayer.Instance.SoundPlayByName("WildX2", 0, false);
-                            ObjectUtil.Find(Reels[x].Symbols[xxx], "Win2X").SetActive(true);
+                            ObjectUtil.Find(Reels[reel].Symbols[row], "Win2X").SetActive(true);
                         }
                         else
                         {
                             SoundPlayer.Instance.SoundPlayByName("WildX3", 0, false);
-                            ObjectUtil.Find(Reels[x].Symbols[xxx], "Win3X").SetActive(true);
+                            ObjectUtil.Find(Reels[reel].Symbols[row], "Win3X").SetActive(true);
                         }
                     }
                 }
@@ -1168,20 +1168,20 @@ namespace SytaTo.Slot
         {
             string format = "#,##0";
             string result = string.Empty;
-            int tmp = 0;
+            int shortened = 0;
 
             // Values from 10,000,000 up are shown in whole millions and values from 1,000,000 up
             // in whole thousands, truncated by integer division: 12,345,678 becomes "12m" and
             // 2,500,000 becomes "2,500k".
             if (value >= 10000000)
             {
-                tmp = value / 1000000;
-                result = tmp.ToString(format) + "m";
+                shortened = value / 1000000;
+                result = shortened.ToString(format) + "m";
             }
             else if (value >= 1000000)
             {
-                tmp = value / 1000;
-                result = tmp.ToString(format) + "k";
+                shortened = value / 1000;
+                result = shortened.ToString(format) + "k";
             }
             else
             {

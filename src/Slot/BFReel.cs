@@ -32,9 +32,9 @@ namespace SytaTo.Slot
                     {
                         Speed = SpeedMax;
                     }
-                    float temp1 = Speed * dt;
-                    yPos -= temp1;
-                    BreakY -= temp1;
+                    float distance = Speed * dt;
+                    yPos -= distance;
+                    BreakY -= distance;
                     // The first RowCount shifts place the final symbols and one more strip symbol
                     // follows. After that, BreakY drives the bounce.
                     if (StopOffset < game.RowCount + 1)
@@ -77,10 +77,10 @@ namespace SytaTo.Slot
                     {
                         Speed = SpeedMax;
                     }
-                    float temp2 = Speed * dt;
-                    yPos -= temp2;
+                    float distance = Speed * dt;
+                    yPos -= distance;
                     if (InStop)
-                        MinimumRotateDistance -= temp2;
+                        MinimumRotateDistance -= distance;
                     if (yPos < -symSize)
                     {
                         yPos += symSize;

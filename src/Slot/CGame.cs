@@ -854,14 +854,14 @@ namespace SytaTo.Slot {
 		}
 
 		protected void showEffectPopup() {
-			int num = -1;
+			int effect = -1;
 			// EffectCount[1] is checked before EffectCount[5], so if both are pending only effect
 			// 1 is shown. If neither is set, Show is given -1.
 			if (Slot.EffectCount[1] == 1)
-				num = 1;
+				effect = 1;
 			else if (Slot.EffectCount[5] == 1)
-				num = 5;
-			CEffect.Show(num);
+				effect = 5;
+			CEffect.Show(effect);
 		}
 
 		public void setBottomUILevelUp(bool visible) {

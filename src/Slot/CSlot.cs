@@ -1258,17 +1258,17 @@ namespace SytaTo.Slot
         public int getBetIndex()
         {
             int i = 0;
-            int tmp = -1;
-            int _b = (int)TotalBet / CGameManager.Instance.Paylines.payline;
+            int index = -1;
+            int lineBet = (int)TotalBet / CGameManager.Instance.Paylines.payline;
             for (i = 0; i < BetTable.Count; i++)
             {
-                if (BetTable[i] == _b)
+                if (BetTable[i] == lineBet)
                 {
-                    tmp = i;
+                    index = i;
                     break;
                 }
             }
-            return tmp;
+            return index;
         }
 
         public void BetSet(int _Bet)

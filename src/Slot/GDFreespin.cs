@@ -25,8 +25,8 @@ namespace SytaTo.Slot {
 			// Show() goes through this static field, so it must run before any free-spin effect is
 			// raised.
 			instance = this;
-			var tmp = ObjectUtil.Find(totalwin, "SpinValue", true);
-			ScoreText = tmp.GetComponent<ImageFont>();
+			var spinValue = ObjectUtil.Find(totalwin, "SpinValue", true);
+			ScoreText = spinValue.GetComponent<ImageFont>();
 
 			// Children are hidden here as well, so each popup starts from a known state and init
 			// turns on only the one it needs.

@@ -249,8 +249,8 @@ namespace SytaTo.Slot
 				{
 					// Jackpot pays use line -2; bucks maps to a display slot as 9 - bucks, as in
 					// GSSlot.initJackpotCount, and the shown value is 90 percent of prog.
-					int tmp2 = 9 - obj.pays[i].bucks;
-					((GSSlot)Slot).JackPotTextAnimation[tmp2].setCurrent((ulong)(obj.pays[i].prog * 0.9));
+					int label = 9 - obj.pays[i].bucks;
+					((GSSlot)Slot).JackPotTextAnimation[label].setCurrent((ulong)(obj.pays[i].prog * 0.9));
 				} 
 			}
 		}
@@ -405,19 +405,19 @@ namespace SytaTo.Slot
 		{
 			if (type > 0) {
 				SpinData obj = m_gm.CurrentSpinData;
-				int tmp = -1;
+				int jackpot = -1;
 				for (int i = 0; i < obj.pays.Length; i++) {
 					if (obj.pays [i].line == -2) {
 						// The jackpot animation index is bucks - 4.
-						tmp = obj.pays [i].bucks - 4;
+						jackpot = obj.pays [i].bucks - 4;
 						break;
 					}
 				}
 				for (int i = 0; i < ((GSSlot)Slot).jackpotAni.Length; i++) {
 					ObjectUtil.Find (((GSSlot)Slot).jackpotAni [i], "Disable").SetActive (false);
 				}
-				ObjectUtil.Find (((GSSlot)Slot).jackpotAni [tmp], "Particle_Move").SetActive (true);
-				ObjectUtil.Find (((GSSlot)Slot).jackpotAni [tmp], "Disable").SetActive (false);
+				ObjectUtil.Find (((GSSlot)Slot).jackpotAni [jackpot], "Particle_Move").SetActive (true);
+				ObjectUtil.Find (((GSSlot)Slot).jackpotAni [jackpot], "Disable").SetActive (false);
 				
 			} else {
 				for (int i = 0; i < ((GSSlot)Slot).jackpotAni.Length; i++) {

@@ -161,17 +161,17 @@ namespace SytaTo.Slot
                                         "/",
                                         currentSpinData2.freespin
 					});
-                    int num = 0;
+                    int moreSpins = 0;
                     // Only positive multipliers are summed, for example pays mul {2, 0, 3} shows
                     // 5.
                     for (int i = 0; i < currentSpinData2.pays.Length; i++)
                     {
                         if (currentSpinData2.pays[i].mul > 0)
                         {
-                            num += currentSpinData2.pays[i].mul;
+                            moreSpins += currentSpinData2.pays[i].mul;
                         }
                     }
-                    MoreValue.text = num.ToString();
+                    MoreValue.text = moreSpins.ToString();
                     this.intro.SetActive(false);
                     this.totalwin.SetActive(false);
                     this.fail.SetActive(false);
@@ -358,12 +358,12 @@ namespace SytaTo.Slot
             request.Add("lob", SingletonMonoBehaviour<CSlot>.Instance.Bet + 1);
             request.Add("bet", SingletonMonoBehaviour<CSlot>.Instance.RealBet.ToString());
             request.Add("line", SingletonMonoBehaviour<CSlot>.Instance.Line.ToString());
-            int num = 0;
+            int autospin = 0;
             if (SingletonMonoBehaviour<CGame>.Instance.IsAutoSpin())
             {
-                num = 1;
+                autospin = 1;
             }
-            request.Add("autospin", num);
+            request.Add("autospin", autospin);
             request.Add("choice", this.choice);
             CSlotProtocol.Choice(request).Call(new System.Action<LitJson.JsonData>(this.ApplyResult), new System.Action<string>(this.ErrorCallBack), false);
         }

@@ -141,14 +141,14 @@ namespace SytaTo.Slot
                     {
                         if (value == 3 && this.Slot.ChoiceNum == 3)
                         {
-                            float num = this.getTweenTime((float)this.Slot.FreeSpinTotalWins);
+                            float tweenTime = this.getTweenTime((float)this.Slot.FreeSpinTotalWins);
                             // Win levels are relative to the total bet: 30x shows coin level 2 and
                             // 10x shows level 1. For example, with a bet of 100, a 1500 win is
                             // level 1.
                             if (this.Slot.FreeSpinTotalWins >= this.Slot.TotalBet * 30uL)
                             {
                                 this.Slot.InEffectPopup = true;
-                                CEffect.ShowCoin(2, num, -1);
+                                CEffect.ShowCoin(2, tweenTime, -1);
                                 this.onStartEffect(1);
                             }
                             else
@@ -156,7 +156,7 @@ namespace SytaTo.Slot
                                 if (this.Slot.FreeSpinTotalWins >= this.Slot.TotalBet * 10uL)
                                 {
                                     this.Slot.InEffectPopup = true;
-                                    CEffect.ShowCoin(1, num, -1);
+                                    CEffect.ShowCoin(1, tweenTime, -1);
                                     this.onStartEffect(1);
                                 }
                                 else
@@ -166,8 +166,8 @@ namespace SytaTo.Slot
                             }
                             SingletonMonoBehaviour<CSlot>.Instance.InWinCount = true;
                             base.StartCoroutine(this.BonusGameEnd2());
-                            CTopScene.Instance.Balance.ChangeTo(this.Slot.Balance, num);
-                            CGame.Win.ChangeTo(this.Slot.GameWin, num);
+                            CTopScene.Instance.Balance.ChangeTo(this.Slot.Balance, tweenTime);
+                            CGame.Win.ChangeTo(this.Slot.GameWin, tweenTime);
                         }
                         else
                         {

@@ -58,7 +58,7 @@ namespace SytaTo.Slot
             SoundPlayer.Instance.SoundPlayByName("ReelStop", 0f, false);
             MRGame mrgame = (MRGame)SingletonMonoBehaviour<CGame>.Instance;
             SpinData currentSpinData = CGameManager.Instance.CurrentSpinData;
-            bool flag = false;
+            bool scatterInChain = false;
             for (int i = 0; i < currentSpinData.symn; i++)
             {
                 // Scatter sound rule: uses the same unbroken chain from reel 0 as
@@ -67,32 +67,32 @@ namespace SytaTo.Slot
                 {
                     if (i % 5 == 0)
                     {
-                        flag = true;
+                        scatterInChain = true;
                         mrgame.ScatterCntReel = 1;
                     }
                     if (i % 5 == 1 && mrgame.ScatterCntReel == 1)
                     {
-                        flag = true;
+                        scatterInChain = true;
                         mrgame.ScatterCntReel = 2;
                     }
                     if (i % 5 == 2 && mrgame.ScatterCntReel == 2)
                     {
-                        flag = true;
+                        scatterInChain = true;
                         mrgame.ScatterCntReel = 3;
                     }
                     if (i % 5 == 3 && mrgame.ScatterCntReel == 3)
                     {
-                        flag = true;
+                        scatterInChain = true;
                         mrgame.ScatterCntReel = 4;
                     }
                     if (i % 5 == 4 && mrgame.ScatterCntReel == 4)
                     {
-                        flag = true;
+                        scatterInChain = true;
                         mrgame.ScatterCntReel = 4;
                     }
                 }
             }
-            if (flag)
+            if (scatterInChain)
             {
                 SoundPlayer.Instance.SoundPlayByName("Scatter_symbol", 0f, false);
             }

@@ -295,8 +295,8 @@ namespace SytaTo.Slot
         /// </summary>
         void playStackWinAni( string index )
         {
-            var reelIndex = 0;
-            var num = 0;
+            var bit = 0;
+            var stack = 0;
 
             for (var i = 0; i < index.Length; i++)
             {
@@ -304,27 +304,27 @@ namespace SytaTo.Slot
                 {
                     // Turns a string position into its bit index; for example "100" at i=0 gives
                     // bit 2.
-                    reelIndex = index.Length - (i + 1);
+                    bit = index.Length - (i + 1);
                     // Operator precedence makes this (bit % Reels.Count) - 1. With 5 reels, bit 7
                     // is reel 2 and gives StackWild[1]. Reel 0 gives -1 and is skipped because it
                     // has no stacked wild.
-                    num = reelIndex % Reels.Count - 1;
+                    stack = bit % Reels.Count - 1;
 
-                    if (num < 0)
+                    if (stack < 0)
                     {
                         continue;
                     }
 
-                    if (StackWild[num].activeSelf && ObjectUtil.Find(StackWild[num], "Win", true))
+                    if (StackWild[stack].activeSelf && ObjectUtil.Find(StackWild[stack], "Win", true))
                     {
-                        ObjectUtil.Find(StackWild[num], "Win", true).SetActive(false);
-                        ObjectUtil.Find(StackWild[num], "Win", true).SetActive(true);
+                        ObjectUtil.Find(StackWild[stack], "Win", true).SetActive(false);
+                        ObjectUtil.Find(StackWild[stack], "Win", true).SetActive(true);
                     }
 
-                    if (StackWild2x[num].activeSelf && ObjectUtil.Find(StackWild2x[num], "Win", true))
+                    if (StackWild2x[stack].activeSelf && ObjectUtil.Find(StackWild2x[stack], "Win", true))
                     {
-                        ObjectUtil.Find(StackWild2x[num], "Win", true).SetActive(false);
-                        ObjectUtil.Find(StackWild2x[num], "Win", true).SetActive(true);
+                        ObjectUtil.Find(StackWild2x[stack], "Win", true).SetActive(false);
+                        ObjectUtil.Find(StackWild2x[stack], "Win", true).SetActive(true);
                     }
                 }
             }

@@ -516,12 +516,12 @@ namespace SytaTo.Slot
 			SpinData data = m_gm.CurrentSpinData;
 			PayData[] pays = data.pays;
 
-			bool flag = false;
+			bool hasBonus = false;
 
 			for (int i=0; i<pays.Length; i++) {
 				if(pays[i].line == -2)
 				{
-					flag = true;
+					hasBonus = true;
 					// Line -2 is the bonus pay; its bucks value picks the banner and the
 					// FireState, and a jackpot overrides it with 0.
 					BonusValue = pays[i].bucks;
@@ -533,7 +533,7 @@ namespace SytaTo.Slot
 				BonusValue = 0;
 			}
 
-			return flag;
+			return hasBonus;
 		}
 
 		public override void OnSpinEnd()

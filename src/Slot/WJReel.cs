@@ -248,8 +248,8 @@ namespace SytaTo.Slot
                 // chance.
                 if (symCnt > 15)
                 {
-                    int num = UnityEngine.Random.Range(0, 6);
-                    if (num == 0)
+                    int roll = UnityEngine.Random.Range(0, 6);
+                    if (roll == 0)
                     {
                         if (ID == 0 || ID == 4)
                         {
@@ -280,24 +280,24 @@ namespace SytaTo.Slot
         /// </summary>
         public int GetPosReelStripSymbol1(int value)
         {
-            int width = 0;
-            int num = 0;
+            int lastMatch = 0;
+            int next = 0;
             for (int i = 0; i < game.ConstReel[ID].Length; i++)
             {
                 if (game.ConstReel[ID][i] == value)
                 {
-                    width = i;
+                    lastMatch = i;
                 }
             }
-            if (width + 1 == game.ConstReel[ID].Length)
+            if (lastMatch + 1 == game.ConstReel[ID].Length)
             {
-                num = 0;
+                next = 0;
             }
             else
             {
-                num = width + 1;
+                next = lastMatch + 1;
             }
-            return num;
+            return next;
         }
     }
 }

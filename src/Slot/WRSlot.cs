@@ -1135,8 +1135,8 @@ namespace SytaTo.Slot
 
 		public override int BigwinType(int Type)
 		{
-			float tmp = 0;
-			tmp = (float)getBigWinPay(Type);
+			float pay = 0;
+			pay = (float)getBigWinPay(Type);
 			SpinData sd = m_gm.CurrentSpinData;
 			// A jackpot always gives type 4, whatever the amount. Otherwise the types use
 			// win-to-total-bet ratios of 50x, 30x and 10x, tested in order. Example: with a bet of
@@ -1145,15 +1145,15 @@ namespace SytaTo.Slot
 			{
 				return 4;
 			}
-			else if (tmp >= CSlot.Instance.TotalBet  *  50)
+			else if (pay >= CSlot.Instance.TotalBet  *  50)
 			{
 				return 3;
 			}
-			else if (tmp >= CSlot.Instance.TotalBet  *  30)
+			else if (pay >= CSlot.Instance.TotalBet  *  30)
 			{
 				return 2;
 			}
-			else if (tmp >= CSlot.Instance.TotalBet  *  10)
+			else if (pay >= CSlot.Instance.TotalBet  *  10)
 			{
 				return 1;
 			}

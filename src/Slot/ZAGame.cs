@@ -221,14 +221,14 @@ namespace SytaTo.Slot
             UpdateUI(false);
             
             JsonData dataArr = obj["progs"];
-            long[]   tmp1    = new long[dataArr.Count];
-            tmp1 = JsonMapper.ToObject<long[]>(dataArr.ToJson());
+            long[]   progs    = new long[dataArr.Count];
+            progs = JsonMapper.ToObject<long[]>(dataArr.ToJson());
             
             for (int jCnt = 0; jCnt < ((ZASlot) Slot).JackPotTextAnimation.Count; jCnt++) {
-                ((ZASlot) Slot).JackPotTextAnimation[jCnt].setCurrent((ulong)(tmp1[jCnt] * 0.9));
+                ((ZASlot) Slot).JackPotTextAnimation[jCnt].setCurrent((ulong)(progs[jCnt] * 0.9));
             }
             
-            ((ZASlot) Slot).setProgressive(tmp1);
+            ((ZASlot) Slot).setProgressive(progs);
         }
         
         private void stopAllAni(GameObject go) {
