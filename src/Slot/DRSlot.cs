@@ -507,9 +507,9 @@ namespace SytaTo.Slot
             AppLogEvent.Instance.SlotSpinEvent(
             CGameManager.Instance.GameKind,
             CGameManager.Instance.BetchansIndex,
-            (int)Bet + 1,
+            Bet + 1,
             (long)RealBet,
-            (int)Line,
+            Line,
             SingletonMonoBehaviour<CGame>.Instance.IsAutoSpin(),
             sd.totalPay,
             spinEndTime,

@@ -285,8 +285,8 @@ namespace SytaTo.Slot {
                 go.layer = 0x10;
                 // The "introFree" name lets removeFreeSpinSym find these temporary copies.
                 go.name = "introFree";
-                go.transform.DOScale(new Vector3(1f, 1.035f), 0.5f).SetDelay<Tweener>((float) (0.2f * reel)).SetEase<Tweener>(Ease.InCubic);
-                go.transform.DOLocalMove(new Vector3(x, y), 0.5f, false).SetDelay<Tweener>((float) (0.2f * reel)).SetEase<Tweener>(Ease.InCubic).OnComplete(delegate {
+                go.transform.DOScale(new Vector3(1f, 1.035f), 0.5f).SetDelay<Tweener>(0.2f * reel).SetEase<Tweener>(Ease.InCubic);
+                go.transform.DOLocalMove(new Vector3(x, y), 0.5f, false).SetDelay<Tweener>(0.2f * reel).SetEase<Tweener>(Ease.InCubic).OnComplete(delegate {
                     this.EndFreeIntroMove(go, i);
                 });
                 reel++;

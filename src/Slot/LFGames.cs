@@ -144,7 +144,7 @@ namespace SytaTo.Slot
             // reel 2.
             for (int i = 0; i < data.symn; i++)
             {
-                if (((int)i % 5) == value && IsWild(data.syms[i]))
+                if ((i % 5) == value && IsWild(data.syms[i]))
                 {
                     if (value == 0)
                     {

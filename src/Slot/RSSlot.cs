@@ -213,7 +213,7 @@ namespace SytaTo.Slot {
                         for (int i = 0; i < isFreeWildSpinReel.Length; i++) {
                             if (isFreeWildSpinReel[i]) {
                                 (Reels[i] as RSReel).Stop1();
-                                ActiveReel = (int)Reels.Count;
+                                ActiveReel = Reels.Count;
                             }
                         }
                     }

@@ -288,7 +288,7 @@ namespace SytaTo.Slot
 				}
 				for (int line = 0; line < RowCount; line++) {
 					// syms is indexed row by row: row*reelCount+reel.
-					int symbol = sd.syms [Reels.Count * (int)line + reel];
+					int symbol = sd.syms [Reels.Count * line + reel];
 					if (symbol == GetSatterCode ()) {         
 						scnt++;
 						continue;
