@@ -1863,10 +1863,8 @@ namespace SytaTo.Slot
 
         private int getSym()
         {
-            int temp;
             SpinData sd = m_gm.CurrentSpinData;
-            temp = symArray[UnityEngine.Random.Range(0, symArray.Length - 1)];
-            return temp;
+            return symArray[UnityEngine.Random.Range(0, symArray.Length - 1)];
         }
 
         /// <summary>

@@ -301,7 +301,6 @@ namespace SytaTo.Slot {
             if (index == (this.Slot.Reels.Count - 1))
             {
                 int reel = 0;
-                reel = 0;
                 while (reel < this.Slot.Reels.Count)
                 {
                     ((FPSlot) this.Slot).ChangeJackpotSym(reel, 0x80);
@@ -399,9 +398,7 @@ namespace SytaTo.Slot {
                     accel.transform.parent = this.reelMask[((FPSlot) this.Slot).reelAccelIndex].transform;
                     accel.name = "accel";
                     accel.GetComponent<SpriteRenderer>().sortingOrder = 0x3e;
-                    float y = 0f;
-                    y = 1.66f;
-                    accel.transform.localPosition = new Vector3(0f, y);
+                    accel.transform.localPosition = new Vector3(0f, 1.66f);
                 }
                 // The accelerated reel stopping removes its marker; "Reel_Acc" was already stopped
                 // at the top of this method.
@@ -570,7 +567,6 @@ namespace SytaTo.Slot {
         /// </summary>
         public override float getCoinAnimationTime()
         {
-            float num = 0f;
             SpinData currentSpinData = CGameManager.Instance.CurrentSpinData;
             int bucks = ((FPSlot) SingletonMonoBehaviour<CSlot>.Instance).bucks;
             if (currentSpinData == null)
