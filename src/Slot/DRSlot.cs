@@ -507,9 +507,9 @@ namespace SytaTo.Slot
             AppLogEvent.Instance.SlotSpinEvent(
             CGameManager.Instance.GameKind,
             CGameManager.Instance.BetchansIndex,
-            (int)Bet + 1,
+            Bet + 1,
             (long)RealBet,
-            (int)Line,
+            Line,
             SingletonMonoBehaviour<CGame>.Instance.IsAutoSpin(),
             sd.totalPay,
             spinEndTime,
@@ -1863,10 +1863,8 @@ namespace SytaTo.Slot
 
         private int getSym()
         {
-            int temp;
             SpinData sd = m_gm.CurrentSpinData;
-            temp = symArray[UnityEngine.Random.Range(0, symArray.Length - 1)];
-            return temp;
+            return symArray[UnityEngine.Random.Range(0, symArray.Length - 1)];
         }
 
         /// <summary>
