@@ -152,27 +152,27 @@ namespace SytaTo
 			_aspectRatio = _ratio;
 			// Up to 0.56 the banner keeps its default placement. Wider screens shift it, and above
 			// 0.67 it also shrinks and toggles, once each time the ratio changes into those bands.
-			if (0.5f >= _ratio)
+			if (SystemUtil.SCREEN_RATIO_2_1 >= _ratio)
 			{
 				gameObject.transform.localPosition = new Vector3 (  0f, 0f);
 				gameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
 			}
-			else if (0.5f < _ratio && _ratio <= 0.56f)
+			else if (SystemUtil.SCREEN_RATIO_2_1 < _ratio && _ratio <= SystemUtil.SCREEN_RATIO_16_9)
 			{
 				gameObject.transform.localPosition = new Vector3 (  0f, 0f);
 				gameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
 			}
-			else if (0.56f < _ratio && _ratio <= 0.63f)
+			else if (SystemUtil.SCREEN_RATIO_16_9 < _ratio && _ratio <= SystemUtil.SCREEN_RATIO_16_10)
 			{
 				gameObject.transform.localPosition = new Vector3 (40f, 0f);
 				gameObject.transform.localScale = new Vector3 (1f, 1f, 1f);
 			}
-			else if (0.63f < _ratio && _ratio <= 0.67f)
+			else if (SystemUtil.SCREEN_RATIO_16_10 < _ratio && _ratio <= SystemUtil.SCREEN_RATIO_3_2)
 			{
 				gameObject.transform.localPosition = new Vector3 (-11f, 62f);
 				gameObject.transform.localScale = new Vector3 (0.85f, 0.85f, 1f);
 			}
-			else if (0.67f < _ratio && _ratio <= 0.75f)
+			else if (SystemUtil.SCREEN_RATIO_3_2 < _ratio && _ratio <= SystemUtil.SCREEN_RATIO_4_3)
 			{
 				gameObject.transform.localPosition = new Vector3 (-15f, 64f);
 				gameObject.transform.localScale = new Vector3 (0.75f, 0.75f, 1f);
@@ -300,20 +300,20 @@ namespace SytaTo
 			}
 
 			float moveY = 0f;
-			if (ratio <= 0.56f)
+			if (ratio <= SystemUtil.SCREEN_RATIO_16_9)
 			{
 				// The offset is 186 per full gauge in every band, so 0.5 moves the effect 93 up.
 				moveY = 186 * progress;
 			}
-			else if(0.56f < ratio && ratio <= 0.63f)
+			else if(SystemUtil.SCREEN_RATIO_16_9 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_10)
 			{
 				moveY = 186 * progress;
 			}
-			else if(0.63f < ratio && ratio <= 0.67f)
+			else if(SystemUtil.SCREEN_RATIO_16_10 < ratio && ratio <= SystemUtil.SCREEN_RATIO_3_2)
 			{
 				moveY = 186 * progress;
 			}
-			else if(0.67f < ratio && ratio <= 0.75f)
+			else if(SystemUtil.SCREEN_RATIO_3_2 < ratio && ratio <= SystemUtil.SCREEN_RATIO_4_3)
 			{
 				moveY = 186 * progress;
 			}

@@ -947,7 +947,7 @@ namespace SytaTo
             // The ratio comes from SystemUtil and is split into bands at 0.5, 0.56, 0.63, 0.67 and
             // 0.75. Wider bands shrink the stage viewport to 0.9 or 0.8 and narrow the bottom
             // items. The two deco objects show only in bands up to 0.63.
-            if (0.5f >= aspectRatio)
+            if (SystemUtil.SCREEN_RATIO_2_1 >= aspectRatio)
             {
                 _btnSlotStageLeft.GetComponent<RectTransform>().anchoredPosition = new Vector3(130, -375, 0);
                 _btnSlotStageRight.GetComponent<RectTransform>().anchoredPosition = new Vector3(-130, -375, 0);
@@ -965,7 +965,7 @@ namespace SytaTo
                 decoGift.SetActive(true);
                 decoTimebonus.SetActive(true);
             }
-            else if (0.5f < aspectRatio && aspectRatio <= 0.56f)
+            else if (SystemUtil.SCREEN_RATIO_2_1 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_16_9)
             {
                 _btnSlotStageLeft.GetComponent<RectTransform>().anchoredPosition = new Vector3(15, -375, 0);
                 _btnSlotStageRight.GetComponent<RectTransform>().anchoredPosition = new Vector3(-15, -375, 0);
@@ -982,7 +982,7 @@ namespace SytaTo
                 decoGift.SetActive(true);
                 decoTimebonus.SetActive(true);
             }
-            else if (0.56f < aspectRatio && aspectRatio <= 0.63f)
+            else if (SystemUtil.SCREEN_RATIO_16_9 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_16_10)
             {
                 _btnSlotStageLeft.GetComponent<RectTransform>().anchoredPosition = new Vector3(15, -375, 0);
                 _btnSlotStageRight.GetComponent<RectTransform>().anchoredPosition = new Vector3(-15, -375, 0);
@@ -999,7 +999,7 @@ namespace SytaTo
                 decoGift.SetActive(true);
                 decoTimebonus.SetActive(true);
             }
-            else if (0.63f < aspectRatio && aspectRatio <= 0.67f)
+            else if (SystemUtil.SCREEN_RATIO_16_10 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_3_2)
             {
                 _btnSlotStageLeft.GetComponent<RectTransform>().anchoredPosition = new Vector3(15, -375, 0);
                 _btnSlotStageRight.GetComponent<RectTransform>().anchoredPosition = new Vector3(-15, -375, 0);
@@ -1013,7 +1013,7 @@ namespace SytaTo
 
                 _trSlotStageViewPort.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
             }
-            else if (0.67f < aspectRatio && aspectRatio <= 0.75f)
+            else if (SystemUtil.SCREEN_RATIO_3_2 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_4_3)
             {
                 _btnSlotStageLeft.GetComponent<RectTransform>().anchoredPosition = new Vector3(15, -375, 0);
                 _btnSlotStageRight.GetComponent<RectTransform>().anchoredPosition = new Vector3(-15, -375, 0);
@@ -2376,19 +2376,19 @@ namespace SytaTo
         void SetLobbyMachineEffectLayout ()
         {
             float aspectRatio = SystemUtil.GetScreenAspectRatio();
-            if (0.56f >= aspectRatio)
+            if (SystemUtil.SCREEN_RATIO_16_9 >= aspectRatio)
             {
                 UpdateNewgameLight(100);
             }
-            else if (0.56f < aspectRatio && aspectRatio <= 0.63f)
+            else if (SystemUtil.SCREEN_RATIO_16_9 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_16_10)
             {
                 UpdateNewgameLight(130);
             }
-            else if (0.63f < aspectRatio && aspectRatio <= 0.67f)
+            else if (SystemUtil.SCREEN_RATIO_16_10 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_3_2)
             {
                 UpdateNewgameLight(140);
             }
-            else if (0.67f < aspectRatio && aspectRatio <= 0.75f)
+            else if (SystemUtil.SCREEN_RATIO_3_2 < aspectRatio && aspectRatio <= SystemUtil.SCREEN_RATIO_4_3)
             {
                 UpdateNewgameLight(150);
             }

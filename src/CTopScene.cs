@@ -363,7 +363,7 @@ namespace SytaTo
 				// Ratio bands are width over height: 0.5 or below, up to 0.56, up to 0.63, up to
 				// 0.67, up to 0.75, then wider. Bands at 0.67 and below use the wide lobby/help
 				// button, and bands at 0.63 and below use the wide vault button.
-				if (0.5f >= ratio)
+				if (SystemUtil.SCREEN_RATIO_2_1 >= ratio)
 				{
 					if (CGameManager.Instance.GameKind > 0) {
 						_btnLobby.gameObject.SetActive(true);
@@ -380,7 +380,7 @@ namespace SytaTo
 					// check trim tops.
 					UpdateButtonLayout(350, 280);
 				}
-				else if (0.5f < ratio && ratio <= 0.56f)
+				else if (SystemUtil.SCREEN_RATIO_2_1 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_9)
 				{
 					if (CGameManager.Instance.GameKind > 0) {
 						_btnLobby.gameObject.SetActive(true);
@@ -397,7 +397,7 @@ namespace SytaTo
 					// check trim tops.
 					UpdateButtonLayout(350, 280);
 				}
-				else if (0.56f < ratio && ratio <= 0.63f)
+				else if (SystemUtil.SCREEN_RATIO_16_9 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_10)
 				{
 					if (CGameManager.Instance.GameKind > 0) {
 						_btnLobby.gameObject.SetActive(true);
@@ -414,7 +414,7 @@ namespace SytaTo
 					// no trim top. 5:6
 					UpdateButtonLayout(295, 320);
 				}
-				else if (0.63f < ratio && ratio <= 0.67f)
+				else if (SystemUtil.SCREEN_RATIO_16_10 < ratio && ratio <= SystemUtil.SCREEN_RATIO_3_2)
 				{
 					if (CGameManager.Instance.GameKind > 0) {
 						_btnLobby.gameObject.SetActive(true);
@@ -431,7 +431,7 @@ namespace SytaTo
 					// trimmon top. 9:16
 					UpdateButtonLayout(250, 280);
 				}
-				else if (0.67f < ratio && ratio <= 0.75f)
+				else if (SystemUtil.SCREEN_RATIO_3_2 < ratio && ratio <= SystemUtil.SCREEN_RATIO_4_3)
 				{
 					if (CGameManager.Instance.GameKind > 0) {
 						_btnLobby.gameObject.SetActive(false);
@@ -1458,23 +1458,23 @@ namespace SytaTo
 
 			float width = 0;
 
-			if (0.5f >= ratio)
+			if (SystemUtil.SCREEN_RATIO_2_1 >= ratio)
 			{
 				width = 170.0f * progress;
 			}
-			else if (0.5f < ratio && ratio <= 0.56f)
+			else if (SystemUtil.SCREEN_RATIO_2_1 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_9)
 			{
 				width = 170.0f * progress;
 			}
-			else if (0.56f < ratio && ratio <= 0.63f)
+			else if (SystemUtil.SCREEN_RATIO_16_9 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_10)
 			{
 				width = 210.0f * progress;
 			}
-			else if (0.63f < ratio && ratio <= 0.67f)
+			else if (SystemUtil.SCREEN_RATIO_16_10 < ratio && ratio <= SystemUtil.SCREEN_RATIO_3_2)
 			{
 				width = 165.0f * progress;
 			}
-			else if (0.67f < ratio && ratio <= 0.75f)
+			else if (SystemUtil.SCREEN_RATIO_3_2 < ratio && ratio <= SystemUtil.SCREEN_RATIO_4_3)
 			{
 				width = 120.0f * progress;
 			}
@@ -1534,23 +1534,23 @@ namespace SytaTo
 
 			float width = 0;
 
-			if (0.5f >= ratio)
+			if (SystemUtil.SCREEN_RATIO_2_1 >= ratio)
 			{
 				width = 170.0f * progress;
 			}
-			else if (0.5f < ratio && ratio <= 0.56f)
+			else if (SystemUtil.SCREEN_RATIO_2_1 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_9)
 			{
 				width = 170.0f * progress;
 			}
-			else if (0.56f < ratio && ratio <= 0.63f)
+			else if (SystemUtil.SCREEN_RATIO_16_9 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_10)
 			{
 				width = 210.0f * progress;
 			}
-			else if (0.63f < ratio && ratio <= 0.67f)
+			else if (SystemUtil.SCREEN_RATIO_16_10 < ratio && ratio <= SystemUtil.SCREEN_RATIO_3_2)
 			{
 				width = 165.0f * progress;
 			}
-			else if (0.67f < ratio && ratio <= 0.75f)
+			else if (SystemUtil.SCREEN_RATIO_3_2 < ratio && ratio <= SystemUtil.SCREEN_RATIO_4_3)
 			{
 				width = 120.0f * progress;
 			}

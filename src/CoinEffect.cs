@@ -42,27 +42,27 @@ namespace SytaTo
 		public void setScreenAspectRatio()
 		{
 			float dAspect = SystemUtil.GetScreenAspectRatio();
-			if(0.50f >= dAspect)
+			if(SystemUtil.SCREEN_RATIO_2_1 >= dAspect)
 			{
 				TIMEBONUS_POS = TIMEBONUS_POS_2_1;
 				ENDPOINT = ENDPOINT_2_1;
 			}
-			else if(0.50f < dAspect && dAspect <= 0.56f)
+			else if(SystemUtil.SCREEN_RATIO_2_1 < dAspect && dAspect <= SystemUtil.SCREEN_RATIO_16_9)
 			{
 				TIMEBONUS_POS = TIMEBONUS_POS_16_9;
 				ENDPOINT = ENDPOINT_16_9;
 			}			
-			else if(0.56f < dAspect && dAspect <= 0.63f)
+			else if(SystemUtil.SCREEN_RATIO_16_9 < dAspect && dAspect <= SystemUtil.SCREEN_RATIO_16_10)
 			{
 				TIMEBONUS_POS = TIMEBONUS_POS_16_10;
 				ENDPOINT = ENDPOINT_16_10;
 			}
-			else if(0.63f < dAspect && dAspect <= 0.67f)
+			else if(SystemUtil.SCREEN_RATIO_16_10 < dAspect && dAspect <= SystemUtil.SCREEN_RATIO_3_2)
 			{
 				TIMEBONUS_POS = TIMEBONUS_POS_3_2;
 				ENDPOINT = ENDPOINT_3_2;
 			}
-			else if(0.67f < dAspect && dAspect < 0.75f)
+			else if(SystemUtil.SCREEN_RATIO_3_2 < dAspect && dAspect < SystemUtil.SCREEN_RATIO_4_3)
 			{
 				TIMEBONUS_POS = TIMEBONUS_POS_4_3;
 				ENDPOINT = ENDPOINT_4_3;

@@ -49,19 +49,19 @@ namespace SytaTo.Slot
 
                 // Lines show at ratios up to 0.67 and hide above it; the three lower bands share
                 // one result, as do the two upper ones.
-                if (screenAspectRatio <= 0.56f)
+                if (screenAspectRatio <= SystemUtil.SCREEN_RATIO_16_9)
                 {
                     setDisPlayLine(true);
                 }
-                else if ((0.56f < screenAspectRatio) && (screenAspectRatio <= 0.63f))
+                else if ((SystemUtil.SCREEN_RATIO_16_9 < screenAspectRatio) && (screenAspectRatio <= SystemUtil.SCREEN_RATIO_16_10))
                 {
                     setDisPlayLine(true);
                 }
-                else if ((0.63f < screenAspectRatio) && (screenAspectRatio <= 0.67f))
+                else if ((SystemUtil.SCREEN_RATIO_16_10 < screenAspectRatio) && (screenAspectRatio <= SystemUtil.SCREEN_RATIO_3_2))
                 {
                     setDisPlayLine(true);
                 }
-                else if ((0.67f < screenAspectRatio) && (screenAspectRatio <= 0.75f))
+                else if ((SystemUtil.SCREEN_RATIO_3_2 < screenAspectRatio) && (screenAspectRatio <= SystemUtil.SCREEN_RATIO_4_3))
                 {
                     setDisPlayLine(false);
                 }

@@ -298,16 +298,16 @@ namespace SytaTo.Slot {
 				_aspectRatio = ratio;
 				// Ratios of 0.67 or less show the display line and decoration. Wider ratios hide
 				// them. The call is made only when the ratio changes.
-				if (ratio <= 0.56f) {
+				if (ratio <= SystemUtil.SCREEN_RATIO_16_9) {
 					setDisPlayLine(true);
 				}
-				else if (0.56f < ratio && ratio <= 0.63f) {
+				else if (SystemUtil.SCREEN_RATIO_16_9 < ratio && ratio <= SystemUtil.SCREEN_RATIO_16_10) {
 					setDisPlayLine(true);
 				}
-				else if (0.63f < ratio && ratio <= 0.67f) {
+				else if (SystemUtil.SCREEN_RATIO_16_10 < ratio && ratio <= SystemUtil.SCREEN_RATIO_3_2) {
 					setDisPlayLine(true);
 				}
-				else if (0.67f < ratio && ratio <= 0.75f) {
+				else if (SystemUtil.SCREEN_RATIO_3_2 < ratio && ratio <= SystemUtil.SCREEN_RATIO_4_3) {
 					setDisPlayLine(false);
 				}
 				else {
