@@ -110,10 +110,9 @@ namespace SytaTo
             balls = JsonWrapper.GetInt(progress, "balls");
             balls_index = JsonWrapper.GetInt(progress, "balls_index");
 
-            // Prizes are read for stage keys "1" to "5" and appended without clearing. A second
-            // parse grows the list past five, but the stage lookups still read the first five
-            // entries.
+            // Prizes are read for stage keys "1" to "5"; a second parse replaces the first.
             var prizeObject = JsonWrapper.GetObject(body, "prizelist");
+            prizelist.Clear();
             for(var i = 1; i <= 5; ++i) // 1, 2, 3....
             {
                 var stageString = string.Format("{0}", i);
@@ -193,10 +192,9 @@ namespace SytaTo
             var prize = JsonWrapper.GetObject(json, "prize");
             matches = JsonWrapper.GetInt(prize, "matches");
             var jsondata = JsonWrapper.GetArray(prize, "paylines");
-            if (jsondata != null)
+            if (jsondata != null && jsondata.Count > 0)
             {
-                // Only the first payline is kept. An empty "paylines" array makes this index
-                // throw.
+                // Only the first payline is kept.
                 payline = (int)jsondata[0];
             }
             payindex = JsonWrapper.GetInt(prize, "payindex");

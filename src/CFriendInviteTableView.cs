@@ -82,8 +82,8 @@ namespace SytaTo
 		}
 
 		/// <summary>
-		/// Runs once. _initialize is set only after the first RefreshData, so that call goes
-		/// through its own guard only because of the order here.
+		/// Runs once. _initialize is set only after the first RefreshData, so that call returns at
+		/// its guard; CGiftsLayer.Init fills the table with Refresh right after.
 		/// </summary>
 		public void SetPrefab(GameObject prefab1) 
         {

@@ -1161,7 +1161,7 @@ namespace SytaTo
 			if (resData == null)
 			{
 				// canceld
-				InviteFriend ();
+				ClearInviteFriend ();
 				return false;
 			}
 
@@ -1189,7 +1189,7 @@ namespace SytaTo
 			if (resData == null)
 			{
 				// canceld
-				InviteFriend ();
+				ClearInviteFriend ();
 				return false;
 			}
 
@@ -1213,7 +1213,7 @@ namespace SytaTo
 			if (resData == null)
 			{
 				// canceld
-				InviteFriend();
+				ClearInviteFriend();
 				return false;
 			}
 
@@ -1267,7 +1267,8 @@ namespace SytaTo
 				if( json == null || json.IsObject == false )
 				{
 					// user cancel the dlg
-					InviteFriend();
+					ClearInviteFriend();
+					CTopScene.Instance.ShowWaitSpinner (false);
 					return;
 				}
 

@@ -1753,9 +1753,9 @@ namespace SytaTo
 
         public void OnDragStage(PointerEventData data)
         {
-            // GetTouch(0) needs an active touch. A drag movement cancels a pending long-press
-            // removal.
-            Touch oneFingerTouch = Input.GetTouch(0);
+            // GetTouch(0) needs an active touch; a mouse drag has none and counts as a move. A
+            // drag movement cancels a pending long-press removal.
+            Touch oneFingerTouch = Input.touchCount > 0 ? Input.GetTouch(0) : new Touch { phase = TouchPhase.Moved };
             if (oneFingerTouch.phase == TouchPhase.Moved || oneFingerTouch.phase == TouchPhase.Ended || oneFingerTouch.phase == TouchPhase.Canceled)
             {
                 _touchTime = 0;

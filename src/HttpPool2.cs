@@ -420,14 +420,14 @@ namespace SytaTo
 					CoinProblem(elap);
 					break;
 				default:
-					RemoveProto (req);
+					OnFail (req);
 					break;
 				}
 			} else  {
 				
 				if (error == 500 || error == 0)
 				{
-					RemoveProto(req);
+					OnFail(req);
 				}
 				else if(error == 200){
 					//ok 응답성공
@@ -457,6 +457,18 @@ namespace SytaTo
 			if( _curReqs.ContainsKey(req) == true )
 			{
 				_curReqs.Remove(req);
+			}
+		}
+		
+		// A failed request is told to its caller, as a reply that is not valid is in OnOK.
+		void OnFail(UnityWebRequest req)
+		{
+			CProtocol proto = GetProto(req);
+			RemoveProto(req);
+			DisposeRequest(req);
+			if( proto != null && proto._errCB != null )
+			{
+				proto._errCB("Error");
 			}
 		}
 		

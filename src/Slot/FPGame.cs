@@ -304,12 +304,10 @@ namespace SytaTo.Slot {
                 while (reel < this.Slot.Reels.Count)
                 {
                     ((FPSlot) this.Slot).ChangeJackpotSym(reel, 0x80);
-                    // Called inside the loop, so the cleanup and the 1 s end call are repeated
-                    // once per reel.
-                    this.removeFreeSpinSym();
-                    DOVirtual.DelayedCall(1f, new TweenCallback(this.endFreeIntro), true);
                     reel++;
                 }
+                this.removeFreeSpinSym();
+                DOVirtual.DelayedCall(1f, new TweenCallback(this.endFreeIntro), true);
             }
         }
 

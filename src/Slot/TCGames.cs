@@ -458,9 +458,9 @@ namespace SytaTo.Slot
         }
 
         /// <summary>
-        /// Count-up length grows with the log of the win in 1/25-bet units, plus 5s for 10x and 10s
-        /// for 30x. Example: bet 25 and win 1000 give log10(1000)*0.86 ≈ 2.58, plus 5 ≈ 7.58s. A
-        /// unit count under 1 gives log10 of 0 or less, so the 0.3s floor catches it.
+        /// Count-up length grows with the log of the win in 1/25-bet units, plus 10s for 10x and
+        /// 15s for 30x. Example: bet 25 and win 1000 (40x) give log10(1000)*0.86 ≈ 2.58, plus 15
+        /// ≈ 17.58s. A unit count under 1 gives log10 of 0 or less, so the 0.3s floor catches it.
         /// </summary>
         public float getTotalWinTweenTime(float amnt)
         {

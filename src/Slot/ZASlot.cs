@@ -138,7 +138,7 @@ namespace SytaTo.Slot
 
 
             // CheckWin sets isStickBigSymbol, and the symbols are added here on the next frame. It
-            // returns early until CheckWin clears the flag on the following spin.
+            // returns early until ZAGame.updateCoin clears the flag, a second after the spin ends.
             if (isStickBigSymbol)
             {
                 if (!isStartStickBigSymbol)

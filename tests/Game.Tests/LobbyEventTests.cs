@@ -132,6 +132,28 @@ namespace Game.Tests.LobbyEvents
         }
     }
 
+    public class BingoDataTests
+    {
+        [Fact]
+        public void ASecondReplyReplacesTheStagePrizes()
+        {
+            var bingo = new SytaTo.BingoGameData();
+            bingo.SetJsonData(LitJson.JsonMapper.ToObject("{\"body\":{\"progress\":{\"stage\":1},\"prizelist\":{\"1\":100,\"2\":200,\"3\":300,\"4\":400,\"5\":500}}}"));
+            bingo.SetJsonData(LitJson.JsonMapper.ToObject("{\"body\":{\"progress\":{\"stage\":1},\"prizelist\":{\"1\":1000,\"2\":2000,\"3\":3000,\"4\":4000,\"5\":5000}}}"));
+            Assert.Equal(1000, bingo.GetCurrentStagePrize());
+            Assert.Equal(5000, bingo.GetStagePrize(5));
+        }
+
+        [Fact]
+        public void ATurnWithNoWinningLineStillReadsTheTurn()
+        {
+            var bingo = new SytaTo.BingoGameData();
+            bingo.SetGamePlayData(LitJson.JsonMapper.ToObject("{\"prize\":{\"matches\":0,\"paylines\":[],\"thisturn\":{\"lastball\":7,\"leftdraws\":2}}}"));
+            Assert.Equal(7, bingo.lastball);
+            Assert.Equal(2, bingo.leftdraws);
+        }
+    }
+
     public class SlotCardTests
     {
         [Fact]

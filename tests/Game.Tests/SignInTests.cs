@@ -73,6 +73,9 @@ namespace Game.Tests
         public void WithNoAnswerTheDelayAndProblemPopupsShowThenATapSignsInOnceTheServerIsBack()
         {
             string address = GameServerRun.NewAddress();
+            // Takes the connections and never answers.
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Parse(address), 80);
+            silent.Start();
             using (var player = new PlayerRun.Session(new Dictionary<string, string> { ["GAME_SERVER_URL"] = "http://" + address + ":80" }))
             {
                 string start = player.Send("screen Canvas");
@@ -80,8 +83,9 @@ namespace Game.Tests
                 Assert.Contains("BT_Facebook [Button]", start);
                 Assert.DoesNotContain("ConnectFail", start);
                 Assert.Contains("ConnectFail(Clone)\n    PopBG(Clone)", player.Send("click Canvas/BT_Guest\nwait 12\nscreen Canvas/PopUI"));
-                Assert.Contains("http://" + address + ":80/initstub.php", player.Err);
                 Assert.Contains("ConnectProblem(Clone)\n    PopBG(Clone)", player.Send("wait 21\nscreen Canvas/PopUI"));
+                Assert.Contains("http://" + address + ":80/initstub.php", player.Err);
+                silent.Stop();
                 using (var server = new GameServerRun(address: address))
                 {
                     // OK downloads the asset catalog again, from a CDN no answer has named yet: new Uri(null)
@@ -90,6 +94,20 @@ namespace Game.Tests
                     player.Send("click Canvas/PopUI/ConnectProblem(Clone)/BT_OK");
                     Assert.Contains("Value [Text \"50,000\"]", player.Send("click Canvas/BT_Guest\nwait 10\nscreen UI/TopUI(Clone)/Balance"));
                 }
+            }
+        }
+    }
+
+    public class ServerRefusesTests
+    {
+        [Fact]
+        public void ARefusedConnectionShowsTheProblemPopupAtOnce()
+        {
+            using (var player = new PlayerRun.Session(new Dictionary<string, string> { ["GAME_SERVER_URL"] = "http://" + GameServerRun.NewAddress() + ":80" }))
+            {
+                string popups = player.Send("click Canvas/BT_Guest\nwait 6\nscreen Canvas/PopUI");
+                Assert.Contains("ConnectProblem(Clone)\n    PopBG(Clone)", popups);
+                Assert.DoesNotContain("ConnectFail", popups);
             }
         }
     }
