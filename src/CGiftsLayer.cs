@@ -972,6 +972,7 @@ namespace SytaTo
 				{
 					// user cancel the dlg
 					ClearSendGiftList();
+					CTopScene.Instance.ShowWaitSpinner (false);
 					return;
 				}
 

@@ -251,7 +251,7 @@ public class ImageFont : MonoBehaviour {
 	public void SetRectScale(Vector3 scale) {
 
 		if( container != null ) {
-			container.transform.localPosition = scale;
+			container.transform.localScale = scale;
 		}
 	}
 

@@ -124,9 +124,10 @@ public class PageView : MonoBehaviour, UnityEngine.EventSystems.IEndDragHandler 
 	{
 		int size = m_pages.Count;
 		_distance = new float[size];
-		// Needs at least three pages, since the spacing is read from pages 1 and 2. Example: x of
-		// 800 and 1600 gives a spacing of 800.
-		bttnDistance = (int)Mathf.Abs(m_pages[2].GetComponent<RectTransform>().anchoredPosition.x - m_pages[1].GetComponent<RectTransform>().anchoredPosition.x);
+		// The spacing is read from pages 1 and 2 when there are three pages or more (example: x of
+		// 800 and 1600 gives a spacing of 800); else the one set in ScrollHorizonalOffset stays.
+		if(size > 2)
+			bttnDistance = (int)Mathf.Abs(m_pages[2].GetComponent<RectTransform>().anchoredPosition.x - m_pages[1].GetComponent<RectTransform>().anchoredPosition.x);
 		
 		isComplete = true;
 	}

@@ -562,8 +562,8 @@ namespace SytaTo.Slot
 		}
 
 		/// <summary>
-		/// Resets the scatter counters and sets a longer rotation on reels after two hits, marking
-		/// the first such reel.
+		/// Resets the scatter counters and sets a longer rotation on the reels after two that hold
+		/// scatters unbroken from reel 0, marking the first such reel.
 		/// </summary>
 		public override void ScatterCheck()
 		{
@@ -584,6 +584,16 @@ namespace SytaTo.Slot
 					{
 						Reels[n].bSlotIndicateFirst = true;
 						check = true;
+					}
+				}
+				// A reel counts while the scatters (1024, 2048) run unbroken from reel 0, as in
+				// MRGame.OnReelStop.
+				for (int row = 0; row < RowCount; row++)
+				{
+					int sym = spin.syms[Reels.Count * row + n];
+					if ((sym == 1024 || sym == 2048) && n == hitReels)
+					{
+						hitReels++;
 					}
 				}
 			}
